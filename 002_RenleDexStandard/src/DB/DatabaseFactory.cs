@@ -1,0 +1,33 @@
+using Microsoft.JSInterop;
+
+namespace RenleDex.Standard.DB
+{
+    /// <summary>
+    /// Picks the storage back end by platform. Any other platform leaves RenleDexDbClient null.
+    /// </summary>
+    public class DatabaseFactory
+    {
+        public IRenleDexDBRepo RenleDexDbClient { get; set; }
+
+        public DatabaseFactory(DBManagerParams paramsDB)
+        {
+                switch (paramsDB.Platform)
+                {
+                    case Platforms.Platform.XAMARIN:
+                    RenleDexDbClient = RenleDexSQLClient.GetInstance(paramsDB);
+                    break;
+                    case Platforms.Platform.BLAZOR:
+                    RenleDexDbClient = new ProgramDBClient(paramsDB);
+                    break;
+                }
+        }
+        
+        public void ForceAlert(string message, IJSRuntime JsRuntime)
+        {
+            // The call is not awaited, so the method returns before the dialog is closed and its
+            // result is ignored.
+            JsRuntime.InvokeAsync<string>("confirm", new object[] { message });
+        }
+
+    }
+}

@@ -1,0 +1,20 @@
+namespace RenleDex.Standard.HelperClasses
+{
+    /// <summary>
+    /// MicrosoftTeams is 1 and the rest count upward, so Zoom is 2 and RTMP is 11; 0 is undefined.
+    /// </summary>
+    public enum VirtualMeetingType : byte
+    {
+        MicrosoftTeams = 1,
+        Zoom,
+        GoToMeeting,
+        GoToWebinar,
+        Youtube,
+        HLS,
+        Others,
+        Vimeo,
+        Vonage,
+        Mux,
+        RTMP
+    }
+}

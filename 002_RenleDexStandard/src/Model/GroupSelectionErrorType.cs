@@ -1,0 +1,12 @@
+namespace RenleDex.Standard.Model
+{
+    /// <summary>
+    /// Numbers follow declaration order, starting with AvailableTillDatePassed at 0.
+    /// </summary>
+    public enum GroupSelectionErrorType
+    {
+      AvailableTillDatePassed,
+      NoSeatsLeft,
+      NoGroupSelectionItemAvailable
+    }
+}

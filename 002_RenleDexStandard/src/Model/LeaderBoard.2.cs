@@ -1,0 +1,7 @@
+using SQLiteNetExtensions.Attributes;
+using SQLite;
+using System.Text.Json.Serialization;
+
+namespace RenleDex.Standard.Model
+{
+}

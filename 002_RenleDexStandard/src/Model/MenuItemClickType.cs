@@ -1,0 +1,24 @@
+namespace RenleDex.Standard.Model
+{
+  /// <summary>
+  /// Null is 0, so an unset value means no menu item.
+  /// </summary>
+  public enum MenuItemClickType
+  {
+    Null,
+    MyTickets,
+    Program,
+    Information,
+    PinnedInformation,
+    Participant,
+    Dialogue,
+    Social,
+    Settings,
+    Notes,
+    ImageGallery,
+    ActivityFeed,
+    MyInformation,
+    WebApp,
+    CheckIn
+  }
+}

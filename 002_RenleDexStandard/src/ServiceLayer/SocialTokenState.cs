@@ -1,0 +1,12 @@
+namespace RenleDex.Standard.ServiceLayer
+{
+  /// <summary>
+  /// Available is 0, so an unset state reads as available.
+  /// </summary>
+  public enum SocialTokenState
+  {
+    Available,
+    Expired,
+    NotAvailable
+  }
+}

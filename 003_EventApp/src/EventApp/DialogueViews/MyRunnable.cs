@@ -1,0 +1,64 @@
+using Android.App;
+using Android.Content;
+using Android.Gms.Vision;
+using Android.Graphics;
+using Android.OS;
+using Android.Text;
+using Android.Text.Method;
+using Android.Views;
+using Android.Views.Accessibility;
+using Android.Widget;
+using AndroidX.Core.Content;
+using AndroidX.Core.Widget;
+using AndroidX.Fragment.App;
+using AndroidX.RecyclerView.Widget;
+using AndroidX.ViewPager2.Widget;
+using Bumptech.Glide;
+using EventApp.Core.Gamification;
+using EventApp.Core.HelperClasses;
+using EventApp.Core.HelperClasses.UserStateAPI;
+using EventApp.CustomView.RewardsToastMessages;
+using EventApp.DialogueViews;
+using EventApp.Fragments;
+using EventApp.Helpers;
+using Google.Android.Flexbox;
+using Google.Android.Material.BottomSheet;
+using Java.Lang.Reflect;
+using RenleDex.Standard;
+using RenleDex.Standard.DB;
+using RenleDex.Standard.HelperClasses;
+using RenleDex.Standard.Model;
+using RenleDex.Standard.Model.DataTransferObjects.LocalFileObject;
+using RenleDex.Standard.ViewModels;
+using RenleDex.Standard.ViewModels.EventHub;
+using Newtonsoft.Json;
+using System;
+using System.Linq.Expressions;
+using UserStateManagement.Standard.Helpers;
+using UserStateManagement.Standard.Interfaces;
+using UserStateManagement.Standard.Model;
+using static AndroidX.RecyclerView.Widget.RecyclerView;
+
+namespace EventApp.DialogueViews
+{
+    /// <summary>
+    /// Java runnable that holds its action only through a weak reference, so posting it does not
+    /// keep the action's target alive.
+    /// </summary>
+    public class MyRunnable : Java.Lang.Object, Java.Lang.IRunnable
+    {
+        private readonly WeakReference<Action> actionRef;
+
+        public MyRunnable(Action action)
+        {
+            actionRef = new WeakReference<Action>(action);
+        }
+
+        public void Run()
+        {
+            // If the delegate has already been collected, the target is null and Run does nothing.
+            actionRef.TryGetTarget(out Action action);
+            action?.Invoke();
+        }
+    }
+}

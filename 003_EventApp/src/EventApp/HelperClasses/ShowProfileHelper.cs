@@ -1,0 +1,28 @@
+using EventApp.Core.Interfaces;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.ApplicationModel;
+using Android;
+using Android.Content;
+namespace EventApp.HelperClasses
+{
+    class ShowProfileHelper: IShowProfileHelper
+    {
+        public static bool isOpeningProfile = false;
+        /// <summary>
+        /// Application.Context must be a FormsEntryActivity. Otherwise Act is null and
+        /// StartActivity throws.
+        /// </summary>
+        public void OpenProfilePage(Page p,string fromChat)
+        {
+            var Act = Android.App.Application.Context as FormsEntryActivity;
+
+            Intent intent = new Intent((Context)Act, typeof(ProfileListActivity));
+            intent.PutExtra("needbackpress", "true");
+
+            intent.PutExtra("fromChat", fromChat);
+
+            Act.StartActivity(intent);
+            Act.OverridePendingTransition(Resource.Animation.slide_in_bottom, Resource.Animation.slide_out_bottom);
+        }
+    }
+}

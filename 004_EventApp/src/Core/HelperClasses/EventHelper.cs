@@ -1,0 +1,169 @@
+using EventApp.Core.HelperClasses.APICalls;
+using RenleDex.Standard.Api;
+using RenleDex.Standard.DB;
+using RenleDex.Standard.Enums;
+using RenleDex.Standard.HelperClasses;
+using RenleDex.Standard.Model;
+using Microsoft.Maui.Storage;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace EventApp.Core.HelperClasses
+{
+    public static class EventHelper
+    {
+        /// <summary>
+        /// Returns the event's translated name for a menu item, or null when the current event is
+        /// not cached, has custom names turned off, or has no entry whose key equals the enum's
+        /// name.
+        /// </summary>
+        public static string GetMenuName(CustomMenuItemType key)
+        {
+            string menuName = null;
+
+            // Blocks on the async secure-storage reads; a missing app or event id comes back as
+            // -1, which simply finds no event.
+            int appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            int eventId = SecureStorageWrapper.GetEventId(appId).Result;
+            AllEvents eventInfo = EventSQLClient.GetInstance(DBFactory.DBManagerParams).GetEventFromEventList(eventId).Result;
+            // The ?.Any() == true test treats a null translation list the same as an empty one.
+            if (eventInfo != null && eventInfo.NeedCustomMenuNames && eventInfo.CustomMenuItemTranslations?.Any() == true)
+            {
+                foreach (CustomMenuItemTranslations translation in eventInfo.CustomMenuItemTranslations)
+                {
+                    // Keys are matched with ordinal, case-sensitive string equality against the
+                    // enum member name.
+                    if (translation.Key.Equals(key.ToString()))
+                    {
+                        menuName = translation.Value;
+                        break;
+                    }
+                }
+            }
+            return menuName;
+        }
+
+        /// <summary>
+        /// to save the participant groups of the event
+        /// </summary>
+        /// <param name="eventInfo"></param>
+        public static void UpdateParticipantGroups(AllEvents eventInfo)
+        {
+            // A null event is ignored, so existing group rows for the participant are left
+            // untouched.
+            if (eventInfo == null)
+            {
+                return;
+            }
+            int appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            int participantId = SecureStorageWrapper.GetParticipantId(appId).Result;
+
+            // Old rows are deleted before the new ones are inserted, so calling this again
+            // replaces the groups instead of duplicating them. An empty group string therefore
+            // leaves the participant with no groups.
+            RenleDexSQLClient.GetInstance(DBFactory.DBManagerParams).DeleteRecordsWithoutChildren<ParticipantGroup>(x => x.ParticipantId == participantId && x.EventId == eventInfo.Id);
+
+            if (!string.IsNullOrEmpty(eventInfo.ParticipantstringGroups))
+            {
+                // Groups are separated by ';'. Empty pieces are kept, so "A;;B" stores three rows,
+                // one of them with an empty name.
+                string[] stringGroups = eventInfo.ParticipantstringGroups.Split(";");
+                if (stringGroups != null && stringGroups.Length > 0)
+                {
+                    List<ParticipantGroup> participantGroups = new List<ParticipantGroup>();
+                    foreach (string item in stringGroups)
+                    {
+                        participantGroups.Add(new ParticipantGroup()
+                        {
+                            EventId = eventInfo.Id,
+                            Name = item,
+                            ParticipantId = participantId,
+                        });
+                    }
+                    ParticipantSQLClient.GetInstance(DBFactory.DBManagerParams).AddRecords(participantGroups);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Blanks the stored last menu refresh time so that the next check sees no earlier refresh.
+        /// Failures are only logged.
+        /// </summary>
+        public static void ResetFiveMinuteEventRefresh()
+        {
+            try
+            {
+                int? AppId = SecureStorageWrapper.GetCurrentAppId().Result;
+                // GetCurrentAppId returns -1 rather than null, so these null checks always pass.
+                if (AppId != null)
+                {
+                    int? EventId = SecureStorageWrapper.GetEventId((int)AppId).Result;
+
+                    if (EventId != null)
+                    {
+                        SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey((int)AppId, SecureStorageKey.LastRefreshMenuTime), string.Empty);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.PrintWithDetails();
+            }
+        }
+
+        /// <summary>
+        /// Same lookup as GetMenuName, but over a list the caller supplies, so there is no storage
+        /// or database access.
+        /// </summary>
+        public static string GetBaseMenuName(List<CustomMenuItemTranslations> customMenuItemTranslations, CustomMenuItemType key)
+        {
+            string menuName = null;
+            if (customMenuItemTranslations != null && customMenuItemTranslations.Count > 0)
+            {
+                CustomMenuItemTranslations name = customMenuItemTranslations.Where(x => x.Key.Equals(key.ToString())).FirstOrDefault();
+                if (name != null)
+                {
+                    menuName = name.Value;
+                }
+            }
+            return menuName;
+        }
+
+        /// <summary>
+        /// to get My participant info base on plan method
+        /// </summary>
+        public static Participant GetMyParticipantInfo()
+        {
+            // If the participant is unknown, this empty Participant is what the caller receives.
+            Participant MyParticipantInfo = new Participant();
+            int _appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            string _authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(_appId, SecureStorageKey.AuthToken)).Result;
+            int _participantId = SecureStorageWrapper.GetParticipantId(_appId).Result;
+
+            if (_participantId > 0)
+            {
+                // When a participant id is stored, the answer comes from the local database and no
+                // network call is made.
+                MyParticipantInfo = ParticipantSQLClient.GetInstance(DBFactory.DBManagerParams).GetParticipantInfo(_participantId);
+            }
+            else
+            {
+                // Fire-and-forget: the method returns before this task finishes. The caller gets
+                // the empty Participant, and the fetched one only ends up in storage as
+                // ParticipantId for later calls.
+                Task.Run(async () =>
+                {
+                    MyParticipantInfo = await ParticipantsAPI.GetInstance(DBFactory.DBManagerParams).GetMyParticipantInfo(_authToken, 0);
+                    if (MyParticipantInfo != null && MyParticipantInfo.Id > 0)
+                    {
+                        AnalyticsClient.Instance.TrackUserCreation(_authToken, _appId);
+                        SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(_appId, SecureStorageKey.ParticipantId), MyParticipantInfo.Id);
+                    }
+                });
+            }
+            return MyParticipantInfo;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace EventApp.Core.HelperClasses;
+
+/// <summary>
+/// Member names are compared as strings, so renaming a member changes matching.
+/// </summary>
+public enum ItemType
+{
+    poll,
+    text,
+    rank,
+    scale,
+    correct
+}

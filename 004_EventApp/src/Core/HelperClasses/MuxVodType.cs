@@ -1,0 +1,11 @@
+namespace EventApp.Core.HelperClasses;
+
+/// <summary>
+/// Source category for video on demand.
+/// </summary>
+public enum MuxVodType
+{
+    Program = 0x00,
+    Event = 0x01,
+    CustomCategory = 0x02
+}

@@ -1,0 +1,10 @@
+namespace EventApp.Core.HelperClasses;
+
+/// <summary>
+/// Playback state of a video.
+/// </summary>
+public enum VideoPlayingStatus
+{
+    Playing,
+    NotPlaying
+}

@@ -1,0 +1,13 @@
+namespace EventApp.Core.HelperClasses;
+
+/// <summary>
+/// The default value 0 is None.
+/// </summary>
+public enum VirtualMeetingItemStatus
+{
+    None = 0x00,
+    NotStartedYet = 0x01,
+    Started = 0x02,
+    Ended = 0x03,
+    Deleted = 0x04
+}

@@ -1,0 +1,9 @@
+namespace EventApp.Core.Interfaces;
+
+/// <summary>
+/// Shows the rewards toast.
+/// </summary>
+public interface IDisplayToastRewards
+{
+    void DisplayRewardsToast();
+}
