@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using libphonenumber;
+using PhoneNumbers;
 using System.Text.RegularExpressions;
 using System.Text;
 
@@ -27,7 +27,7 @@ public class CheckPhoneNo
     {
         // Null region, POSSIBLE leniency and long.MaxValue give loose matching with no cap on
         // attempts.
-        foreach (PhoneNumberMatch phoneNumberMatch in PhoneNumberUtil.Instance.FindNumbers(input, null, PhoneNumberUtil.Leniency.POSSIBLE, long.MaxValue))
+        foreach (PhoneNumberMatch phoneNumberMatch in PhoneNumberUtil.GetInstance().FindNumbers(input, null, PhoneNumberUtil.Leniency.POSSIBLE, long.MaxValue))
         {
             bool foundFalsePositive = false;
             foreach (Regex regex in phFalsePositives)
@@ -42,7 +42,7 @@ public class CheckPhoneNo
             {
                 // Keeps digits only, so "(555) 010-0000" becomes tel:5550100000.
                 string phoneDigitsOnly = PhoneNumberUtil.NormalizeDigitsOnly(phoneNumberMatch.RawString);
-                linkSpecs.Add(new LinkSpec { Url = "tel:" + phoneDigitsOnly, Start = phoneNumberMatch.Start, End = phoneNumberMatch.End });
+                linkSpecs.Add(new LinkSpec { Url = "tel:" + phoneDigitsOnly, Start = phoneNumberMatch.Start, End = phoneNumberMatch.Start + phoneNumberMatch.RawString.Length });
             }
         }
     }

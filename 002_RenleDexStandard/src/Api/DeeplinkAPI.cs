@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
-using RenleDex.Standard.Model.Agenda;
 using Microsoft.JSInterop;
 using RenleDex.Standard.HelperClasses;
 using System.Threading.Tasks;
@@ -12,7 +11,6 @@ using System.Text.Json;
 using RenleDex.Standard.Platforms;
 using System.Net.Http;
 using RenleDex.Standard.Model.Participants;
-using RenleDex.Standard.Model.Virtual;
 
 namespace RenleDex.Standard.Api
 {

@@ -140,7 +140,7 @@ namespace RenleDex.Standard.Api
                 // The decoded token is written onto the caller's request object, so the request is
                 // changed even when the post fails.
                 request.Auth = System.Web.HttpUtility.UrlDecode(authToken);
-                var _e = DialogueIngestorHelper.GetJsonDialogueEvent(request, type: "choiceaction");
+                var _e = DialogueIngestorHelper.GetJsonDialogueEvent(request, questiontype: "choiceaction");
                 responseModel = await PostDialogueIngestorFeedback(_e);
 
                 if (responseModel.Success)

@@ -1,8 +1,6 @@
 using Microsoft.JSInterop;
 using RenleDex.Standard.DB;
-using RenleDex.Standard.Dto.Models;
 using System.Text.Json;
-using RenleDex.Standard.Dto.Models.Results;
 
 namespace RenleDex.Standard.Api
 {

@@ -9,15 +9,15 @@ namespace RenleDex.Standard.DB
     {
         public IRenleDexDBRepo RenleDexDbClient { get; set; }
 
-        public DatabaseFactory(DBManagerParams paramsDB)
+        public DatabaseFactory(DBManagerParams mParams)
         {
-                switch (paramsDB.Platform)
+                switch (mParams.Platform)
                 {
                     case Platforms.Platform.XAMARIN:
-                    RenleDexDbClient = RenleDexSQLClient.GetInstance(paramsDB);
+                    RenleDexDbClient = RenleDexSQLClient.GetInstance(mParams);
                     break;
                     case Platforms.Platform.BLAZOR:
-                    RenleDexDbClient = new ProgramDBClient(paramsDB);
+                    RenleDexDbClient = new ProgramDBClient(mParams);
                     break;
                 }
         }

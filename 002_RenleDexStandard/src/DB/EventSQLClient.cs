@@ -74,7 +74,7 @@ namespace RenleDex.Standard.DB
         }
         public void DeleteAllEvents()
         {
-            DeleteRecordsWithChildren<AllEvents>(null);
+            DeleteRecordsWithChildren<AllEvents>((System.Linq.Expressions.Expression<Func<AllEvents, bool>>)null);
         }
         public async Task<LiveStreamingDto> GetLiveStreamingInfoForEvent(int eventId)
         {

@@ -1,11 +1,11 @@
 using Firebase.Database;
+using Firebase.Database.Query;
 using Firebase.Database.Streaming;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Firebase;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
-using RenleDex.Standard.UtilityClasses;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -6,9 +6,9 @@ using System.Linq;
 
 namespace RenleDex.Standard.HelperClasses
 {
-    public class APIHelper
+    public static class APIHelper
     {
-        public static Dictionary<string, string> ToKeyValue(object metaToken)
+        public static Dictionary<string, string> ToKeyValue(this object metaToken)
         {
             if (metaToken == null)
             {

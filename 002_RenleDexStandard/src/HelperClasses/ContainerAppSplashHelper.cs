@@ -28,10 +28,10 @@ namespace RenleDex.Standard.HelperClasses
                 Platform = containerAppSplashScreen.Platform,
                 URL = containerAppSplashScreen.URL
             }).ToList();
-            foreach (SplashModel containerAppSplash in deepCloneContainerAppSplashList)
+            foreach (SplashModel splashCopy in deepCloneContainerAppSplashList)
             {
-                containerAppSplash.WidthCal = containerAppSplash.Width - width;
-                containerAppSplash.HeigthCal = containerAppSplash.Height - heigth;
+                splashCopy.WidthCal = splashCopy.Width - width;
+                splashCopy.HeigthCal = splashCopy.Height - heigth;
             }
             // Sorting ascending makes the smaller image win a tie. For device width 1080 with
             // splash widths 1035 and 1125 the differences are -45 and 45, and -45 comes first.

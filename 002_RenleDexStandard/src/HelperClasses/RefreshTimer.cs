@@ -17,7 +17,7 @@ namespace RenleDex.Standard.HelperClasses
             if (retVal != null)
             {
                 var currentDateTime = DateTime.UtcNow;
-                if (moduleType == ModuleType.CustomCategory)
+                if (moduleType == ModuleType.Information)
                 {
                     // The cast truncates toward zero, so 15.9 minutes counts as 15 and does not
                     // trigger a refresh.

@@ -1,7 +1,6 @@
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using RenleDex.Standard.ServiceLayer;
-using RenleDex.Standard.ViewModels.Programs;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
 using System;

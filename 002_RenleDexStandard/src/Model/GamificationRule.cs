@@ -16,6 +16,7 @@ namespace RenleDex.Standard.Model
         WelcomePoints = 9,
         BannerAdClick = 10,
         AddNotes = 11,
-        QuizCompetition = 12
+        QuizCompetition = 12,
+        ReplyDialogue = 13
     }
 }

@@ -1,5 +1,4 @@
 using RenleDex.Standard.Api;
-using RenleDex.Standard.Constants;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
@@ -310,10 +309,10 @@ namespace EventApp.Core.Gamification
         public void UpdateSurveyPoints(int EventId, int SurveyId, List<RenleDex.Standard.ViewModels.EventHub.Item> responseList)
         {
             //Pick survey points
-            if (GamificationSQLClient.GetInstance(HelperClasses.DBFactory.DBManagerParams).IsRuleOn(EventId, GamificationRule.AnswerEventHubItem))
+            if (GamificationSQLClient.GetInstance(HelperClasses.DBFactory.DBManagerParams).IsRuleOn(EventId, GamificationRule.AnswerSurvey))
             {
                 // Survey completion points are keyed by the survey id.
-                SavePointsToDB((int)GamificationRule.AnswerEventHubItem, EventId, Convert.ToString(SurveyId));
+                SavePointsToDB((int)GamificationRule.AnswerSurvey, EventId, Convert.ToString(SurveyId));
             }
 
             //Pick separate points for MCQs answered within the survey

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using EventApp.Core.Model;
 using RenleDex.ChatLib;
 using RenleDex.Standard.Model;
+using CommentModel = RenleDex.ChatLib.CommentModel;
 
 namespace EventApp.Core.HelperClasses
 {

@@ -4,7 +4,25 @@ using RenleDex.Standard.Model;
 using SQLite;
 using System;
 using System.Globalization;
-using Ixvovik.Core.Model;
+using RenleDex.Standard.HelperClasses;
+using UsageData = EventApp.Core.Model.UsageData;
+using UserStateStore = EventApp.Core.Model.UserStateStore;
+using MyInformation = EventApp.Core.Model.MyInformation;
+using ChatMessage = RenleDex.Standard.Model.ChatMessage;
+using ChatParticipant = RenleDex.Standard.Model.ChatParticipant;
+using EventAdvertisements = RenleDex.Standard.Model.EventAdvertisements;
+using PinnedFolder = RenleDex.Standard.Model.PinnedFolder;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
+using ProgramMedia = RenleDex.Standard.Model.ProgramMedia;
+using ProgramCustomCategories = RenleDex.Standard.Model.ProgramCustomCategories;
+using ProgramQuestionOption = RenleDex.Standard.Model.ProgramQuestionOption;
+using ProgramQuestionResponse = RenleDex.Standard.Model.ProgramQuestionResponse;
+using ParticipantInterest = RenleDex.Standard.Model.ParticipantInterest;
+using EventLeaderboard = RenleDex.Standard.Model.EventLeaderboard;
+using MyGamificationRank = RenleDex.Standard.Model.MyGamificationRank;
+using LeaderboardParticipant = RenleDex.Standard.Model.LeaderboardParticipant;
+using ParticipantGamificationPoint = RenleDex.Standard.Model.ParticipantGamificationPoint;
+using EventGamificationRule = RenleDex.Standard.Model.EventGamificationRule;
 
 namespace EventApp.Core.HelperClasses
 {
@@ -33,7 +51,7 @@ namespace EventApp.Core.HelperClasses
             {
                 // Blocks on the async call with .Result. Calling this from a context that the
                 // awaited task needs could deadlock.
-                var appId = SecureStorageWrapper.GetCurrentAppId().Result;
+                int? appId = SecureStorageWrapper.GetCurrentAppId().Result;
                 if (appId != null)
                 {
                     return new RenleDex.Standard.DB.DBManagerParams(appId.Value, "https://manage.eventhost.example/", "https://clientapi.eventhost.example",
@@ -181,7 +199,7 @@ namespace EventApp.Core.HelperClasses
                 // Backdates the last menu refresh by 30 minutes, in en-US long-date/short-time
                 // format, so the menu counts as stale after a migration.
                 var formatter = new CultureInfo("en-US").DateTimeFormat;
-                var appId = SecureStorageWrapper.GetCurrentAppId().Result;
+                int? appId = SecureStorageWrapper.GetCurrentAppId().Result;
                 if (appId != null)
                 {
                     var key = SecureStorageWrapper.GetFormattedKey(appId.Value, "LastRefreshMenuTime");

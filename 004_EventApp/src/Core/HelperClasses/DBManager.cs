@@ -12,13 +12,13 @@ public class DBManager : IDBManager
     /// </summary>
     public Participant GetMyInfo()
     {
-        var currentApplicationId = SecureStorageWrapper.GetCurrentAppId().Result;
+        int? currentApplicationId = SecureStorageWrapper.GetCurrentAppId().Result;
         if (currentApplicationId == null)
         {
             return null;
         }
 
-        var participantId = SecureStorageWrapper.GetParticipantId(currentApplicationId.Value).Result;
+        int? participantId = SecureStorageWrapper.GetParticipantId(currentApplicationId.Value).Result;
         if (participantId == null)
         {
             return null;

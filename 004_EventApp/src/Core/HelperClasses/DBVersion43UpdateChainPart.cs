@@ -134,6 +134,13 @@ internal class DBVersion43UpdateChainPart : IDBVersionUpdateChainPart
 
             var liveStreaming = database.Table<LiveStreaming>().FirstOrDefault();
             database.DropTable<LiveStreaming>();
+            // Table reads leave the navigation properties empty, so the detail rows read above are
+            // attached to the live streaming row here.
+            if (liveStreaming != null && eventVirtualMeetingDetails != null)
+            {
+                eventVirtualMeetingDetails.VODEventDetails = vodDetails;
+                liveStreaming.virtualMeetingEventDetails = eventVirtualMeetingDetails;
+            }
 
             var eventApps1Folder = database.Table<LegacyPinnedFolder>().ToList();
             database.DropTable<LegacyPinnedFolder>();

@@ -5,6 +5,7 @@ using EventApp.Models;
 using RenleDex.Standard.Model;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
+using Dialogue = EventApp.Models.Dialogue;
 using Notification = RenleDex.Standard.Model.Notification;
 using NotificationDimension = RenleDex.Standard.Model.NotificationDimension;
 using NotificationOption = RenleDex.Standard.Model.NotificationOption;

@@ -537,7 +537,7 @@ namespace EventApp.Core.HelperClasses
                             // other type are lost. The check reads Type while only
                             // ProgramQuestionType is assigned above, so it relies on
                             // ParticipantQuestions tying the two together.
-                            if (newProgramQuestion.Type == ProgramQuestionType.POLL)
+                            if (newProgramQuestion.Type == ProgramQuestionType.ChoiceAction)
                             {
                                 var dbProgramQuestionOptions = dbProgramQuestion.ProgramQuestionOptions;
                                 if (dbProgramQuestionOptions != null && dbProgramQuestionOptions.Any())

@@ -2,7 +2,10 @@ using SQLite;
 
 using EventApp.Core.Model;
 using EventApp.Models;
-using Ixvovik.Core.Model;
+using ChatMessage = RenleDex.Standard.Model.ChatMessage;
+using ChatParticipant = RenleDex.Standard.Model.ChatParticipant;
+using RecentActivityCount = RenleDex.Standard.Model.RecentActivityCount;
+using ProgramQuestionResponse = EventApp.Core.Model.ProgramQuestionResponse;
 using Microsoft.Maui.Networking;
 
 using RenleDex.Standard.HelperClasses;

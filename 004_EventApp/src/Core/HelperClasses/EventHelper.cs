@@ -1,7 +1,6 @@
 using EventApp.Core.HelperClasses.APICalls;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
-using RenleDex.Standard.Enums;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using Microsoft.Maui.Storage;

@@ -12,7 +12,9 @@ public class GoogleOAuthToken
         IdToken = idToken;
     }
 
-    public string AccessToken { get; }
+    public string TokenType { get; set; }
+
+    public string AccessToken { get; set; }
 
     public string ExpiresIn { get; }
 

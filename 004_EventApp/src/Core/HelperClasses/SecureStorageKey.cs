@@ -74,6 +74,14 @@ namespace EventApp.Core.HelperClasses
         public const string REFERESHMENUONPUSH = "RefereshMenuOnPush";
         public const string EVENTLANG = "EventLang";
         public const string ParticipantId = "ParticipantId";
+        public const string AppId = APPID;
+        public const string GlobalEventId = EVENT_ID;
+        public const string AuthToken = AUTHTOKEN;
+        public const string LastRefreshMenuTime = LASTREFRESHMENUTIME;
+        public const string IsCheckIn = ISCHECKIN;
+        public const string MyProgramReminders = MYPROGRAM_REMINDER;
+        public const string CurrentPointsCount = CURRENTPOINTS_COUNT;
+        public const string EventLang = EVENTLANG;
     }
 
 }

@@ -12,6 +12,10 @@ namespace EventApp.Core.HelperClasses
     /// </summary>
     public struct SecureStorageWrapper
     {
+        public const string AuthTokenKey = SecureStorageKey.AUTHTOKEN;
+        public const string LastMessageId = SecureStorageKey.LastMESSAGE_ID;
+        public const string ParticipantId = SecureStorageKey.ParticipantId;
+
         /// <summary>
         /// Not awaited: the write may still be pending when this returns, and any error it throws
         /// is not observed.

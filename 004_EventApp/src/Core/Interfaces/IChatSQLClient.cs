@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EventApp.Core.Model;
 using RenleDex.Standard.Model;
-using Ixvovik.Core.Model;
 
 namespace EventApp.Core.Interfaces
 {

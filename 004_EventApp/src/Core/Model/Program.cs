@@ -4,6 +4,7 @@ using SQLiteNetExtensions.Attributes;
 using Newtonsoft.Json;
 using EventApp.Core.HelperClasses;
 using RenleDex.Standard.HelperClasses;
+using VirtualMeetingType = EventApp.Core.HelperClasses.VirtualMeetingType;
 
 
 namespace EventApp.Core.Model

@@ -232,5 +232,50 @@ namespace RenleDex.Standard.DB.IndexedDB.Migrations
             return (eventPoints != null && eventPoints.Count > 0) ? eventPoints : null;
         }
 
+        /// <summary>
+        /// Points per milestone of the congratulatory message.
+        /// </summary>
+        public static int PointsMessageThreshold { get; set; } = 100;
+
+        /// <summary>
+        /// Milestone counter per app and event, kept for the session (the browser store has no
+        /// table for it). A missing counter starts at 1.
+        /// </summary>
+        static readonly Dictionary<string, int> threshHoldNumbers = new Dictionary<string, int>();
+
+        /// <summary>
+        /// A missing event counts as gamification disabled.
+        /// </summary>
+        public async Task<bool> GetIfGamificationEnabled(int eventId)
+        {
+            var events = await GetRecords<AllEvents>(x => x.Id == eventId, ConstantsHelper.EventsStoreName);
+            var eventObj = events?.FirstOrDefault();
+            return eventObj != null && eventObj.EnableGamification;
+        }
+
+        /// <summary>
+        /// True once all stored points (synced or not) reach the next milestone; the counter then
+        /// moves past the level reached, e.g. 250 points with a threshold of 100 store 3.
+        /// </summary>
+        public async Task<bool> IsAThresHoldAchieved(int EventId)
+        {
+            var key = DBParams?.AppCode + "_" + EventId;
+            if (!threshHoldNumbers.TryGetValue(key, out int threshHoldNumber))
+            {
+                threshHoldNumber = 1;
+            }
+
+            var eventPoints = await GetParticipantEventPoints(EventId);
+            var userPoints = (eventPoints != null) ? eventPoints.Sum(x => x.Points) : 0;
+
+            if (userPoints >= (threshHoldNumber * PointsMessageThreshold))
+            {
+                threshHoldNumbers[key] = (userPoints / PointsMessageThreshold) + 1;
+                return true;
+            }
+            threshHoldNumbers[key] = threshHoldNumber;
+            return false;
+        }
+
     }
 }

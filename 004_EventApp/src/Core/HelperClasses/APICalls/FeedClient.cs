@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
 using System.Net.Http.Headers;
 using Ixvovik.Core.Interfaces;
+using EventApp.Core.Model;
+using RenleDex.ChatLib;
 
 namespace EventApp.Core.HelperClasses.APICalls
 {
@@ -323,7 +325,7 @@ namespace EventApp.Core.HelperClasses.APICalls
                 // The JSON key "activityFeedInteractionLogs" is mapped to recentInteractions
                 // through InteractionRootObject.
                 var APIRespObj = Newtonsoft.Json.JsonConvert.DeserializeObject<InteractionRootObject>(JSONResponse);
-                RenleDex.ChatLib.Logger.PrintConsoleMessage("Get Feed Interactions" + JSONResponse);
+                Logger.PrintConsoleMessage("Get Feed Interactions" + JSONResponse);
 
                 if (APIRespObj != null && APIRespObj.recentInteractions != null && APIRespObj.recentInteractions.Count > 0)
                 {
@@ -332,7 +334,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             }
             catch (Exception e)
             {
-                RenleDex.ChatLib.Logger.PrintErrorMessage("GetListApplication Error : " + e.Message);
+                Logger.PrintErrorMessage("GetListApplication Error : " + e.Message);
             }
             return null;
         }
@@ -359,10 +361,10 @@ namespace EventApp.Core.HelperClasses.APICalls
                 var response = client.GetAsync(endPoint).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 string JSONResponse = await response;
-                RenleDex.ChatLib.Logger.PrintConsoleMessage("Get Feed Interactions" + JSONResponse);
+                Logger.PrintConsoleMessage("Get Feed Interactions" + JSONResponse);
                 if (!string.IsNullOrEmpty(JSONResponse))
                 {
-                    RenleDex.ChatLib.Logger.PrintConsoleMessage("Response LikeUnlikePost :" + JSONResponse);
+                    Logger.PrintConsoleMessage("Response LikeUnlikePost :" + JSONResponse);
                     var jsonData = Newtonsoft.Json.Linq.JObject.Parse(JSONResponse);
                     // Every field below is read with an indexer followed by ToString. A missing
                     // key gives null, so the call throws and leaves the remaining fields unset.
@@ -402,7 +404,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             }
             catch (Exception e)
             {
-                RenleDex.ChatLib.Logger.PrintErrorMessage("GetListApplication Error : " + e.Message);
+                Logger.PrintErrorMessage("GetListApplication Error : " + e.Message);
                
             }
             return activityFeed;

@@ -62,7 +62,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
 
             foreach(var entity in entities)
             {
-                if(entity.Type == EntityType.program)
+                if(entity.Type == EntityType.Program)
                 {
                     ProgramItems program = GetProgramById(entity.EntityId);
                     if(program != null && IsEntityBelongsToSameGroup(program.ParticipantstringGroups))
@@ -70,7 +70,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
                         var linkedItem = GetModel(program);
                         validLinkedItems.Add(linkedItem);
                     }
-                }else if(entity.Type == EntityType.customCategory)
+                }else if(entity.Type == EntityType.Information)
                 {
                     CustomCategoryItem customCategory = GetCustomCategoryId(entity.EntityId);
                     if (customCategory != null && IsEntityBelongsToSameGroup(customCategory.ParticipantstringGroups))
@@ -92,7 +92,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
         {
             // fetch the data from the API if atleast one of the entities is not exists in the local db
             
-            var programEntities = entitiesInfo.Where(x => x.EntityType == EntityType.program);
+            var programEntities = entitiesInfo.Where(x => x.EntityType == EntityType.Program);
             // Stays empty when no program is linked, so the lookup below finds nothing without a
             // null check.
             var programs = new List<ProgramItems>();
@@ -110,7 +110,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
                 }
             }
 
-            var categoriesEntities = entitiesInfo.Where(x => x.EntityType == EntityType.customCategory);
+            var categoriesEntities = entitiesInfo.Where(x => x.EntityType == EntityType.Information);
             List<CustomCategoryItem> customCategories;
             if (categoriesEntities != null && categoriesEntities.Any())
             {
@@ -134,7 +134,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
             // GetEntityStatus.
             foreach (var entity in entitiesInfo)
             {
-                if (entity.EntityType == EntityType.program)
+                if (entity.EntityType == EntityType.Program)
                 {
                     var program = programs.FirstOrDefault(x => x.Id == entity.Id);
                     if (program != null)
@@ -164,7 +164,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
         {
             string entityStringGroup;
 
-            if (type == EntityType.program)
+            if (type == EntityType.Program)
             {
                 var program = GetProgramById(entityId);
                 if (program == null)
@@ -234,7 +234,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
                 StartDate = program.StartDate,
                 EndDate = program.EndDate,
                 ImageUrl = program.MainMediaUrl,
-                EntityType = EntityType.program,
+                EntityType = EntityType.Program,
                 IanaTimeZone = _ianaTimeZone
             };
         }
@@ -249,7 +249,7 @@ namespace EventApp.Core.HelperClasses.DialogueHelper
                 EntityId = customCategory.Id,
                 Title = customCategory.Name,
                 ImageUrl = customCategory.IconUrl,
-                EntityType = EntityType.customCategory
+                EntityType = EntityType.Information
             };
         }
         private async Task<List<CustomCategoryItem>> FetchCustomCategoriesFromAPI(string AuthToken, int eventId)

@@ -3,6 +3,9 @@ using RenleDex.Standard.Model;
 using EventApp.Core.Model;
 using UserStateManagement.Standard.Model;
 using RenleDex.Standard.HelperClasses;
+using UserStateStore = EventApp.Core.Model.UserStateStore;
+using RankingDialougeResponse = RenleDex.Standard.Model.RankingDialougeResponse;
+using ScalingDialougeResponse = RenleDex.Standard.Model.ScalingDialougeResponse;
 
 namespace EventApp.Core.HelperClasses.UserStateAPI;
 
@@ -124,7 +127,7 @@ public class StateManagerHelper
             // Only top-level answered items are sent here; survey parents and their child
             // questions (ParentQuestionnaireId not 0) are sent through
             // GetAnsweredSurveysFromStorage instead.
-            if (notification.IsAnswered == true && notification.ParentQuestionnaireId == 0 && notification.Type != NotificationType.Survey)
+            if (notification.IsAnswered == true && notification.ParentQuestionnaireId == 0 && notification.Type != NotificationType.Questionnaire)
             {
                 var dialogueResponse = GetDialogueResponse(notification);
                 dialogueResponses.Add(dialogueResponse);
@@ -138,7 +141,7 @@ public class StateManagerHelper
     {
         // Surveys are read as Notification records of type Survey for this event, and each is
         // checked below for answered child questions.
-        var surveyItems = ((RenleDex.Standard.DB.RenleDexSQLClient)DialogueSQLClient.GetInstance(DBFactory.DBManagerParams)).GetRecords<Notification>(x => (int)x.Type == (int)NotificationType.Survey && x.eventId == eventId, string.Empty).Result;
+        var surveyItems = ((RenleDex.Standard.DB.RenleDexSQLClient)DialogueSQLClient.GetInstance(DBFactory.DBManagerParams)).GetRecords<Notification>(x => (int)x.Type == (int)NotificationType.Questionnaire && x.eventId == eventId, string.Empty).Result;
         var result = new List<SurveyResponse>();
         if (surveyItems != null && surveyItems.Any())
         {
@@ -493,7 +496,7 @@ public class StateManagerHelper
         };
 
         // Text types carry only the typed answer and no option data.
-        if (notification.Type == NotificationType.TextAction || notification.Type == NotificationType.TextMultipleAnswer)
+        if (notification.Type == NotificationType.TextAction || notification.Type == NotificationType.TextMultipleAnswersOption)
         {
             response.Text = notification.TextAnswer;
         }
@@ -502,19 +505,19 @@ public class StateManagerHelper
             // Assumes NotificationOptions is not null for option-based types; this is read without
             // a null check.
             List<NotificationOption> notificationOptions = notification.NotificationOptions;
-            if (notification.Type == NotificationType.MultipleAlternatives || notification.Type == NotificationType.MultipleLinks)
+            if (notification.Type == NotificationType.ChoiceAction || notification.Type == NotificationType.CorrectAnswerChoice)
             {
                 // Single-choice types send a one-element list; when nothing is selected
                 // FirstOrDefault gives 0, so the list is [0] rather than empty.
                 response.OptionIds = new List<int> { notificationOptions.Where(x => x.IsSelected).Select(x => x.Id).FirstOrDefault() };
             }
-            else if (notification.Type == NotificationType.MultipleAnswersOption)
+            else if (notification.Type == NotificationType.MultipleChoiceAction)
             {
                 // Multiple-answer types send every selected option; an empty list means nothing
                 // was selected.
                 response.OptionIds = notificationOptions.Where(x => x.IsSelected).Select(x => x.Id).ToList();
             }
-            else if (notification.Type == NotificationType.Ranking)
+            else if (notification.Type == NotificationType.RankingAction)
             {
                 // A given rank of 0 means unranked, matching the 0 written on the receiving side
                 // for options with no ranking entry.
@@ -533,7 +536,7 @@ public class StateManagerHelper
                     }
                 }
             }
-            else if (notification.Type == NotificationType.Scaling)
+            else if (notification.Type == NotificationType.ScalingAction)
             {
                 // A scale value of -1 means no value given, matching the -1 written on the
                 // receiving side for options with no scaling entry.

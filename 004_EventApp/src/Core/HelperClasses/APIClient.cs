@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using EventApp.Core.Model;
+using Newtonsoft.Json;
+using RenleDex.Standard.HelperClasses;
+
+namespace EventApp.Core.HelperClasses
+{
+    /// <summary>
+    /// Activity feed calls for likes, comments and post edits. Paths and form fields are those of
+    /// the shared ActivityFeedAPI. A failed call returns a ResponseModel with ErrorOccured set.
+    /// </summary>
+    public class APIClient
+    {
+        private static APIClient Instance;
+
+        public static APIClient getInstance()
+        {
+            if (Instance == null)
+            {
+                Instance = new APIClient();
+            }
+            return Instance;
+        }
+
+        public static void DisposeInstance()
+        {
+            Instance = null;
+        }
+
+        public Task<ResponseModel> LikeUnlikePost(string auth, string feedId, bool isLike)
+        {
+            return Post("/ActivityFeed/PostLikeOrUnlike", new Dictionary<string, string>
+            {
+                { "auth", auth },
+                { "firebaseId", feedId },
+                { "isLike", Convert.ToString(isLike) }
+            });
+        }
+
+        public Task<ResponseModel> PostComments(string auth, string feedId, string commentType, string text)
+        {
+            var comment = new RenleDex.Standard.Model.CommentModel { FeedFireBaseId = feedId, CommentType = commentType, Comment = text, CreatedOn = DateTime.UtcNow };
+            return Post("/ActivityFeed/PostComment", WithAuth(comment.ToKeyValue(), auth));
+        }
+
+        /// <summary>
+        /// Same endpoint as a new comment; the existing comment id makes it an update.
+        /// </summary>
+        public Task<ResponseModel> UpdateComments(string auth, string commentId, string commentType, string text)
+        {
+            var comment = new RenleDex.Standard.Model.CommentModel { Id = ParseId(commentId), CommentType = commentType, Comment = text, CreatedOn = DateTime.UtcNow };
+            return Post("/ActivityFeed/PostComment", WithAuth(comment.ToKeyValue(), auth));
+        }
+
+        public Task<ResponseModel> DeleteComments(string auth, string commentId)
+        {
+            var comment = new RenleDex.Standard.Model.CommentModel { Id = ParseId(commentId) };
+            return Post("/ActivityFeed/DeletePostComment", WithAuth(comment.ToKeyValue(), auth));
+        }
+
+        public Task<ResponseModel> DeleteFeedPost(string auth, string feedId)
+        {
+            return Post("/ActivityFeed/DeleteActivityItemPost", new Dictionary<string, string> { { "firebaseId", feedId }, { "auth", auth } });
+        }
+
+        /// <summary>
+        /// Changes the text of the post with this firebase id; no photo is sent.
+        /// </summary>
+        public Task<ResponseModel> EditFeedPost(string auth, string firebaseId, string commentType, string comment)
+        {
+            var feedPost = new RenleDex.Standard.Model.FeedPost { PostType = commentType, Comment = comment };
+            var form = WithAuth(feedPost.ToKeyValue(), auth);
+            form.Add("firebaseId", firebaseId);
+            return Post("/ActivityFeed/EditFeedPostText", form);
+        }
+
+        private static Dictionary<string, string> WithAuth(Dictionary<string, string> form, string auth)
+        {
+            form.Add("auth", auth);
+            return form;
+        }
+
+        private static int ParseId(string id)
+        {
+            return int.TryParse(id, out var value) ? value : 0;
+        }
+
+        /// <summary>
+        /// Posts the form to the event's base address. The HTTP status is not checked, as in the
+        /// other clients: the body decides.
+        /// </summary>
+        private static async Task<ResponseModel> Post(string path, Dictionary<string, string> form)
+        {
+            try
+            {
+                var baseUrl = DBFactory.DBManagerParams?.BaseUrl ?? APICalls.FeedClient.BaseUrl;
+                using (var client = new HttpClient())
+                {
+                    var response = await client.PostAsync(baseUrl.TrimEnd('/') + path, new FormUrlEncodedContent(form)).ConfigureAwait(false);
+                    var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var result = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ResponseModel>(json);
+                    return result ?? new ResponseModel { ErrorOccured = true, ErrorMessage = response.ReasonPhrase };
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.PrintErrorMessage("APIClient " + path + " Error : " + e.Message);
+                return new ResponseModel { ErrorOccured = true, ErrorMessage = e.Message };
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using RenleDex.Standard.DB;
+using RenleDex.Standard.Model;
+
+namespace EventApp.Core.HelperClasses
+{
+    /// <summary>
+    /// Chat-side lookups in the local store. Participants are read from the shared participant
+    /// table, as DBManager.GetMyInfo does.
+    /// </summary>
+    public class ChatSQLClient
+    {
+        private static ChatSQLClient Instance;
+
+        public static ChatSQLClient getInstance()
+        {
+            if (Instance == null)
+            {
+                Instance = new ChatSQLClient();
+            }
+            return Instance;
+        }
+
+        /// <summary>
+        /// Drops the shared instance. It holds no connection of its own: the shared participant
+        /// connection is closed by RenleDexSQLClient.Dispose, so closeConnection changes nothing here.
+        /// </summary>
+        public static void DisposeSQLClient(bool closeConnection = false)
+        {
+            Instance = null;
+        }
+
+        /// <summary>
+        /// Null when the participant is not stored or no app is selected.
+        /// </summary>
+        public Participant GetParticipant(int participantId)
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            if (dbParams == null)
+            {
+                return null;
+            }
+            return ParticipantSQLClient.GetInstance(dbParams).GetParticipantInfo(participantId);
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using RenleDex.LauncherLib.Models;
+using SQLite;
+
+namespace RenleDex.LauncherLib.DB
+{
+    /// <summary>
+    /// Reads the launcher's database. Each call opens its own connection, creating the table when
+    /// it is missing; without the file there are no apps.
+    /// </summary>
+    public class LauncherSQLClient
+    {
+        private static LauncherSQLClient instance;
+        private readonly MobileOS mobileOS;
+
+        private LauncherSQLClient(MobileOS mobileOS)
+        {
+            this.mobileOS = mobileOS;
+        }
+
+        public static LauncherSQLClient GetInstance(MobileOS mobileOS)
+        {
+            if (instance == null || instance.mobileOS != mobileOS)
+            {
+                instance = new LauncherSQLClient(mobileOS);
+            }
+            return instance;
+        }
+
+        private SQLiteConnection Open()
+        {
+            var db = new SQLiteConnection(LauncherDBFactory.GetDBPath(mobileOS));
+            db.CreateTable<MySubscribedApp>();
+            return db;
+        }
+
+        public List<MySubscribedApp> GetMyAllApps()
+        {
+            if (!LauncherDBFactory.IsDBExists(mobileOS))
+            {
+                return new List<MySubscribedApp>();
+            }
+            using var db = Open();
+            return db.Table<MySubscribedApp>().ToList();
+        }
+    }
+}

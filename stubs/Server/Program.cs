@@ -1,0 +1,554 @@
+// Stand-in for the app's back end (which can't be had): an ASP.NET Core minimal API on 127.0.0.1
+// that computes every reply from seed.json and from what clients posted, kept in memory.
+// Run: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--Seed file.json]
+//      [--AuthMode AutoCreateUsernameAndPassword|Confirmedemail]
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+
+var builder = WebApplication.CreateBuilder(args);
+if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+{
+    builder.WebHost.UseUrls("http://127.0.0.1:5080");
+}
+builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+// Property names go out as written (the client models mix casings; Newtonsoft reads them case-insensitively).
+builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
+var app = builder.Build();
+
+// ---- seed data ----
+var seedFile = app.Configuration["Seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
+var seed = JsonNode.Parse(File.ReadAllText(seedFile)).AsObject();
+var appInfo = seed["Application"].AsObject();
+if (!string.IsNullOrEmpty(app.Configuration["AuthMode"]))
+{
+    appInfo["authenticationMode"] = app.Configuration["AuthMode"];
+}
+int appId = (int)appInfo["appid"];
+var policy = seed["PrivacyPolicy"].AsObject();
+appInfo["PrivacyPolicyId"] = (int)policy["Id"];
+var segmentation = seed["Segmentation"].AsObject();
+var events = seed["Events"].AsArray().Select(e => e.AsObject()).ToList();
+
+// ---- state kept in memory ----
+var gate = new object();
+var accounts = new List<Account>();
+var sessions = new Dictionary<string, Session>();
+var groupAnswers = new List<GroupAnswer>();
+var groupUpdated = new Dictionary<int, DateTime>();
+var mailbox = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+var started = DateTime.UtcNow;
+started = new DateTime(started.Ticks - started.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc);
+
+// Group selection questions learn their event and options their question; all count as changed at start.
+foreach (var e in events)
+{
+    foreach (var q in Questions(e))
+    {
+        q["EventId"] = (int)e["Id"];
+        q["ApplicationInstance"] = (string)e["Name"];
+        groupUpdated[(int)q["Id"]] = started;
+        foreach (var o in Options(q))
+        {
+            o["GroupSelectionId"] = (int)q["Id"];
+        }
+    }
+}
+
+// Collapse "//" (the app's base URLs may end in a slash) before routing.
+app.Use((ctx, next) =>
+{
+    if (ctx.Request.Path.Value?.Contains("//") == true)
+    {
+        ctx.Request.Path = new PathString(Regex.Replace(ctx.Request.Path.Value, "/{2,}", "/"));
+    }
+    return next();
+});
+app.UseRouting();
+
+// ---- application, time, privacy policy ----
+Map("/Client/GetApplicationInfo", r => r["appId"] == appId.ToString() ? appInfo : NotFound());
+
+Map("/Client/GetCurrentUTC", r => DateTime.UtcNow);
+
+Map("/PrivacyPolicy/GetCurrentPolicy", r => r["appid"] == appId.ToString() || SessionOf(r) != null ? policy : NotFound());
+
+Map("/PrivacyPolicy/GetPrivacyPolicyInformationCombined", r =>
+{
+    var s = SessionOf(r);
+    if (s == null)
+    {
+        return new { NewPolicy = false, Policy = (string)null, PolicyId = 0, ErrorOccured = true, ErrorMessage = "Invalid session" };
+    }
+    return new { NewPolicy = s.Account.AcceptedPolicyId != (int)policy["Id"], Policy = (string)policy["PolicyText"], PolicyId = (int)policy["Id"], ErrorOccured = false, ErrorMessage = (string)null };
+});
+
+MapAuth("/PrivacyPolicy/AcceptPolicy", (r, s) =>
+{
+    if (r["policyId"] != ((int)policy["Id"]).ToString())
+    {
+        return Result(false, "Unknown policy");
+    }
+    s.Account.AcceptedPolicyId = (int)policy["Id"];
+    return Result(true);
+});
+
+// ---- accounts and log-in ----
+Map("/Client/CreateAccountPhoneAutoUsernameAndPassword", r =>
+{
+    if (r["appid"] != appId.ToString())
+    {
+        return new { Success = false, ErrorCode = "UnknownApplication", Username = (string)null, Password = (string)null };
+    }
+    var a = NewAccount();
+    a.UserName = "user" + Hex(4);
+    a.Password = Hex(8);
+    a.FirstName = r["FirstName"] ?? "";
+    a.LastName = r["LastName"] ?? "";
+    return new { Success = true, ErrorCode = (string)null, Username = a.UserName, a.Password };
+});
+
+Map("/MobileAuth/Auth", r =>
+{
+    var a = accounts.FirstOrDefault(x => x.Password != null && r["appid"] == appId.ToString()
+        && string.Equals(x.UserName, r["Username"], StringComparison.OrdinalIgnoreCase) && x.Password == r["Password"]);
+    return LogOn(a, "Invalid username or password");
+});
+
+Map("/Client/CreateAccountConfirmedEmail", r =>
+{
+    var email = r["email"]?.Trim();
+    if (r["appid"] != appId.ToString() || email == null || !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+    {
+        return new { Success = false, ErrorCode = "InvalidEmail", Username = (string)null, Password = (string)null };
+    }
+    var a = accounts.FirstOrDefault(x => string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
+    if (a == null)
+    {
+        a = NewAccount();
+        a.UserName = a.Email = email;
+    }
+    if (!string.IsNullOrEmpty(r["FirstName"]))
+    {
+        a.FirstName = r["FirstName"];
+        a.LastName = r["LastName"] ?? "";
+    }
+    a.Code = RandomNumberGenerator.GetInt32(100000, 1000000).ToString();
+    a.CodePhoneId = r["phoneId"] ?? "";
+    mailbox[email] = a.Code;
+    Console.WriteLine($"MAIL to {email}: your code is {a.Code}");
+    return new { Success = true, ErrorCode = (string)null, Username = email, Password = (string)null };
+});
+
+Map("/Client/VerifyAccountConfirmedEmail", r =>
+{
+    var a = accounts.FirstOrDefault(x => string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (r["appid"] != appId.ToString() || a == null || a.Code == null || a.Code != r["code"]?.Trim() || a.CodePhoneId != (r["phoneId"] ?? ""))
+    {
+        return new { Success = false, ErrorCode = "InvalidCode", AccountResponse = "AccountNotRecognized", AccountResponseText = "The code does not match", Password = (string)null };
+    }
+    a.Code = null;
+    var password = Hex(8);
+    a.DevicePasswords[a.CodePhoneId] = password;
+    return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
+});
+
+Map("/Client/LogOnConfirmedEmail", r =>
+{
+    var a = accounts.FirstOrDefault(x => r["appid"] == appId.ToString() && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase)
+        && x.DevicePasswords.TryGetValue(r["phoneId"] ?? "", out var p) && p == r["password"]);
+    return LogOn(a, "Unknown e-mail, device or password");
+});
+
+Map("/PushNotification/RegisterAndroidFCM", r =>
+{
+    var s = SessionOf(r);
+    if (s == null || string.IsNullOrEmpty(r["uri"]))
+    {
+        return Results.Json(new { Success = "false" }, statusCode: s == null ? 401 : 400);
+    }
+    s.Account.PushTokens.Add(r["uri"]);
+    return new { Success = "true" };
+});
+
+// ---- events ----
+// Public events plus the code-only events this account has unlocked.
+MapAuth("/MobileAuth/ListApplicationInstances", (r, s) =>
+    events.Where(e => Visible(e, s.Account)).OrderBy(e => (int?)e["SortOrder"] ?? 0).Select(e => EventOut(e, s)).ToList());
+
+MapAuth("/MobileAuth/GetEventByEventCode", (r, s) =>
+{
+    var e = events.FirstOrDefault(x => string.Equals((string)x["EventCode"], r["eventCode"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (e == null)
+    {
+        return new { Id = 0 };
+    }
+    s.Account.Unlocked.Add((int)e["Id"]);
+    return EventOut(e, s);
+});
+
+Map("/MobileAuth/ChangeEventWithDeviceType", r =>
+{
+    // On failure the caller's session stays as it was, so its token comes back unchanged.
+    var s = SessionOf(r);
+    if (s == null)
+    {
+        return EventChange(false, null, "Invalid session");
+    }
+    var e = events.FirstOrDefault(x => ((int)x["Id"]).ToString() == r["applicationInstanceId"]);
+    if (e == null)
+    {
+        return EventChange(false, r["auth"], "Unknown event");
+    }
+    bool codeOk = string.Equals((string)e["EventCode"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase);
+    if ((bool?)e["RequiresApplicationCode"] == true && !codeOk && !s.Account.Unlocked.Contains((int)e["Id"]))
+    {
+        return EventChange(false, r["auth"], "Invalid event code");
+    }
+    s.Account.Unlocked.Add((int)e["Id"]);
+    return EventChange(true, NewSession(s.Account, (int)e["Id"]), null);
+});
+
+MapAuth("/Application/GetCurrentInstanceInformationV2", (r, s) =>
+{
+    var e = s.EventId > 0
+        ? EventById(s.EventId)
+        : events.FirstOrDefault(x => Visible(x, s.Account) && string.Equals((string)x["EventCode"], r["eventCode"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    return e == null ? new { Id = 0 } : EventOut(e, s);
+});
+
+// ---- participant ----
+Map("/Participant/CheckIfParticipantExistsV2", r =>
+{
+    var s = SessionOf(r);
+    return s == null
+        ? new { Success = false, ErrorOccured = true, ErrorMessage = "Invalid session", Message = "unknown" }
+        : new { Success = true, ErrorOccured = false, ErrorMessage = (string)null, Message = "exists" };
+});
+
+MapAuth("/Participant/GetMyParticipantInfo", (r, s) =>
+{
+    var a = s.Account;
+    var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(appId + ":" + a.UserName)))[..16].ToLowerInvariant();
+    return new
+    {
+        a.Id, ParticipantId = a.Id, OwningUserId = a.UserName, ApplicationId = appId.ToString(), s.EventId,
+        a.FirstName, a.LastName, Email = a.Email ?? "", Phone = "", Company = "", Title = "", UserHash = hash,
+        ModifiedUtc = a.Modified.ToString("o", CultureInfo.InvariantCulture),
+        Interests = a.Interests.TryGetValue(s.EventId, out var i) ? i : new List<string>(),
+        ParticipantGroups = GroupsOf(a, s.EventId),
+    };
+});
+
+MapAuth("/Participant/ListAllInterests", (r, s) => InterestsOf(EventById(s.EventId)));
+
+MapAuth("/Participant/SetParticipantInterests", (r, s) =>
+{
+    if (r["participantId"] != s.Account.Id.ToString())
+    {
+        return Result(false, "Not your participant");
+    }
+    var all = InterestsOf(EventById(s.EventId));
+    var chosen = r.Indexed("selectedInterests").Select(x => x.Value).ToList();
+    if (chosen.Any(c => !all.Contains(c)))
+    {
+        return Result(false, "Unknown interest");
+    }
+    s.Account.Interests[s.EventId] = chosen.Distinct().ToList();
+    s.Account.Modified = DateTime.UtcNow;
+    return Result(true);
+});
+
+// ---- segmentation (profiling questions of the application) ----
+MapAuth("/Segment/CheckSegmentsCompletedStatus", (r, s) =>
+{
+    bool done = (bool?)appInfo["EnableSegmentation"] != true || Segments().All(g => s.Account.SegmentAnswers.ContainsKey((int)g["Id"]));
+    return new { Completed = done };
+});
+
+MapAuth("/Segment/GetParticipantSegmentQuestions", (r, s) =>
+{
+    var list = Segments().Select(g =>
+    {
+        var o = g.DeepClone().AsObject();
+        s.Account.SegmentAnswers.TryGetValue((int)g["Id"], out var v);
+        bool text = (string)g["Type"] == "FreeText";
+        o["Value"] = text ? v : null;
+        o["SelectedChoice"] = !text && int.TryParse(v, out var c) ? c : 0;
+        return o;
+    }).ToList();
+    return new { Title = (string)segmentation["Title"], Introduction = (string)segmentation["Introduction"], Segments = list };
+});
+
+MapAuth("/Segment/SendSegmentsResponse", (r, s) =>
+{
+    // Form fields as APIHelper.ToKeyValue writes them (SegmentResponses[0].Id ...), or a JSON body.
+    var sent = new List<(string Id, string Value)>();
+    if (r.Body?["SegmentResponses"] is JsonArray arr)
+    {
+        sent.AddRange(arr.Select(x => (x?["Id"]?.ToString(), x?["Value"]?.ToString())));
+    }
+    else
+    {
+        var ids = r.Indexed("SegmentResponses", ".Id");
+        var values = r.Indexed("SegmentResponses", ".Value");
+        sent.AddRange(ids.Select(x => (x.Value, values.TryGetValue(x.Key, out var v) ? v : null)));
+    }
+    var given = new Dictionary<int, string>();
+    foreach (var (id, value) in sent)
+    {
+        // An empty text or choice 0 means "not answered".
+        var g = Segments().FirstOrDefault(x => ((int)x["Id"]).ToString() == id);
+        bool text = (string)g?["Type"] == "FreeText";
+        var v = value?.Trim();
+        if (string.IsNullOrEmpty(v) || !text && v == "0")
+        {
+            v = null;
+        }
+        if (g == null || !text && v != null && !g["Choices"].AsArray().Any(c => ((int)c["Id"]).ToString() == v))
+        {
+            return Result(false, $"Unknown segment or choice: {id} = {value}");
+        }
+        given[(int)g["Id"]] = v;
+    }
+    foreach (var (id, v) in given)
+    {
+        if (v == null)
+        {
+            s.Account.SegmentAnswers.Remove(id);
+        }
+        else
+        {
+            s.Account.SegmentAnswers[id] = v;
+        }
+    }
+    return Result(true);
+});
+
+// ---- group selections (event hub base; Authorization: Basic <session token>) ----
+MapAuth("/groupselections", (r, s) =>
+{
+    DateTime? since = DateTime.TryParse(r["createdSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) ? d : null;
+    var list = Questions(EventById(s.EventId)).Where(q => since == null || groupUpdated[(int)q["Id"]] >= since).Select(QuestionOut).ToList();
+    return new { RequestTime = DateTime.UtcNow, GroupSelections = list, DeletedGroupSelections = new List<int>() };
+});
+
+MapAuth("/groupselections/getgroupselection", (r, s) =>
+{
+    var q = Questions(EventById(s.EventId)).FirstOrDefault(x => ((int)x["Id"]).ToString() == r["groupSelectionId"]);
+    return q == null ? NotFound() : QuestionOut(q);
+});
+
+MapAuth("/groupselections/getuserresponses", (r, s) =>
+    groupAnswers.Where(x => x.Account == s.Account && x.EventId == s.EventId).Select(x => new
+    {
+        x.Id, GroupSelectionId = x.QuestionId, ResponseQuestionOptionId = x.OptionId, ParticipantId = x.Account.Id, UserId = x.Account.UserName, IsDeleted = false,
+    }).ToList());
+
+MapAuth("/groupselections/validateandpostgroupselectionresponse", (r, s) =>
+{
+    var item = r.Body?["Items"]?.AsArray().FirstOrDefault();
+    var q = Questions(EventById(s.EventId)).FirstOrDefault(x => (int)x["Id"] == ((int?)item?["ItemId"] ?? -1));
+    var optionId = (int?)item?["Data"]?.AsArray().FirstOrDefault()?["Id"] ?? -1;
+    var option = q == null ? null : Options(q).FirstOrDefault(o => (int)o["Id"] == optionId && (bool?)o["IsDeleted"] != true);
+    if (option == null)
+    {
+        return Problem("optionnotfound", "The question or option does not exist");
+    }
+    var mine = groupAnswers.FirstOrDefault(x => x.Account == s.Account && x.QuestionId == (int)q["Id"]);
+    bool late = (bool?)q["HasDeadline"] == true && (DateTime?)q["AvailableTillUTC"] < DateTime.UtcNow;
+    int participantId = (int?)r.Body["ParticipantId"] ?? 0;
+    if (late || mine != null && (bool?)q["IsEditable"] != true || participantId != 0 && participantId != s.Account.Id)
+    {
+        return Problem("validationfailed", "The answer can't be given or changed");
+    }
+    if (mine?.OptionId != optionId && (bool?)option["IsLimitSeat"] == true && groupAnswers.Count(x => x.OptionId == optionId) >= (int)option["LimitSeatQuantity"])
+    {
+        return Problem("seatpercategoryfull", "No seats left");
+    }
+    groupAnswers.Remove(mine);
+    groupAnswers.Add(new GroupAnswer(groupAnswers.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1, s.Account, s.EventId, (int)q["Id"], optionId));
+    // Seat counts changed, so the question counts as modified for later syncs.
+    groupUpdated[(int)q["Id"]] = DateTime.UtcNow;
+    return QuestionOut(q);
+});
+
+// ---- test-only: the last code mailed to an address ----
+app.MapGet("/_test/mailbox", (string email) =>
+{
+    lock (gate)
+    {
+        return mailbox.TryGetValue(email ?? "", out var code) ? Results.Text(code) : Results.NotFound();
+    }
+});
+
+app.Run();
+
+// ---- helpers ----
+void Map(string path, Func<Req, object> handler)
+{
+    app.MapMethods(path, new[] { "GET", "POST" }, async (HttpRequest request) =>
+    {
+        var req = await Req.Read(request);
+        lock (gate)
+        {
+            var result = handler(req);
+            return result as IResult ?? Results.Json(result);
+        }
+    });
+}
+
+// Endpoints that need a session answer 401 with an empty body without one (the clients then throw and
+// fall back); endpoints whose model carries a failure use Map and answer it.
+void MapAuth(string path, Func<Req, Session, object> handler) => Map(path, r => SessionOf(r) is Session s ? handler(r, s) : Denied());
+
+Session SessionOf(Req r)
+{
+    var token = r["auth"] ?? r.Basic;
+    return token != null && sessions.TryGetValue(token, out var s) ? s : null;
+}
+
+string NewSession(Account a, int eventId)
+{
+    var token = Guid.NewGuid().ToString("N");
+    sessions[token] = new Session(a, eventId);
+    return token;
+}
+
+Account NewAccount()
+{
+    var a = new Account { Id = 101 + accounts.Count };
+    accounts.Add(a);
+    return a;
+}
+
+object LogOn(Account a, string error) => a == null
+    ? new { Valid = false, ErrorMessage = error, SessionIdentifier = (string)null, IsApplicationAdmin = false, AuthIsMissingInstanceId = false }
+    : new { Valid = true, ErrorMessage = (string)null, SessionIdentifier = NewSession(a, 0), IsApplicationAdmin = false, AuthIsMissingInstanceId = true };
+
+object EventChange(bool valid, string token, string error) =>
+    new { Valid = valid, ErrorMessage = error, SessionIdentifier = token, IsApplicationAdmin = false, AuthIsMissingInstanceId = false };
+
+JsonObject EventById(int id) => events.FirstOrDefault(e => (int)e["Id"] == id);
+
+bool Visible(JsonObject e, Account a) => (bool?)e["RequiresApplicationCode"] != true || a.Unlocked.Contains((int)e["Id"]);
+
+JsonObject EventOut(JsonObject e, Session s)
+{
+    var o = e.DeepClone().AsObject();
+    o.Remove("Interests");
+    o.Remove("GroupSelections");
+    int id = (int)e["Id"];
+    var questions = Questions(e).ToList();
+    o["IsCurrent"] = s.EventId == id;
+    o["EnableGroupSelectionOnAppLevel"] = questions.Count > 0;
+    o["GroupSelectionLastModifiedDate"] = questions.Count > 0 ? questions.Max(q => groupUpdated[(int)q["Id"]]) : null;
+    o["ParticipantGroups"] = new JsonArray(GroupsOf(s.Account, id).Select(g => (JsonNode)g).ToArray());
+    return o;
+}
+
+List<string> InterestsOf(JsonObject e) => e?["Interests"]?.AsArray().Select(x => (string)x).ToList() ?? new List<string>();
+
+IEnumerable<JsonObject> Questions(JsonObject e) => e?["GroupSelections"]?.AsArray().Select(q => q.AsObject()) ?? Enumerable.Empty<JsonObject>();
+
+IEnumerable<JsonObject> Options(JsonObject q) => q["GroupSelectionOptions"].AsArray().Select(o => o.AsObject());
+
+IEnumerable<JsonObject> Segments() => segmentation["Segments"].AsArray().Select(g => g.AsObject());
+
+List<string> GroupsOf(Account a, int eventId) => groupAnswers.Where(x => x.Account == a && x.EventId == eventId)
+    .Select(x => (string)Options(Questions(EventById(eventId)).First(q => (int)q["Id"] == x.QuestionId)).First(o => (int)o["Id"] == x.OptionId)["AssignedGroupName"])
+    .ToList();
+
+JsonObject QuestionOut(JsonObject q)
+{
+    var o = q.DeepClone().AsObject();
+    o["LastUpdatedUTC"] = groupUpdated[(int)q["Id"]];
+    o["ModifiedDateTime"] = groupUpdated[(int)q["Id"]];
+    foreach (var option in Options(o))
+    {
+        int taken = groupAnswers.Count(x => x.OptionId == (int)option["Id"]);
+        option["SeatsLeft"] = (bool?)option["IsLimitSeat"] == true ? Math.Max(0, (int)option["LimitSeatQuantity"] - taken) : 0;
+    }
+    return o;
+}
+
+static IResult Denied() => Results.StatusCode(401);
+
+static IResult NotFound() => Results.StatusCode(404);
+
+static IResult Problem(string detail, string title) => Results.Problem(detail: detail, title: title, statusCode: 400);
+
+static object Result(bool success, string error = null) => new { Success = success, ErrorOccured = !success, ErrorMessage = error };
+
+static string Hex(int bytes) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
+
+/// <summary>One request's parameters: query and form fields, a JSON body, and a Basic token.</summary>
+record Req(Dictionary<string, string> Fields, JsonNode Body, string Basic)
+{
+    public string this[string key] => Fields.TryGetValue(key, out var v) ? v : null;
+
+    /// <summary>Fields named like "name[3]suffix" (APIHelper.ToKeyValue's list form), by index.</summary>
+    public SortedDictionary<int, string> Indexed(string name, string suffix = "")
+    {
+        var found = new SortedDictionary<int, string>();
+        var pattern = new Regex("^" + Regex.Escape(name) + @"\[(\d+)\]" + Regex.Escape(suffix) + "$", RegexOptions.IgnoreCase);
+        foreach (var f in Fields)
+        {
+            var m = pattern.Match(f.Key);
+            if (m.Success)
+            {
+                found[int.Parse(m.Groups[1].Value)] = f.Value;
+            }
+        }
+        return found;
+    }
+
+    public static async Task<Req> Read(HttpRequest r)
+    {
+        var fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        foreach (var q in r.Query)
+        {
+            fields[q.Key] = q.Value.ToString();
+        }
+        JsonNode body = null;
+        if (r.HasFormContentType)
+        {
+            foreach (var f in await r.ReadFormAsync())
+            {
+                fields[f.Key] = f.Value.ToString();
+            }
+        }
+        else if (r.ContentType?.Contains("json") == true)
+        {
+            try
+            {
+                body = await JsonNode.ParseAsync(r.Body, new JsonNodeOptions { PropertyNameCaseInsensitive = true });
+            }
+            catch (System.Text.Json.JsonException)
+            {
+            }
+        }
+        string header = r.Headers.Authorization;
+        var basic = header?.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase) == true ? header[6..].Trim() : null;
+        return new Req(fields, body, basic);
+    }
+}
+
+class Account
+{
+    public int Id;
+    public string UserName, Password, Email, FirstName = "", LastName = "", Code, CodePhoneId;
+    public int AcceptedPolicyId;
+    public DateTime Modified = DateTime.UtcNow;
+    public Dictionary<string, string> DevicePasswords = new();
+    public Dictionary<int, string> SegmentAnswers = new();
+    public Dictionary<int, List<string>> Interests = new();
+    public HashSet<int> Unlocked = new();
+    public List<string> PushTokens = new();
+}
+
+record Session(Account Account, int EventId);
+
+record GroupAnswer(int Id, Account Account, int EventId, int QuestionId, int OptionId);
