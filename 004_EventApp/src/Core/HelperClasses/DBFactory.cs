@@ -36,7 +36,7 @@ namespace EventApp.Core.HelperClasses
         /// Raising this changes the file name. Database() then finds the older file, moves it to
         /// the new name and runs the upgrade chain from its version.
         /// </summary>
-        public const int DBVersion = 52;
+        public const int DBVersion = 56;
         /// <summary>
         /// Set only after an older file was moved to the current name. Nothing here resets it.
         /// </summary>
@@ -154,6 +154,9 @@ namespace EventApp.Core.HelperClasses
 
                         database.CreateTable<TicketCheckIn>();
                         database.CreateTable<TicketType>();
+
+                        database.CreateTables<CustomBranding, ParticipantKeyInformationData, QuestionSubNotification, DialogueOptionsResponse, DialogueTextResponse>();
+                        database.CreateTables<GroupSelections, GroupSelectionOptions, AssignedGroup, GroupSelectionResponse, ProgramQuestionResponseIdWithClearTime>();
 
                         System.Console.WriteLine(db_file + "dbfactory client +++++");
                     }
