@@ -35,6 +35,8 @@ namespace RenleDex.ChatLib
         public string _renleDexUrl;
         public string _userId;
         public string _refreshToken;
+        public string _firebaseRefereshTokenUrl;
+        public string _firebaseTokenUrl;
         #endregion
 
         #region local vars
@@ -62,6 +64,8 @@ namespace RenleDex.ChatLib
             _AppId = settings.AppId;
             _firebaseApiKey = settings.FirebaseApiKey;
             _clientGuid = settings.ClientGuid;
+            _firebaseRefereshTokenUrl = settings.FireBaseRefereshTokenUrl;
+            _firebaseTokenUrl = settings.FirebaseTokenUrl;
         }
         #endregion
 
@@ -110,7 +114,7 @@ namespace RenleDex.ChatLib
         {
             try
             {
-                var url = $"https://securetoken.googleapis.com/v1/token?key={_firebaseApiKey}";
+                var url = $"{_firebaseRefereshTokenUrl}{_firebaseApiKey}";
                 HttpClient httpClient = new HttpClient();
                 var content = new StringContent("{ 'grant_type': 'refresh_token', 'refresh_token': '" + refreshToken + "' }");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -147,7 +151,7 @@ namespace RenleDex.ChatLib
         /// </summary>
         private async Task<FirebaseAuthToken> GetFirebaseToken(ChatUserTokenResult cutr)
         {
-            var url = $"https://www.googleapis.com/identitytoolkit/v3/relyingparty/verifyCustomToken?key={_firebaseApiKey}";
+            var url = $"{_firebaseTokenUrl}{_firebaseApiKey}";
             HttpClient httpClient = new HttpClient();
             var content = new StringContent("{ 'token': '" + cutr.Token + "', 'returnSecureToken': 'true' }");
             content.Headers.ContentType = new MediaTypeHeaderValue("application/json");

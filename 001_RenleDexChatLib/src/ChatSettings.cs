@@ -16,5 +16,7 @@ namespace RenleDex.ChatLib
         /// </summary>
         public string RefreshToken { get; set; }
         public string ClientGuid { get; set; }
+        public string FireBaseRefereshTokenUrl { get; set; }
+        public string FirebaseTokenUrl { get; set; }
     }
 }

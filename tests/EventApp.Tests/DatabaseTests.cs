@@ -106,6 +106,9 @@ public class DBVersionChainTests : FreshHome
         Assert.False(File.Exists(oldFile));
         using var current = new SQLiteConnection(CurrentFile);
         AssertCurrentTables(current);
+        // The 002 clients' own tables come last in the list, so each earlier table was made too.
+        Assert.All(new[] { "CustomBranding", "GroupSelections", "ProgramQuestionResponseIdWithClearTime" },
+            table => Assert.NotEmpty(current.GetTableInfo(table)));
     }
 
     [Fact]

@@ -56,7 +56,7 @@ namespace RenleDex.Standard.Api
             return responseModel;
         }
 
-        public async Task<Participant> GetMyParticipantInfo(string authToken, int eventId)
+        public async Task<Participant> GetMyParticipantInfo(string authToken, int eventId = 0)
         {
             var responseModel = new Participant();
             try

@@ -34,7 +34,7 @@ namespace RenleDex.Standard.HelperClasses
         /// </summary>
         private DateTimeStandardFormatsHelper()
         {
-            currCult = CultureInfo.CurrentCulture;
+            currCult = string.IsNullOrEmpty(Lang) ? CultureInfo.CurrentCulture : new CultureInfo(Lang);
             Dictionary<string, NetCore3DatePatternOverride> dateTimePatternOverrides = new Dictionary<string, NetCore3DatePatternOverride>
             {
                 { "da-dk", new NetCore3DatePatternOverride { FullDateTimePattern = "dddd d MMMM yyyy HH.mm.ss", LongDatePattern = "dddd d MMMM yyyy", MonthDayPattern = "d MMMM" } },
@@ -54,6 +54,19 @@ namespace RenleDex.Standard.HelperClasses
                 longDatePattern = dateTimePatternOverrides[currCult.Name.ToLower()].LongDatePattern;
                 monthDayPattern = dateTimePatternOverrides[currCult.Name.ToLower()].MonthDayPattern;
             }
+        }
+
+        /// <summary>
+        /// The language whose formats a new instance takes; none means the current culture.
+        /// </summary>
+        public static string Lang { get; set; }
+
+        /// <summary>
+        /// Drops the instance, so the next access captures the formats again.
+        /// </summary>
+        public static void Dispose()
+        {
+            instance = null;
         }
 
         public static DateTimeStandardFormatsHelper Instance

@@ -1,13 +1,14 @@
 namespace RenleDex.Standard.HelperClasses
 {
     /// <summary>
-    /// Values follow declaration order, 0 to 3; ErrorOccured is 3.
+    /// Values follow declaration order, 0 to 4; ErrorOccured is 3.
     /// </summary>
     public enum ParticipantStatusTypeEnum
     {
         ParticipantExists,
         ParticipantNotExists,
         ParticipantDeletedSuccessfully,
-        ErrorOccured
+        ErrorOccured,
+        Deleted
     }
 }

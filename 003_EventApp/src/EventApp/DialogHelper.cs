@@ -5,7 +5,6 @@ using Android.Widget;
 using EventApp;
 using EventApp.Models;
 using System;
-using static Android.Icu.Text.CaseMap;
 
 namespace EventApp
 {

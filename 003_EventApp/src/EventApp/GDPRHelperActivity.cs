@@ -26,7 +26,7 @@ namespace EventApp
         /// </summary>
         public async void AcceptPolicyId(int policyId, bool isFreshInstall)
         {
-            var appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            int? appId = SecureStorageWrapper.GetCurrentAppId().Result;
             if (appId != null)
             {
                 _appId = appId.Value;

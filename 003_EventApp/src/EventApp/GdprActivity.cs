@@ -20,6 +20,7 @@ using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
 
 namespace EventApp
 {
@@ -48,7 +49,7 @@ namespace EventApp
             void AcceptPolicyId(int policyId, bool isFreshInstall);
         }
 
-        public GdprActivity(Activity _ctx, bool _isAccept, int _policyId, string _textConent, bool _isFreshInstall, bool isupdated = false)
+        public GdprActivity(Activity _ctx, bool _isAccept, int _policyId, string _textConent, bool _isFreshInstall = false, bool isupdated = false)
         {
             ctx = _ctx;
             isAccept = _isAccept;
@@ -84,7 +85,7 @@ namespace EventApp
 
             // Texts and colours are bound only when a current app id exists; otherwise the layout
             // defaults stay.
-            var appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            int? appId = SecureStorageWrapper.GetCurrentAppId().Result;
             if (appId != null)
             {
                 _appId = appId.Value;
@@ -174,7 +175,7 @@ namespace EventApp
                     ((IUpdateGDPRStatus)ctx).AcceptPolicyId(policyId, isFreshInstall);
                 // In both modes the event's language is applied afterwards, but only for a
                 // positive event id.
-                var eventId = SecureStorageWrapper.GetEventId(_appId).Result;
+                int? eventId = SecureStorageWrapper.GetEventId(_appId).Result;
                 if (eventId != null)
                 {
                     if (eventId.Value > 0)
@@ -235,8 +236,8 @@ namespace EventApp
 
             if (SecureStorageWrapper.GetEventId(_appId).Result != null)
             {
-                if (SecureStorageWrapper.GetEventId(_appId).Result.Value > 0)
-                    _ = ParticipantsAPI.GetInstance(Util.DBManagerParams).GetMyParticipantInfo(authToken, SecureStorageWrapper.GetEventId(_appId).Result.Value);
+                if (SecureStorageWrapper.GetEventId(_appId).Result > 0)
+                    _ = ParticipantsAPI.GetInstance(Util.DBManagerParams).GetMyParticipantInfo(authToken, SecureStorageWrapper.GetEventId(_appId).Result);
 
             }
         }

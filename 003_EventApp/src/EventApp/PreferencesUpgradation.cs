@@ -9,7 +9,6 @@ using RenleDex.LauncherLib.DB;
 using RenleDex.Standard.DB;
 using System;
 using System.Threading.Tasks;
-using static Android.Gms.Common.Apis.Api;
 
 namespace EventApp
 {

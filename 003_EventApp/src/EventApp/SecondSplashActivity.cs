@@ -12,24 +12,20 @@ using Android.Views;
 using Android.Widget;
 using Bumptech.Glide;
 using EventApp.Core;
-using EventApp.Core.Api;
-using EventApp.Core.Badge;
-using EventApp.Core.DB;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.Model;
 using EventApp.CustomAndHud;
-using EventApp.Droid.Helper;
 using EventApp.HelperClasses;
-using EventApp.Helpers;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
-using static Ixvovik.Chat.ChatHelper;
 using Ixvovik.Android.Activity;
 using Application = Android.App.Application;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 
 namespace EventApp
 {
@@ -287,7 +283,7 @@ namespace EventApp
                             RenleDexSQLClient.Dispose();
                             APIClient.DisposeInstance();
                             //Close the current SQLLite connection and then dispose it
-                            Core.DB.SQLClient.DisposeSQLClient(true);
+                            SQLClient.DisposeSQLClient(true);
                             ChatSQLClient.DisposeSQLClient(true);
 
                             //Redirect to the login screen again

@@ -29,6 +29,8 @@ using Ixvovik.Android;
 using Ixvovik.Android.Activity;
 using static Android.Manifest;
 using Log = Android.Util.Log;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 
 namespace EventApp
 {
@@ -197,7 +199,7 @@ namespace EventApp
 
         private void UpdatePrefrencesAndDB()
         {
-            var db = DBFactory.Database();
+            DBFactory.Database();
         }
 
         private async Task ColdStart(int appId)
@@ -227,7 +229,7 @@ namespace EventApp
                     if (CheckParicitpantExists != null && !CheckParicitpantExists.Success)
                     {
                         var message = CheckParicitpantExists.Message.ToLower();
-                        if (message.Equals(ParticipantStatusTypeEnum.deleted.ToString().ToLower()))
+                        if (message.Equals(ParticipantStatusTypeEnum.Deleted.ToString().ToLower()))
                         {
                             var userDeletionUtility = new HelperClasses.UserDeletionUtility();
                             // If deletion reports false, execution falls through and the user

@@ -17,7 +17,6 @@ using EventApp.Core;
 using EventApp.Core.Gamification;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
-using EventApp.Resources;
 using Java.Lang;
 using RenleDex.Standard;
 using RenleDex.Standard.DB;
@@ -34,6 +33,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Uri = Android.Net.Uri;
+using Activity = Android.App.Activity;
 
 namespace EventApp
 {
@@ -51,7 +51,7 @@ namespace EventApp
         /// </summary>
         public static DBManagerParams DBManagerParams
         {
-            get { return new DBManagerParams(Core.Utils.GetCurrentAppId.Value, HelperClasses.Networking.ManageUrl, HelperClasses.Networking.Url, HelperClasses.Networking.PollURL, MobilieOperationSystem.ANDROID); }
+            get { return new DBManagerParams(Core.Utils.GetCurrentAppId.Value, HelperClasses.Networking.ManageUrl, HelperClasses.Networking.Url, HelperClasses.Networking.PollURL, MobilieOperationSystem.Android); }
         }
 
         public static bool isSegmentUpdated = false;
@@ -465,7 +465,7 @@ namespace EventApp
             return size;
         }
 
-        public static Intent NavigateStartPage(Context context, string comeFrom, string brandId, string channelId, string messageId)
+        public static Intent NavigateStartPage(Context context, string comeFrom = "", string brandId = "", string channelId = "", string messageId = "")
         {
             var intent = new Intent(context, typeof(FormsEntryActivity));
             try

@@ -25,5 +25,115 @@ namespace EventApp.Core
             return false;
 #endif
         }
+
+        /// <summary>
+        /// Set when the app was opened from a deep link; the start routing then leaves the
+        /// destination to the deep-link flow.
+        /// </summary>
+        public static bool FromFireBaseDeepLink { get; set; }
+        public static string FireBaseDeepLinkAppEncodedName { get; set; }
+        public static string FireBaseDeepLinkEventID { get; set; }
+        public static string FireBaseDeepLinkEventAccessCode { get; set; }
+        public static string FireBaseDeepLinkUserHash { get; set; }
+        public static bool FirstTimeMenuLoad { get; set; }
+        public static bool showSlider { get; set; }
+        /// <summary>
+        /// The session token of the current user.
+        /// </summary>
+        public static string AuthToken { get; set; }
+        /// <summary>
+        /// True when programs show in the device's time zone, false in the event's.
+        /// </summary>
+        public static bool ShowProgramsInLocalTimeZone { get; set; }
+
+        /// <summary>
+        /// The deep-link service key from the settings file.
+        /// </summary>
+        public static string BranchTestKey => AppSettings.Current.BranchKey;
+
+        /// <summary>
+        /// The stored current app id; -1 when none is stored.
+        /// </summary>
+        public static int? GetCurrentAppId => HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
+
+        /// <summary>
+        /// The id of the app this build is branded for, from the settings file.
+        /// </summary>
+        public static string SetAppId()
+        {
+            return Convert.ToString(AppSettings.Current.AppId);
+        }
+
+        /// <summary>
+        /// Makes the branded app the current app.
+        /// </summary>
+        public static void BrandAppId()
+        {
+            HelperClasses.SecureStorageWrapper.Set("AppId", AppSettings.Current.AppId);
+        }
+
+        public static bool IsEmail(string text)
+        {
+            return !string.IsNullOrWhiteSpace(text) && System.Text.RegularExpressions.Regex.IsMatch(text, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+        }
+
+        /// <summary>
+        /// A random index below count, or -1 when count is 0.
+        /// </summary>
+        public static int getRandom(int count)
+        {
+            return count > 0 ? Random.Shared.Next(count) : -1;
+        }
+
+        /// <summary>
+        /// An absolute http or https address.
+        /// </summary>
+        public static bool IsURLValid(string url)
+        {
+            return Uri.TryCreate(url, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+        }
+
+        /// <summary>
+        /// Whether a colour (red given as color, then green and blue, 0-255) is dark, by its
+        /// perceived brightness.
+        /// </summary>
+        public static bool IsColorDark(int color, int green, int blue)
+        {
+            return (0.299 * color + 0.587 * green + 0.114 * blue) / 255 < 0.5;
+        }
+
+        /// <summary>
+        /// Turns e-mail addresses and phone numbers in an HTML text into mailto: and tel: links;
+        /// text inside tags and existing links is left alone.
+        /// </summary>
+        public static string MarkPhoneAndEmails(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            var parts = System.Text.RegularExpressions.Regex.Split(text, @"(<a\b.*?</a>|<[^>]*>)", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (parts[i].StartsWith("<"))
+                {
+                    continue;
+                }
+                var phones = new List<CheckPhoneNo.LinkSpec>();
+                var checkPhoneNo = new CheckPhoneNo();
+                checkPhoneNo.GatherTelLinks(phones, parts[i]);
+                parts[i] = checkPhoneNo.InsertHtmlTelATags(phones, parts[i]);
+                var linked = System.Text.RegularExpressions.Regex.Split(parts[i], @"(<a\b.*?</a>)");
+                for (int j = 0; j < linked.Length; j++)
+                {
+                    if (!linked[j].StartsWith("<"))
+                    {
+                        linked[j] = System.Text.RegularExpressions.Regex.Replace(linked[j], @"[\w.+-]+@[\w-]+(\.[\w-]+)+", m => $"<a href='{CoreConstants.MailToConstant}{m.Value}'>{m.Value}</a>");
+                    }
+                }
+                parts[i] = string.Concat(linked);
+            }
+            return string.Concat(parts);
+        }
     }
 }

@@ -5,6 +5,10 @@ namespace EventApp.HelperClasses
 {
     internal static class Networking
     {
+        public static string ManageUrl => global::EventApp.Core.AppSettings.Current.ManageUrl;
+        public static string Url => global::EventApp.Core.AppSettings.Current.ClientApiUrl;
+        public static string PollURL => global::EventApp.Core.AppSettings.Current.PollUrl;
+
         /// <summary>
         /// Needs an active network that uses Wi-Fi, cellular or Ethernet; other transports such as
         /// VPN-only or Bluetooth count as offline.

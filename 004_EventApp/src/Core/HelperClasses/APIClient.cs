@@ -77,6 +77,14 @@ namespace EventApp.Core.HelperClasses
             return Post("/ActivityFeed/EditFeedPostText", form);
         }
 
+        /// <summary>
+        /// Reports a tap on the event's advertisement with this id.
+        /// </summary>
+        public Task<RenleDex.Standard.Model.ResponseModel> ReportAdvertisementClick(string auth, int advertisementId)
+        {
+            return RenleDex.Standard.Api.AnalyticalAdvertisementClient.GetInstance(DBFactory.DBManagerParams).ReportAdvertisementClick(auth, Convert.ToString(advertisementId));
+        }
+
         private static Dictionary<string, string> WithAuth(Dictionary<string, string> form, string auth)
         {
             form.Add("auth", auth);

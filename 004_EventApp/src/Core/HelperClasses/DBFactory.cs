@@ -54,8 +54,8 @@ namespace EventApp.Core.HelperClasses
                 int? appId = SecureStorageWrapper.GetCurrentAppId().Result;
                 if (appId != null)
                 {
-                    return new RenleDex.Standard.DB.DBManagerParams(appId.Value, "https://manage.eventhost.example/", "https://clientapi.eventhost.example",
-                        "https://poll.eventhost.example", RenleDex.Standard.Platforms.MobilieOperationSystem.Android);
+                    return new RenleDex.Standard.DB.DBManagerParams(appId.Value, AppSettings.Current.ManageUrl, AppSettings.Current.ClientApiUrl,
+                        AppSettings.Current.PollUrl, RenleDex.Standard.Platforms.MobilieOperationSystem.Android);
                 }
                 else
                 {
@@ -155,7 +155,7 @@ namespace EventApp.Core.HelperClasses
                         database.CreateTable<TicketCheckIn>();
                         database.CreateTable<TicketType>();
 
-                        database.CreateTables<CustomBranding, ParticipantKeyInformationData, QuestionSubNotification, DialogueOptionsResponse, DialogueTextResponse>();
+                        database.CreateTables<CustomBranding, ParticipantKeyInformationData, DialogueOptionsResponse, DialogueTextResponse>();
                         database.CreateTables<GroupSelections, GroupSelectionOptions, AssignedGroup, GroupSelectionResponse, ProgramQuestionResponseIdWithClearTime>();
 
                         System.Console.WriteLine(db_file + "dbfactory client +++++");

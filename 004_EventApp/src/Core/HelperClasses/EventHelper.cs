@@ -164,5 +164,39 @@ namespace EventApp.Core.HelperClasses
             }
             return MyParticipantInfo;
         }
+
+        /// <summary>
+        /// Whether the chat has unread messages: with an entity (a program id) the flag of that
+        /// program's channel, else of any program of the current event.
+        /// </summary>
+        public static async Task<bool> unreadCountAsync(string channelType = "", int entityId = 0)
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            int appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            int eventId = await SecureStorageWrapper.GetEventId(appId);
+            if (dbParams == null || eventId <= 0)
+            {
+                return false;
+            }
+            var programs = ProgramSQLClient.GetInstance(dbParams);
+            if (entityId > 0)
+            {
+                return programs.GetItemFromProgramList(entityId, eventId)?.IsUnreadProgramMessage ?? false;
+            }
+            return (await programs.GetProgramItems(null, Convert.ToString(eventId)))?.Any(x => x.IsUnreadProgramMessage) ?? false;
+        }
+
+        /// <summary>
+        /// At a cold start: the event's group selection questions and the user's answers are
+        /// fetched, and the questions still open come back.
+        /// </summary>
+        public static async Task<List<GroupSelections>> ManageColdStartGroupSelectionQuestions(string authToken, int eventId)
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            var api = GroupSelectionAPI.GetInstance(dbParams);
+            await api.GetGroupSelection(authToken, eventId, null);
+            await api.GetUserResponses(authToken);
+            return GroupSelectionSQLClient.GetInstance(dbParams).GetUnAnswredGroupSelectionQuestions(eventId);
+        }
     }
 }

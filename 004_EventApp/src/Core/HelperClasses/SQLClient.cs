@@ -52,6 +52,15 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// Closes the shared connection and deletes the app's database file.
+        /// </summary>
+        public void DeleteDatabaseFile(string appId)
+        {
+            DisposeSQLClient(true);
+            DBFactory.DeleteDatabaseFile(appId);
+        }
+
+        /// <summary>
         /// The oldest fifty queued rows with their ids, or null when nothing is queued.
         /// </summary>
         internal UsageDataContainer Fetch50UsageData()

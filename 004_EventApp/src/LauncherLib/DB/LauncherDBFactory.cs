@@ -10,6 +10,15 @@ namespace RenleDex.LauncherLib.DB
             return Path.Combine(Ixvovik.Core.HelperClasses.Database.PathConstant.HomeDirectory, "Launcher.db3");
         }
 
+        /// <summary>
+        /// Creates the file and its table when they are missing.
+        /// </summary>
+        public static void CreateDatabase(MobileOS mobileOS)
+        {
+            using var db = new SQLite.SQLiteConnection(GetDBPath(mobileOS));
+            db.CreateTable<Models.MySubscribedApp>();
+        }
+
         public static bool IsDBExists(MobileOS mobileOS)
         {
             return File.Exists(GetDBPath(mobileOS));

@@ -17,7 +17,7 @@ namespace RenleDex.LauncherLib.DB
             this.mobileOS = mobileOS;
         }
 
-        public static LauncherSQLClient GetInstance(MobileOS mobileOS)
+        public static LauncherSQLClient GetInstance(MobileOS mobileOS = MobileOS.Android)
         {
             if (instance == null || instance.mobileOS != mobileOS)
             {
@@ -41,6 +41,37 @@ namespace RenleDex.LauncherLib.DB
             }
             using var db = Open();
             return db.Table<MySubscribedApp>().ToList();
+        }
+
+        /// <summary>
+        /// The active app, or null when none is active.
+        /// </summary>
+        public MySubscribedApp GetMyActiveApp()
+        {
+            return GetMyAllApps().FirstOrDefault(x => x.IsActive);
+        }
+
+        /// <summary>
+        /// The app with this id, or null.
+        /// </summary>
+        public MySubscribedApp GetMyApp(string encryptedAppId)
+        {
+            return GetMyAllApps().FirstOrDefault(x => x.EncryptedAppId == encryptedAppId);
+        }
+
+        public void SaveMyApp(MySubscribedApp app)
+        {
+            using var db = Open();
+            db.InsertOrReplace(app);
+        }
+
+        /// <summary>
+        /// Returns whether the app was stored.
+        /// </summary>
+        public bool DeleteMyApp(string encryptedAppId)
+        {
+            using var db = Open();
+            return db.Delete<MySubscribedApp>(encryptedAppId) > 0;
         }
     }
 }

@@ -1,0 +1,369 @@
+// Stand-in for the phone: starts the app's launcher activity, takes the user's commands and shows the screen as text.
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using AndroidStub;
+
+namespace Device
+{
+    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open (see Run).</summary>
+    public sealed class Phone : IDisposable
+    {
+        readonly Assembly app;
+        readonly UiThread ui = new UiThread();
+
+        public Phone(Assembly app, string dataDir = "device-data", bool online = true)
+        {
+            this.app = app;
+            DataDir = Path.GetFullPath(dataDir);
+            // HOME is the data folder; Documents is made so that SpecialFolder.Personal/MyDocuments points into it too.
+            Directory.CreateDirectory(Path.Combine(DataDir, "Documents"));
+            // The app's files (preferences, databases, secure storage) live in the device's data folder.
+            Environment.SetEnvironmentVariable("HOME", DataDir);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(DataDir, ".local", "share"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(DataDir, ".config"));
+            var resources = Path.Combine(Path.GetDirectoryName(app.Location) ?? AppContext.BaseDirectory, "Resources");
+            Host.ResourcesDir = Directory.Exists(resources) ? resources : Path.Combine(AppContext.BaseDirectory, "Resources");
+            Host.AppAssembly = app;
+            Host.Online = online;
+            Host.Device = ui;
+            Host.Activities.Clear();
+            Host.Dialogs.Clear();
+            Host.Notices.Clear();
+            lock (Host.Errors)
+            {
+                Host.Errors.Clear();
+            }
+            ui.Crash += e =>
+            {
+                Console.Error.WriteLine("E/AndroidRuntime: " + e);
+                Host.Error(e.GetType().Name + ": " + e.Message);
+            };
+        }
+
+        public string DataDir { get; }
+
+        /// <summary>Starts the activity marked MainLauncher = true and returns the first screen.</summary>
+        public string Start()
+        {
+            var launcher = Host.MainLauncher(app) ?? throw new InvalidOperationException("No activity has [Activity(MainLauncher = true)] in " + app.GetName().Name);
+            Host.StartActivity(new Intent { ComponentType = launcher, Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask));
+            Settle();
+            return Screen();
+        }
+
+        /// <summary>Runs one command line and returns the screen after it (with a first line when the command failed).</summary>
+        public string Run(string line)
+        {
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return Screen();
+            }
+            string error = null;
+            int horizon = 300, timeout = 5000;
+            try
+            {
+                switch (parts[0])
+                {
+                    case "tap" when parts.Length >= 2:
+                        error = ui.Invoke(() => Tap(string.Join(' ', parts.Skip(1))));
+                        break;
+                    case "type" when parts.Length >= 2:
+                        error = ui.Invoke(() => Type(parts[1], parts.Length > 2 ? parts[2] : ""));
+                        break;
+                    case "item" when parts.Length == 3 && int.TryParse(parts[2], out int row):
+                        error = ui.Invoke(() => Item(parts[1], row));
+                        break;
+                    case "back":
+                        ui.Invoke(Host.Back);
+                        break;
+                    case "wait" when parts.Length > 1 && int.TryParse(parts[1], out int seconds):
+                        // Let the time pass (alarms, timers), then settle.
+                        Thread.Sleep(seconds * 1000);
+                        break;
+                    case "wait":
+                        horizon = 5000;
+                        timeout = 30000;
+                        break;
+                    case "screen":
+                        break;
+                    case "open" when parts.Length == 2:
+                        Open(parts[1]);
+                        break;
+                    default:
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, quit";
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
+            Settle(horizon, timeout);
+            return (error != null ? "? " + error + "\n" : "") + Screen();
+        }
+
+        /// <summary>A VIEW intent for a link (deep link), sent to the activity that filters for it, else to the launcher activity.</summary>
+        public void Open(string uri)
+        {
+            var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri)).AddFlags(ActivityFlags.NewTask);
+            intent.AddCategory(Intent.CategoryBrowsable);
+            intent.ComponentType = Host.FindActivity(intent) ?? Host.MainLauncher(app);
+            Host.StartActivity(intent);
+        }
+
+        /// <summary>
+        /// Lets the app's work settle: the UI thread idle for a short quiet time, no async void callback pending and
+        /// no posted work due within horizonMillis (e.g. a splash's delayed step); at most timeoutMillis.
+        /// </summary>
+        public bool Settle(int horizonMillis = 300, int timeoutMillis = 5000)
+        {
+            bool settled = ui.Settle(horizonMillis > 300 ? 500 : 300, horizonMillis, timeoutMillis);
+            ui.Invoke(Host.LayoutPass);
+            return settled;
+        }
+
+        string Tap(string target)
+        {
+            var dialog = Host.ShownDialogs.LastOrDefault();
+            if (dialog is AlertDialog alert)
+            {
+                var button = alert.Buttons.Where(b => b.Value.IsShown).FirstOrDefault(b =>
+                    target.Equals(((DialogButtonType)b.Key).ToString(), StringComparison.OrdinalIgnoreCase)
+                    || target.Equals(b.Value.Text, StringComparison.OrdinalIgnoreCase)).Value;
+                if (button != null)
+                {
+                    button.PerformClick();
+                    return null;
+                }
+            }
+            // "tap <id> <n>": the n-th link (clickable span) in a text.
+            var words = target.Split(' ');
+            if (words.Length == 2 && int.TryParse(words[1], out int n) && Find(words[0]) is TextView text)
+            {
+                var links = Links(text);
+                if (n < 0 || n >= links.Count)
+                {
+                    return $"'{words[0]}' has {links.Count} links";
+                }
+                ((Android.Text.Style.ClickableSpan)links[n].What).OnClick(text);
+                return null;
+            }
+            var view = Find(target);
+            if (view == null)
+            {
+                return $"no view '{target}' on the screen";
+            }
+            if (!view.Enabled)
+            {
+                return $"'{target}' is disabled";
+            }
+            view.PerformClick();
+            return null;
+        }
+
+        string Type(string target, string text)
+        {
+            if (Find(target) is not TextView view)
+            {
+                return $"no text field '{target}' on the screen";
+            }
+            if (!view.Enabled)
+            {
+                return $"'{target}' is disabled";
+            }
+            view.Text = text;
+            return null;
+        }
+
+        string Item(string target, int row)
+        {
+            if (target == "dialog" && Host.ShownDialogs.LastOrDefault() is AlertDialog { Items: not null } alert)
+            {
+                if (row < 0 || row >= alert.Items.Length)
+                {
+                    return $"the dialog has {alert.Items.Length} rows";
+                }
+                alert.ClickItem(row);
+                return null;
+            }
+            if (Find(target) is not AdapterView list)
+            {
+                return $"no list '{target}' on the screen";
+            }
+            if (row < 0 || row >= list.Count)
+            {
+                return $"'{target}' has {list.Count} rows";
+            }
+            list.PerformItemClick(list.Rows()[row], row, list.RawAdapter.GetItemId(row));
+            return null;
+        }
+
+        /// <summary>A shown view by id name, in the top dialog first, then in the activity.</summary>
+        View Find(string idName)
+        {
+            foreach (var root in Roots().Reverse())
+            {
+                var found = All(root).FirstOrDefault(v => v.IsShown && v.Id != 0 && ResourceTable.Name(v.Id) == idName);
+                if (found != null)
+                {
+                    return found;
+                }
+                if (Host.ShownDialogs.Any())
+                {
+                    break;
+                }
+            }
+            return null;
+        }
+
+        IEnumerable<View> Roots()
+        {
+            if (Host.Top != null)
+            {
+                yield return Host.Top.Window.DecorView;
+            }
+            foreach (var dialog in Host.ShownDialogs)
+            {
+                yield return dialog.Window.DecorView;
+            }
+        }
+
+        static IEnumerable<View> All(View view)
+        {
+            yield return view;
+            if (view is ViewGroup group)
+            {
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    foreach (var v in All(group.GetChildAt(i)))
+                    {
+                        yield return v;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The screen as text: activity, its shown views, dialogs, toasts and crashes since the last screen.</summary>
+        public string Screen() => ui.Invoke(() =>
+        {
+            var sb = new StringBuilder();
+            var top = Host.Top;
+            sb.AppendLine(top == null ? "== (no screen: the app is closed) ==" : "== " + top.GetType().Name + " ==");
+            if (top != null)
+            {
+                Describe(top.Window.DecorView, sb, "  ");
+            }
+            foreach (var dialog in Host.ShownDialogs)
+            {
+                sb.AppendLine("  [dialog]" + (dialog.Title != null ? " " + dialog.Title : ""));
+                if ((dialog as AlertDialog)?.Message is string message)
+                {
+                    sb.AppendLine("    " + message);
+                }
+                Describe(dialog.Window.DecorView, sb, "    ");
+                if (dialog is AlertDialog alert)
+                {
+                    for (int i = 0; i < (alert.Items?.Length ?? 0); i++)
+                    {
+                        sb.AppendLine($"    [{i}] {alert.Items[i]}");
+                    }
+                    var buttons = alert.Buttons.Where(b => b.Value.IsShown).OrderByDescending(b => b.Key).Select(b => $"{((DialogButtonType)b.Key).ToString().ToLowerInvariant()} \"{b.Value.Text}\"");
+                    if (buttons.Any())
+                    {
+                        sb.AppendLine("    buttons: " + string.Join(" | ", buttons));
+                    }
+                }
+            }
+            foreach (var notice in Host.Notices)
+            {
+                sb.AppendLine("  " + notice);
+            }
+            Host.Notices.Clear();
+            lock (Host.Errors)
+            {
+                foreach (var error in Host.Errors)
+                {
+                    sb.AppendLine("  ! crash: " + error);
+                }
+                Host.Errors.Clear();
+            }
+            return sb.ToString().TrimEnd();
+        });
+
+        static void Describe(View view, StringBuilder sb, string indent)
+        {
+            if (view.Visibility != ViewStates.Visible)
+            {
+                return;
+            }
+            var line = Line(view);
+            if (line != null)
+            {
+                sb.AppendLine(indent + line);
+            }
+            if (view is AdapterView list)
+            {
+                var rows = list.Rows();
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    sb.AppendLine($"{indent}  [{i}] {string.Join(" | ", ViewText.Texts(rows[i]))}");
+                }
+            }
+            else if (view is ViewGroup group && view is not WebView)
+            {
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    Describe(group.GetChildAt(i), sb, indent);
+                }
+            }
+        }
+
+        static string Line(View view)
+        {
+            var name = view.Id != 0 ? ResourceTable.Name(view.Id) : null;
+            string detail = view switch
+            {
+                CompoundButton c => (c.Checked ? "[x] " : "[ ] ") + Quote(c.Text),
+                EditText e => Quote(e.Text) + (e.Text.Length == 0 && (e.Hint ?? (e.Parent as Google.Android.Material.TextField.TextInputLayout)?.Hint) is string hint ? " (hint: " + hint + ")" : "") + (e.Error != null ? " (error: " + e.Error + ")" : ""),
+                TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
+                ImageView i when name != null => i.ImageSource ?? "(no image)",
+                ProgressBar => "(busy)",
+                WebView w => w.Url ?? "(blank)",
+                AdapterView a => a.Count + " rows",
+                _ when view.HasOnClickListeners => "(tappable)",
+                _ => null,
+            };
+            if (detail == null)
+            {
+                return null;
+            }
+            if (view is TextView linked && Links(linked) is { Count: > 0 } links)
+            {
+                detail += " links: " + string.Join(" ", links.Select((l, i) => $"[{i}] \"{linked.Text.Substring(l.Start, l.End - l.Start)}\""));
+            }
+            bool interactive = view is Button || view is EditText || view.HasOnClickListeners;
+            return $"{name ?? "-"} ({view.GetType().Name}): {detail}" + (interactive && !view.Enabled ? " [disabled]" : "");
+        }
+
+        static List<(Java.Lang.Object What, int Start, int End)> Links(TextView view) =>
+            (view.TextFormatted as Android.Text.SpannableString)?.Spans.Where(s => s.What is Android.Text.Style.ClickableSpan).OrderBy(s => s.Start).ToList()
+            ?? new List<(Java.Lang.Object, int, int)>();
+
+        static string Quote(string text) => "\"" + text.Replace("\n", "\\n") + "\"";
+
+        public void Dispose()
+        {
+            ui.Dispose();
+            if (Host.Device == ui)
+            {
+                Host.Device = null;
+            }
+        }
+    }
+}
