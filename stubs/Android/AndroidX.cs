@@ -12,7 +12,7 @@ using AndroidStub;
 
 namespace AndroidX.Fragment.App
 {
-    public class FragmentActivity : Activity
+    public partial class FragmentActivity : Activity
     {
         FragmentManager fragments;
 
@@ -42,7 +42,7 @@ namespace AndroidX.Fragment.App
         }
     }
 
-    public class Fragment : Java.Lang.Object
+    public partial class Fragment : Java.Lang.Object
     {
         public Fragment()
         {
@@ -153,7 +153,7 @@ namespace AndroidX.Fragment.App
         }
     }
 
-    public class DialogFragment : Fragment, IDialogInterface
+    public partial class DialogFragment : Fragment, IDialogInterface
     {
         public const int StyleNormal = 0;
         public const int StyleNoTitle = 1;
@@ -218,7 +218,7 @@ namespace AndroidX.Fragment.App
     }
 
     /// <summary>The activity's fragments; transactions run on the UI thread after the caller's work, like commit().</summary>
-    public class FragmentManager : Java.Lang.Object
+    public partial class FragmentManager : Java.Lang.Object
     {
         readonly FragmentActivity activity;
         readonly List<Fragment> added = new List<Fragment>();
@@ -303,7 +303,7 @@ namespace AndroidX.Fragment.App
         internal IEnumerable<Fragment> InContainer(int container) => added.Where(f => f.Id == container && container != 0);
     }
 
-    public class FragmentTransaction : Java.Lang.Object
+    public partial class FragmentTransaction : Java.Lang.Object
     {
         readonly FragmentManager manager;
         readonly List<(bool Add, int Container, Fragment Fragment)> ops = new List<(bool, int, Fragment)>();
@@ -362,14 +362,14 @@ namespace AndroidX.Fragment.App
 
 namespace AndroidX.AppCompat.App
 {
-    public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+    public partial class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
     {
     }
 }
 
 namespace AndroidX.ConstraintLayout.Widget
 {
-    public class ConstraintLayout : ViewGroup
+    public partial class ConstraintLayout : ViewGroup
     {
         public ConstraintLayout(Context context) : base(context)
         {
@@ -397,7 +397,7 @@ namespace AndroidX.ConstraintLayout.Widget
 
 namespace AndroidX.Core.Widget
 {
-    public class NestedScrollView : FrameLayout
+    public partial class NestedScrollView : FrameLayout
     {
         public NestedScrollView(Context context) : base(context)
         {
@@ -411,7 +411,7 @@ namespace AndroidX.Core.Widget
 
 namespace AndroidX.Core.Content
 {
-    public static class ContextCompat
+    public static partial class ContextCompat
     {
         public static int GetColor(Context context, int id) => context.Resources.GetColor(id);
         public static ColorStateList GetColorStateList(Context context, int id) => ColorStateList.ValueOf(context.Resources.GetColor(id));
@@ -422,7 +422,7 @@ namespace AndroidX.Core.Content
 
 namespace AndroidX.Core.App
 {
-    public static class ActivityCompat
+    public static partial class ActivityCompat
     {
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
         public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
@@ -432,7 +432,7 @@ namespace AndroidX.Core.App
 
 namespace AndroidX.Core.View
 {
-    public static class GravityCompat
+    public static partial class GravityCompat
     {
         public const int Start = 8388611;
         public const int End = 8388613;
@@ -441,7 +441,7 @@ namespace AndroidX.Core.View
 
 namespace AndroidX.CardView.Widget
 {
-    public class CardView : FrameLayout
+    public partial class CardView : FrameLayout
     {
         public CardView(Context context) : base(context)
         {
@@ -455,7 +455,7 @@ namespace AndroidX.CardView.Widget
 
 namespace Google.Android.Material.TextField
 {
-    public class TextInputLayout : LinearLayout
+    public partial class TextInputLayout : LinearLayout
     {
         public TextInputLayout(Context context) : base(context)
         {
@@ -470,7 +470,7 @@ namespace Google.Android.Material.TextField
         public string Error { get; set; }
     }
 
-    public class TextInputEditText : EditText
+    public partial class TextInputEditText : EditText
     {
         public TextInputEditText(Context context) : base(context)
         {

@@ -17,7 +17,7 @@ namespace Android.App
         Ok = -1,
     }
 
-    public class Application : ContextWrapper
+    public partial class Application : ContextWrapper
     {
         static Application instance;
 
@@ -28,7 +28,7 @@ namespace Android.App
         public static Context Context => instance ??= new Application();
     }
 
-    public class Activity : ContextThemeWrapper
+    public partial class Activity : ContextThemeWrapper
     {
         Window window;
         internal Activity ResultTo;
@@ -235,7 +235,7 @@ namespace Android.App
     }
 
     /// <summary>A window shown over the activity; the device prints it and takes taps on it.</summary>
-    public class Dialog : Java.Lang.Object, IDialogInterface
+    public partial class Dialog : Java.Lang.Object, IDialogInterface
     {
         Window window;
         bool created;
@@ -341,7 +341,7 @@ namespace Android.App
         }
     }
 
-    public class AlertDialog : Dialog
+    public partial class AlertDialog : Dialog
     {
         internal readonly Dictionary<int, Button> Buttons = new Dictionary<int, Button>();
         internal string[] Items;
@@ -378,7 +378,7 @@ namespace Android.App
             Dismiss();
         }
 
-        public class Builder : Java.Lang.Object
+        public partial class Builder : Java.Lang.Object
         {
             readonly Context context;
             readonly List<Action<AlertDialog>> steps = new List<Action<AlertDialog>>();
@@ -461,7 +461,7 @@ namespace Android.App
         Max = 5,
     }
 
-    public class NotificationChannel : Java.Lang.Object
+    public partial class NotificationChannel : Java.Lang.Object
     {
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
@@ -484,7 +484,7 @@ namespace Android.App
     }
 
     /// <summary>An intent to be sent later (by an alarm or a notification tap).</summary>
-    public sealed class PendingIntent : Java.Lang.Object
+    public sealed partial class PendingIntent : Java.Lang.Object
     {
         PendingIntent(Intent intent, int requestCode, bool broadcast)
         {
@@ -525,7 +525,7 @@ namespace Android.App
     }
 
     /// <summary>Alarms of this run: each fires its pending intent at its time (epoch milliseconds), unless cancelled.</summary>
-    public class AlarmManager : Java.Lang.Object
+    public partial class AlarmManager : Java.Lang.Object
     {
         public const string ActionScheduleExactAlarmPermissionStateChanged = "android.app.action.SCHEDULE_EXACT_ALARM_PERMISSION_STATE_CHANGED";
         static readonly List<(PendingIntent Operation, Timer Timer)> alarms = new List<(PendingIntent, Timer)>();
@@ -575,7 +575,7 @@ namespace Android.App
     }
 
     /// <summary>Downloads go to the device's shared storage folder ({data}/sdcard/{directory}).</summary>
-    public class DownloadManager : Java.Lang.Object
+    public partial class DownloadManager : Java.Lang.Object
     {
         static long nextId;
 
@@ -601,7 +601,7 @@ namespace Android.App
             return id;
         }
 
-        public class Request : Java.Lang.Object
+        public partial class Request : Java.Lang.Object
         {
             public Request(Android.Net.Uri uri)
             {
@@ -636,7 +636,7 @@ namespace Android.App
         }
     }
 
-    public class NotificationManager : Java.Lang.Object
+    public partial class NotificationManager : Java.Lang.Object
     {
         public void CreateNotificationChannel(NotificationChannel channel)
         {
@@ -653,7 +653,7 @@ namespace Android.Content
         Neutral = -3,
     }
 
-    public class DialogClickEventArgs : EventArgs
+    public partial class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which)
         {

@@ -13,7 +13,7 @@ namespace Android.Content
         Append = 32768,
     }
 
-    public class Context : Java.Lang.Object
+    public partial class Context : Java.Lang.Object
     {
         public const string AccessibilityService = "accessibility";
         public const string ActivityService = "activity";
@@ -85,7 +85,7 @@ namespace Android.Content
         }
     }
 
-    public class ContextWrapper : Context
+    public partial class ContextWrapper : Context
     {
         public ContextWrapper(Context baseContext)
         {
@@ -116,7 +116,7 @@ namespace Android.Content
         NoHistory = 0x40000000,
     }
 
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionMain = "android.intent.action.MAIN";
@@ -280,14 +280,14 @@ namespace Android.Content
             + (extras != null && !extras.IsEmpty ? " (has extras)" : "") + " }";
     }
 
-    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    public partial class ActivityNotFoundException : Java.Lang.RuntimeException
     {
         public ActivityNotFoundException(string message) : base(message)
         {
         }
     }
 
-    public abstract class BroadcastReceiver : Java.Lang.Object
+    public abstract partial class BroadcastReceiver : Java.Lang.Object
     {
         public abstract void OnReceive(Context context, Intent intent);
     }
@@ -318,7 +318,7 @@ namespace Android.Content
 
 namespace Android.Preferences
 {
-    public static class PreferenceManager
+    public static partial class PreferenceManager
     {
         public static Android.Content.ISharedPreferences GetDefaultSharedPreferences(Android.Content.Context context) =>
             context.GetSharedPreferences(context.PackageName + "_preferences", Android.Content.FileCreationMode.Private);
@@ -327,7 +327,7 @@ namespace Android.Preferences
 
 namespace Android.Views
 {
-    public class ContextThemeWrapper : Android.Content.ContextWrapper
+    public partial class ContextThemeWrapper : Android.Content.ContextWrapper
     {
         public ContextThemeWrapper(Android.Content.Context baseContext) : base(baseContext)
         {
@@ -464,11 +464,11 @@ namespace Android.Content.PM
         MatchDefaultOnly = 65536,
     }
 
-    public class ResolveInfo : Java.Lang.Object
+    public partial class ResolveInfo : Java.Lang.Object
     {
     }
 
-    public class PackageInfo : Java.Lang.Object
+    public partial class PackageInfo : Java.Lang.Object
     {
         public string PackageName { get; set; }
         public string VersionName { get; set; }
@@ -476,7 +476,7 @@ namespace Android.Content.PM
     }
 
     /// <summary>The device has this app installed and no other.</summary>
-    public class PackageManager : Java.Lang.Object
+    public partial class PackageManager : Java.Lang.Object
     {
         readonly string packageName;
 
@@ -501,7 +501,7 @@ namespace Android.Content.PM
         public Android.Content.Intent GetLaunchIntentForPackage(string name) =>
             name == packageName && Host.AppAssembly != null ? new Android.Content.Intent { ComponentType = Host.MainLauncher(Host.AppAssembly) } : null;
 
-        public class NameNotFoundException : Java.Lang.Exception
+        public partial class NameNotFoundException : Java.Lang.Exception
         {
             public NameNotFoundException(string name) : base(name)
             {

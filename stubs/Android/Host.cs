@@ -15,7 +15,7 @@ namespace AndroidStub
     }
 
     /// <summary>The system state the device shows: the activity back stack, open dialogs, toasts.</summary>
-    public static class Host
+    public static partial class Host
     {
         public static IDevice Device;
         public static Assembly AppAssembly;

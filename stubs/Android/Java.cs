@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace Java.Lang
 {
-    public class Object : IDisposable, Android.Runtime.IJavaObject
+    public partial class Object : IDisposable, Android.Runtime.IJavaObject
     {
         readonly object boxed;
 
@@ -38,7 +38,7 @@ namespace Java.Lang
         public static explicit operator double(Object value) => Convert.ToDouble(value.Value, CultureInfo.InvariantCulture);
     }
 
-    public class Exception : System.Exception
+    public partial class Exception : System.Exception
     {
         public Exception()
         {
@@ -49,35 +49,35 @@ namespace Java.Lang
         }
     }
 
-    public class RuntimeException : Exception
+    public partial class RuntimeException : Exception
     {
         public RuntimeException(string message) : base(message)
         {
         }
     }
 
-    public class IllegalArgumentException : RuntimeException
+    public partial class IllegalArgumentException : RuntimeException
     {
         public IllegalArgumentException(string message) : base(message)
         {
         }
     }
 
-    public class IllegalAccessException : Exception
+    public partial class IllegalAccessException : Exception
     {
         public IllegalAccessException(string message) : base(message)
         {
         }
     }
 
-    public class NoSuchMethodException : Exception
+    public partial class NoSuchMethodException : Exception
     {
         public NoSuchMethodException(string message) : base(message)
         {
         }
     }
 
-    public class IllegalStateException : RuntimeException
+    public partial class IllegalStateException : RuntimeException
     {
         public IllegalStateException(string message) : base(message)
         {
@@ -90,7 +90,7 @@ namespace Java.Lang
         char CharAt(int index);
     }
 
-    public sealed class String : Object, ICharSequence
+    public sealed partial class String : Object, ICharSequence
     {
         readonly string value;
 
@@ -107,7 +107,7 @@ namespace Java.Lang
     }
 
     /// <summary>java.lang.Class for a .NET type (Class.FromType(typeof(X))).</summary>
-    public sealed class Class : Object
+    public sealed partial class Class : Object
     {
         Class(Type type)
         {
@@ -136,11 +136,11 @@ namespace Java.Lang
 
 namespace Java.Lang.Reflect
 {
-    public class InvocationTargetException : Java.Lang.Exception
+    public partial class InvocationTargetException : Java.Lang.Exception
     {
     }
 
-    public sealed class Method : Java.Lang.Object
+    public sealed partial class Method : Java.Lang.Object
     {
         readonly System.Reflection.MethodInfo method;
 
@@ -165,7 +165,7 @@ namespace Java.Lang.Reflect
 
 namespace Java.IO
 {
-    public class File : Java.Lang.Object
+    public partial class File : Java.Lang.Object
     {
         public File(string path)
         {
@@ -203,7 +203,7 @@ namespace Java.IO
 
 namespace Java.Util
 {
-    public class Locale : Java.Lang.Object
+    public partial class Locale : Java.Lang.Object
     {
         static Locale current;
 

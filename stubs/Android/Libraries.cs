@@ -5,14 +5,14 @@ using AndroidStub;
 
 namespace Bumptech.Glide
 {
-    public static class Glide
+    public static partial class Glide
     {
         public static RequestManager With(Context context) => new RequestManager();
         public static RequestManager With(Android.Views.View view) => new RequestManager();
         public static RequestManager With(AndroidX.Fragment.App.Fragment fragment) => new RequestManager();
     }
 
-    public class RequestManager : Java.Lang.Object
+    public partial class RequestManager : Java.Lang.Object
     {
         public RequestBuilder AsBitmap() => new RequestBuilder();
         public RequestBuilder Load(string url) => new RequestBuilder().Load(url);
@@ -21,7 +21,7 @@ namespace Bumptech.Glide
     }
 
     /// <summary>Loading is not done here: the image view is told what it shows (the model, else the placeholder).</summary>
-    public class RequestBuilder : Java.Lang.Object
+    public partial class RequestBuilder : Java.Lang.Object
     {
         string model;
         string placeholder;
@@ -66,7 +66,7 @@ namespace BranchSDK
         void SessionRequestError(BranchError error);
     }
 
-    public class BranchError : Java.Lang.Object
+    public partial class BranchError : Java.Lang.Object
     {
         public string ErrorMessage { get; set; }
     }
@@ -75,7 +75,7 @@ namespace BranchSDK
     /// No Branch service here: the session's link data are the query parameters of the link that opened the
     /// activity ("+clicked_branch_link" true when it carries any); a start without a link reports no click.
     /// </summary>
-    public static class BranchAndroid
+    public static partial class BranchAndroid
     {
         public static void Init(Android.App.Activity activity, string branchKey, IBranchSessionInterface callback)
         {
@@ -97,7 +97,7 @@ namespace BranchSDK
 
 namespace Firebase.DynamicLinks
 {
-    public class PendingDynamicLinkData : Java.Lang.Object
+    public partial class PendingDynamicLinkData : Java.Lang.Object
     {
         public Android.Net.Uri Link { get; set; }
     }

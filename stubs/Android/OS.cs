@@ -3,7 +3,7 @@ using AndroidStub;
 
 namespace Android.OS
 {
-    public class BaseBundle : Java.Lang.Object
+    public partial class BaseBundle : Java.Lang.Object
     {
         readonly Dictionary<string, object> map;
 
@@ -59,7 +59,7 @@ namespace Android.OS
         }
     }
 
-    public sealed class Bundle : BaseBundle
+    public sealed partial class Bundle : BaseBundle
     {
         public Bundle()
         {
@@ -70,7 +70,7 @@ namespace Android.OS
         }
     }
 
-    public static class Environment
+    public static partial class Environment
     {
         public const string DirectoryDownloads = "Download";
         public const string DirectoryPictures = "Pictures";
@@ -81,18 +81,18 @@ namespace Android.OS
     {
     }
 
-    public class Binder : Java.Lang.Object, IBinder
+    public partial class Binder : Java.Lang.Object, IBinder
     {
     }
 
-    public sealed class Looper : Java.Lang.Object
+    public sealed partial class Looper : Java.Lang.Object
     {
         public static Looper MainLooper { get; } = new Looper();
         public static Looper MyLooper() => Host.Device == null || Host.Device.IsUiThread ? MainLooper : null;
     }
 
     /// <summary>Posts work to the device's UI thread; removed callbacks are skipped when their time comes.</summary>
-    public class Handler : Java.Lang.Object
+    public partial class Handler : Java.Lang.Object
     {
         readonly Dictionary<object, List<object>> pending = new Dictionary<object, List<object>>();
 
@@ -168,13 +168,13 @@ namespace Android.OS
         VanillaIceCream = 35,
     }
 
-    public static class Build
+    public static partial class Build
     {
         public static string Manufacturer => "Stand-in";
         public static string Model => "Device";
         public static string Brand => "Stand-in";
 
-        public static class VERSION
+        public static partial class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.U;
             public static string Release => "14";
@@ -191,22 +191,22 @@ namespace Android.Net
         Ethernet = 3,
     }
 
-    public class Network : Java.Lang.Object
+    public partial class Network : Java.Lang.Object
     {
     }
 
-    public class NetworkCapabilities : Java.Lang.Object
+    public partial class NetworkCapabilities : Java.Lang.Object
     {
         public bool HasTransport(TransportType transportType) => transportType == TransportType.Wifi;
     }
 
-    public class NetworkInfo : Java.Lang.Object
+    public partial class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected => Host.Online;
     }
 
     /// <summary>The device is on Wi-Fi unless started offline.</summary>
-    public class ConnectivityManager : Java.Lang.Object
+    public partial class ConnectivityManager : Java.Lang.Object
     {
         public Network ActiveNetwork => Host.Online ? new Network() : null;
         public NetworkInfo ActiveNetworkInfo => Host.Online ? new NetworkInfo() : null;
@@ -214,7 +214,7 @@ namespace Android.Net
     }
 
     /// <summary>scheme:[//authority]path[?query][#fragment], parsed as android.net.Uri does.</summary>
-    public class Uri : Java.Lang.Object
+    public partial class Uri : Java.Lang.Object
     {
         static readonly System.Text.RegularExpressions.Regex Shape = new System.Text.RegularExpressions.Regex(@"^(?:([a-zA-Z][a-zA-Z0-9+.\-]*):)?(?://([^/?#]*))?([^?#]*)(?:\?([^#]*))?(?:#(.*))?$");
         readonly string text;
@@ -263,7 +263,7 @@ namespace Android.Net
 namespace Android.Util
 {
     /// <summary>Logcat: written to the error stream.</summary>
-    public static class Log
+    public static partial class Log
     {
         static int Write(string level, string tag, string msg)
         {

@@ -1,9 +1,9 @@
 // Plain stand-in of the Android platform: smaller Android namespaces - manifest permissions, accessibility, settings, media.
 namespace Android
 {
-    public sealed class Manifest
+    public sealed partial class Manifest
     {
-        public static class Permission
+        public static partial class Permission
         {
             public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
             public const string Camera = "android.permission.CAMERA";
@@ -22,7 +22,7 @@ namespace Android.Views.Accessibility
         Announcement = 16384,
     }
 
-    public class AccessibilityEvent : Java.Lang.Object
+    public partial class AccessibilityEvent : Java.Lang.Object
     {
         public static AccessibilityEvent Obtain() => new AccessibilityEvent();
         public EventTypes EventType { get; set; }
@@ -30,7 +30,7 @@ namespace Android.Views.Accessibility
     }
 
     /// <summary>No screen reader runs on the device.</summary>
-    public class AccessibilityManager : Java.Lang.Object
+    public partial class AccessibilityManager : Java.Lang.Object
     {
         public bool IsEnabled => false;
         public void SendAccessibilityEvent(AccessibilityEvent e)
@@ -41,7 +41,7 @@ namespace Android.Views.Accessibility
 
 namespace Android.Provider
 {
-    public static class Settings
+    public static partial class Settings
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
     }
@@ -60,7 +60,7 @@ namespace Android.Media
 
 namespace AndroidX.ExifInterface.Media
 {
-    public class ExifInterface : Java.Lang.Object
+    public partial class ExifInterface : Java.Lang.Object
     {
         public const string TagOrientation = "Orientation";
     }

@@ -8,7 +8,7 @@ using Android.Content.Res;
 namespace AndroidStub
 {
     /// <summary>Maps resource ids to names (by reflection over the generated class) and reads values and layout files.</summary>
-    public static class ResourceTable
+    public static partial class ResourceTable
     {
         static readonly object gate = new object();
         static Dictionary<int, (string Type, string Name)> byId;
@@ -241,7 +241,7 @@ namespace AndroidStub
 
 namespace Android.Content.Res
 {
-    public class Resources : Java.Lang.Object
+    public partial class Resources : Java.Lang.Object
     {
         static Resources system;
 
@@ -316,11 +316,11 @@ namespace Android.Content.Res
             Configuration.FontScale = config.FontScale;
         }
 
-        public class Theme : Java.Lang.Object
+        public partial class Theme : Java.Lang.Object
         {
         }
 
-        public class NotFoundException : Java.Lang.Exception
+        public partial class NotFoundException : Java.Lang.Exception
         {
             public NotFoundException(string message) : base(message)
             {
@@ -328,7 +328,7 @@ namespace Android.Content.Res
         }
     }
 
-    public class Configuration : Java.Lang.Object
+    public partial class Configuration : Java.Lang.Object
     {
         public Configuration()
         {
@@ -367,7 +367,7 @@ namespace Android.Content.Res
         SizeMask = 15,
     }
 
-    public class ColorStateList : Java.Lang.Object
+    public partial class ColorStateList : Java.Lang.Object
     {
         public ColorStateList(Android.Graphics.Color color)
         {
@@ -381,7 +381,7 @@ namespace Android.Content.Res
 
 namespace Android.Util
 {
-    public class DisplayMetrics : Java.Lang.Object
+    public partial class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 2f;
         public float ScaledDensity { get; set; } = 2f;
@@ -402,7 +402,7 @@ namespace Android.Util
         Mm = 5,
     }
 
-    public static class TypedValue
+    public static partial class TypedValue
     {
         public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => unit switch
         {

@@ -7,7 +7,7 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public sealed class RegisterAttribute : Attribute
+    public sealed partial class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name)
         {
@@ -23,17 +23,17 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
-    public sealed class GeneratedEnumAttribute : Attribute
+    public sealed partial class GeneratedEnumAttribute : Attribute
     {
     }
 
     [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
+    public sealed partial class PreserveAttribute : Attribute
     {
         public bool AllMembers { get; set; }
     }
 
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>The bound object seen as another of its interfaces/classes (a plain cast here).</summary>
         public static T JavaCast<T>(this IJavaObject instance) where T : class => (T)(object)instance;
@@ -46,7 +46,7 @@ namespace Android.App
     using Android.Views;
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ActivityAttribute : Attribute
+    public sealed partial class ActivityAttribute : Attribute
     {
         public bool MainLauncher { get; set; }
         public string Label { get; set; }
@@ -72,7 +72,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ServiceAttribute : Attribute
+    public sealed partial class ServiceAttribute : Attribute
     {
         public bool Exported { get; set; }
         public bool Enabled { get; set; } = true;
@@ -81,7 +81,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class IntentFilterAttribute : Attribute
+    public sealed partial class IntentFilterAttribute : Attribute
     {
         public IntentFilterAttribute(string[] actions)
         {
@@ -103,7 +103,7 @@ namespace Android.App
 namespace Android.Content
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BroadcastReceiverAttribute : Attribute
+    public sealed partial class BroadcastReceiverAttribute : Attribute
     {
         public bool Enabled { get; set; } = true;
         public bool Exported { get; set; }

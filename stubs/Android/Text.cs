@@ -30,7 +30,7 @@ namespace Android.Text
     {
     }
 
-    public class SpannableString : Java.Lang.Object, ISpannable
+    public partial class SpannableString : Java.Lang.Object, ISpannable
     {
         protected string text;
         internal readonly List<(Java.Lang.Object What, int Start, int End)> Spans = new List<(Java.Lang.Object, int, int)>();
@@ -66,7 +66,7 @@ namespace Android.Text
         public int GetSpanEnd(Java.Lang.Object what) => Spans.Where(s => s.What == what).Select(s => s.End).DefaultIfEmpty(-1).First();
     }
 
-    public class SpannableStringBuilder : SpannableString, IEditable
+    public partial class SpannableStringBuilder : SpannableString, IEditable
     {
         public SpannableStringBuilder(string text = "") : base(text)
         {
@@ -97,7 +97,7 @@ namespace Android.Text
     }
 
     /// <summary>HTML turned into text as a TextView shows it; links become URLSpans.</summary>
-    public static class Html
+    public static partial class Html
     {
         public static ISpanned FromHtml(string source)
         {
@@ -125,12 +125,12 @@ namespace Android.Text
     }
 
 
-    public class TextPaint : Paint
+    public partial class TextPaint : Paint
     {
         public int BgColor { get; set; }
     }
 
-    public class TextChangedEventArgs : EventArgs
+    public partial class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
         {
@@ -146,7 +146,7 @@ namespace Android.Text
         public int AfterCount { get; }
     }
 
-    public class AfterTextChangedEventArgs : EventArgs
+    public partial class AfterTextChangedEventArgs : EventArgs
     {
         public AfterTextChangedEventArgs(IEditable editable)
         {
@@ -166,20 +166,20 @@ namespace Android.Text
 
 namespace Android.Text.Style
 {
-    public abstract class CharacterStyle : Java.Lang.Object
+    public abstract partial class CharacterStyle : Java.Lang.Object
     {
         public virtual void UpdateDrawState(TextPaint tp)
         {
         }
     }
 
-    public abstract class ClickableSpan : CharacterStyle
+    public abstract partial class ClickableSpan : CharacterStyle
     {
         public abstract void OnClick(View widget);
     }
 
     /// <summary>A link; a tap opens it (a VIEW intent for the address).</summary>
-    public class URLSpan : ClickableSpan
+    public partial class URLSpan : ClickableSpan
     {
         public URLSpan(string url)
         {
@@ -192,7 +192,7 @@ namespace Android.Text.Style
             widget.Context.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(URL)));
     }
 
-    public class ForegroundColorSpan : CharacterStyle
+    public partial class ForegroundColorSpan : CharacterStyle
     {
         public ForegroundColorSpan(Color color)
         {
@@ -209,7 +209,7 @@ namespace Android.Text.Method
     {
     }
 
-    public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
+    public partial class LinkMovementMethod : Java.Lang.Object, IMovementMethod
     {
         public static LinkMovementMethod Instance { get; } = new LinkMovementMethod();
     }
@@ -227,7 +227,7 @@ namespace Android.Text.Util
     }
 
     /// <summary>Marks web addresses, e-mail addresses and phone numbers in text as links.</summary>
-    public static class Linkify
+    public static partial class Linkify
     {
         public static bool AddLinks(ISpannable text, MatchOptions mask)
         {

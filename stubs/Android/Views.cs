@@ -25,7 +25,7 @@ namespace Android.Views
     {
     }
 
-    public class View : Java.Lang.Object
+    public partial class View : Java.Lang.Object
     {
         IOnClickListener clickListener;
         ViewTreeObserver observer;
@@ -231,11 +231,11 @@ namespace Android.Views
     }
 
     /// <summary>The device has no system bars: every inset is zero.</summary>
-    public class WindowInsets : Java.Lang.Object
+    public partial class WindowInsets : Java.Lang.Object
     {
         public Insets GetInsets(int typeMask) => new Insets();
 
-        public static class Type
+        public static partial class Type
         {
             public static int StatusBars() => 1;
             public static int NavigationBars() => 2;
@@ -243,7 +243,7 @@ namespace Android.Views
         }
     }
 
-    public class Display : Java.Lang.Object
+    public partial class Display : Java.Lang.Object
     {
         public void GetSize(Point outSize) => GetRealSize(outSize);
 
@@ -266,7 +266,7 @@ namespace Android.Views
         Display DefaultDisplay { get; }
     }
 
-    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    public partial class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
         public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
         {
@@ -283,7 +283,7 @@ namespace Android.Views
         }
     }
 
-    public class ViewGroup : View, IViewParent
+    public partial class ViewGroup : View, IViewParent
     {
         readonly List<View> children = new List<View>();
 
@@ -357,7 +357,7 @@ namespace Android.Views
             return null;
         }
 
-        public class LayoutParams : Java.Lang.Object
+        public partial class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
             public const int WrapContent = -2;
@@ -372,7 +372,7 @@ namespace Android.Views
             public int Height { get; set; }
         }
 
-        public class MarginLayoutParams : LayoutParams
+        public partial class MarginLayoutParams : LayoutParams
         {
             public MarginLayoutParams(int width, int height) : base(width, height)
             {
@@ -390,7 +390,7 @@ namespace Android.Views
         }
     }
 
-    public sealed class ViewTreeObserver : Java.Lang.Object
+    public sealed partial class ViewTreeObserver : Java.Lang.Object
     {
         readonly List<IOnGlobalLayoutListener> layoutListeners = new List<IOnGlobalLayoutListener>();
 
@@ -449,7 +449,7 @@ namespace Android.Views
     }
 
     /// <summary>The window of an activity or dialog: a decor view holding the content frame.</summary>
-    public class Window : Java.Lang.Object
+    public partial class Window : Java.Lang.Object
     {
         readonly FrameLayout content;
 
@@ -512,7 +512,7 @@ namespace Android.Views
         }
     }
 
-    public class LayoutInflater : Java.Lang.Object
+    public partial class LayoutInflater : Java.Lang.Object
     {
         protected LayoutInflater(Context context)
         {
@@ -525,7 +525,7 @@ namespace Android.Views
         public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Inflater.Inflate(Context, resource, root, attachToRoot);
     }
 
-    public class InflateException : Java.Lang.RuntimeException
+    public partial class InflateException : Java.Lang.RuntimeException
     {
         public InflateException(string message) : base(message)
         {
@@ -543,7 +543,7 @@ namespace Android.Views
         Up = 1,
     }
 
-    public class KeyEvent : Java.Lang.Object
+    public partial class KeyEvent : Java.Lang.Object
     {
         public KeyEvent(KeyEventActions action, Keycode code)
         {
@@ -580,7 +580,7 @@ namespace Android.Views.InputMethods
     }
 
     /// <summary>The device has no soft keyboard: text is typed with the device's 'type' command.</summary>
-    public class InputMethodManager : Java.Lang.Object
+    public partial class InputMethodManager : Java.Lang.Object
     {
         public bool IsActive => false;
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => true;
@@ -602,9 +602,9 @@ namespace Android.Util
 namespace Android
 {
     /// <summary>Platform resource ids (android.R).</summary>
-    public sealed class Resource
+    public sealed partial class Resource
     {
-        public sealed class Id
+        public sealed partial class Id
         {
             public const int List = 0x0102000a;
             public const int Message = 0x0102000b;
@@ -615,7 +615,7 @@ namespace Android
             public const int Button3 = 0x0102001b;
         }
 
-        public sealed class String
+        public sealed partial class String
         {
             public const int Cancel = 0x01040000;
             public const int No = 0x01040009;
@@ -623,17 +623,17 @@ namespace Android
             public const int Yes = 0x01040013;
         }
 
-        public sealed class Attribute
+        public sealed partial class Attribute
         {
             public const int ProgressBarStyle = 0x01010077;
         }
 
-        public sealed class Style
+        public sealed partial class Style
         {
             public const int ThemeNoTitleBarFullscreen = 0x0103000a;
         }
 
-        public sealed class Color
+        public sealed partial class Color
         {
             public const int White = 0x0106000b;
             public const int Black = 0x0106000c;
@@ -645,7 +645,7 @@ namespace Android
 namespace AndroidStub
 {
     /// <summary>The attributes of a layout element, read by local name ("text" for android:text).</summary>
-    public sealed class XmlAttributes : Java.Lang.Object, IAttributeSet
+    public sealed partial class XmlAttributes : Java.Lang.Object, IAttributeSet
     {
         readonly XAttribute[] attributes;
 

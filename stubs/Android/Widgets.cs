@@ -12,7 +12,7 @@ using Java.Lang;
 
 namespace Android.Widget
 {
-    public class TextView : View
+    public partial class TextView : View
     {
         ICharSequence text = new Java.Lang.String("");
         readonly List<ITextWatcher> watchers = new List<ITextWatcher>();
@@ -92,7 +92,7 @@ namespace Android.Widget
         public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
     }
 
-    public class EditText : TextView
+    public partial class EditText : TextView
     {
         public EditText(Context context) : base(context)
         {
@@ -113,7 +113,7 @@ namespace Android.Widget
         }
     }
 
-    public class Button : TextView
+    public partial class Button : TextView
     {
         public Button(Context context) : base(context)
         {
@@ -130,7 +130,7 @@ namespace Android.Widget
         }
     }
 
-    public abstract class CompoundButton : Button
+    public abstract partial class CompoundButton : Button
     {
         bool isChecked;
         IOnCheckedChangeListener listener;
@@ -170,7 +170,7 @@ namespace Android.Widget
             return base.PerformClick();
         }
 
-        public class CheckedChangeEventArgs : EventArgs
+        public partial class CheckedChangeEventArgs : EventArgs
         {
             public CheckedChangeEventArgs(bool isChecked)
             {
@@ -186,7 +186,7 @@ namespace Android.Widget
         }
     }
 
-    public class CheckBox : CompoundButton
+    public partial class CheckBox : CompoundButton
     {
         public CheckBox(Context context) : base(context)
         {
@@ -197,7 +197,7 @@ namespace Android.Widget
         }
     }
 
-    public class RadioButton : CompoundButton
+    public partial class RadioButton : CompoundButton
     {
         public RadioButton(Context context) : base(context)
         {
@@ -217,7 +217,7 @@ namespace Android.Widget
         }
     }
 
-    public class ImageView : View
+    public partial class ImageView : View
     {
         public ImageView(Context context) : base(context)
         {
@@ -244,7 +244,7 @@ namespace Android.Widget
         public void SetImageURI(Android.Net.Uri uri) => ImageSource = uri?.ToString();
     }
 
-    public class ImageButton : ImageView
+    public partial class ImageButton : ImageView
     {
         public ImageButton(Context context) : base(context)
         {
@@ -255,7 +255,7 @@ namespace Android.Widget
         }
     }
 
-    public class ProgressBar : View
+    public partial class ProgressBar : View
     {
         public ProgressBar(Context context) : base(context)
         {
@@ -274,7 +274,7 @@ namespace Android.Widget
         public int Max { get; set; } = 100;
     }
 
-    public class FrameLayout : ViewGroup
+    public partial class FrameLayout : ViewGroup
     {
         public FrameLayout(Context context) : base(context)
         {
@@ -292,7 +292,7 @@ namespace Android.Widget
         }
     }
 
-    public class LinearLayout : ViewGroup
+    public partial class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context)
         {
@@ -324,7 +324,7 @@ namespace Android.Widget
         Vertical = 1,
     }
 
-    public class RelativeLayout : ViewGroup
+    public partial class RelativeLayout : ViewGroup
     {
         public RelativeLayout(Context context) : base(context)
         {
@@ -346,7 +346,7 @@ namespace Android.Widget
         }
     }
 
-    public class ScrollView : FrameLayout
+    public partial class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : base(context)
         {
@@ -377,7 +377,7 @@ namespace Android.Widget
     {
     }
 
-    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter
     {
         internal event EventHandler Changed;
         public abstract int Count { get; }
@@ -387,14 +387,14 @@ namespace Android.Widget
         public void NotifyDataSetChanged() => Changed?.Invoke(this, EventArgs.Empty);
     }
 
-    public abstract class BaseAdapter<T> : BaseAdapter
+    public abstract partial class BaseAdapter<T> : BaseAdapter
     {
         public abstract T this[int position] { get; }
         public override Java.Lang.Object GetItem(int position) => null;
     }
 
     /// <summary>A list whose rows are the adapter's views; the device shows them and taps them with 'item'.</summary>
-    public abstract class AdapterView : ViewGroup
+    public abstract partial class AdapterView : ViewGroup
     {
         protected AdapterView(Context context) : base(context)
         {
@@ -417,7 +417,7 @@ namespace Android.Widget
             return ItemClick != null;
         }
 
-        public class ItemClickEventArgs : EventArgs
+        public partial class ItemClickEventArgs : EventArgs
         {
             public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
             {
@@ -434,7 +434,7 @@ namespace Android.Widget
         }
     }
 
-    public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+    public abstract partial class AdapterView<T> : AdapterView where T : class, IAdapter
     {
         protected AdapterView(Context context) : base(context)
         {
@@ -448,7 +448,7 @@ namespace Android.Widget
         public override IAdapter RawAdapter => Adapter;
     }
 
-    public abstract class AbsListView : AdapterView<IListAdapter>
+    public abstract partial class AbsListView : AdapterView<IListAdapter>
     {
         protected AbsListView(Context context) : base(context)
         {
@@ -459,7 +459,7 @@ namespace Android.Widget
         }
     }
 
-    public class ListView : AbsListView
+    public partial class ListView : AbsListView
     {
         public ListView(Context context) : base(context)
         {
@@ -470,7 +470,7 @@ namespace Android.Widget
         }
     }
 
-    public class GridView : AbsListView
+    public partial class GridView : AbsListView
     {
         public GridView(Context context) : base(context)
         {
@@ -487,7 +487,7 @@ namespace Android.Widget
         Long = 1,
     }
 
-    public class Toast : Java.Lang.Object
+    public partial class Toast : Java.Lang.Object
     {
         string text;
 
@@ -515,18 +515,18 @@ namespace Android.Widget
 
 namespace Android.Webkit
 {
-    public class WebSettings : Java.Lang.Object
+    public partial class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
         public bool DomStorageEnabled { get; set; }
     }
 
-    public class WebViewClient : Java.Lang.Object
+    public partial class WebViewClient : Java.Lang.Object
     {
     }
 
     /// <summary>A web view shows the address or data it was given; no page is rendered.</summary>
-    public class WebView : Android.Widget.FrameLayout
+    public partial class WebView : Android.Widget.FrameLayout
     {
         public WebView(Context context) : base(context)
         {
@@ -549,7 +549,7 @@ namespace Android.Webkit
 namespace AndroidStub
 {
     /// <summary>The texts a view tree shows, in order (for dialogs, toasts and list rows).</summary>
-    public static class ViewText
+    public static partial class ViewText
     {
         public static IEnumerable<string> Texts(View view)
         {

@@ -65,7 +65,7 @@ namespace Device
                 return Screen();
             }
             string error = null;
-            int horizon = 300, timeout = 5000;
+            int horizon = 300, timeout = 20000;
             try
             {
                 switch (parts[0])
@@ -121,7 +121,7 @@ namespace Device
         /// Lets the app's work settle: the UI thread idle for a short quiet time, no async void callback pending and
         /// no posted work due within horizonMillis (e.g. a splash's delayed step); at most timeoutMillis.
         /// </summary>
-        public bool Settle(int horizonMillis = 300, int timeoutMillis = 5000)
+        public bool Settle(int horizonMillis = 300, int timeoutMillis = 20000)
         {
             bool settled = ui.Settle(horizonMillis > 300 ? 500 : 300, horizonMillis, timeoutMillis);
             ui.Invoke(Host.LayoutPass);
@@ -331,6 +331,7 @@ namespace Device
             {
                 CompoundButton c => (c.Checked ? "[x] " : "[ ] ") + Quote(c.Text),
                 EditText e => Quote(e.Text) + (e.Text.Length == 0 && (e.Hint ?? (e.Parent as Google.Android.Material.TextField.TextInputLayout)?.Hint) is string hint ? " (hint: " + hint + ")" : "") + (e.Error != null ? " (error: " + e.Error + ")" : ""),
+                TextView t when t.Text.Length == 0 && t.Hint != null => Quote(t.Text) + " (hint: " + t.Hint + ")",
                 TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
                 ProgressBar => "(busy)",

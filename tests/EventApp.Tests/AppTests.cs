@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using Device;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
@@ -10,37 +11,52 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// The stand-in server on a free port of this machine, as its own process, and the app's settings
-/// file pointing at it.
+/// Before any test reads the app's settings: a free port of this machine for the stand-in server,
+/// and a settings file that points the app at it.
 /// </summary>
-public sealed class StandInServer : IDisposable
+internal static class LocalSettings
 {
-    private readonly Process process;
-    public readonly string Url;
+    public static string Url;
 
-    public StandInServer()
+    [ModuleInitializer]
+    internal static void PointAtThisMachine()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         Url = $"http://127.0.0.1:{port}";
-
-        var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "EventApp.sln")))
-        {
-            root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
-        }
-        var server = Path.Combine(root, "stubs", "Server", "bin", configuration, "net10.0", "EventApp.Server.dll");
-        process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --urls {Url}") { RedirectStandardOutput = true, RedirectStandardError = true });
-        process.OutputDataReceived += (_, _) => { };
-        process.BeginOutputReadLine();
-        process.BeginErrorReadLine();
-
         var settings = Path.Combine(Path.GetTempPath(), $"eventapp-settings-{port}.json");
         File.WriteAllText(settings, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "settings.json")).Replace("http://127.0.0.1:5080", Url));
         Environment.SetEnvironmentVariable(AppSettings.FileVariable, settings);
+    }
+}
+
+/// <summary>
+/// The stand-in server, as its own process, at the address the settings name.
+/// </summary>
+public sealed class StandInServer : IDisposable
+{
+    private readonly Process process;
+    public readonly string Url = LocalSettings.Url;
+
+    public StandInServer()
+    {
+        var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+        // Built with --artifacts-path, the server sits beside the tests' own folder; else in its project.
+        var server = Path.Combine(AppContext.BaseDirectory, "..", "..", "Server", configuration, "EventApp.Server.dll");
+        var root = AppContext.BaseDirectory;
+        while (!File.Exists(server) && !File.Exists(Path.Combine(root, "EventApp.sln")))
+        {
+            root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
+        }
+        if (!File.Exists(server))
+        {
+            server = Path.Combine(root, "stubs", "Server", "bin", configuration, "net10.0", "EventApp.Server.dll");
+        }
+        process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --urls {Url}") { RedirectStandardOutput = true, RedirectStandardError = true });
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
 
         using var http = new HttpClient();
         for (var i = 0; ; i++)
