@@ -3,11 +3,11 @@ using AndroidX.RecyclerView.Widget;
 using RenleDex.Standard.Model;
 using System.Collections.Generic;
 using Android.Views;
-using Google.Android.Material.FloatingActionButton;
 using RenleDex.Standard.HelperClasses;
 using Newtonsoft.Json;
 using Android.Widget;
 using EventApp;
+using Resource = EventApp.Resource;
 
 /// <summary>
 /// Adapter for the side menu. Branding, dialogue count and selected id are shared by every row and

@@ -3,11 +3,10 @@ using Android.Views;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.RecyclerView.Widget;
 using Android.Widget;
-using Android.Test;
-using XAB.FlexboxLayout.Widget;
 using Android.Graphics.Drawables;
 using RenleDex.Standard.Model;
 using EventApp;
+using Resource = EventApp.Resource;
 
 /// <summary>
 /// One side menu row: icon glyph, title, and a counter badge that only the entry with Id "Dialogue"

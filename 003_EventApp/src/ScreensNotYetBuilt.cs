@@ -7,39 +7,10 @@ using Android.OS;
 
 namespace EventApp
 {
-    [Activity(Label = "", Exported = false)]
-    public class AddEventActivity : Activity
-    {
-    }
 
-    [Activity(Label = "", Exported = false)]
-    public class BrandActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class FormsEntryActivity : Activity
-    {
-        public static object BindingContext { get; set; }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class GDPRHelperActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class RegistrationCodeActivity : Activity
-    {
-    }
 
     [Activity(Label = "", Exported = false)]
     public class RenledexGoActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SegmentActivity : Activity
     {
     }
 
@@ -49,7 +20,137 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
+    public class DialogActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ProgramListingActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
     public class WelcomeActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class AboutTheEventActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ActivityFeedActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class BrandChoiceActionActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class BrandMultipleChoiceActionActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class BrandNoActionActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class BrandTextActionActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ChatNoProfile : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ImageGalleryActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class InformationDetailsSlideFromMenuActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class InformationListingActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class InformationSpeakerActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MyInformationActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class NotesActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ParticipantActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class PictureinPictureActivity : Activity
+    {
+        public static event System.Action<string> ChatStatus
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ProfileListActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class QRScannerActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class SettingActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class TicketActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class VideoPlayerFloatingActivity : Activity
+    {
+        public static event System.Action<string> ChatStatus
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class VirtualMeetingHelperActivity : Activity
     {
     }
 
@@ -61,6 +162,12 @@ namespace EventApp
         public static bool IsChatInitializing { get; set; }
         public static bool IsChatInitialized { get; set; }
         public static bool isInitApproved = true;
+        public static bool isAppStarted;
+
+        public static System.Threading.Tasks.Task GetNewFirebaseTokenIfExpired()
+        {
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
     }
 }
 
@@ -74,13 +181,32 @@ namespace EventApp.CustomView.RewardsToastMessages
         public static void DisplayRewardsToast(Activity ctx)
         {
         }
+
+        public static void DisplayRewardsToast(Activity ctx, string icon, string message)
+        {
+        }
+
+        public static void DisplayDialogueToast(Activity ctx, string icon, string message)
+        {
+        }
     }
 }
 
-namespace Ixvovik.Android.Activity
+namespace EventApp.HelperClasses
+{
+    /// <summary>
+    /// The legacy base helper's menu refresh timer.
+    /// </summary>
+    public class BaseActivityHelper
+    {
+        public static System.Timers.Timer runoncet1;
+    }
+}
+
+namespace Ixvovik.Android.Modules.Chat.Views
 {
     [global::Android.App.Activity(Label = "", Exported = false)]
-    public class GroupSelectionActivity : global::Android.App.Activity
+    public class ChatWebActivity : global::Android.App.Activity
     {
     }
 }

@@ -206,7 +206,13 @@ namespace AndroidX.Fragment.App
             };
             OnActivityCreated(null);
             OnStart();
-            Dialog.Show();
+        }
+
+        /// <summary>Shows the dialog, as DialogFragment.onStart does; what an override shows after base.OnStart() lies above it.</summary>
+        public override void OnStart()
+        {
+            base.OnStart();
+            Dialog?.Show();
         }
 
         internal override void Destroy()

@@ -118,7 +118,7 @@ namespace Android.App
         public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
-        public View FindViewById(int id) => Window.FindViewById<View>(id);
+        public virtual View FindViewById(int id) => Window.FindViewById<View>(id);
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
         public void RunOnUiThread(Action action) => Host.RunOnUi(action);
         public void RunOnUiThread(Java.Lang.IRunnable action) => Host.RunOnUi(action.Run);

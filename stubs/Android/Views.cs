@@ -48,6 +48,7 @@ namespace Android.Views
                     _ => ViewStates.Visible,
                 };
                 Enabled = x["enabled"] != "false";
+                LayoutParameters = new ViewGroup.MarginLayoutParams(LayoutSize(x["layout_width"], context), LayoutSize(x["layout_height"], context));
                 ContentDescription = x.Text("contentDescription");
                 var background = x["background"];
                 if (background != null)
@@ -58,6 +59,16 @@ namespace Android.Views
                 }
             }
         }
+
+        /// <summary>A layout_width / layout_height: match_parent, wrap_content or a size in pixels.</summary>
+        static int LayoutSize(string value, Context context) => value switch
+        {
+            null or "wrap_content" => ViewGroup.LayoutParams.WrapContent,
+            "match_parent" or "fill_parent" => ViewGroup.LayoutParams.MatchParent,
+            _ => (int)TypedValue.ApplyDimension(value.EndsWith("px") ? ComplexUnitType.Px : ComplexUnitType.Dip,
+                float.TryParse(System.Text.RegularExpressions.Regex.Match(value, @"-?[\d.]+").Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n) ? n : 0,
+                context.Resources.DisplayMetrics),
+        };
 
         public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)
         {
@@ -535,6 +546,7 @@ namespace Android.Views
     public enum Keycode
     {
         Back = 4,
+        Del = 67,
     }
 
     public enum KeyEventActions

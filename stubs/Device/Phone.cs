@@ -96,7 +96,7 @@ namespace Device
                         Open(parts[1]);
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, quit";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -192,6 +192,21 @@ namespace Device
                 alert.ClickItem(row);
                 return null;
             }
+            if (Find(target) is AndroidX.RecyclerView.Widget.RecyclerView recycler)
+            {
+                // A tap on a recycler's row goes to the row's first view that takes taps.
+                if (row < 0 || row >= recycler.ChildCount)
+                {
+                    return $"'{target}' has {recycler.ChildCount} rows";
+                }
+                var tappable = All(recycler.GetChildAt(row)).FirstOrDefault(v => v.IsShown && v.HasOnClickListeners);
+                if (tappable == null)
+                {
+                    return $"row {row} of '{target}' takes no taps";
+                }
+                tappable.PerformClick();
+                return null;
+            }
             if (Find(target) is not AdapterView list)
             {
                 return $"no list '{target}' on the screen";
@@ -207,9 +222,15 @@ namespace Device
         /// <summary>A shown view by id name, in the top dialog first, then in the activity.</summary>
         View Find(string idName)
         {
+            // "id#n": the n-th (from 0) shown view with that id, e.g. the same field in the rows of a list.
+            int skip = 0, hash = idName.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(idName.Substring(hash + 1), out skip))
+            {
+                idName = idName.Substring(0, hash);
+            }
             foreach (var root in Roots().Reverse())
             {
-                var found = All(root).FirstOrDefault(v => v.IsShown && v.Id != 0 && ResourceTable.Name(v.Id) == idName);
+                var found = All(root).Where(v => v.IsShown && v.Id != 0 && ResourceTable.Name(v.Id) == idName).Skip(skip).FirstOrDefault();
                 if (found != null)
                 {
                     return found;
@@ -315,6 +336,19 @@ namespace Device
                     sb.AppendLine($"{indent}  [{i}] {string.Join(" | ", ViewText.Texts(rows[i]))}");
                 }
             }
+            else if (view is AndroidX.RecyclerView.Widget.RecyclerView recycler)
+            {
+                // A recycler's rows are its children: shown like a list's rows, with the inputs they hold.
+                for (int i = 0; i < recycler.ChildCount; i++)
+                {
+                    var row = recycler.GetChildAt(i);
+                    sb.AppendLine($"{indent}  [{i}] {string.Join(" | ", ViewText.Texts(row))}");
+                    foreach (var input in All(row).Where(v => v.IsShown && v is EditText or CompoundButton or AdapterView))
+                    {
+                        Describe(input, sb, indent + "      ");
+                    }
+                }
+            }
             else if (view is ViewGroup group && view is not WebView)
             {
                 for (int i = 0; i < group.ChildCount; i++)
@@ -336,7 +370,9 @@ namespace Device
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
                 ProgressBar => "(busy)",
                 WebView w => w.Url ?? "(blank)",
+                Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",
                 AdapterView a => a.Count + " rows",
+                AndroidX.RecyclerView.Widget.RecyclerView r => r.ChildCount + " rows",
                 _ when view.HasOnClickListeners => "(tappable)",
                 _ => null,
             };

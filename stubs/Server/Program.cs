@@ -135,7 +135,8 @@ Map("/Client/CreateAccountConfirmedEmail", r =>
         a.FirstName = r["FirstName"];
         a.LastName = r["LastName"] ?? "";
     }
-    a.Code = RandomNumberGenerator.GetInt32(100000, 1000000).ToString();
+    // Four digits, as the app's code screen takes them (one box each).
+    a.Code = RandomNumberGenerator.GetInt32(0, 10000).ToString("D4");
     a.CodePhoneId = r["phoneId"] ?? "";
     mailbox[email] = a.Code;
     Console.WriteLine($"MAIL to {email}: your code is {a.Code}");
@@ -191,21 +192,22 @@ MapAuth("/MobileAuth/GetEventByEventCode", (r, s) =>
 
 Map("/MobileAuth/ChangeEventWithDeviceType", r =>
 {
-    // On failure the caller's session stays as it was, so its token comes back unchanged.
+    // On failure the caller's session stays as it was, so its token comes back unchanged; the error codes are the
+    // ones the app tells apart (Auth_InvalidAppCode: the event needs its access code).
     var s = SessionOf(r);
     if (s == null)
     {
-        return EventChange(false, null, "Invalid session");
+        return EventChange(false, null, "Auth_InvalidCredentials");
     }
     var e = events.FirstOrDefault(x => ((int)x["Id"]).ToString() == r["applicationInstanceId"]);
     if (e == null)
     {
-        return EventChange(false, r["auth"], "Unknown event");
+        return EventChange(false, r["auth"], "Auth_InvalidInstance");
     }
     bool codeOk = string.Equals((string)e["EventCode"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase);
     if ((bool?)e["RequiresApplicationCode"] == true && !codeOk && !s.Account.Unlocked.Contains((int)e["Id"]))
     {
-        return EventChange(false, r["auth"], "Invalid event code");
+        return EventChange(false, r["auth"], "Auth_InvalidAppCode");
     }
     s.Account.Unlocked.Add((int)e["Id"]);
     return EventChange(true, NewSession(s.Account, (int)e["Id"]), null);
@@ -375,12 +377,41 @@ MapAuth("/groupselections/validateandpostgroupselectionresponse", (r, s) =>
     return QuestionOut(q);
 });
 
+// ---- start page items (issue 4, home): the application's brand items, with their choices ----
+MapAuth("/Brand/GetBrandList", (r, s) => seed["Brands"]?.DeepClone() ?? new JsonArray());
+
 // ---- test-only: the last code mailed to an address ----
 app.MapGet("/_test/mailbox", (string email) =>
 {
     lock (gate)
     {
         return mailbox.TryGetValue(email ?? "", out var code) ? Results.Text(code) : Results.NotFound();
+    }
+});
+
+// ---- test-only (issue 4, sign-up): switch the application's authentication mode; no mode = the one it started with ----
+var seedAuthMode = (string)appInfo["authenticationMode"];
+app.MapPost("/_test/authmode", (string mode) =>
+{
+    lock (gate)
+    {
+        appInfo["authenticationMode"] = string.IsNullOrEmpty(mode) ? seedAuthMode : mode;
+        return Results.Text((string)appInfo["authenticationMode"]);
+    }
+});
+
+// ---- test-only (issue 4, privacy policy): publish a new version of the policy with the text given; no text = the seed's ----
+var seedPolicy = policy.DeepClone().AsObject();
+app.MapPost("/_test/policy", (string text) =>
+{
+    lock (gate)
+    {
+        bool reset = string.IsNullOrEmpty(text);
+        policy["Id"] = reset ? (int)seedPolicy["Id"] : (int)policy["Id"] + 1;
+        policy["PolicyText"] = reset ? (string)seedPolicy["PolicyText"] : text;
+        policy["Date"] = reset ? (string)seedPolicy["Date"] : DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+        appInfo["PrivacyPolicyId"] = (int)policy["Id"];
+        return Results.Text(((int)policy["Id"]).ToString());
     }
 });
 

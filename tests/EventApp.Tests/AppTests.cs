@@ -44,7 +44,7 @@ public sealed class StandInServer : IDisposable
     {
         var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
         // Built with --artifacts-path, the server sits beside the tests' own folder; else in its project.
-        var server = Path.Combine(AppContext.BaseDirectory, "..", "..", "Server", configuration, "EventApp.Server.dll");
+        var server = Path.Combine(AppContext.BaseDirectory, "..", "..", "Server", new DirectoryInfo(AppContext.BaseDirectory).Name, "EventApp.Server.dll");
         var root = AppContext.BaseDirectory;
         while (!File.Exists(server) && !File.Exists(Path.Combine(root, "EventApp.sln")))
         {
@@ -93,7 +93,8 @@ public class AppCollection : ICollectionFixture<StandInServer>
 public abstract class AppTest : IDisposable
 {
     protected readonly StandInServer Server;
-    protected readonly Phone Phone;
+    protected Phone Phone;
+    private readonly Java.Util.Locale locale = Java.Util.Locale.Default;
     private readonly string dataDir = Directory.CreateTempSubdirectory("eventapp-device-").FullName;
 
     protected AppTest(StandInServer server)
@@ -102,11 +103,80 @@ public abstract class AppTest : IDisposable
         RenleDexSQLClient.Dispose();
         SQLClient.DisposeSQLClient(true);
         Phone = new Phone(typeof(SplashActivity).Assembly, dataDir);
+        SetAuthMode(null);
+        PublishPolicy(null);
     }
 
+    /// <summary>
+    /// Closes the app and starts it again on the same device, its data kept (a second start from
+    /// the launcher); returns the first screen that settles.
+    /// </summary>
+    protected string StartAgain()
+    {
+        Phone.Dispose();
+        RenleDexSQLClient.Dispose();
+        SQLClient.DisposeSQLClient(true);
+        Phone = new Phone(typeof(SplashActivity).Assembly, dataDir);
+        return Phone.Start();
+    }
+
+    /// <summary>
+    /// Publishes a new version of the privacy policy on the stand-in server with the text given;
+    /// null = the seed's policy again, which every test starts with. Returns the policy's id.
+    /// </summary>
+    protected int PublishPolicy(string text)
+    {
+        using var http = new HttpClient();
+        var response = http.PostAsync(Server.Url + "/_test/policy?text=" + Uri.EscapeDataString(text ?? ""), null).Result.EnsureSuccessStatusCode();
+        return int.Parse(response.Content.ReadAsStringAsync().Result);
+    }
+
+    /// <summary>
+    /// Switches the stand-in server's authentication mode (AutoCreateUsernameAndPassword,
+    /// Confirmedemail); null = the one the server started with (the seed's, Confirmedemail), which
+    /// every test starts with.
+    /// </summary>
+    protected void SetAuthMode(string mode)
+    {
+        using var http = new HttpClient();
+        http.PostAsync(Server.Url + "/_test/authmode?mode=" + Uri.EscapeDataString(mode ?? ""), null).Result.EnsureSuccessStatusCode();
+    }
+
+    /// <summary>
+    /// From the app's first start: signs up without a password (AutoCreateUsernameAndPassword) with
+    /// the name given and the policy ticked, answers the seed's segment questions when asked (the
+    /// company, then the first choice of each), and returns the screen after (AddEventActivity).
+    /// </summary>
+    protected string SignUpWithoutPassword(string firstName = "Ada", string lastName = "Lovelace")
+    {
+        SetAuthMode("AutoCreateUsernameAndPassword");
+        Phone.Start();
+        Phone.Run("type text_input_edit_first_name " + firstName);
+        Phone.Run("type text_input_edit_last_name " + lastName);
+        Phone.Run("tap cb_submit");
+        var screen = Phone.Run("tap btn_submit");
+        if (screen.StartsWith("== SegmentActivity =="))
+        {
+            Phone.Run("type UserResponse Harbour Labs");
+            Phone.Run("item UserSelection 1");
+            Phone.Run("item UserSelection#1 1");
+            screen = Phone.Run("tap buttonNext");
+        }
+        return screen;
+    }
+
+    /// <summary>
+    /// A started app leaves process-wide state behind that a new install would not have: the
+    /// menu's refresh timer and the event's language. Both are put back for the next test.
+    /// </summary>
     public void Dispose()
     {
         Phone.Dispose();
+        DrawerBaseActivity.runoncet1?.Stop();
+        DrawerBaseActivity.runoncet1 = null;
+        Java.Util.Locale.Default = locale;
+        RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper.Dispose();
+        RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper.Lang = null;
         RenleDexSQLClient.Dispose();
         SQLClient.DisposeSQLClient(true);
         Directory.Delete(dataDir, true);

@@ -103,6 +103,7 @@ public class DateFormatTests
         {
             // The helper takes its patterns from the culture current when it is first used.
             typeof(DateTimeStandardFormatsHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            DateTimeStandardFormatsHelper.Lang = null;
             return format();
         }
         finally

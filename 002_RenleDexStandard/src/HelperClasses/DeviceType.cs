@@ -8,6 +8,10 @@ namespace RenleDex.Standard.HelperClasses
     {
         IPhone,
         Web,
-        AndroidFCM
+        AndroidFCM,
+        Android,
+        // The spellings the event change sends as its device type.
+        android,
+        ANDROID
     }
 }

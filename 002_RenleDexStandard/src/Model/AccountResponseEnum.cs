@@ -8,6 +8,10 @@ namespace RenleDex.Standard.Model
         Confirmed,
         NotConfirmed,
         BlockedAccount,
-        UnAuthorizedAccount
+        UnAuthorizedAccount,
+        // The names the app compares a verification answer with (RegistrationCodeActivity).
+        AccountRecognized,
+        AccountNotRecognized,
+        AccountDisabled
     }
 }

@@ -17,6 +17,19 @@ namespace RenleDex.Standard.Model
         ImageGallery,
         Settings,
         MyInformation,
-        ChangeEvent
+        ChangeEvent,
+        // The keys of the event's menu name translations.
+        SocialMenuTitleKey,
+        MyTicketsMenuTitleKey,
+        MyInformationMenuTitleKey,
+        ParticipantListMenuTitleKey,
+        DialogueLBLMenuTitleKey,
+        InformationMenuTitleKey,
+        ProgramMenuTitleKey,
+        NotesMenuTitleKey,
+        ImageGalleryMenuTitleKey,
+        SettingsMenuTitleKey,
+        LiveMenuTitleKey,
+        ChangeEventMenuTitleKey
     }
 }

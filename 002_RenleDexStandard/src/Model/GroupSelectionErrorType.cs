@@ -7,6 +7,10 @@ namespace RenleDex.Standard.Model
     {
       AvailableTillDatePassed,
       NoSeatsLeft,
-      NoGroupSelectionItemAvailable
+      NoGroupSelectionItemAvailable,
+      // The Detail texts of the server's problem answers (the app compares with their names).
+      seatpercategoryfull,
+      validationfailed,
+      optionnotfound
     }
 }

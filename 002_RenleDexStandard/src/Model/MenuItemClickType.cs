@@ -19,6 +19,8 @@ namespace RenleDex.Standard.Model
     ActivityFeed,
     MyInformation,
     WebApp,
-    CheckIn
+    CheckIn,
+    // No menu entry chosen (the event list resets to it).
+    None
   }
 }

@@ -6,7 +6,6 @@ using AndroidX.AppCompat.App;
 using EventApp.Adapter;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ConstraintLayout.Widget;
-using Google.Android.Material.BottomSheet;
 using EventApp.Adapter.Common;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,10 +15,8 @@ using EventApp.CustomAndHud;
 using RenleDex.Standard;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.Model;
-using RenleDex.Standard.Constants;
 using EventApp.HelperClasses;
 using RenleDex.Standard.DB;
-using static Java.Util.Jar.Attributes;
 using RenleDex.Standard.HelperClasses;
 using Android.Content;
 using System.Globalization;
@@ -44,9 +41,9 @@ using Android.Content.PM;
 using Android.Util;
 using Android.Views;
 using Android.Text;
-using Android.Graphics.Drawables.Shapes;
 using Microsoft.Maui.Storage;
 using Utils = EventApp.Core.Utils;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
 
 namespace EventApp
 {
@@ -1466,7 +1463,7 @@ namespace EventApp
                                                   RunOnUiThread(() =>
                                                   {
                                                       CustomAndHudDialog.Shared.Dismiss();
-                                                      DialogHelper.ShowSuccessMsg(this, "OK", Resources.GetString(Resource.String.login_fail_invalid_account), (_) =>
+                                                      DialogHelper.ShowSuccessMsg(this, "OK", Resources.GetString(Resource.String.login_fail_invalid_account), (isClick) =>
                                                       {
                                                           _ = SecureStorageWrapper.SetAsync(SecureStorageWrapper.GetFormattedKey(_appId, "GlobalEventId"), "0");
                                                           _ = SecureStorageWrapper.SetAsync(SecureStorageWrapper.GetFormattedKey(_appId, "GlobalEventCode"), string.Empty);
@@ -1477,7 +1474,7 @@ namespace EventApp
                                               {
                                                   CustomAndHudDialog.Shared.Dismiss();
                                                   Utils.FromFireBaseDeepLink = false;
-                                                  DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.MaximumLimitTitle), Resources.GetString(Resource.String.MaximumLimitMessage), (_) =>
+                                                  DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.MaximumLimitTitle), Resources.GetString(Resource.String.MaximumLimitMessage), (isClick) =>
                                                   {
                                                       AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(_appId, "FirebaseDeepLink"), string.Empty);
                                                       _ = SecureStorageWrapper.SetAsync(SecureStorageWrapper.GetFormattedKey(_appId, "GlobalEventId"), "0");
@@ -1496,7 +1493,7 @@ namespace EventApp
                                               {
                                                   CustomAndHudDialog.Shared.Dismiss();
                                                   Utils.FromFireBaseDeepLink = false;
-                                                  DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.MaximumLimitTitle), Resources.GetString(Resource.String.AppMaximumLimitMessage), (_) =>
+                                                  DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.MaximumLimitTitle), Resources.GetString(Resource.String.AppMaximumLimitMessage), (isClick) =>
                                                   {
                                                       AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(_appId, "FirebaseDeepLink"), string.Empty);
                                                       _ = SecureStorageWrapper.SetAsync(SecureStorageWrapper.GetFormattedKey(_appId, "GlobalEventId"), "0");
@@ -1514,7 +1511,7 @@ namespace EventApp
                                               else if (apiErrorMsg.Equals("Auth_RequiredAppTicketCode"))
                                               {
                                                   CustomAndHudDialog.Shared.Dismiss();
-                                                  DialogHelper.ShowSuccessMsg(this, "OK", Resources.GetString(Resource.String.login_fail_invalid_account), (_) =>
+                                                  DialogHelper.ShowSuccessMsg(this, "OK", Resources.GetString(Resource.String.login_fail_invalid_account), (isClick) =>
                                                   {
                                                       _ = SecureStorageWrapper.SetAsync(SecureStorageWrapper.GetFormattedKey(_appId, "GlobalEventId"), "0");
                                                       _ = SecureStorageWrapper.SetAsync(SecureStorageWrapper.GetFormattedKey(_appId, "GlobalEventCode"), string.Empty);

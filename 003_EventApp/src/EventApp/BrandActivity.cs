@@ -12,19 +12,15 @@ using AndroidX.Fragment.App;
 using Bumptech.Glide;
 using EventApp.CustomAndHud;
 using EventApp.CustomView.RewardsToastMessages;
-using EventApp.Gamification;
 using EventApp.HelperClasses;
+using EventApp.Core.HelperClasses;
 using EventApp.Models;
 using EventApp.RateTheApp;
-using RenleDex.ChatLib.ServiceClasses;
-using RenleDex.LauncherLib.Model;
 using RenleDex.Standard;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using Microsoft.Maui.ApplicationModel;
-using Org.Json;
-using StickyListHeaders;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -240,7 +236,7 @@ namespace EventApp
                     // handling the message sees chat as approved and started.
                     ChatHelperDroid.isInitApproved = true;
                     ChatHelperDroid.isAppStarted = true;
-                    Microsoft.Maui.Controls.MessagingCenter.Send(new Core.Model.ChatStartMessage(), "ChatStartMessage");
+                    Microsoft.Maui.Controls.MessagingCenter.Send(new ChatStartMessage(), "ChatStartMessage");
 
                     // This runs after refresher and listView are assigned, because setValues and
                     // AddValuesToDatabase use both.

@@ -150,7 +150,7 @@ namespace EventApp
             return adDialog;
         }
 
-        public static Android.App.AlertDialog RetryOrCancel(this Android.App.Activity activity, string positiveText, string negativeText, string body, Action<bool> clicked, bool isCancelable)
+        public static Android.App.AlertDialog RetryOrCancel(this Android.App.Activity activity, string positiveText, string negativeText, string body, Action<bool> clicked, bool isCancelable = true)
         {
             Android.App.AlertDialog adDialog = null;
             activity.RunOnUiThread(() =>

@@ -27,7 +27,6 @@ using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Snackbar;
 using Ixvovik.Android.Activity;
-using Ixvovik.Android.Views.Chat;
 using Xamarin.Google.Android.Play.Core.AppUpdate;
 using Xamarin.Google.Android.Play.Core.Install.Model;
 using EventApp.Core;
@@ -36,11 +35,15 @@ using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
-using EventApp.Modals;
-using EventApp.Views.Helpers;
+using RenleDex.Standard.Api;
+using RenleDex.Standard.DB;
+using RenleDex.Standard.HelperClasses;
+using RenleDex.Standard.Model;
 using Bumptech.Glide;
 using Bumptech.Glide.Request;
 using Ixvovik.Android.Modules.Chat.Views;
+using TimeZoneHelper = EventApp.Core.HelperClasses.TimeZoneHelper;
+using VirtualMeetingStatusHelper = EventApp.Core.HelperClasses.VirtualMeetingStatusHelper;
 
 
 namespace EventApp
@@ -119,21 +122,20 @@ namespace EventApp
 
             base.SetContentView(drawerView);
 
+            // The drawer views are found before the first await: SetContentView is async void, so
+            // the subclass's OnCreate goes on at that await and may open the menu, which uses them.
+            initViews();
+
             // Stored ids and records are loaded only on the first drawer screen after launch or
             // after an event switch. Later screens expect the values to be set some other way, for
             // example by AddValueInIntent filling them lazily when an intent is built.
             if (Utils.FirstTimeMenuLoad)
             {
-                // This await comes before initViews. Because SetContentView is async void, the
-                // base activity's OnCreate continues after the first await. Code in a subclass
-                // that touches drawer views right after calling SetContentView can run before
-                // initViews has found them.
                 await GetValuesFromPrefsAsync();
             }
 
             RunOnUiThread(() =>
             {
-                initViews();
                 // On the first load the drawer opens by itself and Menu_Open builds the menu.
                 // FirstTimeMenuLoad is cleared before Menu_Open so that the next screen skips the
                 // storage reload.

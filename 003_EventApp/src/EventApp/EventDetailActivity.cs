@@ -14,7 +14,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Webkit;
-using Android.Hardware;
 using EventApp.Core;
 using System.Globalization;
 using Ixvovik.Android.Activity;
@@ -35,6 +34,7 @@ using EventApp.HelperClasses;
 using EventApp.Core.Gamification;
 using RenleDex.Standard.HelperClasses;
 using ExtensionHelper = RenleDex.Standard.HelperClasses.ExtensionHelper;
+using EventGamificationRule = RenleDex.Standard.Model.EventGamificationRule;
 
 namespace EventApp
 {
@@ -508,7 +508,7 @@ namespace EventApp
                                                     OnBackPressed();
                                                 });
                                             },
-                                            cancelable: false); ;
+                                            isCancelable: false); ;
                                     }
                                 }
                             }
@@ -532,7 +532,7 @@ namespace EventApp
                     // Retry calls HandleJoinButtonClick, which reruns the whole join only when the
                     // dialog passes true.
                     DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.NoInternetConnection), Resources.GetString(Resource.String.Oops), Resources.GetString(Resource.String.Retry),
-                     HandleJoinButtonClick, cancelable: false);
+                     HandleJoinButtonClick, isCancelable: false);
                 }
             }
             catch (Exception stx4)

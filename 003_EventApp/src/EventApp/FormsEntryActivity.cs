@@ -13,18 +13,17 @@ using System.IO;
 using EventApp.Core.Model;
 using Android.Graphics;
 using System.Threading.Tasks;
-using static Android.Icu.Text.CaseMap;
 using RenleDex.Standard.DB;
 using EventApp.Core.HelperClasses;
 using EventApp.Core;
 using System.Reflection;
-using APIClient = EventApp.HelperClasses.APIClient;
+using APIClient = EventApp.Core.HelperClasses.APIClient;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
 using View = Android.Views.View;
 using RenleDex.LauncherLib;
 using RenleDex.Standard.HelperClasses;
-using static Android.Provider.MediaStore;
 using File = System.IO.File;
-using ChatAppAPI.HelperClasses;
+using RenleDex.Standard.Model;
 
 namespace EventApp
 {

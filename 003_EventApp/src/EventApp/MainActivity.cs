@@ -449,7 +449,7 @@ namespace EventApp
                 {
                     // Passing true to the callback reruns the whole click flow, including the
                     // network check.
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.there_is_no_internet_connection), Resources.GetString(Resource.String.restart_wifi_or_mobile_data), Resources.GetString(Resource.String.exit_app), HandleNextButton_Click, false);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.RetryStr), Resources.GetString(Resource.String.exit_app), Resources.GetString(Resource.String.there_is_no_internet_connection) + "\n" + Resources.GetString(Resource.String.restart_wifi_or_mobile_data), HandleNextButton_Click, false);
                 }
             }
             catch (System.Exception ex)

@@ -477,7 +477,7 @@ namespace EventApp
                 {
                     // With no network, the user is offered a retry. HandleRegistration starts the
                     // whole submission again when the user accepts.
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.lblNoInternetTitle), Resources.GetString( Resource.String.lblNoInternetConnection), Resources.GetString( Resource.String.RetryStr), HandleRegistration, false);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.RetryStr), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.lblNoInternetTitle) + "\n" + Resources.GetString(Resource.String.lblNoInternetConnection), HandleRegistration, false);
                 }
             }
             catch (Exception ex)

@@ -17,7 +17,6 @@ using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
-using EventApp.HomeUI.HomeScreenUI;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
@@ -287,7 +286,7 @@ namespace EventApp
                 CustomAndHudDialog.Shared.Dismiss();
                 // Retry calls SendSegmentsResponse again with the answers gathered so far. Nothing
                 // is sent while offline.
-                DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.no_internet), Resources.GetString(Resource.String.connect_to_the_internet), Resources.GetString(Resource.String.try_again), HandleSendSegmentsResponse);
+                DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.try_again), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.no_internet) + "\n" + Resources.GetString(Resource.String.connect_to_the_internet), HandleSendSegmentsResponse);
             }
 
         }
@@ -330,7 +329,7 @@ namespace EventApp
                                         // Text segments start from their stored Value and choice
                                         // segments from SelectedChoice, so answers the server
                                         // already holds are shown and counted as given.
-                                        if (segment.Type == ChoiceType.Text)
+                                        if (segment.Type == ChoiceType.FreeText)
                                         {
                                             segmentResponses.SegmentResponses.Add(new SegmentResponse
                                             {
@@ -362,7 +361,7 @@ namespace EventApp
                                     // A null question set offers a dialog that, through
                                     // HandleService, either restarts this activity with its
                                     // original intent or closes it.
-                                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.no_internet), Resources.GetString(Resource.String.connect_to_the_internet), Resources.GetString(Resource.String.ok), HandleService);
+                                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.ok), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.no_internet) + "\n" + Resources.GetString(Resource.String.connect_to_the_internet), HandleService);
                                 }
                             }
                             catch (System.Exception ex)
@@ -387,7 +386,7 @@ namespace EventApp
                 CustomAndHudDialog.Shared.Dismiss();
                 // Retry loads again only when the dialog reports a click. The progress dialog
                 // shown above is dismissed first.
-                DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.no_internet), Resources.GetString(Resource.String.connect_to_the_internet), Resources.GetString(Resource.String.try_again), HandleLoadSegments);
+                DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.try_again), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.no_internet) + "\n" + Resources.GetString(Resource.String.connect_to_the_internet), HandleLoadSegments);
             }
 
         }

@@ -34,6 +34,11 @@ namespace EventApp.Core
         public string FirebaseTokenUrl { get; set; }
         public string FirebaseRefreshTokenUrl { get; set; }
         public string BranchKey { get; set; }
+        /// <summary>
+        /// True for the launcher app, which hosts several apps chosen from My Apps; false (the
+        /// default) for a single-app build.
+        /// </summary>
+        public bool LauncherMode { get; set; }
 
         public static AppSettings Current
         {

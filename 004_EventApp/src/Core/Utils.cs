@@ -14,15 +14,15 @@ namespace EventApp.Core
         public static bool SyncStateWithStateManagement { get; set; }
 
         /// <summary>
-        /// True in the launcher build (compiled with the LAUNCHER symbol), which hosts several apps
-        /// chosen from My Apps; false in a single-app build.
+        /// True in the launcher build (compiled with the LAUNCHER symbol, or LauncherMode in the
+        /// settings file), which hosts several apps chosen from My Apps; false in a single-app build.
         /// </summary>
         public static bool IsLauncherApp()
         {
 #if LAUNCHER
             return true;
 #else
-            return false;
+            return AppSettings.Current.LauncherMode;
 #endif
         }
 
@@ -36,6 +36,44 @@ namespace EventApp.Core
         public static string FireBaseDeepLinkEventAccessCode { get; set; }
         public static string FireBaseDeepLinkUserHash { get; set; }
         public static bool FirstTimeMenuLoad { get; set; }
+        /// <summary>
+        /// The drawer menu entry tapped last; leaving for the event list resets it to None.
+        /// </summary>
+        public static RenleDex.Standard.Model.MenuItemClickType menuItemClick { get; set; }
+        /// <summary>
+        /// Whether the programme opens on its "My Program" tab.
+        /// </summary>
+        public static bool EnableMyProgram { get; set; }
+        /// <summary>
+        /// Positions the programme and dialogue lists scroll back to; joining an event resets them.
+        /// </summary>
+        public static int programComeBackPosition, MyProgramComeBackPosition, programPos, MyprogramPos, DialogueComeBackPosition;
+        /// <summary>
+        /// The id of the drawer menu entry last opened ("" for none); its row is highlighted.
+        /// </summary>
+        public static string selectedMenuItemId { get; set; } = "";
+        /// <summary>
+        /// The events opened in this run, by event id, with the access code they were opened with.
+        /// </summary>
+        public static Dictionary<int, string> visitedEvents { get; } = new Dictionary<int, string>();
+        /// <summary>
+        /// The id of the event chosen last in the event list.
+        /// </summary>
+        public static int selectedItemId { get; set; }
+        /// <summary>
+        /// The menu refresh runs once after a random delay in this window, so that many devices do
+        /// not ask the server at the same moment.
+        /// </summary>
+        public static int MinRefereshWindowMS => 5000;
+        public static int MaxRefereshWindowMS => 60000;
+        /// <summary>
+        /// Whether the drawer shows the licence link; this build ships no licence file.
+        /// </summary>
+        public static bool ShowLicenceLink => false;
+        /// <summary>
+        /// Height of the start page header as a share of the screen width.
+        /// </summary>
+        public static double BrandScreenImageAspectRatio => 0.5;
         public static bool showSlider { get; set; }
         /// <summary>
         /// The session token of the current user.
@@ -70,6 +108,27 @@ namespace EventApp.Core
         public static void BrandAppId()
         {
             HelperClasses.SecureStorageWrapper.Set("AppId", AppSettings.Current.AppId);
+        }
+
+        /// <summary>
+        /// True in a debug build (no store update checks; update errors are shown), false in a
+        /// release build.
+        /// </summary>
+        public static bool IsDevApp()
+        {
+#if DEBUG
+            return true;
+#else
+            return false;
+#endif
+        }
+
+        /// <summary>
+        /// The upper-case first letters of the first and last name, e.g. "AB" for Ana Berg.
+        /// </summary>
+        public static string GetNameInitials(string firstName, string lastName)
+        {
+            return string.Concat(firstName?.Trim().FirstOrDefault(), lastName?.Trim().FirstOrDefault()).Replace("\0", "").ToUpperInvariant();
         }
 
         public static bool IsEmail(string text)

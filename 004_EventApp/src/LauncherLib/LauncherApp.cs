@@ -53,6 +53,14 @@ namespace RenleDex.LauncherLib
             }
         }
 
+        /// <summary>
+        /// A push for another app makes that app the active one.
+        /// </summary>
+        public static void SwitchAppOnPushReceive(string appId, MobileOS mobileOS = MobileOS.Android)
+        {
+            UpdateMyAppStatusInDB(appId, true, mobileOS);
+        }
+
         public static void UpdateMyAppAuthTokenInDB(string appId, string authToken, MobileOS mobileOS = MobileOS.Android)
         {
             var client = LauncherSQLClient.GetInstance(mobileOS);

@@ -161,21 +161,55 @@ namespace EventApp.Models
         public DateTime ProgramDatetime { get; set; }
         public DateTime customCategoryDatetime { get; set; }
         public DateTime NotificationDatetime { get; set; }
+        /// <summary>
+        /// When the start page's brand items were last fetched for the event.
+        /// </summary>
+        public DateTime BrandDatetime { get; set; }
     }
 
     /// <summary>
     /// Tables of the older modules that the chain and the initial schema only create.
     /// </summary>
+    /// <summary>
+    /// An item of the start page, kept for the event it was fetched for, in the server's order.
+    /// </summary>
     public class Brand
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        public int brandId { get; set; }
+        public int eventId { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        /// <summary>
+        /// How the item answers: TextAction, TextMultipleAnswersOption, ChoiceAction,
+        /// MultipleChoiceAction or NoAction.
+        /// </summary>
+        public string BrandTypeName { get; set; }
+        /// <summary>
+        /// A page the item opens instead of its own screen.
+        /// </summary>
+        public string ContentUrl { get; set; }
+        public bool EnableResponseAnonymously { get; set; }
+        public bool EnableResultToShowInApp { get; set; }
+        public bool EnableToSelectMultipleOptions { get; set; }
+        /// <summary>
+        /// The user's own text answer.
+        /// </summary>
+        public string TextAnswer { get; set; }
     }
 
+    /// <summary>
+    /// A choice of a brand item, with whether the user picked it.
+    /// </summary>
     public class BrandOptions
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        public int subBrandId { get; set; }
+        public int brandId { get; set; }
+        public string Text { get; set; }
+        public bool IsSelected { get; set; }
     }
 
     public class NewsFeeds

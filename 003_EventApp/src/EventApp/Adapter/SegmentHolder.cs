@@ -42,7 +42,7 @@ namespace EventApp.Adapter
             try
             {
                 QuestionTitle.Text = items[Position].Name;
-                if (items[Position].Type == ChoiceType.Free)
+                if (items[Position].Type == ChoiceType.FreeText)
                 {
                     UserSelection.Visibility = ViewStates.Gone;
                     UserResponse.Visibility = ViewStates.Visible;

@@ -10,7 +10,6 @@ using AndroidX.RecyclerView.Widget;
 using Newtonsoft.Json;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
-using EventApp.ViewModel.CommandView;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;

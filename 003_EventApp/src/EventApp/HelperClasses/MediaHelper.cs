@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System;
 using Java.Util;
 using Android.App;
-using static Android.Graphics.ImageDecoder;
 using Java.Lang;
 using EventApp.HelperClasses;
 
@@ -14,7 +13,7 @@ namespace EventApp.HelperClasses
     /// <summary>
     /// Starts MediaActivity for a camera or gallery pick and awaits the path it returns.
     /// </summary>
-    class MediaHelper : EventApp.Core.Interfaces.IMediaHandler
+    class MediaHelper : global::EventApp.Core.Interfaces.IMediaHandler
     {
         public static int CameraRequestCode = 100;
         public static int GalleryRequestCode = 101;

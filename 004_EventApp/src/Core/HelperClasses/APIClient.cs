@@ -30,6 +30,100 @@ namespace EventApp.Core.HelperClasses
             Instance = null;
         }
 
+        /// <summary>
+        /// The local store the fetched items are saved to; set again when the app's database
+        /// changes.
+        /// </summary>
+        public SQLClient _sqlClient;
+
+        /// <summary>
+        /// Fetches the start page items of the session's event and saves them for the current
+        /// event: "success", "failed" when the server refused, "retry" when it could not be reached.
+        /// </summary>
+        public async Task<string> GetBrandList(string auth)
+        {
+            List<EventApp.Models.Brand> brands;
+            List<BrandChoices> choices;
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    var response = await client.PostAsync(BaseUrl() + "/Brand/GetBrandList", new FormUrlEncodedContent(new Dictionary<string, string> { { "auth", auth } })).ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        return "failed";
+                    }
+                    var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    brands = JsonConvert.DeserializeObject<List<EventApp.Models.Brand>>(json);
+                    choices = JsonConvert.DeserializeObject<List<BrandChoices>>(json);
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.PrintErrorMessage("APIClient GetBrandList Error : " + e.Message);
+                return "retry";
+            }
+            if (brands == null)
+            {
+                return "failed";
+            }
+            int eventId = await SecureStorageWrapper.GetEventId(await SecureStorageWrapper.GetCurrentAppId());
+            var options = new List<EventApp.Models.BrandOptions>();
+            foreach (var brand in brands)
+            {
+                brand.Id = 0;
+                brand.eventId = eventId;
+            }
+            foreach (var choice in choices)
+            {
+                foreach (var option in choice.Options ?? new List<EventApp.Models.BrandOptions>())
+                {
+                    option.Id = 0;
+                    option.brandId = choice.brandId;
+                    options.Add(option);
+                }
+            }
+            var store = _sqlClient ?? SQLClient.getInstance();
+            store.SaveBrandList(eventId, brands, options);
+            store.UpdateBrandDatetime(DateTime.UtcNow);
+            return "success";
+        }
+
+        /// <summary>
+        /// The server's clock (UTC), so that a wrong device clock opens nothing early; the device's
+        /// when the server cannot be reached.
+        /// </summary>
+        public async Task<DateTime> GetCurrentUtc()
+        {
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    var json = await client.GetStringAsync(BaseUrl() + "/Client/GetCurrentUTC").ConfigureAwait(false);
+                    return JsonConvert.DeserializeObject<DateTime>(json).ToUniversalTime();
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.PrintErrorMessage("APIClient GetCurrentUtc Error : " + e.Message);
+                return DateTime.UtcNow;
+            }
+        }
+
+        /// <summary>
+        /// The choices of a start page item as the server sends them.
+        /// </summary>
+        private class BrandChoices
+        {
+            public int brandId { get; set; }
+            public List<EventApp.Models.BrandOptions> Options { get; set; }
+        }
+
+        private static string BaseUrl()
+        {
+            return (DBFactory.DBManagerParams?.BaseUrl ?? APICalls.FeedClient.BaseUrl).TrimEnd('/');
+        }
+
         public Task<ResponseModel> LikeUnlikePost(string auth, string feedId, bool isLike)
         {
             return Post("/ActivityFeed/PostLikeOrUnlike", new Dictionary<string, string>

@@ -131,6 +131,19 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// The participant of the given app and session: from the local database when its id is
+        /// known, else as the plain method finds it.
+        /// </summary>
+        public static Participant GetMyParticipantInfo(int appId, string authToken, int participantId)
+        {
+            if (participantId > 0)
+            {
+                return ParticipantSQLClient.GetInstance(DBFactory.DBManagerParams).GetParticipantInfo(participantId);
+            }
+            return GetMyParticipantInfo();
+        }
+
+        /// <summary>
         /// to get My participant info base on plan method
         /// </summary>
         public static Participant GetMyParticipantInfo()
@@ -197,6 +210,27 @@ namespace EventApp.Core.HelperClasses
             await api.GetGroupSelection(authToken, eventId, null);
             await api.GetUserResponses(authToken);
             return GroupSelectionSQLClient.GetInstance(dbParams).GetUnAnswredGroupSelectionQuestions(eventId);
+        }
+
+        /// <summary>
+        /// When the event's group selection changed after the questions last shown (or none were
+        /// shown yet): the questions and the user's answers are fetched, and the questions still
+        /// open since then come back, as the group selection screen shows them. Else none.
+        /// </summary>
+        public static async Task<List<GroupSelections>> ManageGroupSelection(int appId, string authToken, int eventId, DateTime? groupSelectionLastModifiedDate)
+        {
+            string stored = await SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(appId, eventId, "GroupSelectionLastModifiedDate"));
+            DateTime? lastShown = DateTime.TryParse(stored, out var date) ? date : null;
+            if (lastShown != null && groupSelectionLastModifiedDate != null && groupSelectionLastModifiedDate <= lastShown)
+            {
+                return new List<GroupSelections>();
+            }
+            var dbParams = DBFactory.DBManagerParams;
+            var api = GroupSelectionAPI.GetInstance(dbParams);
+            await api.GetGroupSelection(authToken, eventId, null);
+            await api.GetUserResponses(authToken);
+            var questions = GroupSelectionSQLClient.GetInstance(dbParams).GetGroupSelectionQuestions(eventId);
+            return GroupSelectionHelper.GetAvailableGroupSelectionQuestions(questions, lastShown);
         }
     }
 }

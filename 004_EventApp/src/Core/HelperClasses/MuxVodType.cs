@@ -7,5 +7,6 @@ public enum MuxVodType
 {
     Program = 0x00,
     Event = 0x01,
-    CustomCategory = 0x02
+    CustomCategory = 0x02,
+    Live = 0x03
 }

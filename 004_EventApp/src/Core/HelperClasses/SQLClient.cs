@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using EventApp.Core.Model;
+using EventApp.Models;
+using RenleDex.Standard.DB;
 using SQLite;
 
 namespace EventApp.Core.HelperClasses
@@ -19,6 +21,116 @@ namespace EventApp.Core.HelperClasses
             conn = new SQLiteConnection(DBFactory.DbPath);
             conn.CreateTable<UsageData>();
             conn.CreateTable<UserStateStore>();
+            conn.CreateTable<Brand>();
+            conn.CreateTable<BrandOptions>();
+            conn.CreateTable<Utility>();
+        }
+
+        private static int CurrentEventId()
+        {
+            return SecureStorageWrapper.GetEventId(SecureStorageWrapper.GetCurrentAppId().Result).Result;
+        }
+
+        /// <summary>
+        /// The current app's information record, or null before it was fetched.
+        /// </summary>
+        public RenleDex.Standard.Model.ApplicationInformation GetApplicationInformation()
+        {
+            int appId = SecureStorageWrapper.GetCurrentAppId().Result;
+            return RenleDexSQLClient.GetInstance(DBFactory.DBManagerParams).GetRecordById<RenleDex.Standard.Model.ApplicationInformation>(appId).Result;
+        }
+
+        /// <summary>
+        /// The start page items of the current event.
+        /// </summary>
+        public List<Brand> GetBrandList()
+        {
+            int eventId = CurrentEventId();
+            lock (conn)
+            {
+                return conn.Table<Brand>().Where(x => x.eventId == eventId).OrderBy(x => x.Id).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Replaces the event's start page items and their choices with those just fetched.
+        /// </summary>
+        internal void SaveBrandList(int eventId, List<Brand> brands, List<BrandOptions> options)
+        {
+            lock (conn)
+            {
+                conn.RunInTransaction(() =>
+                {
+                    var old = conn.Table<Brand>().Where(x => x.eventId == eventId).Select(x => x.brandId).ToList();
+                    conn.Execute("DELETE FROM Brand WHERE eventId = ?", eventId);
+                    foreach (var id in old.Concat(options.Select(x => x.brandId)).Distinct())
+                    {
+                        conn.Execute("DELETE FROM BrandOptions WHERE brandId = ?", id);
+                    }
+                    conn.InsertAll(brands);
+                    conn.InsertAll(options);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Removes every start page item and choice (all events).
+        /// </summary>
+        public void deleteAllBrand()
+        {
+            lock (conn)
+            {
+                conn.DeleteAll<BrandOptions>();
+                conn.DeleteAll<Brand>();
+            }
+        }
+
+        /// <summary>
+        /// The sync times of the current event (none before its first fetch).
+        /// </summary>
+        public List<Utility> GetUtility()
+        {
+            int eventId = CurrentEventId();
+            lock (conn)
+            {
+                return conn.Table<Utility>().Where(x => x.eventId == eventId).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The sync times of the given event (none before its first fetch).
+        /// </summary>
+        public List<Utility> GetUtility(int eventId)
+        {
+            lock (conn)
+            {
+                return conn.Table<Utility>().Where(x => x.eventId == eventId).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Stores an event's sync times, replacing the ones kept.
+        /// </summary>
+        public void SaveUtility(Utility utility)
+        {
+            lock (conn)
+            {
+                conn.InsertOrReplace(utility);
+            }
+        }
+
+        /// <summary>
+        /// Records when the current event's start page items were fetched.
+        /// </summary>
+        public void UpdateBrandDatetime(DateTime time)
+        {
+            int eventId = CurrentEventId();
+            lock (conn)
+            {
+                var row = conn.Find<Utility>(eventId) ?? new Utility { eventId = eventId };
+                row.BrandDatetime = time;
+                conn.InsertOrReplace(row);
+            }
         }
 
         /// <summary>

@@ -9,5 +9,8 @@ public enum VirtualMeetingItemStatus
     NotStartedYet = 0x01,
     Started = 0x02,
     Ended = 0x03,
-    Deleted = 0x04
+    Deleted = 0x04,
+    // The names the menu uses for a stream not yet started and for one without a status.
+    Upcoming = NotStartedYet,
+    NotAvailable = None
 }

@@ -8,9 +8,9 @@ using AndroidX.RecyclerView.Widget;
 using Bumptech.Glide;
 using Bumptech.Glide.Load.Engine;
 using EventApp.Core.HelperClasses;
-using EventApp.Resources.Values;
 using RenleDex.Standard;
 using RenleDex.Standard.Model;
+using RenleDex.Standard.HelperClasses;
 
 namespace EventApp.Adapter.ViewHolder
 {

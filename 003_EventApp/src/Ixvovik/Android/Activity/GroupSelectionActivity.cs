@@ -13,13 +13,11 @@ using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.DialogueViews;
 using EventApp.HelperClasses;
-using static Android.Views.GestureDetector;
 
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
-using RenleDex.Standard.Service;
 
 using Exception = System.Exception;
 using Task = System.Threading.Tasks.Task;
