@@ -31,7 +31,7 @@ namespace Device
             // The app's own console output goes to the error stream; the screen goes to standard output.
             var screen = Console.Out;
             Console.SetOut(Console.Error);
-            using var phone = new Phone(app, data, online);
+            var phone = new Phone(app, data, online);
             screen.WriteLine(phone.Start());
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -45,12 +45,22 @@ namespace Device
                 {
                     break;
                 }
+                if (line == "restart")
+                {
+                    // The app is closed and started again on the same data: a second start of an
+                    // installed app.
+                    phone.Dispose();
+                    phone = new Phone(app, data, online);
+                    screen.WriteLine(phone.Start());
+                    continue;
+                }
                 if (Console.IsInputRedirected)
                 {
                     screen.WriteLine("> " + line);
                 }
                 screen.WriteLine(phone.Run(line));
             }
+            phone.Dispose();
             return 0;
         }
     }

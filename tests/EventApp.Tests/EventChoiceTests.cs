@@ -92,4 +92,26 @@ public class EventChoiceTests : AppTest
         Assert.Matches("^== (FormsEntryActivity|BrandActivity) ==", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void ALinkToACodeOnlyEventAsksTheCodeOfALoggedInUser()
+    {
+        SignedUp("Ola", "Dahl");
+
+        var screen = Phone.Run("open ixvovik://open/x?access_url=" + Uri.EscapeDataString("ixvovik://open/harbour-events?eventId=302"));
+
+        Assert.StartsWith("== AddEventActivity ==", screen);
+        Assert.Contains("accessCodeTitle (TextView): \"This event needs an access code\"", screen);
+
+        Phone.Run("type accessCodeEditText WRONG");
+        screen = Phone.Run("tap accessCodeSubmitButton");
+
+        Assert.Contains("Please enter a correct code.", screen);
+
+        Phone.Run("type accessCodeEditText PARTNER-7Q4");
+        screen = Phone.Run("tap accessCodeSubmitButton");
+
+        Assert.StartsWith("== BrandActivity ==", screen);
+        Assert.Contains("txtEventName (TextView): \"Partner Day\"", screen);
+    }
 }

@@ -52,6 +52,14 @@ namespace EventApp
                     OfferRetry(Resources.GetString(Resource.String.InvalidHostorNetwork));
                     return;
                 }
+                // A link opened by a logged-in user goes on to the event choice, which follows it.
+                var authToken = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, nameof(Core.Constants.AuthToken)));
+                if (!string.IsNullOrEmpty(authToken))
+                {
+                    StartActivity(new Intent(this, typeof(AddEventActivity)));
+                    Finish();
+                    return;
+                }
                 var currentPolicy = await ApplicationAPI.GetInstance(Util.DBManagerParams).GetCurrentPolicy(_appId);
                 Intent intent = new Intent(this, typeof(MainActivity));
                 if (currentPolicy != null && currentPolicy.Id > 0)
