@@ -123,17 +123,14 @@ namespace EventApp.Core
 #endif
         }
 
-        /// <summary>
-        /// The upper-case first letters of the first and last name, e.g. "AB" for Ana Berg.
-        /// </summary>
         public static string GetNameInitials(string firstName, string lastName)
         {
-            return string.Concat(firstName?.Trim().FirstOrDefault(), lastName?.Trim().FirstOrDefault()).Replace("\0", "").ToUpperInvariant();
+            return RenleDex.Standard.HelperClasses.ParticipantsHelper.GetNameInitialsForParticipant(firstName, lastName);
         }
 
         public static bool IsEmail(string text)
         {
-            return !string.IsNullOrWhiteSpace(text) && System.Text.RegularExpressions.Regex.IsMatch(text, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+            return !string.IsNullOrWhiteSpace(text) && RenleDex.Standard.HelperClasses.EmailHelper.IsEmailValid(text);
         }
 
         /// <summary>
@@ -153,12 +150,12 @@ namespace EventApp.Core
         }
 
         /// <summary>
-        /// Whether a colour (red given as color, then green and blue, 0-255) is dark, by its
-        /// perceived brightness.
+        /// Whether a colour (red given as color, then green and blue, 0-255) is dark, by the same
+        /// rule as Util.IsColorDark and ColorsHelper: a contrast above 0.2 from the luma weights.
         /// </summary>
         public static bool IsColorDark(int color, int green, int blue)
         {
-            return (0.299 * color + 0.587 * green + 0.114 * blue) / 255 < 0.5;
+            return 1 - (0.299 * color + 0.587 * green + 0.114 * blue) / 255 > 0.2;
         }
 
         /// <summary>

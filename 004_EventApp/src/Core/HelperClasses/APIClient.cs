@@ -198,10 +198,9 @@ namespace EventApp.Core.HelperClasses
         {
             try
             {
-                var baseUrl = DBFactory.DBManagerParams?.BaseUrl ?? APICalls.FeedClient.BaseUrl;
                 using (var client = new HttpClient())
                 {
-                    var response = await client.PostAsync(baseUrl.TrimEnd('/') + path, new FormUrlEncodedContent(form)).ConfigureAwait(false);
+                    var response = await client.PostAsync(BaseUrl() + path, new FormUrlEncodedContent(form)).ConfigureAwait(false);
                     var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     var result = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ResponseModel>(json);
                     return result ?? new ResponseModel { ErrorOccured = true, ErrorMessage = response.ReasonPhrase };
