@@ -75,21 +75,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSlideFromMenuActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationListingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationSpeakerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
     {
     }
@@ -147,6 +132,32 @@ namespace EventApp
             add { }
             remove { }
         }
+
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MapActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaFullViewActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ParticipantDetailsSlideActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ProgramDetailsSingleActivity : Activity
+    {
     }
 
     [Activity(Label = "", Exported = false)]

@@ -107,6 +107,8 @@ namespace AndroidStub
 
         static void Launch(Intent intent, Activity caller, int requestCode)
         {
+            // A chooser: the intent goes to the first app that takes it.
+            intent = intent.ChooserTarget ?? intent;
             var type = FindActivity(intent);
             if (type == null)
             {

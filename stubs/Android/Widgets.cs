@@ -538,11 +538,16 @@ namespace Android.Webkit
 
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
-        public void LoadUrl(string url) => Url = url;
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
-        public void SetWebViewClient(WebViewClient client)
+        public void LoadUrl(string url)
         {
+            Url = url;
+            Go(url);
         }
+
+        partial void Go(string url);
+        partial void Client(WebViewClient client);
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
+        public void SetWebViewClient(WebViewClient client) => Client(client);
     }
 }
 

@@ -79,6 +79,9 @@ namespace Device
                     case "item" when parts.Length == 3 && int.TryParse(parts[2], out int row):
                         error = ui.Invoke(() => Item(parts[1], row));
                         break;
+                    case "swipe" when parts.Length == 3 && parts[2] is "left" or "right":
+                        error = ui.Invoke(() => Swipe(parts[1], parts[2] == "left"));
+                        break;
                     case "back":
                         ui.Invoke(Host.Back);
                         break;
@@ -96,7 +99,7 @@ namespace Device
                         Open(parts[1]);
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -164,6 +167,21 @@ namespace Device
                 return $"'{target}' is disabled";
             }
             view.PerformClick();
+            return null;
+        }
+
+        /// <summary>A swipe across a pager: to the left shows the next page, to the right the previous one; at either end it stays.</summary>
+        string Swipe(string target, bool toNext)
+        {
+            if (Find(target) is not AndroidX.ViewPager.Widget.ViewPager pager)
+            {
+                return $"no pager '{target}' on the screen";
+            }
+            int page = pager.CurrentItem + (toNext ? 1 : -1);
+            if (page >= 0 && page < (pager.Adapter?.Count ?? 0))
+            {
+                pager.SetCurrentItem(page, true);
+            }
             return null;
         }
 

@@ -31,6 +31,7 @@ var policy = seed["PrivacyPolicy"].AsObject();
 appInfo["PrivacyPolicyId"] = (int)policy["Id"];
 var segmentation = seed["Segmentation"].AsObject();
 var events = seed["Events"].AsArray().Select(e => e.AsObject()).ToList();
+var information = seed["Information"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
 
 // ---- state kept in memory ----
 var gate = new object();
@@ -415,6 +416,45 @@ app.MapPost("/_test/policy", (string text) =>
     }
 });
 
+// ---- information (issue 8): the event's information items with their folders; the usage data the app reports ----
+// Seed items count as changed at start; a sync with modifiedSince gets the items changed after it.
+var usageReports = new List<JsonObject>();
+
+MapAuth("/CustomCategory/ListCustomCategories", (r, s) =>
+{
+    var all = InformationOf(s.EventId).ToList();
+    bool incremental = DateTime.TryParse(r["modifiedSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var since);
+    var changed = all.Where(i => !incremental || started > since).Select(i => InformationOut(s.EventId, i)).ToList();
+    return new { RequestTime = DateTime.UtcNow, TotalCustomCategories = all.Count, CustomCategoryItems = changed, DeletedCustomCategories = new List<int>() };
+});
+
+// Usage data (views of information items, sessions ...), Authorization: Basic <session token>; kept with the account it came from.
+Map("/analytics/reportUsageData", r =>
+{
+    var s = SessionOf(r);
+    if (s == null || r.Body is not JsonArray rows)
+    {
+        return Denied();
+    }
+    foreach (var row in rows.OfType<JsonObject>())
+    {
+        var kept = row.DeepClone().AsObject();
+        kept["AccountId"] = s.Account.Id;
+        kept["EventId"] = s.EventId;
+        usageReports.Add(kept);
+    }
+    return Result(true);
+});
+
+// Test-only: the usage reports received, of one type (Information, Program ...) or all.
+app.MapGet("/_test/usage", (string type) =>
+{
+    lock (gate)
+    {
+        return Results.Json(usageReports.Where(u => string.IsNullOrEmpty(type) || string.Equals((string)u["Type"], type, StringComparison.OrdinalIgnoreCase)).ToList());
+    }
+});
+
 app.Run();
 
 // ---- helpers ----
@@ -462,6 +502,26 @@ object LogOn(Account a, string error) => a == null
 object EventChange(bool valid, string token, string error) =>
     new { Valid = valid, ErrorMessage = error, SessionIdentifier = token, IsApplicationAdmin = false, AuthIsMissingInstanceId = false };
 
+IEnumerable<JsonObject> InformationOf(int eventId) => information.Where(x => (int)x["EventId"] == eventId).SelectMany(x => x["Items"].AsArray().Select(i => i.AsObject()));
+
+// An item as the app reads it: its folder as a CategoryFolder, its groups and dates.
+JsonObject InformationOut(int eventId, JsonObject item)
+{
+    var o = item.DeepClone().AsObject();
+    o.Remove("FolderId");
+    var folder = information.Where(x => (int)x["EventId"] == eventId).SelectMany(x => x["Folders"]?.AsArray() ?? new JsonArray())
+        .FirstOrDefault(f => item["FolderId"] != null && (int)f["Id"] == (int)item["FolderId"]);
+    o["CategoryFolder"] = folder?.DeepClone();
+    if (folder != null)
+    {
+        o["CategoryFolder"]["ApplicationId"] = appId;
+    }
+    o["ParticipantGroups"] ??= new JsonArray();
+    o["Created"] = started;
+    o["Modified"] = started;
+    return o;
+}
+
 JsonObject EventById(int id) => events.FirstOrDefault(e => (int)e["Id"] == id);
 
 bool Visible(JsonObject e, Account a) => (bool?)e["RequiresApplicationCode"] != true || a.Unlocked.Contains((int)e["Id"]);
@@ -477,6 +537,9 @@ JsonObject EventOut(JsonObject e, Session s)
     o["EnableGroupSelectionOnAppLevel"] = questions.Count > 0;
     o["GroupSelectionLastModifiedDate"] = questions.Count > 0 ? questions.Max(q => groupUpdated[(int)q["Id"]]) : null;
     o["ParticipantGroups"] = new JsonArray(GroupsOf(s.Account, id).Select(g => (JsonNode)g).ToArray());
+    // The information folders pinned to the drawer (issue 8).
+    o["PinnedFolders"] = new JsonArray(information.Where(x => (int)x["EventId"] == id).SelectMany(x => x["Folders"]?.AsArray() ?? new JsonArray())
+        .Where(f => (bool?)f["PinnedToMenu"] == true).Select(f => (JsonNode)new JsonObject { ["Id"] = (int)f["Id"], ["Name"] = (string)f["Name"], ["Icon"] = (string)f["FontAwesomeIconCode"] }).ToArray());
     return o;
 }
 

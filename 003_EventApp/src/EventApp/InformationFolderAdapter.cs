@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using EventApp.Adapter.ViewHolder;
-using Google.Android.Material.Button;
 using RenleDex.Standard.Model;
 using Newtonsoft.Json;
 using System;

@@ -32,6 +32,8 @@ using static EventApp.Core.HelperClasses.TimeZoneHelper;
 using File = Java.IO.File;
 using Stream = System.IO.Stream;
 using Uri = Android.Net.Uri;
+using VirtualMeetingItemStatus = RenleDex.Standard.Model.Programs.VirtualMeetingItemStatus;
+using VirtualMeetingType = RenleDex.Standard.HelperClasses.VirtualMeetingType;
 
 namespace EventApp
 {
@@ -430,7 +432,7 @@ namespace EventApp
                             // icon instead.
                             if (ExtensionHelper.IsValidString(itemDetail.VirtualMeetingType))
                             {
-                                if (itemDetail.MeetingType == VirtualMeetingType.MUX)
+                                if (itemDetail.MeetingType == VirtualMeetingType.Mux)
                                 {
                                     // A missing poster falls back to the generic video background.
                                     if (itemDetail.VirtualMeetingDetails?.VODDetails?.VideoPosterUrl != null && ExtensionHelper.IsValidString(itemDetail.VirtualMeetingDetails?.VODDetails?.VideoPosterUrl))
@@ -843,7 +845,7 @@ namespace EventApp
                     TxtNowPlaying.Visibility = ViewStates.Invisible;
                     TxtPlayIcon.Visibility = ViewStates.Visible;
 
-                    if (itemDetail.MeetingType.Equals(VirtualMeetingType.MUX) && Activity!=null && !Activity.IsDestroyed)
+                    if (itemDetail.MeetingType.Equals(VirtualMeetingType.Mux) && Activity!=null && !Activity.IsDestroyed)
                     {
 
                         Glide.With(Context).Load(Resource.Drawable.videobg).Placeholder(Resource.Drawable.transperent).Into(InfoImgPlaceHolder);
@@ -1027,7 +1029,7 @@ namespace EventApp
         /// </summary>
         async void TxtPlayIcon_Click(object sender, EventArgs e)
         {
-            if (itemDetail != null && itemDetail.MeetingType == VirtualMeetingType.MUX)
+            if (itemDetail != null && itemDetail.MeetingType == VirtualMeetingType.Mux)
             {
                 if (Networking.IsNetworkAvailable(Context))
                 {

@@ -7,7 +7,6 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Runtime;
 using Java.Lang;
-using Google.Android.Material.Card;
 using Android.Media;
 
 namespace EventApp

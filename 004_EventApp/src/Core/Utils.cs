@@ -83,6 +83,10 @@ namespace EventApp.Core
         /// True when programs show in the device's time zone, false in the event's.
         /// </summary>
         public static bool ShowProgramsInLocalTimeZone { get; set; }
+        /// <summary>
+        /// True while a video plays in picture-in-picture mode.
+        /// </summary>
+        public static bool isinpicturemode { get; set; }
 
         /// <summary>
         /// The deep-link service key from the settings file.

@@ -12,6 +12,7 @@ using Bumptech.Glide;
 using Bumptech.Glide.Request;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
+using DateTimeStandardFormatsHelper = RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper;
 using RenleDex.Standard.Model;
 using Color = Android.Graphics.Color;
 

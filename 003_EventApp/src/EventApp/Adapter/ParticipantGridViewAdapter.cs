@@ -7,7 +7,6 @@ using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Model;
 using EventApp.Core;
 using RenleDex.Standard.Model;
 using Color = Android.Graphics.Color;
@@ -64,7 +63,7 @@ namespace EventApp.Adapter
                 particiapantImageTxt.Visibility = ViewStates.Visible;
 				particiapantImageTxt.SetTextColor(Util.GetColorEx((Android.App.Activity)ctx, Resource.Color.White));
 				particiapantImageTxt.SetTypeface(FontFactory.GetFontRegular((Android.App.Activity)ctx), TypefaceStyle.Normal);
-                particiapantImageTxt.Text = Utils.getUserFirstandLastChar(participant.FirstName, participant.LastName);
+                particiapantImageTxt.Text = Utils.GetNameInitials(participant.FirstName, participant.LastName);
                 // These two lines run before the null check below and need _eventInfo to be
                 // non-null.
                 particiapantImageTxt.SetBackgroundColor(Color.ParseColor(_eventInfo.CustomBrandingTheme.PrimaryBackgroundColor));

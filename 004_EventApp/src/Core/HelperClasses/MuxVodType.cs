@@ -8,5 +8,7 @@ public enum MuxVodType
     Program = 0x00,
     Event = 0x01,
     CustomCategory = 0x02,
-    Live = 0x03
+    Live = 0x03,
+    // A recorded video of an information item.
+    VOD = 0x04
 }

@@ -16,7 +16,8 @@ namespace EventApp.Core.HelperClasses.APICalls
     public sealed class AnalyticsClient
     {
         private static AnalyticsClient instance;
-        private const string _baseUrl = "https://clientapi.ixvovik.example";
+        // The client API address of the settings file.
+        private static string _baseUrl => AppSettings.Current.ClientApiUrl;
         private const string EndPoint = "/analytics/reportUsageData";
 
         AnalyticsClient()
