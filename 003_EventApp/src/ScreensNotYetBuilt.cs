@@ -35,11 +35,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class AboutTheEventActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ActivityFeedActivity : Activity
     {
     }
@@ -91,16 +86,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MyInformationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class NotesActivity : Activity
     {
     }
 

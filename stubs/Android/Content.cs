@@ -277,7 +277,8 @@ namespace Android.Content
             + (Data != null ? " dat=" + Data : "")
             + (Type != null ? " typ=" + Type : "")
             + (ComponentType != null ? " cmp=" + ComponentType.Name : ClassName != null ? " cmp=" + ClassName : "")
-            + (extras != null && !extras.IsEmpty ? " (has extras)" : "") + " }";
+            + (GetStringExtra(ExtraText) is string text ? " text=\"" + text + "\"" : "")
+            + (extras?.Get<Intent>(ExtraIntent) is Intent target ? " of " + target : extras != null && !extras.IsEmpty ? " (has extras)" : "") + " }";
     }
 
     public partial class ActivityNotFoundException : Java.Lang.RuntimeException

@@ -415,6 +415,24 @@ app.MapPost("/_test/policy", (string text) =>
     }
 });
 
+// ---- about the event, my information and notes (issue 13): the participant's own information for the session's event ----
+// The seed's rows of the event, those naming a group only for its members, with {FirstName}, {LastName} and
+// {ParticipantId} filled in for the account.
+MapAuth("/Participant/GetMyEventExtraInformation", (r, s) =>
+{
+    var a = s.Account;
+    var groups = GroupsOf(a, s.EventId);
+    var rows = (seed["ParticipantInformation"]?.AsArray() ?? new JsonArray()).Select(x => x.AsObject())
+        .Where(x => (int)x["EventId"] == s.EventId && (x["Group"] == null || groups.Contains((string)x["Group"])))
+        .Select(x => new
+        {
+            KeyValue = (string)x["KeyValue"],
+            KeyInformation = ((string)x["KeyInformation"]).Replace("{FirstName}", a.FirstName).Replace("{LastName}", a.LastName).Replace("{ParticipantId}", a.Id.ToString()),
+        })
+        .ToList();
+    return new { id = a.Id, ParticipantId = a.Id, ParticipantOwningUserId = a.UserName, ParticipantKeyInformationData = rows };
+});
+
 app.Run();
 
 // ---- helpers ----

@@ -22,6 +22,7 @@ namespace RenleDex.Standard.Model
         SocialMenuTitleKey,
         MyTicketsMenuTitleKey,
         MyInformationMenuTitleKey,
+        MyInformationLabel,
         ParticipantListMenuTitleKey,
         DialogueLBLMenuTitleKey,
         InformationMenuTitleKey,

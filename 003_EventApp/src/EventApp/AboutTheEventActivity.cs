@@ -9,9 +9,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using EventApp.Core.Application;
-using EventApp.Core.Security;
-using EventApp.RenleDex.Tenant;
 
 namespace EventApp
 {
@@ -305,7 +302,7 @@ namespace EventApp
                         else
                         {
                             txtStartEndDate.Visibility = ViewStates.Visible;
-                            txtStartEndDate.Text = EventApp.Core.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetEventDetailDateTime(_currentEventInfo.StartDate.GetValueOrDefault(), _currentEventInfo.EndDate.GetValueOrDefault());
+                            txtStartEndDate.Text = RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetEventDetailDateTime(_currentEventInfo.StartDate.GetValueOrDefault(), _currentEventInfo.EndDate.GetValueOrDefault());
                         }
 
                         if (!string.IsNullOrEmpty(_currentEventInfo.Address))

@@ -14,9 +14,9 @@ using EventApp.Models;
 using Android.Text;
 using System.Threading.Tasks;
 using EventApp.Core.HelperClasses;
+using RenleDex.Standard.HelperClasses;
 
 using EventApp.Core.Gamification;
-using EventApp.Core.ModelUpdates;
 
 namespace EventApp
 {

@@ -77,5 +77,10 @@ namespace EventApp
                 t8 = Typeface.CreateFromAsset(c.Assets, "FontAwesome5.otf");
             return t8;
         }
+
+        /// <summary>
+        /// Font Awesome's chevron-left glyph, for a back button in the Font Awesome typeface.
+        /// </summary>
+        public const string ChevronLeft = "\uf053";
     }
 }

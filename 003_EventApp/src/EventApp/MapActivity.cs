@@ -139,7 +139,7 @@ namespace EventApp
                        .InvokeZoomControlsEnabled(false)
                        .InvokeCompassEnabled(true);
 
-                    FragmentTransaction fragTx = FragmentManager.BeginTransaction();
+                    var fragTx = FragmentManager.BeginTransaction();
                     _mapFragment = MapFragment.NewInstance(mapOptions);
                     fragTx.Add(Resource.Id.nlMap, _mapFragment, "map");
                     fragTx.Commit();

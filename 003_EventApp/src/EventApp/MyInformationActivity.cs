@@ -4,33 +4,26 @@ using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using EventApp.DialogsandSheets.Models;
-using EventApp.Shared;
 using EventApp.CustomAndHud;
 using Java.Lang.Reflect;
-using Java.Text;
 using Java.Util;
 using RenleDex.Standard.Model;
-using Microsoft.Maui.ApplicationModel.Communication;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 
 using System.Threading;
 using System.Threading.Tasks;
-using Ixvovik.Android.Shared.Utilities;
-using Ixvovik.ThreadHelpers;
-using XamarinAai.Android.Jobs;
 using Object = System.Object;
 using EventApp.Core.Model;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
 using System.Net.Mail;
-using Ixvovik.Android.Resources;
 using Ixvovik.Core.HelperClasses;
 using Environment = System.Environment;
 using LinearLayout = Android.Widget.LinearLayout;
 using DateTime = System.DateTime;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 
 namespace EventApp
 {

@@ -95,6 +95,15 @@ namespace EventApp.Core
         public static int? GetCurrentAppId => HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
 
         /// <summary>
+        /// The current app's participant id as stored at log-in, as text ("-1" when none is stored).
+        /// </summary>
+        public static string GetMyParticipantId()
+        {
+            int appId = HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
+            return HelperClasses.SecureStorageWrapper.GetParticipantId(appId).Result.ToString();
+        }
+
+        /// <summary>
         /// The id of the app this build is branded for, from the settings file.
         /// </summary>
         public static string SetAppId()

@@ -165,6 +165,10 @@ namespace EventApp.Models
         /// When the start page's brand items were last fetched for the event.
         /// </summary>
         public DateTime BrandDatetime { get; set; }
+        /// <summary>
+        /// When the participant's own information was last fetched for the event.
+        /// </summary>
+        public DateTime MyInformationDateTime { get; set; }
     }
 
     /// <summary>
@@ -224,10 +228,24 @@ namespace EventApp.Models
         public int Id { get; set; }
     }
 
+    /// <summary>
+    /// A note the participant wrote in the app for an event; kept on the phone only.
+    /// </summary>
     public class Notes
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        public int eventId { get; set; }
+        public int participantId { get; set; }
+        public string NoteDescription { get; set; }
+        /// <summary>
+        /// When the note's screen was opened for the last save.
+        /// </summary>
+        public DateTime NoteDateTime { get; set; }
+        /// <summary>
+        /// False until the saved note is opened again.
+        /// </summary>
+        public bool IsRead { get; set; }
     }
 
     public class ImageArchive

@@ -11,7 +11,7 @@ namespace EventApp.Core.HelperClasses
     /// Shared connection to the current event's database file (DBFactory.DbPath) for the queued
     /// usage data and the user state rows.
     /// </summary>
-    public class SQLClient
+    public partial class SQLClient
     {
         private static SQLClient Instance;
         private readonly SQLiteConnection conn;

@@ -71,9 +71,16 @@ namespace EventApp.Core.Model
         public VirtualMeetingEventDetails virtualMeetingEventDetails { get; set; }
     }
 
+    /// <summary>
+    /// One row of the participant's own information for the event (a key and its text), as the
+    /// server last sent it.
+    /// </summary>
     public class MyInformation
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        public int participantId { get; set; }
+        public string KeyValue { get; set; }
+        public string KeyInformation { get; set; }
     }
 }
