@@ -35,11 +35,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class AboutTheEventActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ActivityFeedActivity : Activity
     {
     }
@@ -76,16 +71,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MyInformationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class NotesActivity : Activity
     {
     }
 
@@ -138,11 +123,6 @@ namespace EventApp
             add { }
             remove { }
         }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MapActivity : Activity
-    {
     }
 
     [Activity(Label = "", Exported = false)]

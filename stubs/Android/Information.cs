@@ -539,24 +539,11 @@ namespace Java.IO
 
 namespace Android.Views
 {
-    public enum MotionEventActions
-    {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3,
-    }
-
     public enum MeasureSpecMode
     {
         Unspecified = 0,
         AtMost = -2147483648,
         Exactly = 1073741824,
-    }
-
-    public partial class MotionEvent : Java.Lang.Object
-    {
-        public MotionEventActions Action { get; set; }
     }
 
     public partial class View
@@ -678,27 +665,14 @@ namespace Android.Content
 
     public partial class Intent : Android.OS.IParcelable
     {
-        public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
 
         public ClipData ClipData { get; set; }
 
-        /// <summary>What a chooser offers: the intent the user picks an app for.</summary>
-        internal Intent ChooserTarget => Action == ActionChooser ? extras?.Get<Intent>(ExtraIntent) : null;
-
         public Intent PutExtra(string name, Android.OS.IParcelable value) => Put(name, value);
         public Intent PutExtra(string name, Android.OS.IParcelable[] value) => Put(name, value);
-
-        /// <summary>A chooser of apps for the intent; the device hands the intent to the first app that takes it.</summary>
-        public static Intent CreateChooser(Intent target, string title)
-        {
-            var chooser = new Intent(ActionChooser);
-            chooser.Put(ExtraIntent, target);
-            chooser.Put(ExtraTitle, title);
-            return chooser;
-        }
 
         /// <summary>
         /// The app that would take the intent: one of this app's screens, else one of the phone's own apps (a browser for
