@@ -20,11 +20,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class DialogActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ProgramListingActivity : Activity
     {
     }
@@ -207,6 +202,19 @@ namespace Ixvovik.Android.Modules.Chat.Views
 {
     [global::Android.App.Activity(Label = "", Exported = false)]
     public class ChatWebActivity : global::Android.App.Activity
+    {
+    }
+}
+
+namespace EventApp
+{
+    [Activity(Label = "", Exported = false)]
+    public class ProgramDetailsSingleActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class InformationDetailsSingleActivity : Activity
     {
     }
 }

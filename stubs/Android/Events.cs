@@ -79,8 +79,12 @@ namespace AndroidX.ViewPager2.Adapter
         public override AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType) =>
             new FragmentViewHolder(new FrameLayout(parent.Context));
 
-        public override void OnBindViewHolder(AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder holder, int position) =>
-            activity.SupportFragmentManager.AddNow((ViewGroup)holder.ItemView, CreateFragment(position));
+        public override void OnBindViewHolder(AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder holder, int position)
+        {
+            var page = CreateFragment(position);
+            page.ParentFragment = parent;
+            activity.SupportFragmentManager.AddNow((ViewGroup)holder.ItemView, page);
+        }
     }
 
     public partial class FragmentViewHolder : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder

@@ -19,6 +19,8 @@ namespace Android.Views.Accessibility
 {
     public enum EventTypes
     {
+        ViewFocused = 8,
+        ViewHoverEnter = 128,
         Announcement = 16384,
     }
 

@@ -30,7 +30,7 @@ namespace Android.Text
     {
     }
 
-    public partial class SpannableString : Java.Lang.Object, ISpannable
+    public partial class SpannableString : SpannableStringInternal, ISpannable
     {
         protected string text;
         internal readonly List<(Java.Lang.Object What, int Start, int End)> Spans = new List<(Java.Lang.Object, int, int)>();

@@ -307,7 +307,7 @@ namespace Android.Widget
         {
         }
 
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
@@ -536,13 +536,21 @@ namespace Android.Webkit
         {
         }
 
+        WebViewClient client;
+
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
-        public void LoadUrl(string url) => Url = url;
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
-        public void SetWebViewClient(WebViewClient client)
+
+        /// <summary>The page is "loaded" at once: its client hears that it started and finished.</summary>
+        public void LoadUrl(string url)
         {
+            Url = url;
+            client?.OnPageStarted(this, url, null);
+            client?.OnPageFinished(this, url);
         }
+
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
+        public void SetWebViewClient(WebViewClient client) => this.client = client;
     }
 }
 

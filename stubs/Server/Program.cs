@@ -380,6 +380,107 @@ MapAuth("/groupselections/validateandpostgroupselectionresponse", (r, s) =>
 // ---- start page items (issue 4, home): the application's brand items, with their choices ----
 MapAuth("/Brand/GetBrandList", (r, s) => seed["Brands"]?.DeepClone() ?? new JsonArray());
 
+// ---- dialogues (issue 10): the event's dialogue items, the answers posted to the dialogue ingestor, their results, and the user state service ----
+var dialogueAnswers = new List<DialogueAnswer>();
+var userStates = new Dictionary<(int Account, int EventId), JsonNode>();
+IEnumerable<JsonObject> Dialogues(int eventId) => seed["Dialogues"]?.AsArray().Select(d => d.AsObject()).Where(d => (int)d["EventId"] == eventId) ?? Enumerable.Empty<JsonObject>();
+
+// All of the session's event's items when no time is given; else those published since (none are changed later).
+MapAuth("/dialogue", (r, s) =>
+{
+    DateTime? since = DateTime.TryParse(r["createdSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) ? d : null;
+    var list = Dialogues(s.EventId).Where(n => since == null || started >= since.Value.AddSeconds(-1)).Select(n =>
+    {
+        var o = n.DeepClone().AsObject();
+        o.Remove("EventId");
+        o["Created"] = started;
+        o["Modififed"] = started;
+        o["PublishedUTCDate"] ??= started;
+        var mine = dialogueAnswers.LastOrDefault(a => a.Account == s.Account && a.ItemId == (int)n["Id"]);
+        o["IsAnswered"] = mine != null;
+        o["TextAnswer"] = mine?.Text;
+        return o;
+    }).ToList();
+    return new { RequestTime = DateTime.UtcNow, Notifications = list, DeletedNotifications = new List<int>() };
+});
+
+// A response (JSON: Auth, Route, Items[ItemId, Type, Text, Data[Id, Val]]). 400 for an item of another event, an
+// option the item does not have, an empty text, or a second answer to an item that takes one only.
+Map("/api/DialogueIngestor", r =>
+{
+    var body = r.Body;
+    if (body == null || !sessions.TryGetValue((string)body["Auth"] ?? "", out var s))
+    {
+        return Denied();
+    }
+    foreach (var item in body["Items"]?.AsArray() ?? new JsonArray())
+    {
+        var n = Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
+        var data = item["Data"]?.AsArray().Select(x => ((int)x["Id"], (int?)x["Val"] ?? 0)).ToList() ?? new List<(int, int)>();
+        var options = n?["NotificationOptions"]?.AsArray().Select(o => (int)o["Id"]).ToList() ?? new List<int>();
+        string text = (string)item["Text"];
+        bool once = (bool?)n?["IsRespondOnlyOnce"] == true && dialogueAnswers.Any(a => a.Account == s.Account && a.ItemId == (int)n["Id"]);
+        if (n == null || data.Any(x => !options.Contains(x.Item1)) || (string)item["Type"] == "text" && string.IsNullOrWhiteSpace(text) || once)
+        {
+            return Problem("invalid response", "The item can't take this answer");
+        }
+        dialogueAnswers.Add(new DialogueAnswer(s.Account, (int)n["Id"], (string)body["Route"], text, data));
+    }
+    return Results.Ok();
+});
+
+// The results page of an item: the answers of every participant, counted per option (or the texts given).
+app.MapGet("/api/GetResultsClient/{module}/{id:int}/{auth}", (string module, int id, string auth) =>
+{
+    lock (gate)
+    {
+        if (!sessions.TryGetValue(Uri.UnescapeDataString(auth), out var s) || Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == id) is not JsonObject n)
+        {
+            return Results.StatusCode(404);
+        }
+        var answers = dialogueAnswers.Where(a => a.ItemId == id).GroupBy(a => a.Account).Select(g => g.Last()).ToList();
+        var lines = new List<string> { $"{n["Title"]}: {answers.Count} answers" };
+        foreach (var o in n["NotificationOptions"]?.AsArray() ?? new JsonArray())
+        {
+            var given = answers.SelectMany(a => a.Data).Where(x => x.Id == (int)o["Id"]).ToList();
+            lines.Add((string)n["NotificationType"] is "RankingAction" or "ScalingAction"
+                ? $"{o["Text"]}: average {(given.Count == 0 ? 0 : given.Average(x => x.Val)):0.#}"
+                : $"{o["Text"]}: {given.Count}");
+        }
+        lines.AddRange(answers.Where(a => !string.IsNullOrEmpty(a.Text)).Select(a => "\"" + a.Text + "\""));
+        return Results.Content("<html><body><p>" + string.Join("</p><p>", lines.Select(System.Net.WebUtility.HtmlEncode)) + "</p></body></html>", "text/html");
+    }
+});
+
+// The user state service (UserStateManagement's StateManager): the state an account posted for an event, with a new
+// stamp at each post; GET answers it (IsUpdated when the stamp differs from lastModified); DELETE forgets it.
+app.MapMethods("/api/UserState/{eventId:int}", new[] { "GET", "POST", "DELETE" }, async (HttpRequest request, int eventId) =>
+{
+    var req = await Req.Read(request);
+    lock (gate)
+    {
+        if (!sessions.TryGetValue(req["auth"] ?? "", out var s))
+        {
+            return Results.StatusCode(401);
+        }
+        var key = (s.Account.Id, eventId);
+        if (request.Method == "DELETE")
+        {
+            userStates.Remove(key);
+            return Results.Ok();
+        }
+        if (request.Method == "POST")
+        {
+            var state = req.Body?.AsObject() ?? new JsonObject();
+            state["Id"] = key.ToString();
+            state["LastModified"] = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
+            userStates[key] = state;
+        }
+        userStates.TryGetValue(key, out var stored);
+        return Results.Json(new { EventUserStateObject = stored, IsUpdated = stored != null && (string)stored["LastModified"] != req["lastModified"], PollingTime = 0 });
+    }
+});
+
 // ---- test-only: the last code mailed to an address ----
 app.MapGet("/_test/mailbox", (string email) =>
 {
@@ -583,3 +684,5 @@ class Account
 record Session(Account Account, int EventId);
 
 record GroupAnswer(int Id, Account Account, int EventId, int QuestionId, int OptionId);
+
+record DialogueAnswer(Account Account, int ItemId, string Route, string Text, List<(int Id, int Val)> Data);

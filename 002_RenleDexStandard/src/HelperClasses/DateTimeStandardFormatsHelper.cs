@@ -124,6 +124,16 @@ namespace RenleDex.Standard.HelperClasses
             }
         }
 
+        /// <summary>
+        /// When a dialogue was published, in the device's time and clock format, e.g. "Jun 10,
+        /// 14:05" or "Jun 10, 2:05 PM".
+        /// </summary>
+        public string GetPublishDateTimeInDialog(bool is24HourFormat, DateTime publishedUTC)
+        {
+            var local = DateTime.SpecifyKind(publishedUTC, DateTimeKind.Utc).ToLocalTime();
+            return local.ToString("MMM d, " + (is24HourFormat ? "HH:mm" : "h:mm tt"), currCult);
+        }
+
         public string GetDialogueDetailsDateHeader(DateTime startTimeUTC, int offset)
         {
             // offset is in minutes and is subtracted: with offset -120, 10:00 UTC becomes 12:00.

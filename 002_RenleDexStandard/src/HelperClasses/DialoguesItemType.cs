@@ -15,6 +15,18 @@ namespace RenleDex.Standard.HelperClasses
     RankingAction = 6,
     ScalingAction = 7,
     Folder = 8,
-    Questionnaire = 9
+    Questionnaire = 9,
+    // The names the dialogue screens give the same types.
+    SurveyOptions = ChoiceAction,
+    SelectMultiple = MultipleChoiceAction,
+    SurveyMultipleOptions = MultipleChoiceAction,
+    TextDialogue = TextAction,
+    PollDialogue = TextMultipleAnswersOption,
+    PickCorrect = CorrectAnswerChoice,
+    Poll = RankingAction,
+    Scale = ScalingAction,
+    OpinionScale = ScalingAction,
+    ItemFolder = Folder,
+    ViewAllItem = Questionnaire
   }
 }

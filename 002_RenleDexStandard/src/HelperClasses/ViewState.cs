@@ -8,7 +8,10 @@ namespace RenleDex.Standard.HelperClasses
     Default,
     Selected,
     Freezed,
-    UnFreezed
+    UnFreezed,
+    // The names the dialogue options give the same states.
+    UnSelected = Default,
+    Disabled = Freezed
   }
 
   /// <summary>

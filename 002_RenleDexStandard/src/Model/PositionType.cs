@@ -15,6 +15,10 @@ namespace RenleDex.Standard.Model
   public enum EntityType
   {
     Program,
-    Information
+    Information,
+    SurveyActivity,
+    // The names a dialogue's linked items give the same kinds.
+    Session = Program,
+    Info = Information
   }
 }

@@ -98,7 +98,7 @@ namespace EventApp
                                 SecureStorageWrapper.Set("AppId", newAppId);
 
                                 // Dispose previous instance of sql client
-                                DBFactory.db_file = string.Format("EventApp_{0}_{1}.sqlite", 56, newAppId);
+                                EventApp.Core.HelperClasses.DBFactory.db_file = string.Format("EventApp_{0}_{1}.sqlite", 56, newAppId);
                                 // The database file name is changed before the clients are
                                 // disposed and recreated, so the new instances open the target
                                 // app's database.
@@ -127,7 +127,7 @@ namespace EventApp
                             // Set before the ChatStartMessage is sent, so receivers see the app as
                             // started.
                             ChatHelperDroid.isAppStarted = true;
-                            Microsoft.Maui.Controls.MessagingCenter.Send(new EventApp.Core.Model.ChatStartMessage(), "ChatStartMessage");
+                            Microsoft.Maui.Controls.MessagingCenter.Send(new ChatStartMessage(), "ChatStartMessage");
                         }
                         var culture = new System.Globalization.CultureInfo("en-US", true);
                         var format = culture.DateTimeFormat;

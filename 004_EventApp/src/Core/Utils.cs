@@ -48,6 +48,29 @@ namespace EventApp.Core
         /// Positions the programme and dialogue lists scroll back to; joining an event resets them.
         /// </summary>
         public static int programComeBackPosition, MyProgramComeBackPosition, programPos, MyprogramPos, DialogueComeBackPosition;
+
+        /// <summary>
+        /// The dialogue folder the user opened last (its items are listed by that name).
+        /// </summary>
+        public static string FolderName;
+
+        /// <summary>
+        /// Set while a ranking dialogue's header text is to be bound again (its "show more" state).
+        /// </summary>
+        public static bool ShowMoreBind;
+
+        /// <summary>
+        /// The text with its first letter capital and the others small, e.g. "GENERAL topics" gives
+        /// "General topics".
+        /// </summary>
+        public static string CapitalFirstLetterAndLowerOthers(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            return char.ToUpper(text[0]) + text.Substring(1).ToLower();
+        }
         /// <summary>
         /// The id of the drawer menu entry last opened ("" for none); its row is highlighted.
         /// </summary>

@@ -70,7 +70,7 @@ namespace EventApp.Adapter
         /// Assumes the dimensions are sorted by value and non-empty: the first is taken as the
         /// minimum and the last as the maximum.
         /// </summary>
-        public override void OnBindViewHolder(ViewHolder holder, int position)
+        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             MyViewHolder myViewHolder = holder as MyViewHolder;
             int min = listScaleStatementDimensions[0].Value;
@@ -170,7 +170,7 @@ namespace EventApp.Adapter
             return viewHolder;
         }
 
-        public class MyViewHolder : ViewHolder, IOnSeekBarChangeListener
+        public class MyViewHolder : RecyclerView.ViewHolder, IOnSeekBarChangeListener
         {
             public TextView TxtScalingItemQuestion { get; set; }
             public TextView TxtMinScaling { get; set; }

@@ -6,12 +6,13 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;
-using Android.Text.Format;
 using Android.Text.Method;
 using Android.Text.Style;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Views.Accessibility;
+using Android.Text.Format;
+using Bumptech.Glide.Load.Resource.Bitmap;
 using Android.Webkit;
 using Android.Widget;
 using AndroidX.CardView.Widget;
@@ -20,7 +21,6 @@ using AndroidX.Core.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Resource.Bitmap;
 using Bumptech.Glide.Request;
 using EventApp.Adapter.Common;
 using EventApp.CustomView.RewardsToastMessages;
@@ -43,7 +43,7 @@ using AView = Android.Views.View;
 
 namespace EventApp.DialogueViews
 {
-    public class CommonDialogListingFragment : AndroidX.Fragment.App.Fragment, AView.IOnPreDrawListener, ViewTreeObserver.IOnDrawListener, ViewTreeObserver.IOnScrollChangedListener
+    public class CommonDialogListingFragment : AndroidX.Fragment.App.Fragment, ViewTreeObserver.IOnPreDrawListener, ViewTreeObserver.IOnDrawListener, ViewTreeObserver.IOnScrollChangedListener
     {
         private const string CONTENT_KEY = "DialogueModel";
         string Description = string.Empty;
@@ -1058,7 +1058,7 @@ namespace EventApp.DialogueViews
             if (EventApp.HelperClasses.Networking.IsNetworkAvailable(this.Context))
             {
 
-                string url = "https://results.eventresults.example/api/GetResultsClient/Dialogue/" + Dialogueitem.DialogueItemId.ToString()
+                string url = Core.AppSettings.Current.DialogueResultsUrl + "/api/GetResultsClient/Dialogue/" + Dialogueitem.DialogueItemId.ToString()
                        + "/" + System.Web.HttpUtility.UrlEncode(AuthToken);
                 if (url.IsValidString())
                 {

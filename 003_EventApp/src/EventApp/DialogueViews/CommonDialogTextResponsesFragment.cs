@@ -10,12 +10,12 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.OS;
 using Android.Text;
-using Android.Text.Format;
 using Android.Text.Method;
 using Android.Text.Style;
 using Android.Text.Util;
 using Android.Views;
 using Android.Views.Accessibility;
+using Android.Text.Format;
 using Android.Webkit;
 using Android.Widget;
 
@@ -33,13 +33,11 @@ using EventApp.CustomView.RewardsToastMessages;
 using EventApp.DialogueViews;
 using EventApp.HelperClasses;
 using EventApp.Models;
-using EventApp.Models.EventContent;
 
 using RenleDex.Standard;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
-using RenleDex.Standard.Model.Dialogue;
 
 using Newtonsoft.Json;
 
@@ -342,7 +340,7 @@ namespace EventApp.DialogueViews
                 _appId = EventApp.Core.HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
 
                 int eventId = EventApp.Core.HelperClasses.SecureStorageWrapper.GetEventId(_appId).Result;
-                var allEvent = EventSQLClient.GetInstance(Ixvovik.Core.HelperClasses.Util.DBManagerParams).GetEventFromEventList(eventId).Result;
+                var allEvent = EventSQLClient.GetInstance(Util.DBManagerParams).GetEventFromEventList(eventId).Result;
                 if (allEvent != null)
                 {
                     string PrimaryBgColor = allEvent.CustomBrandingTheme.PrimaryBackgroundColor;
@@ -393,8 +391,8 @@ namespace EventApp.DialogueViews
             AuthToken = ((DialogDetailBaseFragment)Fragment).AuthToken;
 
             DialogueType = Dialogueitem.DialogueType.ToEnum(DialoguesItemType.TextDialogue);
-            TimeTextView.Text = EventApp.Core.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetPublishDateTimeInDialog(DateFormat.Is24HourFormat(this.Context), Dialogueitem.PublishedUTCDate);
-            ResponseTimeTextView.Text = EventApp.Core.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetPublishDateTimeInDialog(DateFormat.Is24HourFormat(this.Context), Dialogueitem.PublishedUTCDate);
+            TimeTextView.Text = RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetPublishDateTimeInDialog(DateFormat.Is24HourFormat(this.Context), Dialogueitem.PublishedUTCDate);
+            ResponseTimeTextView.Text = RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetPublishDateTimeInDialog(DateFormat.Is24HourFormat(this.Context), Dialogueitem.PublishedUTCDate);
             TittleTextView.Text = Dialogueitem.Title;
             ResponseTittleTextView.Text = Dialogueitem.Title;
 
@@ -464,7 +462,7 @@ namespace EventApp.DialogueViews
                     if (!Dialogueitem.IsRead)
                     {
                         Dialogueitem.IsRead = true;
-                        DialogueSQLClient.GetInstance(Ixvovik.Core.HelperClasses.Util.DBManagerParams).UpdateIsReadDialogue(Dialogueitem.DialogueItemId);
+                        DialogueSQLClient.GetInstance(Util.DBManagerParams).UpdateIsReadDialogue(Dialogueitem.DialogueItemId);
 
                     }
                     ResponseLayout.Visibility = IsQuestionLayout ? ViewStates.Gone : ViewStates.Visible;
@@ -485,7 +483,7 @@ namespace EventApp.DialogueViews
             SetVisibility();
 
             CrossTextView.Text = "\xf00d";
-            CrossTextView.SetTypeface(EventApp.HelperClasses.FontFactory.GetFontAwesome(this.Context), TypefaceStyle.Normal);
+            CrossTextView.SetTypeface(FontFactory.GetFontAwesome(this.Context), TypefaceStyle.Normal);
         }
 
         /// <summary>
@@ -550,7 +548,7 @@ namespace EventApp.DialogueViews
                         AccessCodeMainLayout.Visibility = ViewStates.Gone;
                         Util.HideKeyBoard(AccessCodeEditText, Ctx);
 
-                        DialogueSQLClient.GetInstance(Ixvovik.Core.HelperClasses.Util.DBManagerParams).UpdateIsReadDialogue(Dialogueitem.DialogueItemId);
+                        DialogueSQLClient.GetInstance(Util.DBManagerParams).UpdateIsReadDialogue(Dialogueitem.DialogueItemId);
 
                         ResponseLayout.Visibility = IsQuestionLayout ? ViewStates.Gone : ViewStates.Visible;
                         QuestionLayout.Visibility = IsQuestionLayout ? ViewStates.Visible : ViewStates.Gone;
@@ -1040,7 +1038,7 @@ namespace EventApp.DialogueViews
                     // continuation are not routed to the catch below.
                     Task.Run(async () =>
                     {
-                        await RenleDex.Standard.HelperClasses.DialogueHelper.SubmitTextDialogueReponse(AuthToken, Dialogueitem.DialogueItemId, UserResponse.Text, Ixvovik.Core.HelperClasses.Util.DBManagerParams)
+                        await RenleDex.Standard.HelperClasses.DialogueHelper.SubmitTextDialogueReponse(AuthToken, Dialogueitem.DialogueItemId, UserResponse.Text, Util.DBManagerParams)
                          .ContinueWith(response =>
                          {
                              // The continuation runs off the UI thread, so all view updates are
@@ -1056,7 +1054,7 @@ namespace EventApp.DialogueViews
                                      CustomToastMessageRewards.DisplayDialogueToast(Ctx, "\xf00c", Resources.GetString(Resource.String.DialogueDetailFragment_submitted_Text));
                                      Dialogueitem.IsAnswered = true;
                                      Dialogueitem.UserEnteredText = UserResponse.Text;
-                                     DialogueSQLClient.GetInstance(Ixvovik.Core.HelperClasses.Util.DBManagerParams).UpdateNotificationAnswred(Dialogueitem.DialogueItemId, UserResponse.Text);
+                                     DialogueSQLClient.GetInstance(Util.DBManagerParams).UpdateNotificationAnswred(Dialogueitem.DialogueItemId, UserResponse.Text);
 
                                      ((DialogDetailBaseFragment)Fragment).PostStateEntityToServer();
 
@@ -1179,7 +1177,7 @@ namespace EventApp.DialogueViews
                                      Dialogueitem.UserEnteredText = UserResponse.Text;
                                      IsAnswered = true;
                                      IsQuestionLayout = true;
-                                     DialogueSQLClient.GetInstance(Ixvovik.Core.HelperClasses.Util.DBManagerParams).UpdateNotificationAnswred(Dialogueitem.DialogueItemId, UserResponse.Text);
+                                     DialogueSQLClient.GetInstance(Util.DBManagerParams).UpdateNotificationAnswred(Dialogueitem.DialogueItemId, UserResponse.Text);
                                      CustomToastMessageRewards.DisplayDialogueToast(Ctx, "\xf00c", Resources.GetString(Resource.String.DialogueDetailFragment_submitted_Text));
                                      ((DialogDetailBaseFragment)Fragment).PostStateEntityToServer();
 
@@ -1281,7 +1279,7 @@ namespace EventApp.DialogueViews
             {
                 // The token is URL-encoded for the path segment but sent decoded in the
                 // Authorization header, which WebViewClientClass receives.
-                string url = "https://results.example/api/GetResultsClient/Dialogue/" + Dialogueitem.DialogueItemId.ToString() + "/" + System.Web.HttpUtility.UrlEncode(AuthToken);
+                string url = Core.AppSettings.Current.DialogueResultsUrl + "/api/GetResultsClient/Dialogue/" + Dialogueitem.DialogueItemId.ToString() + "/" + System.Web.HttpUtility.UrlEncode(AuthToken);
                 if (url.IsValidString())
                 {
                     var decodedAuthCode = System.Web.HttpUtility.UrlDecode(AuthToken);

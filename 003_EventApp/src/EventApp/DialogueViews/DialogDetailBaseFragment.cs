@@ -27,16 +27,12 @@ using AndroidX.CardView.Widget;
 using Android.Graphics.Drawables;
 using Android.Util;
 using AndroidX.ConstraintLayout.Widget;
-using Android.Gms.Vision;
 using Android.Text;
 using System.Text.RegularExpressions;
 using AndroidX.ViewPager2.Widget;
 using EventApp.Adapter;
-using Java.Interop;
 using AndroidX.Core.Widget;
 using static Android.Content.Res.Resources;
-using static Android.Graphics.ImageDecoder;
-using SlidingMenuSharp.App.Base;
 namespace EventApp.DialogueViews
 {
 	/// <summary>
@@ -406,7 +402,7 @@ namespace EventApp.DialogueViews
 
         public void PostStateEntityToServer()
         {
-            var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), "https://statemanagement.vendor.example/", "YOUR_STATE_MANAGEMENT_AUTH_CODE");
+            var stateManagerParams = new StateManagerParams(new UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_AUTH_CODE");
             IUserStateManagement userStateManagement = new StateManager(stateManagerParams);
             userStateManagement.PostStateEntityToServer(AuthToken, _eventId);
         }

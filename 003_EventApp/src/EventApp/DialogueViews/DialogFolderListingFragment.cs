@@ -13,15 +13,12 @@ using Android.Views;
 using Android.Widget;
 using EventApp.Adapter.Common;
 using EventApp.Core;
-using EventApp.DataStore.Sqlite;
 using EventApp.Models;
-using EventApp.Shared.HelperClasses;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.RecyclerView.Widget;
 using Android.Graphics;
-using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace EventApp.DialogueViews

@@ -10,7 +10,6 @@ using EventApp.Core.HelperClasses;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
 using AndroidX.ConstraintLayout.Widget;
-using RenleDex.Standard.Model.DataTransferObjects.ServerResponse;
 
 namespace EventApp.DialogueViews
 {

@@ -11,6 +11,7 @@ using AndroidX.SwipeRefreshLayout.Widget;
 using EventApp.Adapter.Common;
 using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
+using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Models;
 using RenleDex.Standard.Api;

@@ -13,7 +13,6 @@ using Android.Runtime;
 using Android.Text;
 using Android.Util;
 using Android.Views;
-using Android.Views.Animations;
 using Android.Webkit;
 using Android.Widget;
 using AndroidX.ConstraintLayout.Widget;
@@ -24,7 +23,6 @@ using EventApp.Adapter.Common;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
-using EventApp.CustomView.Fonts;
 using RenleDex.Standard;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
@@ -906,7 +904,7 @@ namespace EventApp.DialogueViews
                 // The token is URL-encoded for the path and URL-decoded for the Authorization
                 // header. The WebViewClientClass receives the header values that go with the page
                 // load. Nothing is loaded while offline.
-                var responseurl = "https://results.example/api/GetResultsClient/Dialogue/" + Dialogueitem.DialogueItemId + "/" + HttpUtility.UrlEncode(AuthToken);
+                var responseurl = Core.AppSettings.Current.DialogueResultsUrl + "/api/GetResultsClient/Dialogue/" + Dialogueitem.DialogueItemId + "/" + HttpUtility.UrlEncode(AuthToken);
                 if (responseurl.IsValidString())
                 {
                     string authenticationToken = HttpUtility.UrlDecode(AuthToken);

@@ -26,22 +26,18 @@ using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using RenleDex.Standard.ViewModels;
 using EventApp.Models;
-using EventApp.DialogueViews.DialogBoxes;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
-using Ixvovik.Chat.ViewModels;
 using Android.Content;
 using Android.Content.Res;
 using System.Web;
 using static RenleDex.Standard.HelperClasses.ExtensionHelper;
-using Ixvovik.Android.Resources;
 using AndroidX.ConstraintLayout.Widget;
 using static Android.Graphics.Paint;
 using Java.Util;
 using AndroidX.CardView.Widget;
 using AndroidX.Core.Widget;
 using AndroidX.RecyclerView.Widget;
-using static EventApp.HelperClasses.RestClientHelper;
 using Android.Text.Style;
 
 namespace EventApp.DialogueViews
@@ -306,7 +302,7 @@ namespace EventApp.DialogueViews
                 InfoTextView.Visibility = ViewStates.Visible;
                 InfoTextView.Text = Description;
                 var dialogueMessage = new SpannableString(Android.Text.Html.FromHtml(InfoTextView.Text.Replace("\n", "<br>")));
-                Android.Text.Util.Linkify.AddLinks(dialogueMessage, MatchOptions.All);
+                Android.Text.Util.Linkify.AddLinks(dialogueMessage, Android.Text.Util.MatchOptions.All);
                 // The dictionary is keyed by each link's start offset in this description. It is
                 // cleared first so offsets from a previously shown item do not linger.
                 UrlsLinkSpan.UrlDictionary.Clear();
@@ -337,7 +333,7 @@ namespace EventApp.DialogueViews
                 // A code-protected question stays hidden and unread until the right code is
                 // entered. QuestionLayout is Invisible rather than Gone, so it still takes up its
                 // space.
-                if (IsValidString(AccessCode))
+                if (AccessCode.IsValidString())
                 {
                     ResponseLayout.Visibility = ViewStates.Gone;
                     QuestionLayout.Visibility = ViewStates.Invisible;
@@ -896,9 +892,9 @@ namespace EventApp.DialogueViews
             {
                 // The token is URL-encoded inside the path and sent decoded in the Authorization
                 // header. The WebViewClientClass receives the header set.
-                var Url = "https://results.eventresults.example/api/GetResultsClient/" + "Dialogue/" + Dialogueitem.DialogueItemId.ToString() + "/" +
+                var Url = Core.AppSettings.Current.DialogueResultsUrl + "/api/GetResultsClient/" + "Dialogue/" + Dialogueitem.DialogueItemId.ToString() + "/" +
                            System.Web.HttpUtility.UrlEncode(AuthToken);
-                if (IsValidString(Url))
+                if (Url.IsValidString())
                 {
                     var authToken = HttpUtility.UrlDecode(AuthToken);
                     var headers = new Dictionary<string, string>();
@@ -972,7 +968,7 @@ namespace EventApp.DialogueViews
 
                     // Linkify's URL spans are replaced with UrlsLinkSpan so link taps go through
                     // the app's own handler.
-                    Android.Text.Util.Linkify.AddLinks(inMessage, MatchOptions.All);
+                    Android.Text.Util.Linkify.AddLinks(inMessage, Android.Text.Util.MatchOptions.All);
 
                     var urlSpans = inMessage.GetSpans(0, inMessage.Length(), Java.Lang.Class.FromType(typeof(URLSpan))).Cast<URLSpan>();
                     foreach (var urlSpan in urlSpans)

@@ -172,6 +172,15 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// Takes the user's state in the event (answered dialogues, saved sessions, ...) from the
+        /// state service into the local data.
+        /// </summary>
+        public Task<bool> SetStateFromServer(string auth, int eventId)
+        {
+            return new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new UserStateAPI.UserStateLocalDB(), AppSettings.Current.StateManagementUrl, string.Empty)).GetStateEntityFromServer(auth, eventId);
+        }
+
+        /// <summary>
         /// Reports a tap on the event's advertisement with this id.
         /// </summary>
         public Task<RenleDex.Standard.Model.ResponseModel> ReportAdvertisementClick(string auth, int advertisementId)

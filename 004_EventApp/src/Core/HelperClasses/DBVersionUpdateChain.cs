@@ -182,7 +182,7 @@ namespace EventApp.Core.HelperClasses
                 {
                     IUserStateManagement stateManagement = new UserStateManagement.Standard.Helpers.StateManager(
                         new StateManagerParams(new UserStateAPI.UserStateLocalDB(),
-                            "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_APP_ID"));
+                            AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_APP_ID"));
                     // The return value is not awaited or inspected, so this part does not wait for
                     // the push to finish or check whether it succeeded.
                     stateManagement.PostStateEntityToServer(authToken, currentEventId.Value);

@@ -9,5 +9,7 @@ public enum ItemType
     text,
     rank,
     scale,
-    correct
+    correct,
+    // The name a text answer's item gives the same type.
+    Text = text
 }

@@ -7,5 +7,7 @@ public enum ResponseType
 {
     dialogue,
     program,
-    survey
+    survey,
+    // A response to a dialogue item (the route of a text answer).
+    Response
 }

@@ -13,7 +13,6 @@ using RenleDex.Standard;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
-using EventType = RenleDex.Standard.Model.EventType;
 
 namespace EventApp.Adapter.ViewHolder
 {

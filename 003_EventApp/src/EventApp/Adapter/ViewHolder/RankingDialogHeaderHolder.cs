@@ -3,21 +3,20 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;
-using Android.Text.Format;
 using Android.Text.Method;
 using Android.Text.Style;
 using Android.Text.Util;
 using Android.Util;
 using Android.Views;
 using Android.Views.Accessibility;
+using Android.Text.Format;
+using Bumptech.Glide.Load.Resource.Bitmap;
 using Android.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Resource.Bitmap;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
 using EventApp.Models;
-using HybridWebView;
 using Java.Lang;
 using Math = System.Math;
 using Exception = System.Exception;
@@ -25,7 +24,6 @@ using AndroidX.RecyclerView.Widget;
 using Orientation = Android.Content.Res.Orientation;
 using UrlsLinkSpan = EventApp.HelperClasses.UrlsLinkSpan;
 using EventApp.Adapter.Common;
-using EventApp.Core.Models;
 using Console = System.Console;
 
 namespace EventApp.Adapter.ViewHolder
@@ -81,7 +79,7 @@ namespace EventApp.Adapter.ViewHolder
             IsQuestionLayout = isQuestionLayout;
             if (Dialogueitem != null)
             {
-                TimeTextView.Text = DateTimeStandardFormatsHelper.Instance.GetPublishDateTimeInDialog(DateFormat.Is24HourFormat(ItemView.Context), Dialogueitem.PublishedUTCDate);
+                TimeTextView.Text = RenleDex.Standard.HelperClasses.DateTimeStandardFormatsHelper.Instance.GetPublishDateTimeInDialog(DateFormat.Is24HourFormat(ItemView.Context), Dialogueitem.PublishedUTCDate);
                 TittleTextView.Text = Dialogueitem.Title; 
 
                 if (!string.IsNullOrEmpty(Dialogueitem.ImageUrl))
@@ -152,7 +150,7 @@ namespace EventApp.Adapter.ViewHolder
 
                         strBuilder = new SpannableStringBuilder(Html.FromHtml(showText_html));
 
-                        var foregound = new ForegroundColorSpan(HelperClasses.Util.GetColorEx(ItemView.Context, Resource.Color.default_text_primary_light));
+                        var foregound = new ForegroundColorSpan(Util.GetColorEx(ItemView.Context, Resource.Color.default_text_primary_light));
 
                         // The link covers the last readmore length + 1 characters of the parsed
                         // text, which are the space and the readmore label.

@@ -7,5 +7,7 @@ public enum EntityStatus
 {
     Exists,
     NotExists,
-    DifferentGroup
+    DifferentGroup,
+    // Not in the local data yet: the dialogue fetches it from the server.
+    Pending = NotExists
 }
