@@ -30,11 +30,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class AboutTheEventActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ActivityFeedActivity : Activity
     {
     }
@@ -86,16 +81,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MyInformationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class NotesActivity : Activity
     {
     }
 

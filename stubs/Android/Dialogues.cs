@@ -148,18 +148,8 @@ namespace Android.Widget
 
 namespace Android.Views
 {
-    public enum MotionEventActions
+    public partial class MotionEvent
     {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3,
-        Mask = 255,
-    }
-
-    public partial class MotionEvent : Java.Lang.Object
-    {
-        public MotionEventActions Action { get; set; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
         public float GetX() => 0;
         public float GetY() => 0;
@@ -523,8 +513,6 @@ namespace Android.Widget
     public partial class EditText
     {
         public bool FocusableInTouchMode { get; set; } = true;
-        public bool CursorVisible { get; private set; } = true;
-        public void SetCursorVisible(bool visible) => CursorVisible = visible;
     }
 
     public partial class ImageView
