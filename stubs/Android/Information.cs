@@ -246,11 +246,7 @@ namespace Android.Webkit
 {
     public partial class WebSettings : Java.Lang.Object
     {
-        public bool BuiltInZoomControls { get; set; }
-        public bool LoadWithOverviewMode { get; set; }
-        public bool UseWideViewPort { get; set; }
         public bool AllowFileAccess { get; set; }
-        public MixedContentHandling MixedContentMode { get; set; }
         PluginState plugins;
         public bool SupportZoom() => true;
         public void SetAppCacheEnabled(bool flag)
@@ -268,13 +264,6 @@ namespace Android.Webkit
         }
     }
 
-    public enum MixedContentHandling
-    {
-        AlwaysAllow = 0,
-        NeverAllow = 1,
-        CompatibilityMode = 2,
-    }
-
     public interface IWebResourceRequest
     {
         Android.Net.Uri Url { get; }
@@ -283,14 +272,6 @@ namespace Android.Webkit
 
     public partial class WebViewClient : Java.Lang.Object
     {
-        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon)
-        {
-        }
-
-        public virtual void OnPageFinished(WebView view, string url)
-        {
-        }
-
         public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => false;
     }
 
@@ -318,16 +299,11 @@ namespace Android.Webkit
         }
     }
 
-    /// <summary>
-    /// The web view keeps the addresses it went to as its history; loading a page tells its client the page started and
-    /// finished (nothing is fetched or drawn), and a "javascript:" address runs nothing.
-    /// </summary>
+    /// <summary>The web view keeps the addresses it went to as its history; going back or on shows that page again.</summary>
     public partial class WebView
     {
         readonly List<string> history = new List<string>();
         int at = -1;
-        WebViewClient client;
-        WebChromeClient chrome;
 
         public bool CanGoBack() => at > 0;
         public bool CanGoForward() => at < history.Count - 1;
@@ -363,35 +339,19 @@ namespace Android.Webkit
         public bool ZoomIn() => true;
         public bool ZoomOut() => true;
 
-        public void SetWebChromeClient(WebChromeClient client) => chrome = client;
-
-        partial void Go(string url)
+        partial void Went(string url)
         {
-            if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
-            {
-                return;
-            }
             history.RemoveRange(at + 1, history.Count - at - 1);
             history.Add(url);
             at = history.Count - 1;
-            Show(url);
         }
 
         void Show(string url)
         {
             Url = url;
-            var c = client;
-            if (c != null)
-            {
-                Host.Post(() =>
-                {
-                    c.OnPageStarted(this, url, null);
-                    c.OnPageFinished(this, url);
-                });
-            }
+            client?.OnPageStarted(this, url, null);
+            client?.OnPageFinished(this, url);
         }
-
-        partial void Client(WebViewClient c) => client = c;
     }
 }
 
@@ -788,31 +748,13 @@ namespace Bumptech.Glide
     }
 }
 
-namespace Android.Text
-{
-    public static partial class TextUtils
-    {
-        public enum TruncateAt
-        {
-            Start = 0,
-            Middle = 1,
-            End = 2,
-            Marquee = 3,
-        }
-    }
-}
-
 namespace Android.Widget
 {
     public partial class TextView
     {
-        public int MaxLines { get; private set; } = int.MaxValue;
-        public Android.Text.TextUtils.TruncateAt? Ellipsize { get; set; }
         public int CompoundDrawablePadding { get; set; }
         /// <summary>The drawables beside the text: left, top, right, bottom.</summary>
         public Android.Graphics.Drawables.Drawable[] CompoundDrawables { get; private set; } = new Android.Graphics.Drawables.Drawable[4];
-
-        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
 
         public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) =>
             CompoundDrawables = new[] { left, top, right, bottom };

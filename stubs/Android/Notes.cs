@@ -31,6 +31,7 @@ namespace Android.Views
         Up = 1,
         Move = 2,
         Cancel = 3,
+        Mask = 255,
     }
 
     public partial class MotionEvent : Java.Lang.Object

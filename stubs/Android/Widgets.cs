@@ -307,7 +307,7 @@ namespace Android.Widget
         {
         }
 
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
@@ -536,18 +536,31 @@ namespace Android.Webkit
         {
         }
 
+        WebViewClient client;
+
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
+
+        /// <summary>
+        /// The page is "loaded" at once: its client hears that it started and finished. A "javascript:" address runs
+        /// in the page shown and loads nothing.
+        /// </summary>
         public void LoadUrl(string url)
         {
+            if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             Url = url;
-            Go(url);
+            Went(url);
+            client?.OnPageStarted(this, url, null);
+            client?.OnPageFinished(this, url);
         }
 
-        partial void Go(string url);
-        partial void Client(WebViewClient client);
+        partial void Went(string url);
+
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
-        public void SetWebViewClient(WebViewClient client) => Client(client);
+        public void SetWebViewClient(WebViewClient client) => this.client = client;
     }
 }
 
