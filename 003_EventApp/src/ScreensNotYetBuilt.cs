@@ -25,7 +25,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProgramListingActivity : Activity
+    public class ProgramDetailsSlideActivity : Activity
     {
     }
 

@@ -112,7 +112,7 @@ namespace AndroidX.Fragment.App
         {
         }
 
-        public virtual void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
+        public virtual void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
         }
 

@@ -39,6 +39,7 @@ namespace AndroidX.RecyclerView.Widget
             if (adapter != null)
             {
                 adapter.Changed += Bind;
+                adapter.OnAttachedToRecyclerView(this);
             }
             Bind();
         }

@@ -154,7 +154,8 @@ namespace Device
                 ((Android.Text.Style.ClickableSpan)links[n].What).OnClick(text);
                 return null;
             }
-            var view = Find(target);
+            // A check box made in code has no id: "tap <its text>" (the top dialog's first).
+            var view = Find(target) ?? Roots().Reverse().SelectMany(All).OfType<CompoundButton>().FirstOrDefault(c => c.IsShown && c.Id == 0 && c.Text == target);
             if (view == null)
             {
                 return $"no view '{target}' on the screen";

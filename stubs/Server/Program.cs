@@ -415,6 +415,81 @@ app.MapPost("/_test/policy", (string text) =>
     }
 });
 
+// ---- agenda (issue 7): the event's sessions with their tracks and tags, and the user's state (My Program) ----
+// Sessions count as changed when the server started; a client that synced after that gets no sessions again.
+MapAuth("/Program/ListProgram", (r, s) =>
+{
+    var agenda = seed["Agenda"]?[s.EventId.ToString()];
+    bool since = DateTime.TryParse(r["modifiedSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) && d >= started;
+    var sessions = since ? new JsonArray() : agenda?["Sessions"]?.DeepClone().AsArray() ?? new JsonArray();
+    foreach (var p in sessions)
+    {
+        p["Modified"] = started.ToString("o", CultureInfo.InvariantCulture);
+        foreach (var list in new[] { "ProgramMedias", "LinkedCustomCategories", "EvaluationQuestionIds", "ProgramQuestionIds", "TagIds", "ParticipantGroups" })
+        {
+            p[list] ??= new JsonArray();
+        }
+    }
+    return new
+    {
+        TotalProgramItems = sessions.Count,
+        RequestTime = DateTime.UtcNow,
+        ProgramItems = sessions,
+        Tags = agenda?["Tags"]?.DeepClone() ?? new JsonArray(),
+        TrackInformations = agenda?["Tracks"]?.DeepClone() ?? new JsonArray(),
+        EvaluationQuestions = new JsonArray(),
+        ParticipantQuestions = new JsonArray(),
+        DeletedPrograms = new JsonArray(),
+        DeletedTrackInformations = new JsonArray(),
+        DeletedEvaluationQuestions = new JsonArray(),
+    };
+});
+
+// The state service (UserStateManagement's StateManager): one state per account and event; a GET tells whether it
+// changed since the stamp the client has, a POST replaces it and gives it a new stamp.
+var userStates = new Dictionary<(int Account, int EventId), JsonObject>();
+app.MapMethods("/api/UserState/{eventId:int}", new[] { "GET", "POST", "DELETE" }, async (HttpRequest request, int eventId) =>
+{
+    var r = await Req.Read(request);
+    lock (gate)
+    {
+        var s = SessionOf(r);
+        if (s == null || s.EventId != eventId)
+        {
+            return Denied();
+        }
+        var key = (s.Account.Id, eventId);
+        if (request.Method == "DELETE")
+        {
+            userStates.Remove(key);
+            return Results.Json(Result(true));
+        }
+        if (!userStates.TryGetValue(key, out var state))
+        {
+            state = new JsonObject { ["Id"] = Guid.NewGuid().ToString(), ["LastModified"] = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture), ["MyPrograms"] = new JsonArray() };
+            userStates[key] = state;
+        }
+        bool updated;
+        if (request.Method == "POST")
+        {
+            if (r.Body is not JsonObject sent)
+            {
+                return Problem("nostate", "The state is missing");
+            }
+            state = sent.DeepClone().AsObject();
+            state["Id"] = (string)userStates[key]["Id"];
+            state["LastModified"] = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
+            userStates[key] = state;
+            updated = false;
+        }
+        else
+        {
+            updated = r["lastModified"] != (string)state["LastModified"];
+        }
+        return Results.Json(new { EventUserStateObject = state.DeepClone(), IsUpdated = updated, PollingTime = 60 });
+    }
+});
+
 app.Run();
 
 // ---- helpers ----

@@ -30,6 +30,10 @@ namespace RenleDex.Standard.Model
         ImageGalleryMenuTitleKey,
         SettingsMenuTitleKey,
         LiveMenuTitleKey,
-        ChangeEventMenuTitleKey
+        ChangeEventMenuTitleKey,
+        // The keys the agenda reads its own names under.
+        Agenda,
+        Programs,
+        ProgramStaticText
     }
 }

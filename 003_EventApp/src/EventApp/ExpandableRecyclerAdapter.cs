@@ -16,7 +16,6 @@ using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Core.HelperClasses.UserStateAPI;
 using EventApp.HelperClasses;
-using EventApp.Shared.Models;
 using RenleDex.Standard;
 using Newtonsoft.Json.Linq;
 using RecyclerWithExpandableView.CustomView;
@@ -160,7 +159,7 @@ namespace EventApp
                             intent.PutExtra("ActivityType", "ProgramTrack");
                             intent.PutExtra("Title", crntPrgmItem.Track);
                         }
-                        else if (programFragmentType == ProgramItemVM.ProgramFragmentType.Program)
+                        else if (programFragmentType == ProgramItemVM.ProgramFragmentType.ProgramMain)
                         {
                             context.pos = programItemViewHolder.AdapterPosition + 1;
                             intent.PutExtra("Title", crntPrgmItem.title);
@@ -257,7 +256,7 @@ namespace EventApp
                             // awaited, so its outcome is not seen here.
                             if (HelperClasses.Networking.IsNetworkAvailable(context))
                             {
-                                StateManager sm = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_KEY"));
+                                StateManager sm = new StateManager(new StateManagerParams(new UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_KEY"));
                                 _ = sm.PostStateEntityToServer(authToken, Convert.ToInt32(GlobalEventId));
                             }
                         }
@@ -394,7 +393,7 @@ namespace EventApp
         /// </summary>
         public override int GetItemViewType(int position)
         {
-            if (programItems[position].programType == ProgramItemVM.ProgramType.Header)
+            if (programItems[position].programType == ProgramItemVM.ProgramType.ProgramSection)
             {
                 return ExpandableRecyclerAdapter.HEADER_VIEW;
             }
@@ -432,7 +431,7 @@ namespace EventApp
         /// </summary>
         public int getHeaderLayout(int headerPosition)
         {
-            if (programItems[headerPosition].programType == ProgramItemVM.ProgramType.Header)
+            if (programItems[headerPosition].programType == ProgramItemVM.ProgramType.ProgramSection)
                 return Resource.Layout.program_main_list_item;
             else
                 return -1;
@@ -449,7 +448,7 @@ namespace EventApp
 
         public bool isHeader(int itemPosition)
         {
-            if (programItems[itemPosition].programType == ProgramItemVM.ProgramType.Header)
+            if (programItems[itemPosition].programType == ProgramItemVM.ProgramType.ProgramSection)
                 return true;
             else
                 return false;

@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
-using RenleDex.Standard.API;
 using EventApp.HelperClasses;
 using EventApp.CustomAndHud;
 using RenleDex.Standard;

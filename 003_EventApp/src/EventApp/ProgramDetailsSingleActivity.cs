@@ -25,8 +25,6 @@ using EventApp.Core.HelperClasses.APICalls;
 using RelativeLayout = Android.Widget.RelativeLayout;
 using Console = System.Console;
 using AndroidX.Fragment.App;
-using RenleDex.Standard.Carrier.APIResponse;
-using static Android.Provider.CalendarContract;
 using Java.Util;
 using J = Java;
 

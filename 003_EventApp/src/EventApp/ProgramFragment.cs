@@ -14,7 +14,6 @@ using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.HelperClasses;
-using EventApp.TypeConvertors;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
@@ -29,12 +28,10 @@ using Ixvovik.Android.Modules.Chat.Views;
 using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 using ExtensionHelper = RenleDex.Standard.HelperClasses.ExtensionHelper;
 using Utils = EventApp.Core.Utils;
-using static Microsoft.Maui.ApplicationModel.Permissions;
-using static Android.Provider.MediaStore;
-using EventApp.Core.Models;
 using static AndroidX.CardView.Widget.CardView;
-using static Android.InputMethodServices.Keyboard;
 using AndroidX.Fragment.App;
+using VirtualMeetingItemStatus = EventApp.Core.HelperClasses.VirtualMeetingItemStatus;
+using VirtualMeetingStatusHelper = EventApp.Core.HelperClasses.VirtualMeetingStatusHelper;
 
 namespace EventApp;
 

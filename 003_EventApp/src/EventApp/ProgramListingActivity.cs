@@ -19,28 +19,19 @@ using AndroidX.AppCompat.App;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.SwipeRefreshLayout.Widget;
-using EventApp.BCETrackCLickModel;
-using EventApp.BCETrackClickModel;
-using EventApp.CustomAndHud.CustomAndHudDialog;
-using EventApp.Helpers;
+using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
 using Google.Android.Material.AppBar;
 using Google.Android.Material.Tabs;
-using RenleDex.ApiClient.Api;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using RecyclerWithExpandableView.Model;
-using Ixvovik.Koble.ActivityTracker;
-using Ixvovik.Koble.TrackClick;
 using Marker = Android.Gms.Maps.Model.Marker;
 using Microsoft.Maui.Controls;
 using Ixvovik.Core.HelperClasses;
-using Ixvovik.Core.Model;
-using RenleDex.Standard.ApiResult;
 using Java.Lang;
-using CustomBrandingTheme = RenleDex.Standard.ApiResult.CustomBrandingTheme;
 using Exception = System.Exception;
 using Object = Java.Lang.Object;
 using String = System.String;
@@ -48,12 +39,12 @@ using Color = Android.Graphics.Color;
 using EventApp.Core.Model;
 using EventApp.Core.HelperClasses;
 using RenleDex.Standard.Model;
-using Ixvovik.Chat.Controllers;
-using UserStateManagement;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Interfaces;
 using UserStateManagement.Standard.Model;
 using EventApp.Core.HelperClasses.UserStateAPI;
+using TimeZoneHelper = EventApp.Core.HelperClasses.TimeZoneHelper;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 
 namespace EventApp
 {
@@ -719,7 +710,7 @@ namespace EventApp
                         try
                         {
                             _ = await ProgramsAPI.GetInstance(Util.DBManagerParams).GetPrograms(_authToken, Convert.ToString(_eventId));
-                            await ((IUserStateManagement)new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_API_KEY"))).GetStateEntityFromServer(_authToken, _eventId);
+                            await ((IUserStateManagement)new StateManager(new StateManagerParams(new UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_API_KEY"))).GetStateEntityFromServer(_authToken, _eventId);
                             RunOnUiThread(() =>
                             {
                                 try

@@ -11,10 +11,10 @@ using AndroidX.Core.Content;
 using EventApp.HelperClasses;
 using RenleDex.LauncherLib;
 using RenleDex.LauncherLib.DB;
-using static Android.Gms.Common.Apis.Api;
 using System.Collections.Generic;
 using EventApp.Core.HelperClasses;
 using EventApp.Core;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
 
 namespace EventApp
 {

@@ -383,7 +383,7 @@ namespace EventApp
 
         #region color
 
-        public static bool IsColorDark(Color color)
+        public static bool IsColorDark(this Color color)
         {
             // Perceived brightness uses the 0.299/0.587/0.114 luma weights. Dark means a contrast
             // value above 0.2, which is luma below 204. For example, pure white gives 0 and is

@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Bumptech.Glide;
-using EventApp.Dialogues;
 using static Android.Views.ViewGroup;
 
 namespace EventApp.Adapter

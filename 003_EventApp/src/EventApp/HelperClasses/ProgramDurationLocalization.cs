@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Content.Res;
 using Android.Text.Format;
 using EventApp.Core.HelperClasses;
-using static Android.Icu.Text.ListFormatter;
 using static Android.OS.Environment;
 namespace EventApp.HelperClasses
 {

@@ -8,6 +8,7 @@ using AndroidX.RecyclerView.Widget;
 using EventApp.Core.Model;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
+using ProgramQuestionResponse = RenleDex.Standard.Model.ProgramQuestionResponse;
 
 namespace EventApp.Adapter.ViewHolder
 { 

@@ -4,8 +4,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using EventApp.HelperClasses;
-using EventApp.Models;
-using HybridWebView;
 using RenleDex.Standard;
 using RecyclerWithExpandableView.Model;
 

@@ -14,21 +14,13 @@ using Android.Views;
 using Android.Widget;
 using Bumptech.Glide;
 using Bumptech.Glide.Request;
-using Bumptech.Glide.Request.Transition;
-using Bumptech.Glide.Request.Target;
-using Bumptech.Glide.Load;
-using Bumptech.Glide.Load.Engine;
 using EventApp.HelperClasses;
-using EventApp.Models;
-using HybridWebView;
 using Java.Lang;
 using RenleDex.Standard;
 using RecyclerWithExpandableView.Model;
 using Android.App;
 using RenleDex.Standard.Model;
 using EventApp.Core;
-using Java.Security.Acl;
-using Bumptech.Glide.Load.Resource.Bitmap;
 
 namespace EventApp.Adapter.ViewHolder
 {
@@ -127,7 +119,7 @@ namespace EventApp.Adapter.ViewHolder
                     drw.SetCornerRadius(100);
                     drw.SetColor(Android.Graphics.Color.ParseColor(_customBrandingTheme.PrimaryBackgroundColor));
                     drw.SetStroke(1, Android.Graphics.Color.ParseColor(_customBrandingTheme.PrimaryBackgroundColor));
-                    if (!HelperClasses.Util.IsColorDark(Android.Graphics.Color.ParseColor(_customBrandingTheme.PrimaryBackgroundColor)))
+                    if (!Util.IsColorDark(Android.Graphics.Color.ParseColor(_customBrandingTheme.PrimaryBackgroundColor)))
                     {
                         drw.SetColor(Android.Graphics.Color.ParseColor(_customBrandingTheme.PrimaryFontColor));
                         drw.SetStroke(1, Android.Graphics.Color.ParseColor(_customBrandingTheme.PrimaryFontColor));

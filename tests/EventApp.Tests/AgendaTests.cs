@@ -1,0 +1,101 @@
+using Xunit;
+
+namespace EventApp.Tests;
+
+/// <summary>
+/// Issue 7: the agenda (menu Program) of the seed's Community Meetup - its sessions by day, the
+/// tag filter, My Program and its reminders.
+/// </summary>
+public class AgendaTests : AppTest
+{
+    public AgendaTests(StandInServer server) : base(server)
+    {
+    }
+
+    /// <summary>
+    /// A command's screen, with the narrow space some cultures put before AM / PM made plain.
+    /// </summary>
+    private string Do(string command) => Phone.Run(command).Replace('\u202f', ' ');
+
+    /// <summary>
+    /// Signs up, joins the Community Meetup and opens Program from the home screen's menu.
+    /// </summary>
+    private string OpenAgenda()
+    {
+        var screen = SignUpWithoutPassword();
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
+        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
+        Phone.Run("tap btn_JoinNow");
+        Phone.Run("wait");
+        Phone.Run("item recyclerView_menu 0");
+        return Do("wait");
+    }
+
+    [Fact]
+    public void ProgramListsTheSessionsByDayWithTracksAndFiltersByTag()
+    {
+        var screen = OpenAgenda();
+
+        Assert.StartsWith("== ProgramListingActivity ==", screen);
+        Assert.Contains("txtHeading (TextView): \"Agenda\"", screen);
+        Assert.Contains("recyclerView (RecyclerView): 8 rows", screen);
+        Assert.Contains("[0] Tuesday, Sep 3, 2030", screen);
+        Assert.Contains("| Welcome and introductions | 6:00 PM - 6:15 PM | Community |", screen);
+        Assert.Contains("| Lightning talks | 6:15 PM | Show more (2) |", screen);
+        Assert.Contains("| Pizza and networking | 8:30 PM |", screen);
+        Assert.Contains("[5] Wednesday, Sep 4, 2030", screen);
+
+        // A track opens under its row.
+        screen = Do("item recyclerView 2");
+        Assert.Contains("recyclerView (RecyclerView): 10 rows", screen);
+        Assert.Contains("APIs that age well | 6:15 PM - 6:30 PM | APIs |", screen);
+        Assert.Contains("| Design systems in practice | 6:30 PM - 6:45 PM | Community | Design |", screen);
+
+        // Applying the filter with no tag ticked keeps the whole agenda.
+        Phone.Run("tap txtFilterIcon");
+        screen = Do("tap positive");
+        Assert.Contains("tab_all (TabView): (tappable)\n  - (TextView): \"Agenda\"", screen);
+        Assert.DoesNotContain("[dialog]", screen);
+
+        Phone.Run("tap txtFilterIcon");
+        Phone.Run("tap Design");
+        screen = Do("tap positive");
+        Assert.Contains("- (TextView): \"Filtered\"", screen);
+        Assert.Contains("txt_ClearFilter (TextView): \"Filtered by: Design \"", screen);
+        Assert.Contains("recyclerView (RecyclerView): 4 rows", screen);
+        Assert.Contains("| Design systems in practice |", screen);
+        Assert.Contains("| Accessible design |", screen);
+        Assert.DoesNotContain("Welcome and introductions", screen);
+
+        screen = Do("tap txtclearAllFilters");
+        Assert.Contains("recyclerView (RecyclerView): 8 rows", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
+    public void SessionsAddedToMyProgramShowUnderItsTab()
+    {
+        var screen = OpenAgenda();
+        Assert.Contains("- (TextView): \"My Program (0)\"", screen);
+        screen = Do("tap tab_my_program");
+        Assert.Contains("emptyTextView (TextView): \"You have not added any sessions to My Program yet.", screen);
+
+        Phone.Run("tap tab_all");
+        Phone.Run("tap idTxtViewprgFav#0");
+        screen = Do("tap idTxtViewprgFav#2");
+        Assert.Contains("- (TextView): \"My Program (2)\"", screen);
+
+        screen = Do("tap tab_my_program");
+        Assert.Contains("rvProgram (RecyclerView): 4 rows", screen);
+        Assert.Contains("| Welcome and introductions |", screen);
+        Assert.Contains("| Morning walk along the harbour |", screen);
+
+        // Taken off again in My Program, the session leaves the list.
+        Phone.Run("tap idTxtViewprgFav#0");
+        screen = Do("wait");
+        Assert.Contains("- (TextView): \"My Program (1)\"", screen);
+        Assert.Contains("rvProgram (RecyclerView): 2 rows", screen);
+        Assert.DoesNotContain("Welcome and introductions", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+}
