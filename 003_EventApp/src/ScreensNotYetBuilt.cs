@@ -20,22 +20,12 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class DialogActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ProgramDetailsSlideActivity : Activity
     {
     }
 
     [Activity(Label = "", Exported = false)]
     public class WelcomeActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class AboutTheEventActivity : Activity
     {
     }
 
@@ -91,16 +81,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MyInformationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class NotesActivity : Activity
     {
     }
 
@@ -207,6 +187,19 @@ namespace Ixvovik.Android.Modules.Chat.Views
 {
     [global::Android.App.Activity(Label = "", Exported = false)]
     public class ChatWebActivity : global::Android.App.Activity
+    {
+    }
+}
+
+namespace EventApp
+{
+    [Activity(Label = "", Exported = false)]
+    public class ProgramDetailsSingleActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class InformationDetailsSingleActivity : Activity
     {
     }
 }

@@ -13,24 +13,6 @@ using AndroidStub;
 
 namespace Android.Views
 {
-    public enum MotionEventActions
-    {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3,
-        Mask = 255,
-    }
-
-    /// <summary>A touch; the device does not touch, so none is ever made.</summary>
-    public sealed partial class MotionEvent : Java.Lang.Object
-    {
-        public MotionEventActions Action { get; set; }
-        public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
-        public float GetX() => 0;
-        public float GetY() => 0;
-    }
-
     public enum MeasureSpecMode
     {
         Unspecified = 0,
@@ -108,15 +90,6 @@ namespace Android.OS
     /// <summary>Saved state (a list's scroll position); nothing scrolls here, so it carries nothing.</summary>
     public interface IParcelable : Android.Runtime.IJavaObject
     {
-    }
-}
-
-namespace Android.Text.Format
-{
-    public static partial class DateFormat
-    {
-        /// <summary>The device shows times in 24-hour form.</summary>
-        public static bool Is24HourFormat(Context context) => true;
     }
 }
 
@@ -679,36 +652,9 @@ namespace Android.Views
     }
 }
 
-namespace Android.Text
-{
-    public static partial class TextUtils
-    {
-        public enum TruncateAt
-        {
-            Start = 0,
-            Middle = 1,
-            End = 2,
-            Marquee = 3,
-        }
-    }
-}
-
 namespace Android.Text.Style
 {
     public partial class UnderlineSpan : CharacterStyle
     {
-    }
-}
-
-namespace Android.Widget
-{
-    public partial class TextView
-    {
-        public Android.Text.TextUtils.TruncateAt Ellipsize { get; set; }
-        public int MaxLines { get; private set; } = int.MaxValue;
-
-        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
-
-        public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
     }
 }

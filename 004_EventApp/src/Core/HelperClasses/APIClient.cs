@@ -12,7 +12,7 @@ namespace EventApp.Core.HelperClasses
     /// Activity feed calls for likes, comments and post edits. Paths and form fields are those of
     /// the shared ActivityFeedAPI. A failed call returns a ResponseModel with ErrorOccured set.
     /// </summary>
-    public class APIClient
+    public partial class APIClient
     {
         private static APIClient Instance;
 
@@ -169,6 +169,15 @@ namespace EventApp.Core.HelperClasses
             var form = WithAuth(feedPost.ToKeyValue(), auth);
             form.Add("firebaseId", firebaseId);
             return Post("/ActivityFeed/EditFeedPostText", form);
+        }
+
+        /// <summary>
+        /// Takes the user's state in the event (answered dialogues, saved sessions, ...) from the
+        /// state service into the local data.
+        /// </summary>
+        public Task<bool> SetStateFromServer(string auth, int eventId)
+        {
+            return new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new UserStateAPI.UserStateLocalDB(), AppSettings.Current.StateManagementUrl, string.Empty)).GetStateEntityFromServer(auth, eventId);
         }
 
         /// <summary>
