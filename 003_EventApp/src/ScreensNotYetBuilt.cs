@@ -20,7 +20,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProgramListingActivity : Activity
+    public class ProgramDetailsSlideActivity : Activity
     {
     }
 

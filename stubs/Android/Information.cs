@@ -10,227 +10,11 @@ using Android.Views;
 using Android.Widget;
 using AndroidStub;
 
-namespace AndroidX.ViewPager.Widget
-{
-    /// <summary>Pages of a pager; the pager asks for one page at a time and tells which one is shown.</summary>
-    public abstract partial class PagerAdapter : Java.Lang.Object
-    {
-        public abstract int Count { get; }
-
-        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-
-        /// <summary>Makes the page inside the pager; returns what stands for the page.</summary>
-        public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) => null;
-
-        /// <summary>The page now shown.</summary>
-        public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
-        {
-        }
-
-        internal event Action Changed;
-        public void NotifyDataSetChanged() => Changed?.Invoke();
-    }
-
-    /// <summary>
-    /// Shows one page of its adapter at a time; a page is made when it is first shown (after the caller's work, as at
-    /// layout). A change of page (SetCurrentItem, or the device's swipe) is reported as a selection and a settled scroll.
-    /// </summary>
-    public partial class ViewPager : ViewGroup
-    {
-        public const int ScrollStateIdle = 0;
-        public const int ScrollStateDragging = 1;
-        public const int ScrollStateSettling = 2;
-
-        readonly Dictionary<int, (View View, Java.Lang.Object Item)> pages = new Dictionary<int, (View, Java.Lang.Object)>();
-        readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
-        PagerAdapter adapter;
-        int current;
-
-        public ViewPager(Context context) : base(context)
-        {
-        }
-
-        public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public event EventHandler<PageSelectedEventArgs> PageSelected;
-        public event EventHandler<PageScrolledEventArgs> PageScrolled;
-        public event EventHandler<PageScrollStateChangedEventArgs> PageScrollStateChanged;
-
-        public int CurrentItem
-        {
-            get => current;
-            set => SetCurrentItem(value, false);
-        }
-
-        public PagerAdapter Adapter
-        {
-            get => adapter;
-            set
-            {
-                adapter = value;
-                pages.Clear();
-                RemoveAllViews();
-                current = 0;
-                Host.Post(ShowCurrent);
-            }
-        }
-
-        public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
-
-        /// <summary>Moves to a page, kept within the pages there are.</summary>
-        public void SetCurrentItem(int item, bool smoothScroll)
-        {
-            int target = Math.Max(0, Math.Min(item, (adapter?.Count ?? 1) - 1));
-            bool changed = adapter != null && target != current;
-            current = target;
-            Host.Post(() =>
-            {
-                ShowCurrent();
-                if (changed)
-                {
-                    foreach (var l in listeners.ToList())
-                    {
-                        l.OnPageSelected(target);
-                    }
-                    PageSelected?.Invoke(this, new PageSelectedEventArgs(target));
-                }
-                foreach (var l in listeners.ToList())
-                {
-                    l.OnPageScrolled(target, 0, 0);
-                    l.OnPageScrollStateChanged(ScrollStateIdle);
-                }
-                PageScrolled?.Invoke(this, new PageScrolledEventArgs(target, 0, 0));
-                PageScrollStateChanged?.Invoke(this, new PageScrollStateChangedEventArgs(ScrollStateIdle));
-            });
-        }
-
-        void ShowCurrent()
-        {
-            if (adapter == null || adapter.Count == 0)
-            {
-                return;
-            }
-            int page = current;
-            if (!pages.ContainsKey(page))
-            {
-                int before = ChildCount;
-                var item = adapter.InstantiateItem(this, page);
-                pages[page] = (item as View ?? (ChildCount > before ? GetChildAt(ChildCount - 1) : null), item);
-            }
-            adapter.SetPrimaryItem(this, page, pages[page].Item);
-            foreach (var p in pages.Where(p => p.Value.View != null))
-            {
-                p.Value.View.Visibility = p.Key == page ? ViewStates.Visible : ViewStates.Gone;
-            }
-        }
-
-        public interface IOnPageChangeListener
-        {
-            void OnPageScrollStateChanged(int state);
-            void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
-            void OnPageSelected(int position);
-        }
-
-        public partial class PageSelectedEventArgs : EventArgs
-        {
-            public PageSelectedEventArgs(int position)
-            {
-                Position = position;
-            }
-
-            public int Position { get; }
-        }
-
-        public partial class PageScrolledEventArgs : EventArgs
-        {
-            public PageScrolledEventArgs(int position, float positionOffset, int positionOffsetPixels)
-            {
-                Position = position;
-                PositionOffset = positionOffset;
-                PositionOffsetPixels = positionOffsetPixels;
-            }
-
-            public int Position { get; }
-            public float PositionOffset { get; }
-            public int PositionOffsetPixels { get; }
-        }
-
-        public partial class PageScrollStateChangedEventArgs : EventArgs
-        {
-            public PageScrollStateChangedEventArgs(int state)
-            {
-                State = state;
-            }
-
-            public int State { get; }
-        }
-    }
-}
-
 namespace AndroidX.Fragment.App
 {
-    /// <summary>
-    /// Pages that are fragments, kept while the pager lives: a page is a frame into which its fragment is added when
-    /// it is first shown; the shown page's fragment is the one with a visible menu and UserVisibleHint.
-    /// </summary>
-    public abstract partial class FragmentPagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
-    {
-        public const int BehaviorSetUserVisibleHint = 0;
-        readonly FragmentManager manager;
-        Fragment primary;
-
-        protected FragmentPagerAdapter(FragmentManager fm)
-        {
-            manager = fm;
-        }
-
-        protected FragmentPagerAdapter(FragmentManager fm, int behavior) : this(fm)
-        {
-        }
-
-        public abstract Fragment GetItem(int position);
-
-        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
-        {
-            var fragment = GetItem(position);
-            fragment.SetMenuVisibility(false);
-            fragment.UserVisibleHint = false;
-            var frame = new FrameLayout(container.Context);
-            container.AddView(frame);
-            manager.AddNow(frame, fragment);
-            return fragment;
-        }
-
-        public override void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
-        {
-            var fragment = @object as Fragment;
-            if (fragment == primary)
-            {
-                return;
-            }
-            if (primary != null)
-            {
-                primary.SetMenuVisibility(false);
-                primary.UserVisibleHint = false;
-            }
-            fragment?.SetMenuVisibility(true);
-            if (fragment != null)
-            {
-                fragment.UserVisibleHint = true;
-            }
-            primary = fragment;
-        }
-    }
-
     public partial class Fragment
     {
-        public bool IsMenuVisible { get; private set; } = true;
-
         public virtual bool UserVisibleHint { get; set; } = true;
-
-        public virtual void SetMenuVisibility(bool menuVisible) => IsMenuVisible = menuVisible;
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
@@ -497,30 +281,6 @@ namespace Java.IO
     }
 }
 
-namespace Android.Views
-{
-    public enum MeasureSpecMode
-    {
-        Unspecified = 0,
-        AtMost = -2147483648,
-        Exactly = 1073741824,
-    }
-
-    public partial class View
-    {
-        /// <summary>Nothing is measured on the device; a view's measure is only asked by its own overrides.</summary>
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-        }
-
-        public virtual bool OnTouchEvent(MotionEvent e) => false;
-
-        public static partial class MeasureSpec
-        {
-            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
-        }
-    }
-}
 
 namespace Java.Util
 {
@@ -551,15 +311,6 @@ namespace Java.Text
     }
 }
 
-namespace Android.Widget
-{
-    public partial class ListView
-    {
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
-        {
-        }
-    }
-}
 
 namespace Java.Lang
 {
@@ -570,12 +321,6 @@ namespace Java.Lang
     }
 }
 
-namespace Android.OS
-{
-    public interface IParcelable
-    {
-    }
-}
 
 namespace Android.Net
 {

@@ -157,7 +157,8 @@ namespace Device
                 ((Android.Text.Style.ClickableSpan)links[n].What).OnClick(text);
                 return null;
             }
-            var view = Find(target);
+            // A check box made in code has no id: "tap <its text>" (the top dialog's first).
+            var view = Find(target) ?? Roots().Reverse().SelectMany(All).OfType<CompoundButton>().FirstOrDefault(c => c.IsShown && c.Id == 0 && c.Text == target);
             if (view == null)
             {
                 return $"no view '{target}' on the screen";
@@ -177,11 +178,7 @@ namespace Device
             {
                 return $"no pager '{target}' on the screen";
             }
-            int page = pager.CurrentItem + (toNext ? 1 : -1);
-            if (page >= 0 && page < (pager.Adapter?.Count ?? 0))
-            {
-                pager.SetCurrentItem(page, true);
-            }
+            pager.Swipe(toNext ? 1 : -1);
             return null;
         }
 

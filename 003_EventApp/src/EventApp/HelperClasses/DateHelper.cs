@@ -20,18 +20,20 @@ namespace EventApp
         }
 
         /// <summary>
-        /// Reads back a date written with the device's culture. Some cultures (Estonian among them)
-        /// write the time with dots, which the general parser does not take; those dots become colons.
+        /// Reads a date written with DateTime.ToString() under the device's culture. Under an
+        /// Estonian locale the Java side writes the time with dots ("14.06.2030 9.30.00"), which the
+        /// culture's own pattern does not read back, so that form is tried as well; the result is
+        /// written again in the current culture for Convert.ToDateTime.
         /// </summary>
-        public static DateTime CorrectEstonianDateInJava(string date)
+        public static string CorrectEstonianDateInJava(string date)
         {
-            if (DateTime.TryParse(date, CultureInfo.CurrentCulture, DateTimeStyles.None, out var parsed))
+            if (DateTime.TryParse(date, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime parsed)
+                || DateTime.TryParse(date, new CultureInfo("et-EE"), DateTimeStyles.None, out parsed)
+                || DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed))
             {
-                return parsed;
+                return parsed.ToString(CultureInfo.CurrentCulture);
             }
-            var parts = date.Split(' ', 2);
-            var time = parts.Length == 2 ? parts[0] + " " + parts[1].Replace('.', ':') : date;
-            return DateTime.Parse(time, CultureInfo.CurrentCulture);
+            return date;
         }
     }
 }
