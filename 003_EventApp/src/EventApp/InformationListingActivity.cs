@@ -83,6 +83,7 @@ namespace EventApp
             folders = await CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetCategoryFolders(_eventId) ?? new List<CategoryFolder>();
             items = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetTopLevelCustomCategoryListWithParticipantGroups(_eventId, _participantGroups);
             ShowLists();
+            Menu_Open();
         }
 
         private void ShowLists()

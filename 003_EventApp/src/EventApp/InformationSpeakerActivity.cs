@@ -11,6 +11,7 @@ using Android.Views;
 using Android.Widget;
 using Bumptech.Glide;
 using EventApp.HelperClasses;
+using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
@@ -62,7 +63,7 @@ namespace EventApp
 
         /// <summary>
         /// The session comes from the intent when the caller passed it, else from storage; the
-        /// folder's items come from the local store.
+        /// folder's items come from the server's changes and the local store.
         /// </summary>
         private async void LoadAsync()
         {
@@ -81,6 +82,12 @@ namespace EventApp
                 await GetValuesFromPrefsAsync();
             }
             customBranding = _currentEventInfo?.CustomBrandingTheme;
+            // As the listing: the server's changes first when there is a connection (a pinned
+            // folder may be opened before the listing ever was).
+            if (Networking.IsNetworkAvailable(this))
+            {
+                await CustomCategoryAPI.GetInstance(Util.DBManagerParams).GetCustomCategories(_authToken, _eventId.ToString());
+            }
             folderItems = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetCustomCategoryListWithParticipantGroupsForFolderId(folderId, _eventId, _participantGroups);
             var rows = folderItems.Select((x, i) => new informationSpeakerBaseClass
             {
@@ -99,6 +106,7 @@ namespace EventApp
             }
             InformationListView.Adapter = new InformationSpeakerAdapter(this, rows);
             emptyList.Visibility = rows.Any() ? ViewStates.Gone : ViewStates.Visible;
+            Menu_Open();
         }
 
         /// <summary>
