@@ -427,7 +427,16 @@ namespace Android.App
 {
     public partial class Activity
     {
-        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+        /// <summary>A released key; Back calls OnBackPressed.</summary>
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode == Keycode.Back)
+            {
+                OnBackPressed();
+                return true;
+            }
+            return false;
+        }
     }
 }
 

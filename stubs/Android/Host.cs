@@ -219,7 +219,8 @@ namespace AndroidStub
                 dialog.OnBack();
                 return;
             }
-            Top?.OnBackPressed();
+            // The key goes to the activity's OnKeyUp, whose default handling calls OnBackPressed.
+            Top?.OnKeyUp(Android.Views.Keycode.Back, new Android.Views.KeyEvent(Android.Views.KeyEventActions.Up, Android.Views.Keycode.Back));
         }
     }
 }

@@ -79,6 +79,14 @@ namespace Device
                     case "item" when parts.Length == 3 && int.TryParse(parts[2], out int row):
                         error = ui.Invoke(() => Item(parts[1], row));
                         break;
+                    case "slide" when parts.Length == 3 && int.TryParse(parts[2], out int value):
+                        error = ui.Invoke(() => Find(parts[1]) is SeekBar bar ? (bar.Enabled ? Slide(bar, value) : $"'{parts[1]}' is disabled") : $"no slider '{parts[1]}' on the screen");
+                        break;
+                    case "drag" when parts.Length == 3 && parts[2].Split(' ') is [var f, var t] && int.TryParse(f, out int from) && int.TryParse(t, out int to):
+                        error = ui.Invoke(() => Find(parts[1]) is AndroidX.RecyclerView.Widget.RecyclerView list
+                            ? (list.DragRow(from, to) ? null : $"rows {from} and {to} of '{parts[1]}' can't be dragged")
+                            : $"no list '{parts[1]}' on the screen");
+                        break;
                     case "back":
                         ui.Invoke(Host.Back);
                         break;
@@ -96,7 +104,7 @@ namespace Device
                         Open(parts[1]);
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -164,6 +172,12 @@ namespace Device
                 return $"'{target}' is disabled";
             }
             view.PerformClick();
+            return null;
+        }
+
+        static string Slide(SeekBar bar, int value)
+        {
+            bar.Slide(value);
             return null;
         }
 
@@ -260,13 +274,38 @@ namespace Device
             yield return view;
             if (view is ViewGroup group)
             {
-                for (int i = 0; i < group.ChildCount; i++)
+                foreach (var child in Uncovered(group))
                 {
-                    foreach (var v in All(group.GetChildAt(i)))
+                    foreach (var v in All(child))
                     {
                         yield return v;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// A group's children that can be seen: in a frame, a shown child filling the whole frame (a fragment's page added
+        /// on top) covers the children before it.
+        /// </summary>
+        static IEnumerable<View> Uncovered(ViewGroup group)
+        {
+            int first = 0;
+            if (group is FrameLayout)
+            {
+                for (int i = group.ChildCount - 1; i > 0; i--)
+                {
+                    var c = group.GetChildAt(i);
+                    if (c.Visibility == ViewStates.Visible && c.LayoutParameters is { Width: ViewGroup.LayoutParams.MatchParent, Height: ViewGroup.LayoutParams.MatchParent })
+                    {
+                        first = i;
+                        break;
+                    }
+                }
+            }
+            for (int i = first; i < group.ChildCount; i++)
+            {
+                yield return group.GetChildAt(i);
             }
         }
 
@@ -343,7 +382,7 @@ namespace Device
                 {
                     var row = recycler.GetChildAt(i);
                     sb.AppendLine($"{indent}  [{i}] {string.Join(" | ", ViewText.Texts(row))}");
-                    foreach (var input in All(row).Where(v => v.IsShown && v is EditText or CompoundButton or AdapterView))
+                    foreach (var input in All(row).Where(v => v.IsShown && v is EditText or CompoundButton or AdapterView or SeekBar))
                     {
                         Describe(input, sb, indent + "      ");
                     }
@@ -351,9 +390,9 @@ namespace Device
             }
             else if (view is ViewGroup group && view is not WebView)
             {
-                for (int i = 0; i < group.ChildCount; i++)
+                foreach (var child in Uncovered(group))
                 {
-                    Describe(group.GetChildAt(i), sb, indent);
+                    Describe(child, sb, indent);
                 }
             }
         }
@@ -368,6 +407,7 @@ namespace Device
                 TextView t when t.Text.Length == 0 && t.Hint != null => Quote(t.Text) + " (hint: " + t.Hint + ")",
                 TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
+                SeekBar b => $"{b.Progress} (of {b.Min}..{b.Max})",
                 ProgressBar => "(busy)",
                 WebView w => w.Url ?? "(blank)",
                 Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",

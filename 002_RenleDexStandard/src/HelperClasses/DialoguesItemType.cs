@@ -25,7 +25,7 @@ namespace RenleDex.Standard.HelperClasses
     PickCorrect = CorrectAnswerChoice,
     Poll = RankingAction,
     Scale = ScalingAction,
-    OpinionScale = ScalingAction,
+    OpinionScale = ChoiceAction,
     ItemFolder = Folder,
     ViewAllItem = Questionnaire
   }

@@ -53,7 +53,7 @@ namespace EventApp.Models
         public string UserEnteredText { get; set; }
 
         /// <summary>
-        /// Set when the user closed the item's image.
+        /// Set when the user closed the item's anonymity notice (its cross).
         /// </summary>
         public bool IsCrossClicked { get; set; }
         public List<NotificationLinkedItems> NotificationLinkedItems { get; set; }
