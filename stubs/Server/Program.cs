@@ -534,6 +534,36 @@ MapAuth("/Participant/GetMyEventExtraInformation", (r, s) =>
     return new { id = a.Id, ParticipantId = a.Id, ParticipantOwningUserId = a.UserName, ParticipantKeyInformationData = rows };
 });
 
+// ---- agenda (issue 7): the event's sessions with their tracks and tags ----
+// Sessions count as changed when the server started; a client that synced after that gets no sessions again.
+MapAuth("/Program/ListProgram", (r, s) =>
+{
+    var agenda = seed["Agenda"]?[s.EventId.ToString()];
+    bool since = DateTime.TryParse(r["modifiedSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) && d >= started;
+    var sessions = since ? new JsonArray() : agenda?["Sessions"]?.DeepClone().AsArray() ?? new JsonArray();
+    foreach (var p in sessions)
+    {
+        p["Modified"] = started.ToString("o", CultureInfo.InvariantCulture);
+        foreach (var list in new[] { "ProgramMedias", "LinkedCustomCategories", "EvaluationQuestionIds", "ProgramQuestionIds", "TagIds", "ParticipantGroups" })
+        {
+            p[list] ??= new JsonArray();
+        }
+    }
+    return new
+    {
+        TotalProgramItems = sessions.Count,
+        RequestTime = DateTime.UtcNow,
+        ProgramItems = sessions,
+        Tags = agenda?["Tags"]?.DeepClone() ?? new JsonArray(),
+        TrackInformations = agenda?["Tracks"]?.DeepClone() ?? new JsonArray(),
+        EvaluationQuestions = new JsonArray(),
+        ParticipantQuestions = new JsonArray(),
+        DeletedPrograms = new JsonArray(),
+        DeletedTrackInformations = new JsonArray(),
+        DeletedEvaluationQuestions = new JsonArray(),
+    };
+});
+
 app.Run();
 
 // ---- helpers ----

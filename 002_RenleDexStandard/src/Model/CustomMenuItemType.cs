@@ -33,6 +33,10 @@ namespace RenleDex.Standard.Model
         LiveMenuTitleKey,
         ChangeEventMenuTitleKey,
         // The key of the dialogue list's own name.
-        MoreMessages
+        MoreMessages,
+        // The keys the agenda reads its own names under.
+        Agenda,
+        Programs,
+        ProgramStaticText
     }
 }
