@@ -87,6 +87,9 @@ namespace Device
                             ? (list.DragRow(from, to) ? null : $"rows {from} and {to} of '{parts[1]}' can't be dragged")
                             : $"no list '{parts[1]}' on the screen");
                         break;
+                    case "swipe" when parts.Length == 3 && parts[2] is "left" or "right":
+                        error = ui.Invoke(() => Swipe(parts[1], parts[2] == "left"));
+                        break;
                     case "back":
                         ui.Invoke(Host.Back);
                         break;
@@ -104,7 +107,7 @@ namespace Device
                         Open(parts[1]);
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -179,6 +182,17 @@ namespace Device
         static string Slide(SeekBar bar, int value)
         {
             bar.Slide(value);
+            return null;
+        }
+
+        /// <summary>A swipe across a pager: to the left shows the next page, to the right the previous one; at either end it stays.</summary>
+        string Swipe(string target, bool toNext)
+        {
+            if (Find(target) is not AndroidX.ViewPager.Widget.ViewPager pager)
+            {
+                return $"no pager '{target}' on the screen";
+            }
+            pager.Swipe(toNext ? 1 : -1);
             return null;
         }
 
