@@ -75,6 +75,22 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
+    public class FeedImageDetailActivity : Activity
+    {
+    }
+
+    /// <summary>
+    /// The decoder listener of ProgramDetailsSingleActivity.cs: asks for a mutable bitmap.
+    /// </summary>
+    class ImageDecodeListener : Java.Lang.Object, Android.Graphics.ImageDecoder.IOnHeaderDecodedListener
+    {
+        public void OnHeaderDecoded(Android.Graphics.ImageDecoder decoder, Android.Graphics.ImageDecoder.ImageInfo info, Android.Graphics.ImageDecoder.Source source)
+        {
+            decoder.MutableRequired = true;
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
     public class InformationDetailsSlideFromMenuActivity : Activity
     {
     }
@@ -86,11 +102,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class InformationSpeakerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MediaActivity : Activity
     {
     }
 
@@ -120,17 +131,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProfileListActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SettingActivity : Activity
     {
     }
 
@@ -200,6 +201,7 @@ namespace EventApp.HelperClasses
     public class BaseActivityHelper
     {
         public static System.Timers.Timer runoncet1;
+        public static bool isLicenceSlicked;
     }
 }
 

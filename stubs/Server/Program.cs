@@ -39,6 +39,12 @@ var sessions = new Dictionary<string, Session>();
 var groupAnswers = new List<GroupAnswer>();
 var groupUpdated = new Dictionary<int, DateTime>();
 var mailbox = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+var photos = new Dictionary<string, byte[]>();
+var linkedinCodes = new Dictionary<string, JsonObject>();
+var linkedinTokens = new Dictionary<string, JsonObject>();
+var providerTokens = new Dictionary<string, (string Provider, string Email)>();
+// A small JPEG: LinkedIn's display images.
+var samplePhoto = Convert.FromBase64String("/9j/4AAQSkZJRgABAQEASABIAAD/2wBDAP//////////////////////////////////////////////////////////////////////////////////////wgALCAABAAEBAREA/8QAFBABAAAAAAAAAAAAAAAAAAAAAP/aAAgBAQABPxA=");
 var started = DateTime.UtcNow;
 started = new DateTime(started.Ticks - started.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc);
 
@@ -225,6 +231,10 @@ MapAuth("/Application/GetCurrentInstanceInformationV2", (r, s) =>
 Map("/Participant/CheckIfParticipantExistsV2", r =>
 {
     var s = SessionOf(r);
+    if (s == null && sessions.TryGetValue(r["auth"] ?? "", out var gone) && gone.Account.Deleted)
+    {
+        return new { Success = false, ErrorOccured = false, ErrorMessage = (string)null, Message = "deleted" };
+    }
     return s == null
         ? new { Success = false, ErrorOccured = true, ErrorMessage = "Invalid session", Message = "unknown" }
         : new { Success = true, ErrorOccured = false, ErrorMessage = (string)null, Message = "exists" };
@@ -237,7 +247,11 @@ MapAuth("/Participant/GetMyParticipantInfo", (r, s) =>
     return new
     {
         a.Id, ParticipantId = a.Id, OwningUserId = a.UserName, ApplicationId = appId.ToString(), s.EventId,
-        a.FirstName, a.LastName, Email = a.Email ?? "", Phone = "", Company = "", Title = "", UserHash = hash,
+        a.FirstName, a.LastName, Email = a.Email ?? "", UserHash = hash, a.PhotoUrl,
+        Phone = a.Profile.GetValueOrDefault("Phone", ""), Company = a.Profile.GetValueOrDefault("Company", ""), Title = a.Profile.GetValueOrDefault("Title", ""),
+        Website = a.Profile.GetValueOrDefault("Website", ""), Notes = a.Profile.GetValueOrDefault("Notes", ""),
+        LinkedInPublicProfileUrl = a.Profile.GetValueOrDefault("LinkedInPublicProfileUrl", ""), FacebookProfileId = a.Profile.GetValueOrDefault("FacebookProfileId", ""),
+        Instagram = a.Profile.GetValueOrDefault("Instagram", ""), TwitterHandle = a.Profile.GetValueOrDefault("TwitterHandle", ""), LinkedInId = a.Profile.GetValueOrDefault("LinkedInId", ""),
         ModifiedUtc = a.Modified.ToString("o", CultureInfo.InvariantCulture),
         Interests = a.Interests.TryGetValue(s.EventId, out var i) ? i : new List<string>(),
         ParticipantGroups = GroupsOf(a, s.EventId),
@@ -415,6 +429,212 @@ app.MapPost("/_test/policy", (string text) =>
     }
 });
 
+// ---- own profile, account deletion, LinkedIn import, sign-in with Google (issue 12) ----
+// Own details: the names are required and an e-mail address may belong to one account only; a photo comes as the
+// multipart file "photo" and is served back under /files/participants/.
+app.MapPost("/Participant/UpdateMyParticipantInfo", async (HttpRequest request) =>
+{
+    var form = await request.ReadFormAsync();
+    var photo = form.Files.GetFile("photo");
+    byte[] bytes = null;
+    if (photo != null)
+    {
+        using var copy = new MemoryStream();
+        await photo.CopyToAsync(copy);
+        bytes = copy.ToArray();
+    }
+    lock (gate)
+    {
+        var s = sessions.TryGetValue(form["auth"].ToString(), out var found) && !found.Account.Deleted ? found : null;
+        if (s == null)
+        {
+            return Denied();
+        }
+        var a = s.Account;
+        string F(string key) => form[key].ToString().Trim();
+        var email = F("Email");
+        if (F("Id") != a.Id.ToString())
+        {
+            return Results.Json(Result(false, "Not your participant"));
+        }
+        if (F("FirstName").Length == 0 || F("LastName").Length == 0)
+        {
+            return Results.Json(Result(false, "First and last name are required"));
+        }
+        if (email.Length > 0 && (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")
+            || accounts.Any(x => x != a && !x.Deleted && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase))))
+        {
+            return Results.Json(Result(false, "The e-mail address is invalid or already in use"));
+        }
+        a.FirstName = F("FirstName");
+        a.LastName = F("LastName");
+        if (email.Length > 0)
+        {
+            a.Email = email;
+        }
+        foreach (var key in Account.ProfileFields)
+        {
+            a.Profile[key] = F(key);
+        }
+        if (bytes?.Length > 0)
+        {
+            var name = $"{a.Id}-{++a.PhotoVersion}.jpg";
+            photos[name] = bytes;
+            a.PhotoUrl = $"{request.Scheme}://{request.Host}/files/participants/{name}";
+        }
+        a.Modified = DateTime.UtcNow;
+        return Results.Json(Result(true));
+    }
+});
+
+app.MapGet("/files/participants/{name}", (string name) =>
+{
+    lock (gate)
+    {
+        return photos.TryGetValue(name, out var bytes) ? Results.Bytes(bytes, "image/jpeg") : NotFound();
+    }
+});
+
+// Deleting my data: the account keeps its id but loses its sign-in, names, answers and choices; its sessions then
+// learn that it was deleted (CheckIfParticipantExistsV2), and its e-mail address may sign up anew.
+MapAuth("/Participant/ClearMyParticipantData", (r, s) =>
+{
+    var a = s.Account;
+    if (a.Deleted)
+    {
+        return Result(false, "Already deleted");
+    }
+    a.Deleted = true;
+    a.UserName = a.Password = a.Email = a.Code = null;
+    a.FirstName = a.LastName = "";
+    a.DevicePasswords.Clear();
+    a.SegmentAnswers.Clear();
+    a.Interests.Clear();
+    a.Profile.Clear();
+    a.PhotoUrl = null;
+    groupAnswers.RemoveAll(x => x.Account == a);
+    return Result(true);
+});
+
+// The user state service's wipe of one event's state (StateManager.ClearDataFromServer).
+app.MapDelete("/api/UserState/{eventId}", (int eventId, string auth) =>
+{
+    lock (gate)
+    {
+        return auth != null && sessions.ContainsKey(auth) ? Results.Ok() : Denied();
+    }
+});
+
+// LinkedIn stand-in (LinkedinUrl in the settings): the sign-in page; signing in as a member of the seed's
+// LinkedinMembers (the page's "account" field, which the device's signin command fills) sends the browser to the
+// app's redirect address with a one-time code; the code buys a token, the token reads the member's profile.
+app.MapGet("/linkedin/oauth/v2/authorization", (string redirect_uri, string account) =>
+{
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(account))
+        {
+            return Results.Content("<html><body><h1>Sign in to LinkedIn</h1><form><input name='account'/></form></body></html>", "text/html");
+        }
+        var member = LinkedinMember(account);
+        if (member == null)
+        {
+            return Results.Text($"No LinkedIn member '{account}'", statusCode: 404);
+        }
+        var code = Hex(8);
+        linkedinCodes[code] = member;
+        return Results.Redirect(redirect_uri + (redirect_uri.Contains('?') ? "&" : "?") + "code=" + code);
+    }
+});
+
+Map("/linkedin/oauth/v2/accessToken", r =>
+{
+    if (r["grant_type"] != "authorization_code" || r["code"] == null || !linkedinCodes.Remove(r["code"], out var member))
+    {
+        return Results.Json(new { error = "invalid_grant" }, statusCode: 400);
+    }
+    var token = Hex(16);
+    linkedinTokens[token] = member;
+    return new { access_token = token, expires_in = 5184000 };
+});
+
+app.MapGet("/linkedin/v2/me", (HttpRequest request) =>
+{
+    lock (gate)
+    {
+        string header = request.Headers.Authorization;
+        var token = header?.StartsWith("Bearer ") == true ? header[7..] : null;
+        if (token == null || !linkedinTokens.TryGetValue(token, out var m))
+        {
+            return Results.StatusCode(401);
+        }
+        string language = (string)m["Language"], country = (string)m["Country"], locale = language + "_" + country;
+        JsonObject Name(string text) => new JsonObject
+        {
+            ["localized"] = new JsonObject { [locale] = text },
+            ["preferredLocale"] = new JsonObject { ["country"] = country, ["language"] = language },
+        };
+        var profile = new JsonObject { ["id"] = (string)m["Id"], ["firstName"] = Name((string)m["FirstName"]), ["lastName"] = Name((string)m["LastName"]) };
+        if ((bool?)m["HasPicture"] == true)
+        {
+            // Display images from small to large, as LinkedIn lists them.
+            var elements = new JsonArray();
+            foreach (var size in new[] { 100, 200, 400, 800 })
+            {
+                var url = $"{request.Scheme}://{request.Host}/linkedin/media/{(string)m["Account"]}-{size}.jpg";
+                elements.Add(new JsonObject { ["identifiers"] = new JsonArray(new JsonObject { ["identifier"] = url }) });
+            }
+            profile["profilePicture"] = new JsonObject { ["displayImage~"] = new JsonObject { ["elements"] = elements } };
+        }
+        return Results.Json(profile);
+    }
+});
+
+app.MapGet("/linkedin/media/{name}", (string name) =>
+{
+    lock (gate)
+    {
+        var member = LinkedinMember(name.Split('-')[0]);
+        return member != null && (bool?)member["HasPicture"] == true ? Results.Bytes(samplePhoto, "image/jpeg") : NotFound();
+    }
+});
+
+// Google through the maker's core services (CoreServicesUrl): the sign-in page; signing in with an e-mail address
+// (the device's signin command) returns to the app's callback with a token that names that address.
+app.MapGet("/mobileauth/{provider}", (string provider, string account) =>
+{
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(account))
+        {
+            return Results.Content($"<html><body><h1>Sign in with {provider}</h1><form><input name='account'/></form></body></html>", "text/html");
+        }
+        if (!Regex.IsMatch(account, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+        {
+            return Results.Text($"No {provider} account '{account}'", statusCode: 404);
+        }
+        var token = Hex(16);
+        providerTokens[token] = (provider.ToLowerInvariant(), account);
+        return Results.Redirect("renledexevents://#access_token=" + token);
+    }
+});
+
+// A confirmed-e-mail account recognized by a provider's token that names its address: the device gets a password.
+Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
+{
+    var a = accounts.FirstOrDefault(x => !x.Deleted && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (r["appid"] != appId.ToString() || a == null || r["authtoken"] == null || !providerTokens.TryGetValue(r["authtoken"], out var signedIn)
+        || signedIn.Provider != r["authenticationservice"]?.ToLowerInvariant() || !string.Equals(signedIn.Email, a.Email, StringComparison.OrdinalIgnoreCase))
+    {
+        return new { Success = false, ErrorCode = "InvalidToken", AccountResponse = "AccountNotRecognized", AccountResponseText = "The sign-in does not match this e-mail address", Password = (string)null };
+    }
+    providerTokens.Remove(r["authtoken"]);
+    var password = Hex(8);
+    a.DevicePasswords[r["phoneId"] ?? ""] = password;
+    return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
+});
+
+
 app.Run();
 
 // ---- helpers ----
@@ -438,7 +658,7 @@ void MapAuth(string path, Func<Req, Session, object> handler) => Map(path, r => 
 Session SessionOf(Req r)
 {
     var token = r["auth"] ?? r.Basic;
-    return token != null && sessions.TryGetValue(token, out var s) ? s : null;
+    return token != null && sessions.TryGetValue(token, out var s) && !s.Account.Deleted ? s : null;
 }
 
 string NewSession(Account a, int eventId)
@@ -504,6 +724,9 @@ JsonObject QuestionOut(JsonObject q)
     }
     return o;
 }
+
+JsonObject LinkedinMember(string account) => seed["LinkedinMembers"]?.AsArray().Select(m => m.AsObject())
+    .FirstOrDefault(m => string.Equals((string)m["Account"], account, StringComparison.OrdinalIgnoreCase));
 
 static IResult Denied() => Results.StatusCode(401);
 
@@ -578,6 +801,12 @@ class Account
     public Dictionary<int, List<string>> Interests = new();
     public HashSet<int> Unlocked = new();
     public List<string> PushTokens = new();
+    public bool Deleted;
+    public string PhotoUrl;
+    public int PhotoVersion;
+    public Dictionary<string, string> Profile = new();
+    /// <summary>The details of the own profile besides names and e-mail.</summary>
+    public static readonly string[] ProfileFields = { "Company", "Title", "Phone", "Website", "Notes", "LinkedInPublicProfileUrl", "FacebookProfileId", "Instagram", "TwitterHandle", "LinkedInId" };
 }
 
 record Session(Account Account, int EventId);

@@ -47,7 +47,7 @@ namespace EventApp
 
             // Builds the authorization request from the client id, scope and redirect URI kept in
             // Core.Utils.
-            ExternalUrl_ = "https://www.linkedin.com/oauth/v2/authorization?response_type=code&client_id=" + Core.Utils.ClientId + "&scope=" + Core.Utils.Scope + "&redirect_uri=" + Core.Utils.RedirectUri;
+            ExternalUrl_ = Core.AppSettings.Current.LinkedinUrl + "oauth/v2/authorization?response_type=code&client_id=" + Core.Utils.ClientId + "&scope=" + Core.Utils.Scope + "&redirect_uri=" + Core.Utils.RedirectUri;
             LinkedinWebView = FindViewById<WebView>(Resource.Id.linkedinweb_webview);
             RelativeTopNav = FindViewById<RelativeLayout>(Resource.Id.RelativeTopNav);
             RelativeTopNav.SetBackgroundColor(Color.ParseColor(SelectedEvent.CustomBrandingTheme.PrimaryBackgroundColor));

@@ -16,8 +16,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using EventApp.Android.AILanguages;
-using EventApp.Controls.RoundedImageView;
 using EventApp.CustomAndHud;
 using EventApp.CustomView.RewardsToastMessages;
 using EventApp.HelperClasses;
@@ -33,17 +31,16 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using AndroidX.Core.App;
-using EventApp.Controls.CustomDialog;
 using EventApp.Core;
+using EventApp.Core.HelperClasses;
 using EventApp.Core.Gamification;
 using EventApp.Core.Model;
 using EventApp.Models;
-using HybridWebView;
 using Newtonsoft.Json.Linq;
 using Ixvovik.Android.Adapter;
-using Ixvovik.Android.Fragments;
 using Ixvovik.Core.HelperClasses.Database;
 using AlertDialog = Android.App.AlertDialog;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 using Button = Android.Widget.Button;
 using Console = System.Console;
 using SimpleDateFormat = Java.Text.SimpleDateFormat;
@@ -590,14 +587,14 @@ namespace EventApp
                                         tvLabel.SetTextColor(Resources.GetColor(Resource.Color.bordercolor));
                                         tvLabel.SetTypeface(FontFactory.GetFontBold(this), TypefaceStyle.Normal);
                                         SegmentQuestionsLayout.AddView(tvLabel);
-                                        if (item.Type == ChoiceType.Text)
+                                        if (item.Type == ChoiceType.FreeText)
                                         {
                                             // Text answers start from the stored value. An empty
                                             // value counts as unanswered when saving.
                                             _segmentResponses.Add(new SegmentResponse() { Id = item.Id, Value = item.Value });
                                             var etTextResponse = new EditText(this);
                                             etTextResponse.Tag = item.Id;
-                                            etTextResponse.Text = item.Value;
+                                            etTextResponse.Text = item.Value?.ToString();
                                             etTextResponse.SetPadding((int)Util.DipToPixels(this, 20), 0, (int)Util.DipToPixels(this, 20), 0);
                                             etTextResponse.SetMaxLines(1);
                                             etTextResponse.Background = AndroidX.Core.Content.Resources.ResourcesCompat.GetDrawable(Resources, Resource.Color.cell_np, null);
@@ -726,7 +723,7 @@ namespace EventApp
                 LocaleHelper.changeLanguage(null);
 
                 var fragTransaction = SupportFragmentManager.BeginTransaction();
-                var clubDialog = new GdprActivity(this, false, currentPolicyResp.Result.Id, currentPolicyResp.Result.PolicyText, fromPrivacy:false,fromDialogs:false);
+                var clubDialog = new GdprActivity(this, false, currentPolicyResp.Result.Id, currentPolicyResp.Result.PolicyText, false, false);
                 clubDialog.Show(fragTransaction, "dialog");
             };
         }
@@ -1000,7 +997,7 @@ namespace EventApp
 
 				Task.Run(async () =>
                 {
-					var update = await ParticipantsAPI.GetInstance(Util.DBManagerParams).UpdateParticipantInfo(_authToken, _participantDetail, bytes);
+					var update = await ParticipantsAPI.GetInstance(Util.DBManagerParams).UpdateParticipantInfo(_authToken, _participantDetail, bytes, "jpg");
 					if (update.Success.Equals(true))
                     {
                         System.Collections.Generic.List<Utility>? Utility = SQLClient.getInstance().GetUtility(_appId);

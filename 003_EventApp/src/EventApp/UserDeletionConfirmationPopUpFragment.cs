@@ -12,6 +12,7 @@ using EventApp.HelperClasses;
 using static EventApp.Core.HelperClasses.SecureStorageWrapper;
 using RenleDex.Standard.Api;
 using AndroidX.ConstraintLayout.Widget;
+using AndroidX.Fragment.App;
 using static Android.Views.ViewGroup.LayoutParams;
 using EventApp.Core.Model;
 
@@ -132,7 +133,7 @@ namespace EventApp
                     Core.Utils.FromFireBaseDeepLink = false;
                     // Chat is stopped by a message, a broadcast and a reset of the init flags.
                     // After this, chat can only start again from scratch.
-                    Microsoft.Maui.Controls.MessagingCenter.Send(new ChatStartMessage(), "ChatStopMessage");
+                    Microsoft.Maui.Controls.MessagingCenter.Send(new RenleDex.Standard.Model.ChatStartMessage(), "ChatStopMessage");
                     Intent killChat = new Intent("com.renledexevent.killpip");
                     ChatHelperDroid.isInitApproved = false;
                     ChatHelperDroid.IsChatInitialized = false;

@@ -35,6 +35,17 @@ namespace EventApp.Core
         public string FirebaseRefreshTokenUrl { get; set; }
         public string BranchKey { get; set; }
         /// <summary>
+        /// The LinkedIn sign-in service (authorization page, token exchange and profile API) and the
+        /// app's client id there.
+        /// </summary>
+        public string LinkedinUrl { get; set; }
+        public string LinkedinClientId { get; set; }
+        /// <summary>
+        /// The maker's core services (mobile sign-in with Google) and the user state service.
+        /// </summary>
+        public string CoreServicesUrl { get; set; }
+        public string StateManagementUrl { get; set; }
+        /// <summary>
         /// True for the launcher app, which hosts several apps chosen from My Apps; false (the
         /// default) for a single-app build.
         /// </summary>

@@ -85,6 +85,19 @@ namespace EventApp.Core
         public static bool ShowProgramsInLocalTimeZone { get; set; }
 
         /// <summary>
+        /// The code the LinkedIn sign-in page hands back; set by the sign-in screen, read when the
+        /// profile comes back to the front, cleared when the profile opens.
+        /// </summary>
+        public static string RedirectionCode { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The app's LinkedIn registration (client id, scope, redirect address), from the settings file.
+        /// </summary>
+        public static string ClientId => AppSettings.Current.LinkedinClientId;
+        public static string Scope => "r_liteprofile";
+        public static string RedirectUri => AppSettings.Current.ManageUrl + "Linkedin/Redirect";
+
+        /// <summary>
         /// The deep-link service key from the settings file.
         /// </summary>
         public static string BranchTestKey => AppSettings.Current.BranchKey;

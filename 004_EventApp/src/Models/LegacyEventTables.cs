@@ -165,6 +165,10 @@ namespace EventApp.Models
         /// When the start page's brand items were last fetched for the event.
         /// </summary>
         public DateTime BrandDatetime { get; set; }
+        /// <summary>
+        /// When the participants were last fetched for the event.
+        /// </summary>
+        public DateTime ParticipantDatetime { get; set; }
     }
 
     /// <summary>

@@ -58,7 +58,7 @@ namespace EventApp.Core.Gamification
         }
 
         //We should save Gamification Points locally and sync with server once connected to internet
-        public void SavePointsToDB(int ruleId, int eventId, string itemId, bool syncWithServer = true, int multiplierCount = 1)
+        public void SavePointsToDB(int ruleId, int eventId, string itemId = "", bool syncWithServer = true, int multiplierCount = 1)
         {
             var rule = GamificationSQLClient.GetInstance(HelperClasses.DBFactory.DBManagerParams).GetEventGamificationRule(eventId, ruleId);
             // An unknown rule for this event awards nothing.

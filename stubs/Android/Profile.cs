@@ -1,0 +1,472 @@
+// Plain stand-in of the Android platform parts the own-profile job calls (issue 12): the activity's fragment manager (the
+// support library's), key-up, touch listeners, the web view's client callbacks, Java's date format, content queries and
+// MSAL's browser-tab activity. Camera, gallery and crop are other apps here: an intent for them waits for the device's
+// answer (Host.Pending).
+using Android.App;
+using Android.Content;
+using Android.Views;
+using AndroidStub;
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        /// <summary>The platform fragment manager; here the same as the support library's.</summary>
+        public AndroidX.Fragment.App.FragmentManager FragmentManager => (this as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager;
+
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+    }
+}
+
+namespace Android.Views
+{
+    public enum MotionEventActions
+    {
+        Down = 0,
+        Up = 1,
+        Move = 2,
+        Cancel = 3,
+    }
+
+    public partial class MotionEvent : Java.Lang.Object
+    {
+        public MotionEventActions Action { get; set; }
+        public MotionEventActions ActionMasked => Action;
+    }
+
+    public partial class View
+    {
+        public interface IOnTouchListener
+        {
+            bool OnTouch(View v, MotionEvent e);
+        }
+
+        public IOnTouchListener TouchListener { get; private set; }
+
+        public void SetOnTouchListener(IOnTouchListener listener) => TouchListener = listener;
+    }
+}
+
+namespace Java.Util
+{
+    public partial class Date : Java.Lang.Object
+    {
+        public Date()
+        {
+            Value = DateTime.Now;
+        }
+
+        public DateTime Value { get; }
+    }
+}
+
+namespace Java.Text
+{
+    /// <summary>Java's date pattern letters for the patterns the app uses (y, M, d, H, m, s).</summary>
+    public partial class SimpleDateFormat : Java.Lang.Object
+    {
+        readonly string pattern;
+
+        public SimpleDateFormat(string pattern)
+        {
+            this.pattern = pattern;
+        }
+
+        public string Format(Java.Util.Date date) => date.Value.ToString(pattern, System.Globalization.CultureInfo.InvariantCulture);
+    }
+}
+
+namespace Microsoft.Identity.Client
+{
+    /// <summary>MSAL's Android activity that receives the browser's redirect.</summary>
+    public partial class BrowserTabActivity : Android.App.Activity
+    {
+    }
+}
+
+namespace Android.Webkit
+{
+    public interface IWebResourceRequest
+    {
+        Android.Net.Uri Url { get; }
+    }
+
+    public partial class WebViewClient
+    {
+        public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
+        {
+        }
+
+        public virtual void OnPageFinished(WebView view, string url)
+        {
+        }
+
+        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => false;
+    }
+}
+
+namespace Android.Database
+{
+    public interface ICursor : IDisposable
+    {
+        int GetColumnIndexOrThrow(string columnName);
+        bool MoveToFirst();
+        string GetString(int columnIndex);
+    }
+}
+
+namespace Android.Content
+{
+    public partial class Intent
+    {
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+
+        public Intent PutExtra(string name, Android.Net.Uri value) => Put(name, value);
+
+        /// <summary>An address handed over in the extras (the file a camera or crop app writes to).</summary>
+        public Android.Net.Uri GetUriExtra(string name) => extras?.Get<Android.Net.Uri>(name);
+
+        public static Intent CreateChooser(Intent target, string title) => new Intent(target);
+    }
+
+    public partial class Context
+    {
+        /// <summary>The app's cache folder on shared storage: a folder of the device's data folder.</summary>
+        public Java.IO.File ExternalCacheDir
+        {
+            get
+            {
+                var dir = System.IO.Path.Combine(Host.DataDir, "external", "cache");
+                System.IO.Directory.CreateDirectory(dir);
+                return new Java.IO.File(dir);
+            }
+        }
+
+        public void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags)
+        {
+        }
+    }
+
+    /// <summary>Column values of a new media record.</summary>
+    public partial class ContentValues : Java.Lang.Object
+    {
+        internal readonly Dictionary<string, string> Values = new Dictionary<string, string>();
+
+        public void Put(string key, string value) => Values[key] = value;
+    }
+
+    /// <summary>The media store is a folder of the device's data folder; its records are files.</summary>
+    public partial class ContentResolver
+    {
+        public Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values)
+        {
+            values.Values.TryGetValue(Android.Provider.MediaStore.MediaColumns.RelativePath, out var folder);
+            values.Values.TryGetValue(Android.Provider.MediaStore.MediaColumns.DisplayName, out var name);
+            var dir = System.IO.Path.Combine(Host.DataDir, "sdcard", folder ?? "");
+            System.IO.Directory.CreateDirectory(dir);
+            return Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.Combine(dir, (name ?? "image") + ".jpg")));
+        }
+
+        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri) => System.IO.File.Create(uri.Path);
+    }
+}
+
+namespace Android.Content.PM
+{
+    public partial class ActivityInfo : Java.Lang.Object
+    {
+        public string PackageName { get; set; }
+    }
+
+    public partial class ResolveInfo
+    {
+        public ActivityInfo ActivityInfo { get; set; } = new ActivityInfo();
+    }
+}
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        /// <summary>A query of the media store; its records have no columns here, so no cursor is given.</summary>
+        public Android.Database.ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
+    }
+}
+
+namespace Android.Net
+{
+    public partial class Uri
+    {
+        public static Uri FromFile(Java.IO.File file) => Parse("file://" + file.AbsolutePath);
+    }
+}
+
+namespace Java.IO
+{
+    public partial class File
+    {
+        public static readonly string Separator = "/";
+    }
+}
+
+namespace Android.Provider
+{
+    public static partial class MediaStore
+    {
+        public const string ActionImageCapture = Android.Content.Intent.ActionImageCapture;
+        public const string ExtraOutput = "output";
+
+        public static partial class MediaColumns
+        {
+            public const string DisplayName = "_display_name";
+            public const string MimeType = "mime_type";
+            public const string RelativePath = "relative_path";
+        }
+
+        public static partial class Images
+        {
+            public static partial class Media
+            {
+                public static Android.Net.Uri ExternalContentUri { get; } = Android.Net.Uri.Parse("content://media/external/images/media");
+
+                public static Android.Graphics.Bitmap GetBitmap(Android.Content.ContentResolver resolver, Android.Net.Uri uri) =>
+                    Android.Graphics.BitmapFactory.DecodeFile(uri.Path);
+
+                /// <summary>Saves the picture in the device's Pictures folder and returns its address.</summary>
+                public static string InsertImage(Android.Content.ContentResolver resolver, Android.Graphics.Bitmap source, string title, string description)
+                {
+                    var values = new Android.Content.ContentValues();
+                    values.Put(MediaColumns.DisplayName, title);
+                    values.Put(MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures);
+                    var uri = resolver.Insert(ExternalContentUri, values);
+                    using (var stream = resolver.OpenOutputStream(uri))
+                    {
+                        source.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, stream);
+                    }
+                    return uri.ToString();
+                }
+            }
+        }
+    }
+}
+
+namespace Android.Graphics
+{
+    /// <summary>A picture is the bytes of its file; decoding and encoding keep them as they are.</summary>
+    public partial class Bitmap
+    {
+        public byte[] Bytes { get; set; } = System.Array.Empty<byte>();
+
+        public enum CompressFormat
+        {
+            Jpeg,
+            Png,
+            Webp,
+        }
+
+        public bool Compress(CompressFormat format, int quality, System.IO.Stream stream)
+        {
+            stream.Write(Bytes, 0, Bytes.Length);
+            return true;
+        }
+
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter) =>
+            new Bitmap { Bytes = source.Bytes, Source = source.Source, Width = width, Height = height };
+    }
+
+    public static partial class BitmapFactory
+    {
+        public static Bitmap DecodeStream(System.IO.Stream stream)
+        {
+            using var copy = new System.IO.MemoryStream();
+            stream.CopyTo(copy);
+            return new Bitmap { Bytes = copy.ToArray() };
+        }
+
+        public static Bitmap DecodeFile(string pathName) =>
+            System.IO.File.Exists(pathName) ? new Bitmap { Bytes = System.IO.File.ReadAllBytes(pathName), Source = pathName } : null;
+    }
+
+    public partial class Matrix : Java.Lang.Object
+    {
+        public bool PostRotate(float degrees) => true;
+    }
+
+    /// <summary>Decodes a picture from a file address.</summary>
+    public sealed partial class ImageDecoder : Java.Lang.Object
+    {
+        public bool MutableRequired { get; set; }
+
+        public interface IOnHeaderDecodedListener
+        {
+            void OnHeaderDecoded(ImageDecoder decoder, ImageInfo info, Source source);
+        }
+
+        public partial class ImageInfo : Java.Lang.Object
+        {
+        }
+
+        public partial class Source : Java.Lang.Object
+        {
+            internal string Path;
+        }
+
+        public static Source CreateSource(Android.Content.ContentResolver cr, Android.Net.Uri uri) => new Source { Path = uri.Path };
+
+        public static Bitmap DecodeBitmap(Source src, IOnHeaderDecodedListener listener)
+        {
+            listener?.OnHeaderDecoded(new ImageDecoder(), new ImageInfo(), src);
+            return BitmapFactory.DecodeFile(src.Path) ?? throw new Java.IO.IOException("Unable to decode " + src.Path);
+        }
+    }
+}
+
+namespace Java.IO
+{
+    public partial class IOException : Java.Lang.Exception
+    {
+        public IOException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace AndroidX.ExifInterface.Media
+{
+    /// <summary>No picture here carries an orientation tag: each reads as the default.</summary>
+    public partial class ExifInterface
+    {
+        public ExifInterface(System.IO.Stream inputStream)
+        {
+        }
+
+        public ExifInterface(string filename)
+        {
+        }
+
+        public int GetAttributeInt(string tag, int defaultValue) => defaultValue;
+    }
+}
+
+namespace Android.Text
+{
+    [Flags]
+    public enum InputTypes
+    {
+        Null = 0,
+        ClassText = 1,
+        TextFlagCapSentences = 16384,
+    }
+}
+
+namespace Android.Widget
+{
+    public partial class TextView
+    {
+        public Android.Text.InputTypes InputType { get; set; }
+        public int MaxLines { get; private set; }
+
+        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+    }
+
+    public enum SpinnerMode
+    {
+        Dialog = 0,
+        Dropdown = 1,
+    }
+
+    public partial class Spinner
+    {
+        public Spinner(Context context, SpinnerMode mode) : this(context)
+        {
+        }
+
+        public void SetGravity(GravityFlags gravity)
+        {
+        }
+    }
+}
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        public int MinimumHeight { get; private set; }
+
+        public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
+    }
+}
+
+namespace AndroidX.Core.Content.Resources
+{
+    public static partial class ResourcesCompat
+    {
+        public static Android.Graphics.Drawables.Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) =>
+            new Android.Graphics.Drawables.Drawable { Source = "@drawable/" + AndroidStub.ResourceTable.Name(id) };
+    }
+}
+
+namespace Android
+{
+    public sealed partial class Resource
+    {
+        public sealed partial class Layout
+        {
+            public const int SimpleSpinnerDropDownItem = 17367049;
+        }
+    }
+}
+
+namespace Android.Webkit
+{
+    public enum MixedContentHandling
+    {
+        AlwaysAllow = 0,
+        NeverAllow = 1,
+        CompatibilityMode = 2,
+    }
+
+    public partial class WebSettings
+    {
+        public enum PluginState
+        {
+            On = 0,
+            OnDemand = 1,
+            Off = 2,
+        }
+
+        PluginState pluginState = PluginState.Off;
+
+        public bool BuiltInZoomControls { get; set; }
+        public bool LoadWithOverviewMode { get; set; }
+        public bool UseWideViewPort { get; set; }
+        public MixedContentHandling MixedContentMode { get; set; }
+        public bool SupportZoom() => true;
+        public void SetPluginState(PluginState state) => pluginState = state;
+        public PluginState GetPluginState() => pluginState;
+    }
+
+    public partial class WebView
+    {
+        public bool ZoomIn() => true;
+        public bool ZoomOut() => true;
+    }
+}
+
+namespace Java.IO
+{
+    public partial class File
+    {
+        public File(string parent, string child) : this(System.IO.Path.Combine(parent, child))
+        {
+        }
+    }
+}
+
+namespace Bumptech.Glide
+{
+    public partial class RequestManager
+    {
+        public RequestBuilder Load(Android.Graphics.Bitmap bitmap) => new RequestBuilder().Load(bitmap?.Source ?? "(picture)");
+    }
+}
