@@ -1,49 +1,26 @@
-// Plain stand-in of the Android platform parts the own-profile job calls (issue 12): the activity's fragment manager (the
-// support library's), key-up, touch listeners, the web view's client callbacks, Java's date format, content queries and
-// MSAL's browser-tab activity. Camera, gallery and crop are other apps here: an intent for them waits for the device's
-// answer (Host.Pending).
+// Plain stand-in of the Android platform parts the own-profile job calls (issue 12): a support-library dialog shown
+// through the activity's platform fragment manager, the web view's navigation request, Java's date format, the media
+// store (a folder of the device's data folder; a picture is the bytes of its file), content queries and MSAL's
+// browser-tab activity.
 using Android.App;
 using Android.Content;
 using Android.Views;
 using AndroidStub;
 
-namespace Android.App
+namespace AndroidStub.App
 {
-    public partial class Activity
+    public partial class FragmentManager
     {
-        /// <summary>The platform fragment manager; here the same as the support library's.</summary>
-        public AndroidX.Fragment.App.FragmentManager FragmentManager => (this as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager;
-
-        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+        internal Activity Owner => activity;
     }
 }
 
-namespace Android.Views
+namespace AndroidX.Fragment.App
 {
-    public enum MotionEventActions
+    public partial class DialogFragment
     {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3,
-    }
-
-    public partial class MotionEvent : Java.Lang.Object
-    {
-        public MotionEventActions Action { get; set; }
-        public MotionEventActions ActionMasked => Action;
-    }
-
-    public partial class View
-    {
-        public interface IOnTouchListener
-        {
-            bool OnTouch(View v, MotionEvent e);
-        }
-
-        public IOnTouchListener TouchListener { get; private set; }
-
-        public void SetOnTouchListener(IOnTouchListener listener) => TouchListener = listener;
+        /// <summary>Shown by the activity whose platform fragment manager is given, as a support-library dialog.</summary>
+        public void Show(AndroidStub.App.FragmentManager manager, string tag) => Show(((FragmentActivity)manager.Owner).SupportFragmentManager, tag);
     }
 }
 
@@ -93,13 +70,6 @@ namespace Android.Webkit
 
     public partial class WebViewClient
     {
-        public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
-        {
-        }
-
-        public virtual void OnPageFinished(WebView view, string url)
-        {
-        }
 
         public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => false;
     }
@@ -126,7 +96,6 @@ namespace Android.Content
         /// <summary>An address handed over in the extras (the file a camera or crop app writes to).</summary>
         public Android.Net.Uri GetUriExtra(string name) => extras?.Get<Android.Net.Uri>(name);
 
-        public static Intent CreateChooser(Intent target, string title) => new Intent(target);
     }
 
     public partial class Context
@@ -364,9 +333,6 @@ namespace Android.Widget
     public partial class TextView
     {
         public Android.Text.InputTypes InputType { get; set; }
-        public int MaxLines { get; private set; }
-
-        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
     }
 
     public enum SpinnerMode
@@ -419,12 +385,6 @@ namespace Android
 
 namespace Android.Webkit
 {
-    public enum MixedContentHandling
-    {
-        AlwaysAllow = 0,
-        NeverAllow = 1,
-        CompatibilityMode = 2,
-    }
 
     public partial class WebSettings
     {
@@ -437,10 +397,6 @@ namespace Android.Webkit
 
         PluginState pluginState = PluginState.Off;
 
-        public bool BuiltInZoomControls { get; set; }
-        public bool LoadWithOverviewMode { get; set; }
-        public bool UseWideViewPort { get; set; }
-        public MixedContentHandling MixedContentMode { get; set; }
         public bool SupportZoom() => true;
         public void SetPluginState(PluginState state) => pluginState = state;
         public PluginState GetPluginState() => pluginState;

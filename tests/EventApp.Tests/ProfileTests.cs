@@ -88,8 +88,9 @@ public class ProfileTests : AppTest
     [Fact]
     public void SettingsShowThePolicyToReadAndTheTimeZoneChoice()
     {
-        SignUpAndJoinSummit();
-        var screen = Phone.Run("item recyclerView_menu 5");
+        var screen = SignUpAndJoinSummit();
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.EndsWith("| Settings"));
+        screen = Phone.Run("item recyclerView_menu " + row[1..row.IndexOf(']')]);
         Assert.StartsWith("== SettingActivity ==", screen);
         Assert.Contains("chkSettingsLocalTimeZone (CheckBox): [ ]", screen);
 

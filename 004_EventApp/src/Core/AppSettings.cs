@@ -41,10 +41,17 @@ namespace EventApp.Core
         public string LinkedinUrl { get; set; }
         public string LinkedinClientId { get; set; }
         /// <summary>
-        /// The maker's core services (mobile sign-in with Google) and the user state service.
+        /// The maker's core services (mobile sign-in with Google).
         /// </summary>
         public string CoreServicesUrl { get; set; }
+        /// <summary>
+        /// The user state service's base address (UserStateManagement's StateManager).
+        /// </summary>
         public string StateManagementUrl { get; set; }
+        /// <summary>
+        /// The base address of the dialogue results pages.
+        /// </summary>
+        public string DialogueResultsUrl { get; set; }
         /// <summary>
         /// True for the launcher app, which hosts several apps chosen from My Apps; false (the
         /// default) for a single-app build.
