@@ -262,30 +262,20 @@ namespace Android.Graphics
     }
 
     /// <summary>Decodes a picture from a file address.</summary>
-    public sealed partial class ImageDecoder : Java.Lang.Object
+    public sealed partial class ImageDecoder
     {
-        public bool MutableRequired { get; set; }
-
-        public interface IOnHeaderDecodedListener
-        {
-            void OnHeaderDecoded(ImageDecoder decoder, ImageInfo info, Source source);
-        }
-
-        public partial class ImageInfo : Java.Lang.Object
-        {
-        }
-
-        public partial class Source : Java.Lang.Object
+        sealed class FileSource : Source
         {
             internal string Path;
         }
 
-        public static Source CreateSource(Android.Content.ContentResolver cr, Android.Net.Uri uri) => new Source { Path = uri.Path };
+        public static Source CreateSource(Android.Content.ContentResolver cr, Android.Net.Uri uri) => new FileSource { Path = uri.Path };
 
         public static Bitmap DecodeBitmap(Source src, IOnHeaderDecodedListener listener)
         {
             listener?.OnHeaderDecoded(new ImageDecoder(), new ImageInfo(), src);
-            return BitmapFactory.DecodeFile(src.Path) ?? throw new Java.IO.IOException("Unable to decode " + src.Path);
+            var path = (src as FileSource)?.Path;
+            return BitmapFactory.DecodeFile(path) ?? throw new Java.IO.IOException("Unable to decode " + path);
         }
     }
 }
