@@ -81,21 +81,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSlideFromMenuActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationListingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationSpeakerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ParticipantActivity : Activity
     {
     }
@@ -128,6 +113,22 @@ namespace EventApp
             add { }
             remove { }
         }
+
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaFullViewActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ParticipantDetailsSlideActivity : Activity
+    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -197,11 +198,6 @@ namespace EventApp
 {
     [Activity(Label = "", Exported = false)]
     public class ProgramDetailsSingleActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSingleActivity : Activity
     {
     }
 }

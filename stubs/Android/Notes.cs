@@ -211,11 +211,14 @@ namespace Android.Content
     {
         public const string ExtraIntent = "android.intent.extra.INTENT";
 
-        /// <summary>The system's app chooser for the target; this device hands the target on as it is.</summary>
+        /// <summary>
+        /// The system's app chooser for the target; this device hands the target on as it is when the chooser is
+        /// started (as the platform, which parcels it then: a change made to the target before that goes with it).
+        /// </summary>
         public static Intent CreateChooser(Intent target, string title)
         {
             var chooser = new Intent(ActionChooser);
-            chooser.Bundle.Put(ExtraIntent, new Intent(target));
+            chooser.Bundle.Put(ExtraIntent, target);
             chooser.Bundle.Put(ExtraTitle, title);
             return chooser;
         }

@@ -24,34 +24,6 @@ namespace AndroidX.Fragment.App
     }
 }
 
-namespace Java.Util
-{
-    public partial class Date : Java.Lang.Object
-    {
-        public Date()
-        {
-            Value = DateTime.Now;
-        }
-
-        public DateTime Value { get; }
-    }
-}
-
-namespace Java.Text
-{
-    /// <summary>Java's date pattern letters for the patterns the app uses (y, M, d, H, m, s).</summary>
-    public partial class SimpleDateFormat : Java.Lang.Object
-    {
-        readonly string pattern;
-
-        public SimpleDateFormat(string pattern)
-        {
-            this.pattern = pattern;
-        }
-
-        public string Format(Java.Util.Date date) => date.Value.ToString(pattern, System.Globalization.CultureInfo.InvariantCulture);
-    }
-}
 
 namespace Microsoft.Identity.Client
 {
@@ -61,19 +33,6 @@ namespace Microsoft.Identity.Client
     }
 }
 
-namespace Android.Webkit
-{
-    public interface IWebResourceRequest
-    {
-        Android.Net.Uri Url { get; }
-    }
-
-    public partial class WebViewClient
-    {
-
-        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => false;
-    }
-}
 
 namespace Android.Database
 {
@@ -89,8 +48,6 @@ namespace Android.Content
 {
     public partial class Intent
     {
-        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
-
         public Intent PutExtra(string name, Android.Net.Uri value) => Put(name, value);
 
         /// <summary>An address handed over in the extras (the file a camera or crop app writes to).</summary>
@@ -162,29 +119,12 @@ namespace Android.App
     }
 }
 
-namespace Android.Net
-{
-    public partial class Uri
-    {
-        public static Uri FromFile(Java.IO.File file) => Parse("file://" + file.AbsolutePath);
-    }
-}
 
-namespace Java.IO
-{
-    public partial class File
-    {
-        public static readonly string Separator = "/";
-    }
-}
 
 namespace Android.Provider
 {
     public static partial class MediaStore
     {
-        public const string ActionImageCapture = Android.Content.Intent.ActionImageCapture;
-        public const string ExtraOutput = "output";
-
         public static partial class MediaColumns
         {
             public const string DisplayName = "_display_name";
@@ -225,13 +165,6 @@ namespace Android.Graphics
     public partial class Bitmap
     {
         public byte[] Bytes { get; set; } = System.Array.Empty<byte>();
-
-        public enum CompressFormat
-        {
-            Jpeg,
-            Png,
-            Webp,
-        }
 
         public bool Compress(CompressFormat format, int quality, System.IO.Stream stream)
         {
@@ -275,17 +208,7 @@ namespace Android.Graphics
         {
             listener?.OnHeaderDecoded(new ImageDecoder(), new ImageInfo(), src);
             var path = (src as FileSource)?.Path;
-            return BitmapFactory.DecodeFile(path) ?? throw new Java.IO.IOException("Unable to decode " + path);
-        }
-    }
-}
-
-namespace Java.IO
-{
-    public partial class IOException : Java.Lang.Exception
-    {
-        public IOException(string message) : base(message)
-        {
+            return BitmapFactory.DecodeFile(path) ?? throw new System.IO.IOException("Unable to decode " + path);
         }
     }
 }
@@ -370,32 +293,6 @@ namespace Android
         {
             public const int SimpleSpinnerDropDownItem = 17367049;
         }
-    }
-}
-
-namespace Android.Webkit
-{
-
-    public partial class WebSettings
-    {
-        public enum PluginState
-        {
-            On = 0,
-            OnDemand = 1,
-            Off = 2,
-        }
-
-        PluginState pluginState = PluginState.Off;
-
-        public bool SupportZoom() => true;
-        public void SetPluginState(PluginState state) => pluginState = state;
-        public PluginState GetPluginState() => pluginState;
-    }
-
-    public partial class WebView
-    {
-        public bool ZoomIn() => true;
-        public bool ZoomOut() => true;
     }
 }
 
