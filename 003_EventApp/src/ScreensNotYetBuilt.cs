@@ -45,26 +45,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class BrandChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandMultipleChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandNoActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandTextActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ChatNoProfile : Activity
     {
     }

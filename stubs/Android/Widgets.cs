@@ -307,7 +307,7 @@ namespace Android.Widget
         {
         }
 
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
@@ -365,7 +365,7 @@ namespace Android.Widget
         Down = 130,
     }
 
-    public interface IAdapter
+    public partial interface IAdapter
     {
         int Count { get; }
         Java.Lang.Object GetItem(int position);
@@ -536,13 +536,24 @@ namespace Android.Webkit
         {
         }
 
+        WebViewClient client;
+
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
-        public void LoadUrl(string url) => Url = url;
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
-        public void SetWebViewClient(WebViewClient client)
+
+        /// <summary>Shows the address; its client hears that the page started and finished loading.</summary>
+        public void LoadUrl(string url)
         {
+            Url = url;
+            Host.Post(() =>
+            {
+                client?.OnPageStarted(this, url, null);
+                client?.OnPageFinished(this, url);
+            });
         }
+
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
+        public void SetWebViewClient(WebViewClient client) => this.client = client;
     }
 }
 

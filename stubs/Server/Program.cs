@@ -377,9 +377,6 @@ MapAuth("/groupselections/validateandpostgroupselectionresponse", (r, s) =>
     return QuestionOut(q);
 });
 
-// ---- start page items (issue 4, home): the application's brand items, with their choices ----
-MapAuth("/Brand/GetBrandList", (r, s) => seed["Brands"]?.DeepClone() ?? new JsonArray());
-
 // ---- test-only: the last code mailed to an address ----
 app.MapGet("/_test/mailbox", (string email) =>
 {
@@ -414,6 +411,106 @@ app.MapPost("/_test/policy", (string text) =>
         return Results.Text(((int)policy["Id"]).ToString());
     }
 });
+
+// ---- home items (issue 9): answers to the start page items, kept per participant and event; their results pages ----
+var brandAnswers = new List<BrandAnswer>();
+
+JsonObject BrandById(string id) => seed["Brands"]?.AsArray().Select(b => b.AsObject()).FirstOrDefault(b => ((int)b["brandId"]).ToString() == id);
+
+IEnumerable<JsonObject> BrandOptions(JsonObject b) => b["Options"]?.AsArray().Select(o => o.AsObject()) ?? Enumerable.Empty<JsonObject>();
+
+IEnumerable<BrandAnswer> BrandAnswersOf(JsonObject b, int eventId) => brandAnswers.Where(x => x.EventId == eventId && x.BrandId == (int)b["brandId"]);
+
+JsonArray BrandsOut(Session s)
+{
+    var list = seed["Brands"]?.DeepClone().AsArray() ?? new JsonArray();
+    foreach (var b in list.Select(x => x.AsObject()))
+    {
+        var mine = BrandAnswersOf(b, s.EventId).LastOrDefault(x => x.Account == s.Account && x.Options != null);
+        foreach (var o in BrandOptions(b))
+        {
+            o["IsSelected"] = mine != null && mine.Options.Contains((int)o["subBrandId"]) ? 1 : 0;
+        }
+    }
+    return list;
+}
+
+// The application's brand items (issue 4, home), with their choices; each choice says whether the caller picked it
+// (IsSelected 1 or 0) in the event of the session.
+MapAuth("/Brand/GetBrandList", (r, s) => BrandsOut(s));
+
+// A text answer: a TextAction keeps the latest, one that takes several answers keeps each.
+MapAuth("/Brand/PostTextFeedback", (r, s) =>
+{
+    var b = BrandById(r["brandId"]);
+    var type = (string)b?["BrandTypeName"];
+    if (type != "TextAction" && type != "TextMultipleAnswersOption")
+    {
+        return Result(false, "No such text item");
+    }
+    if (string.IsNullOrWhiteSpace(r["text"]))
+    {
+        return Result(false, "The answer is empty");
+    }
+    if ((bool?)b["EnableToSelectMultipleOptions"] != true)
+    {
+        brandAnswers.RemoveAll(x => x.Account == s.Account && x.EventId == s.EventId && x.BrandId == (int)b["brandId"]);
+    }
+    brandAnswers.Add(new BrandAnswer(s.Account, s.EventId, (int)b["brandId"], null, r["text"].Trim(), DateTime.UtcNow));
+    return Result(true);
+});
+
+// The picked choices replace the participant's earlier ones; a ChoiceAction takes exactly one.
+MapAuth("/Brand/PostOptionFeedback", (r, s) =>
+{
+    var b = BrandById(r["brandId"]);
+    var type = (string)b?["BrandTypeName"];
+    if (type != "ChoiceAction" && type != "MultipleChoiceAction")
+    {
+        return Result(false, "No such choice item");
+    }
+    var ids = (r["subBrandIds"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => int.TryParse(x, out var id) ? id : -1).Distinct().ToList();
+    var known = BrandOptions(b).Select(o => (int)o["subBrandId"]).ToHashSet();
+    if (ids.Count == 0 || ids.Any(id => !known.Contains(id)) || (type == "ChoiceAction" && ids.Count > 1))
+    {
+        return Result(false, "Not a choice of this item");
+    }
+    brandAnswers.RemoveAll(x => x.Account == s.Account && x.EventId == s.EventId && x.BrandId == (int)b["brandId"]);
+    brandAnswers.Add(new BrandAnswer(s.Account, s.EventId, (int)b["brandId"], ids, null, DateTime.UtcNow));
+    return Result(true);
+});
+
+// The results page of an item: everyone's answers in the caller's event (choices with their counts), or only the caller's.
+MapAuth("/Brand/Results", (r, s) => BrandPage(BrandById(r["brandId"]), s, false));
+MapAuth("/Brand/MyResults", (r, s) => BrandPage(BrandById(r["brandId"]), s, true));
+
+IResult BrandPage(JsonObject b, Session s, bool mine)
+{
+    if (b == null)
+    {
+        return NotFound();
+    }
+    var answers = BrandAnswersOf(b, s.EventId).Where(x => !mine || x.Account == s.Account).ToList();
+    bool anonymous = (bool?)b["EnableResponseAnonymously"] == true;
+    var html = new StringBuilder("<html><body><h1>" + System.Net.WebUtility.HtmlEncode((string)b["Title"]) + (mine ? " - my answers" : " - answers") + "</h1><ul>");
+    if (BrandOptions(b).Any())
+    {
+        foreach (var o in BrandOptions(b))
+        {
+            html.Append("<li>" + System.Net.WebUtility.HtmlEncode((string)o["Text"]) + ": " + answers.Count(x => x.Options?.Contains((int)o["subBrandId"]) == true) + "</li>");
+        }
+    }
+    else
+    {
+        foreach (var a in answers.Where(x => x.Text != null))
+        {
+            var who = anonymous || mine ? "" : (a.Account.FirstName + " " + a.Account.LastName).Trim() + ": ";
+            html.Append("<li>" + System.Net.WebUtility.HtmlEncode(who + a.Text) + "</li>");
+        }
+    }
+    html.Append("</ul>" + (answers.Count == 0 ? "<p>No answers yet.</p>" : "") + "</body></html>");
+    return Results.Content(html.ToString(), "text/html");
+}
 
 app.Run();
 
@@ -583,3 +680,5 @@ class Account
 record Session(Account Account, int EventId);
 
 record GroupAnswer(int Id, Account Account, int EventId, int QuestionId, int OptionId);
+
+record BrandAnswer(Account Account, int EventId, int BrandId, List<int> Options, string Text, DateTime At);

@@ -37,7 +37,7 @@ public class HomeTests : AppTest
 
         Assert.StartsWith("== BrandActivity ==", screen);
         Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
-        Assert.Contains("BrandTable (ListView): 3 rows", screen);
+        Assert.Contains("BrandTable (ListView): 9 rows", screen);
         Assert.Contains("| Welcome |", screen);
         Assert.Contains("| Favourite track |", screen);
         // The drawer is open on the first home screen: the Meetup enables the program and the
@@ -67,7 +67,7 @@ public class HomeTests : AppTest
 
         Assert.StartsWith("== BrandActivity ==", screen);
         Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
-        Assert.Contains("BrandTable (ListView): 3 rows", screen);
+        Assert.Contains("BrandTable (ListView): 9 rows", screen);
 
         // The launcher: the app is one of My Apps and the active one (what the launcher's own
         // first-run screens record); the settings choose launcher mode.

@@ -9,16 +9,13 @@ using System.Collections.Generic;
 using Android.Content;
 using EventApp.Core.HelperClasses;
 using EventApp.Models;
-using EventApp.CustomAndHud.CustomAndHudDialog;
-using Core;
+using EventApp.CustomAndHud;
 using Android.Views;
 using System.Threading.Tasks;
-using Java.Security;
 using RenleDex.Standard.DB;
 using System.Data;
 using SQLite;
 using AndroidX.Core.Widget;
-using static EventApp.Models.EventListEnumeration;
 
 namespace EventApp
 {

@@ -6,9 +6,9 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using EventApp.Models;
-using Core;
 using Android.Graphics;
-using EventApp.CustomAndHud.CustomAndHudDialog;
+using EventApp.CustomAndHud;
+using EventApp.Core.HelperClasses;
 using Android.Net;
 
 namespace EventApp

@@ -23,7 +23,6 @@ namespace EventApp
     using Android.Widget;
     using Android.Webkit;
     using AndroidX.Core.Widget;
-    using EventApp.Adapters;
     using EventApp.HelperClasses;
     using EventApp.Models;
     using EventApp.Core;

@@ -17,7 +17,6 @@ namespace EventApp
     using Android.Views;
     using Android.Widget;
     using Android.Webkit;
-    using EventApp.Adapters;
     using EventApp.HelperClasses;
     using EventApp.Models;
     using EventApp.Core;

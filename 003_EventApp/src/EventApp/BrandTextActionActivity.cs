@@ -13,10 +13,8 @@ using AndroidX.Core.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.App;
 using EventApp.CustomAndHud;
-using EventApp.Core.Common;
 using EventApp.Core.HelperClasses;
 using EventApp.Models;
-using RenleDex.Chat.Helper;
 using Newtonsoft.Json;
 
 namespace EventApp

@@ -95,6 +95,14 @@ namespace EventApp.Core
         public static int? GetCurrentAppId => HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
 
         /// <summary>
+        /// The signed-up participant's id in the current app, as text ("-1" when none is stored).
+        /// </summary>
+        public static string GetMyParticipantId()
+        {
+            return Convert.ToString(HelperClasses.SecureStorageWrapper.GetParticipantId(HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result).Result);
+        }
+
+        /// <summary>
         /// The id of the app this build is branded for, from the settings file.
         /// </summary>
         public static string SetAppId()

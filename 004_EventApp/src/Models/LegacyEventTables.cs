@@ -200,7 +200,7 @@ namespace EventApp.Models
     }
 
     /// <summary>
-    /// A choice of a brand item, with whether the user picked it.
+    /// A choice of a brand item, with whether the user picked it (1) or not (0).
     /// </summary>
     public class BrandOptions
     {
@@ -209,7 +209,7 @@ namespace EventApp.Models
         public int subBrandId { get; set; }
         public int brandId { get; set; }
         public string Text { get; set; }
-        public bool IsSelected { get; set; }
+        public int IsSelected { get; set; }
     }
 
     public class NewsFeeds

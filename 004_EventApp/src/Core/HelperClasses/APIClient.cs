@@ -90,6 +90,61 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// Sends the user's text answer to a start page item: "success", "failed" when the server
+        /// refused it, "retry" when it could not be reached.
+        /// </summary>
+        public Task<string> BrandPostTextFeedback(string auth, int brandId, string text)
+        {
+            return PostFeedback("/Brand/PostTextFeedback", new Dictionary<string, string> { { "auth", auth }, { "brandId", Convert.ToString(brandId) }, { "text", text } });
+        }
+
+        /// <summary>
+        /// Sends the choices the user picked (their sub-brand ids) for a start page item; answers as
+        /// BrandPostTextFeedback.
+        /// </summary>
+        public Task<string> BrandPostOptionFeedback(string auth, int brandId, List<string> subBrandIds)
+        {
+            return PostFeedback("/Brand/PostOptionFeedback", new Dictionary<string, string> { { "auth", auth }, { "brandId", Convert.ToString(brandId) }, { "subBrandIds", string.Join(",", subBrandIds) } });
+        }
+
+        /// <summary>
+        /// The address of the page with every participant's answers to the item; the query given
+        /// is added to it. Built here, as DialogueAPI builds its result pages; no request is made.
+        /// </summary>
+        public Task<string> BrandViewResponses(string auth, int brandId, string query)
+        {
+            return Task.FromResult(BaseUrl() + "/Brand/Results?brandId=" + brandId + "&auth=" + Uri.EscapeDataString(auth ?? "") + query);
+        }
+
+        /// <summary>
+        /// The address of the page with the user's own answers to the item, built as
+        /// BrandViewResponses.
+        /// </summary>
+        public Task<string> ViewBrandsMyResponses(string auth, int brandId, string query)
+        {
+            return Task.FromResult(BaseUrl() + "/Brand/MyResults?brandId=" + brandId + "&auth=" + Uri.EscapeDataString(auth ?? "") + query);
+        }
+
+        private static async Task<string> PostFeedback(string path, Dictionary<string, string> form)
+        {
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    var response = await client.PostAsync(BaseUrl() + path, new FormUrlEncodedContent(form)).ConfigureAwait(false);
+                    var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var result = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ResponseModel>(json);
+                    return response.IsSuccessStatusCode && result != null && !result.ErrorOccured ? "success" : "failed";
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.PrintErrorMessage("APIClient " + path + " Error : " + e.Message);
+                return "retry";
+            }
+        }
+
+        /// <summary>
         /// The server's clock (UTC), so that a wrong device clock opens nothing early; the device's
         /// when the server cannot be reached.
         /// </summary>

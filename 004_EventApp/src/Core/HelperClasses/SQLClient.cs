@@ -53,6 +53,63 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// The current event's start page item with this brand id, or null.
+        /// </summary>
+        public Brand GetItemFromBrandList(int brandId)
+        {
+            int eventId = CurrentEventId();
+            lock (conn)
+            {
+                return conn.Table<Brand>().Where(x => x.eventId == eventId && x.brandId == brandId).FirstOrDefault();
+            }
+        }
+
+        /// <summary>
+        /// The choices of the item, in the server's order.
+        /// </summary>
+        public List<BrandOptions> GetBrandOptionItem(int brandId)
+        {
+            lock (conn)
+            {
+                return conn.Table<BrandOptions>().Where(x => x.brandId == brandId).OrderBy(x => x.Id).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Keeps the text answer typed for the current event's item (not yet sent, or "" once sent).
+        /// </summary>
+        public void IsTextAnswerBrand(int brandId, string answer)
+        {
+            int eventId = CurrentEventId();
+            lock (conn)
+            {
+                conn.Execute("UPDATE Brand SET TextAnswer = ? WHERE eventId = ? AND brandId = ?", answer, eventId, brandId);
+            }
+        }
+
+        /// <summary>
+        /// Marks this choice of the item as the picked one and every other choice as not picked.
+        /// </summary>
+        public void IsSelectedSingleBrandOption(int brandId, int subBrandId)
+        {
+            lock (conn)
+            {
+                conn.Execute("UPDATE BrandOptions SET IsSelected = CASE WHEN subBrandId = ? THEN 1 ELSE 0 END WHERE brandId = ?", subBrandId, brandId);
+            }
+        }
+
+        /// <summary>
+        /// Marks one choice of the item as picked (1) or not (0); the others stay as they are.
+        /// </summary>
+        public void IsSelectedMultipleBrandOption(int brandId, int subBrandId, int isSelected)
+        {
+            lock (conn)
+            {
+                conn.Execute("UPDATE BrandOptions SET IsSelected = ? WHERE brandId = ? AND subBrandId = ?", isSelected, brandId, subBrandId);
+            }
+        }
+
+        /// <summary>
         /// Replaces the event's start page items and their choices with those just fetched.
         /// </summary>
         internal void SaveBrandList(int eventId, List<Brand> brands, List<BrandOptions> options)
