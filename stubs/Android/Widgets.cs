@@ -541,7 +541,10 @@ namespace Android.Webkit
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
 
-        /// <summary>Shows the address; its client hears that the page started and finished loading.</summary>
+        /// <summary>
+        /// The page is "loaded" on the next turn of the UI thread, as a real load ends later: the client set by then
+        /// (also one set just after this call) hears that it started and finished.
+        /// </summary>
         public void LoadUrl(string url)
         {
             Url = url;

@@ -48,6 +48,29 @@ namespace EventApp.Core
         /// Positions the programme and dialogue lists scroll back to; joining an event resets them.
         /// </summary>
         public static int programComeBackPosition, MyProgramComeBackPosition, programPos, MyprogramPos, DialogueComeBackPosition;
+
+        /// <summary>
+        /// The dialogue folder the user opened last (its items are listed by that name).
+        /// </summary>
+        public static string FolderName;
+
+        /// <summary>
+        /// Set while a ranking dialogue's header text is to be bound again (its "show more" state).
+        /// </summary>
+        public static bool ShowMoreBind;
+
+        /// <summary>
+        /// The text with its first letter capital and the others small, e.g. "GENERAL topics" gives
+        /// "General topics".
+        /// </summary>
+        public static string CapitalFirstLetterAndLowerOthers(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            return char.ToUpper(text[0]) + text.Substring(1).ToLower();
+        }
         /// <summary>
         /// The id of the drawer menu entry last opened ("" for none); its row is highlighted.
         /// </summary>
@@ -95,11 +118,12 @@ namespace EventApp.Core
         public static int? GetCurrentAppId => HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
 
         /// <summary>
-        /// The signed-up participant's id in the current app, as text ("-1" when none is stored).
+        /// The current app's participant id as stored at log-in, as text ("-1" when none is stored).
         /// </summary>
         public static string GetMyParticipantId()
         {
-            return Convert.ToString(HelperClasses.SecureStorageWrapper.GetParticipantId(HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result).Result);
+            int appId = HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
+            return HelperClasses.SecureStorageWrapper.GetParticipantId(appId).Result.ToString();
         }
 
         /// <summary>
