@@ -1,27 +1,14 @@
 // Plain stand-in of the Android platform for the home screen items (issue 9): a list that sizes itself to its rows
-// (scroll listeners, measure specs, a row's enabled state). No layout pass runs here: measuring a view only calls
-// its OnMeasure, and scroll events never come.
+// (scroll listeners, measure specs, a row's enabled state). No layout pass runs here: a measured size is not kept,
+// and scroll events never come.
 using Android.Content;
 using Android.Util;
 using Android.Views;
 
 namespace Android.Views
 {
-    public enum MeasureSpecMode
-    {
-        Unspecified = 0,
-        Exactly = 1073741824,
-        AtMost = int.MinValue,
-    }
-
     public partial class View
     {
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
-
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-        }
-
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
         }
