@@ -543,17 +543,25 @@ namespace Android.Webkit
 
         /// <summary>
         /// The page is "loaded" on the next turn of the UI thread, as a real load ends later: the client set by then
-        /// (also one set just after this call) hears that it started and finished.
+        /// (also one set just after this call) hears that it started and finished. A "javascript:" address runs in
+        /// the page shown and loads nothing.
         /// </summary>
         public void LoadUrl(string url)
         {
+            if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             Url = url;
+            Went(url);
             Host.Post(() =>
             {
                 client?.OnPageStarted(this, url, null);
                 client?.OnPageFinished(this, url);
             });
         }
+
+        partial void Went(string url);
 
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
         public void SetWebViewClient(WebViewClient client) => this.client = client;
