@@ -166,6 +166,10 @@ namespace EventApp.Models
         /// </summary>
         public DateTime BrandDatetime { get; set; }
         /// <summary>
+        /// When the participants were last fetched for the event.
+        /// </summary>
+        public DateTime ParticipantDatetime { get; set; }
+        /// <summary>
         /// When the participant's own information was last fetched for the event.
         /// </summary>
         public DateTime MyInformationDateTime { get; set; }
@@ -204,7 +208,7 @@ namespace EventApp.Models
     }
 
     /// <summary>
-    /// A choice of a brand item, with whether the user picked it.
+    /// A choice of a brand item, with whether the user picked it (1) or not (0).
     /// </summary>
     public class BrandOptions
     {
@@ -213,7 +217,7 @@ namespace EventApp.Models
         public int subBrandId { get; set; }
         public int brandId { get; set; }
         public string Text { get; set; }
-        public bool IsSelected { get; set; }
+        public int IsSelected { get; set; }
     }
 
     public class NewsFeeds

@@ -38,7 +38,7 @@ namespace EventApp.HelperClasses
                 AndroidSecureStorage.GetInstance()
                             .DeleteAllPreferencesForApp(Convert.ToInt32(appId), eventId);
                 IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(),
-                    "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_API_KEY"));
+                    Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_API_KEY"));
                 // eventId must be numeric. Convert.ToInt32 throws on other text and gives 0 for
                 // null.
                 stateManager.ClearDataFromServer(authToken,
@@ -57,7 +57,7 @@ namespace EventApp.HelperClasses
                 AndroidSecureStorage.GetInstance()
                             .DeleteAllPreferencesForApp(Convert.ToInt32(MyApp.EncryptedAppId), eventId);
                 IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(),
-                    "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_API_KEY"));
+                    Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_API_KEY"));
                 stateManager.ClearDataFromServer(authToken,
                     Convert.ToInt32(eventId));
                 var res = RenleDex.LauncherLib.LauncherApp.DeleteAppFromMyApps(MyApp.EncryptedAppId);
