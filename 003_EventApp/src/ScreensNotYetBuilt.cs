@@ -30,22 +30,12 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ActivityFeedActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ChatNoProfile : Activity
     {
     }
 
     [Activity(Label = "", Exported = false)]
     public class ImageGalleryActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class FeedImageDetailActivity : Activity
     {
     }
 
@@ -116,21 +106,6 @@ namespace EventApp
     {
     }
 
-    /// <summary>
-    /// The chat service's state flags.
-    /// </summary>
-    public class ChatHelperDroid
-    {
-        public static bool IsChatInitializing { get; set; }
-        public static bool IsChatInitialized { get; set; }
-        public static bool isInitApproved = true;
-        public static bool isAppStarted;
-
-        public static System.Threading.Tasks.Task GetNewFirebaseTokenIfExpired()
-        {
-            return System.Threading.Tasks.Task.CompletedTask;
-        }
-    }
 }
 
 namespace EventApp.CustomView.RewardsToastMessages

@@ -385,7 +385,7 @@ namespace AndroidX.ConstraintLayout.Widget
         {
         }
 
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public const int ParentId = 0;
 

@@ -54,6 +54,7 @@ namespace Android.Content
                     service = name switch
                     {
                         ConnectivityService => new Android.Net.ConnectivityManager(),
+                        ActivityService => new ActivityManager(),
                         InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                         NotificationService => new NotificationManager(),
                         AccessibilityService => new Android.Views.Accessibility.AccessibilityManager(),

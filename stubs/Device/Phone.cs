@@ -50,6 +50,7 @@ namespace Device
         /// <summary>Starts the activity marked MainLauncher = true and returns the first screen.</summary>
         public string Start()
         {
+            Android.App.Application.StartProcess(app);
             var launcher = Host.MainLauncher(app) ?? throw new InvalidOperationException("No activity has [Activity(MainLauncher = true)] in " + app.GetName().Name);
             Host.StartActivity(new Intent { ComponentType = launcher, Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask));
             Settle();

@@ -911,6 +911,337 @@ Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
     return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
 });
 
+// ---- activity feed (issue 16): the chat's sign-in (its user token and the Firebase token exchange), the Realtime
+// Database paths the feed reads (activityfeed/{app}/{Base64 of the event id}; chats, empty), the posts, likes and comments
+// clients send, the recent interactions with one's own posts ----
+var feedPosts = new List<JsonObject>();
+var feedComments = new List<JsonObject>();
+var feedPhotos = new Dictionary<string, byte[]>();
+var firebaseTokens = new Dictionary<string, Account>();
+int feedKeys = 0, feedIds = 0, feedCommentIds = 0;
+string FeedKey() => "-Feed" + (++feedKeys).ToString("D6");
+
+JsonObject NewPost(int eventId, int participantId, string text, string imageUrl, DateTime createdOn, bool approved)
+{
+    var post = new JsonObject
+    {
+        ["Key"] = FeedKey(), ["Id"] = ++feedIds, ["EventId"] = eventId, ["ParticipantId"] = participantId, ["Comment"] = text ?? "",
+        ["ImageUrl"] = imageUrl ?? "", ["SmallImageUrl"] = imageUrl ?? "",
+        ["ActivityFeedPostTypeId"] = string.IsNullOrEmpty(imageUrl) ? 3 : string.IsNullOrEmpty(text) ? 1 : 2,
+        ["IsApproved"] = approved, ["IsDeleted"] = false, ["CreatedOn"] = createdOn, ["ReCreatedOn"] = createdOn,
+        ["ImageRotationOrientation"] = "0", ["Height"] = string.IsNullOrEmpty(imageUrl) ? 0 : 300, ["Width"] = string.IsNullOrEmpty(imageUrl) ? 0 : 400,
+    };
+    feedPosts.Add(post);
+    return post;
+}
+
+JsonObject NewComment(JsonObject post, int participantId, string type, string text, DateTime at)
+{
+    var c = new JsonObject
+    {
+        ["Id"] = ++feedCommentIds, ["PostKey"] = (string)post["Key"], ["FireBaseId"] = (string)post["Key"], ["participantId"] = participantId,
+        ["Comment"] = text ?? "", ["CommentType"] = type, ["CreatedOn"] = at,
+    };
+    feedComments.Add(c);
+    return c;
+}
+
+// The seed's posts (oldest first, each its minutes before the start) with their likes and comments.
+foreach (var x in (seed["FeedPosts"]?.AsArray() ?? new JsonArray()).Select(x => x.AsObject()).OrderByDescending(x => (int)x["MinutesAgo"]))
+{
+    var post = NewPost((int)x["EventId"], (int)x["ParticipantId"], (string)x["Comment"], (string)x["ImageUrl"], started.AddMinutes(-(int)x["MinutesAgo"]), (bool?)x["IsApproved"] ?? true);
+    foreach (var c in (x["Interactions"]?.AsArray() ?? new JsonArray()).Select(c => c.AsObject()))
+    {
+        NewComment(post, (int)c["ParticipantId"], (string)c["CommentType"], (string)c["Comment"], started.AddMinutes(-(int)c["MinutesAgo"]));
+    }
+}
+
+// A post as the Realtime Database holds it, its likes and comments counted.
+JsonObject PostOut(JsonObject post)
+{
+    var o = post.DeepClone().AsObject();
+    o.Remove("Key");
+    var interactions = feedComments.Where(c => (string)c["PostKey"] == (string)post["Key"]).ToList();
+    o["ActivityFeedCommentsDtos"] = new JsonArray(interactions.Select(c => { var d = c.DeepClone().AsObject(); d.Remove("PostKey"); return (JsonNode)d; }).ToArray());
+    o["ActivityFeedLikeCounts"] = interactions.Count(c => (string)c["CommentType"] == "Like");
+    o["ActivityFeedCommentsCount"] = interactions.Count(c => (string)c["CommentType"] == "Comment");
+    o["ActivityFeedInteractionsCount"] = interactions.Count;
+    o["ApplicationInstanceId"] = (int)post["EventId"];
+    o["FirebaseId"] = (string)post["Key"];
+    return o;
+}
+
+JsonObject PostByKey(string key) => feedPosts.FirstOrDefault(x => (string)x["Key"] == key && !(bool)x["IsDeleted"]);
+
+// The chat's user token for a session, then Firebase's exchange of it (and of its refresh token) for an id token.
+Map("/Messaging/GetUserToken", r =>
+{
+    var s = SessionOf(r);
+    if (s == null)
+    {
+        return new { Success = false, Token = (string)null };
+    }
+    var token = "custom-" + Guid.NewGuid().ToString("N");
+    firebaseTokens[token] = s.Account;
+    return new { Success = true, Token = token };
+});
+
+object FirebaseSignIn(Account a, bool refresh)
+{
+    var id = "id-" + Guid.NewGuid().ToString("N");
+    var again = "refresh-" + Guid.NewGuid().ToString("N");
+    firebaseTokens[id] = a;
+    firebaseTokens[again] = a;
+    return refresh
+        ? new Dictionary<string, object> { ["access_token"] = id, ["refresh_token"] = again, ["expires_in"] = "3600" }
+        : new Dictionary<string, object> { ["idToken"] = id, ["refreshToken"] = again, ["expiresIn"] = "3600" };
+}
+
+// The exchange's body is JSON as the chat writes it (single-quoted names and values).
+Dictionary<string, string> LooseJson(string body) => Regex.Matches(body, @"['""](\w+)['""]\s*:\s*['""]([^'""]*)['""]")
+    .GroupBy(m => m.Groups[1].Value).ToDictionary(g => g.Key, g => g.First().Groups[2].Value);
+
+app.MapPost("/identitytoolkit/v3/relyingparty/verifyCustomToken", async (HttpRequest request) =>
+{
+    var body = LooseJson(await new StreamReader(request.Body).ReadToEndAsync());
+    lock (gate)
+    {
+        return firebaseTokens.TryGetValue(body.GetValueOrDefault("token", ""), out var a) ? Results.Json(FirebaseSignIn(a, false)) : Results.StatusCode(400);
+    }
+});
+
+app.MapPost("/securetoken/v1/token", async (HttpRequest request) =>
+{
+    var body = LooseJson(await new StreamReader(request.Body).ReadToEndAsync());
+    lock (gate)
+    {
+        return firebaseTokens.TryGetValue(body.GetValueOrDefault("refresh_token", ""), out var a) ? Results.Json(FirebaseSignIn(a, true)) : Results.StatusCode(400);
+    }
+});
+
+// Realtime Database reads (?auth= an id token): a node as JSON, filtered as Firebase's REST queries do (orderBy "$key" or
+// a child, startAt, endAt, limitToFirst, limitToLast); with Accept: text/event-stream the node as one "put", then kept open.
+app.MapGet("/firebase/{**path}", async (HttpContext ctx, string path) =>
+{
+    var q = ctx.Request.Query;
+    JsonNode node;
+    lock (gate)
+    {
+        if (!firebaseTokens.ContainsKey(q["auth"].ToString()))
+        {
+            return Results.Json(new { error = "Permission denied" }, statusCode: 401);
+        }
+        node = FirebaseNode(path.EndsWith(".json") ? path[..^5] : path, q);
+    }
+    if (ctx.Request.Headers.Accept.ToString().Contains("text/event-stream"))
+    {
+        ctx.Response.ContentType = "text/event-stream";
+        await ctx.Response.WriteAsync("event: put\ndata: " + new JsonObject { ["path"] = "/", ["data"] = node }.ToJsonString() + "\n\n");
+        await ctx.Response.Body.FlushAsync();
+        try
+        {
+            await Task.Delay(Timeout.Infinite, ctx.RequestAborted);
+        }
+        catch (OperationCanceledException)
+        {
+        }
+        return Results.Empty;
+    }
+    return Results.Text(node?.ToJsonString() ?? "null", "application/json");
+});
+
+JsonNode FirebaseNode(string path, IQueryCollection q)
+{
+    var parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+    if (parts.Length != 3 || parts[0] != "activityfeed")
+    {
+        return null;
+    }
+    var eventId = Encoding.UTF8.GetString(Convert.FromBase64String(parts[2]));
+    var children = feedPosts.Where(x => ((int)x["EventId"]).ToString() == eventId && !(bool)x["IsDeleted"])
+        .Select(x => (Key: (string)x["Key"], Value: (JsonNode)PostOut(x))).ToList();
+    string Arg(string name) => q.TryGetValue(name, out var v) ? JsonNode.Parse(v.ToString())?.ToString() : null;
+    var orderBy = Arg("orderBy") ?? "$key";
+    string SortValue((string Key, JsonNode Value) c) => orderBy == "$key" ? c.Key : c.Value[orderBy]?.ToString() ?? "";
+    children = children.OrderBy(SortValue, StringComparer.Ordinal).ThenBy(c => c.Key, StringComparer.Ordinal).ToList();
+    if (orderBy != "$key")
+    {
+        children = children.Where(c => c.Value[orderBy] != null).ToList();
+    }
+    if (Arg("startAt") is string from)
+    {
+        children = children.Where(c => string.CompareOrdinal(SortValue(c), from) >= 0).ToList();
+    }
+    if (Arg("endAt") is string to)
+    {
+        children = children.Where(c => string.CompareOrdinal(SortValue(c), to) <= 0).ToList();
+    }
+    if (Arg("limitToFirst") is string first)
+    {
+        children = children.Take(int.Parse(first)).ToList();
+    }
+    if (Arg("limitToLast") is string last)
+    {
+        children = children.Skip(Math.Max(0, children.Count - int.Parse(last))).ToList();
+    }
+    if (children.Count == 0)
+    {
+        return null;
+    }
+    var o = new JsonObject();
+    foreach (var c in children)
+    {
+        o[c.Key] = c.Value;
+    }
+    return o;
+}
+
+// A new post (multipart: postType, id, comment, photo). The reply's ErrorOccured is false when it is kept.
+app.MapPost("/ActivityFeed/CreateOrUpdateActivityFeedPostV1", async (HttpRequest request) =>
+{
+    var form = await request.ReadFormAsync();
+    var photo = form.Files.GetFile("photo");
+    byte[] bytes = null;
+    if (photo != null)
+    {
+        using var copy = new MemoryStream();
+        await photo.CopyToAsync(copy);
+        bytes = copy.ToArray();
+    }
+    lock (gate)
+    {
+        var s = sessions.TryGetValue(request.Query["auth"].ToString(), out var found) && !found.Account.Deleted ? found : null;
+        if (s == null)
+        {
+            return Results.Json(new { ErrorOccured = true, ErrorMessage = "Invalid session" });
+        }
+        string text = form["comment"].ToString(), imageUrl = null;
+        if (string.IsNullOrWhiteSpace(text) && bytes == null)
+        {
+            return Results.Json(new { ErrorOccured = true, ErrorMessage = "Post either text or a photo" });
+        }
+        if (bytes != null)
+        {
+            var name = Guid.NewGuid().ToString("N") + ".jpeg";
+            feedPhotos[name] = bytes;
+            imageUrl = $"{request.Scheme}://{request.Host}/files/feed/{name}";
+        }
+        NewPost(s.EventId, s.Account.Id, text, imageUrl, DateTime.UtcNow, true);
+        return Results.Json(new { ErrorOccured = false, ErrorMessage = (string)null });
+    }
+});
+
+app.MapGet("/files/feed/{name}", (string name) =>
+{
+    lock (gate)
+    {
+        return feedPhotos.TryGetValue(name, out var bytes) ? Results.Bytes(bytes, "image/jpeg") : Results.NotFound();
+    }
+});
+
+object FeedResult(bool ok, string error = null) => new { ErrorOccured = !ok, ErrorMessage = error, Success = ok };
+
+// One's own post: its text changed, or deleted.
+MapAuth("/ActivityFeed/EditFeedPostText", (r, s) =>
+{
+    var post = PostByKey(r["firebaseId"]);
+    if (post == null || (int)post["ParticipantId"] != s.Account.Id)
+    {
+        return FeedResult(false, "Not your post");
+    }
+    if (string.IsNullOrWhiteSpace(r["Comment"]) && string.IsNullOrEmpty((string)post["ImageUrl"]))
+    {
+        return FeedResult(false, "Post either text or a photo");
+    }
+    post["Comment"] = r["Comment"] ?? "";
+    return FeedResult(true);
+});
+
+MapAuth("/ActivityFeed/DeleteActivityItemPost", (r, s) =>
+{
+    var post = PostByKey(r["firebaseId"]);
+    if (post == null || (int)post["ParticipantId"] != s.Account.Id)
+    {
+        return FeedResult(false, "Not your post");
+    }
+    post["IsDeleted"] = true;
+    return FeedResult(true);
+});
+
+// A like (once per participant) or its removal.
+MapAuth("/ActivityFeed/PostLikeOrUnlike", (r, s) =>
+{
+    var post = PostByKey(r["firebaseId"]);
+    if (post == null)
+    {
+        return FeedResult(false, "No such post");
+    }
+    var mine = feedComments.Where(c => (string)c["PostKey"] == (string)post["Key"] && (string)c["CommentType"] == "Like" && (int)c["participantId"] == s.Account.Id).ToList();
+    if (string.Equals(r["isLike"], "true", StringComparison.OrdinalIgnoreCase))
+    {
+        if (mine.Count == 0)
+        {
+            NewComment(post, s.Account.Id, "Like", "", DateTime.UtcNow);
+        }
+    }
+    else
+    {
+        feedComments.RemoveAll(mine.Contains);
+    }
+    return FeedResult(true);
+});
+
+// A comment: new on the post named (FeedFireBaseId), or one's own changed (Id); deleted by its Id.
+MapAuth("/ActivityFeed/PostComment", (r, s) =>
+{
+    if (string.IsNullOrWhiteSpace(r["Comment"]))
+    {
+        return FeedResult(false, "Write a comment");
+    }
+    if (int.TryParse(r["Id"], out var id) && id > 0)
+    {
+        var c = feedComments.FirstOrDefault(x => (int)x["Id"] == id && (string)x["CommentType"] == "Comment");
+        if (c == null || (int)c["participantId"] != s.Account.Id)
+        {
+            return FeedResult(false, "Not your comment");
+        }
+        c["Comment"] = r["Comment"];
+        return FeedResult(true);
+    }
+    var post = PostByKey(r["FeedFireBaseId"]);
+    if (post == null)
+    {
+        return FeedResult(false, "No such post");
+    }
+    NewComment(post, s.Account.Id, "Comment", r["Comment"], DateTime.UtcNow);
+    return FeedResult(true);
+});
+
+MapAuth("/ActivityFeed/DeletePostComment", (r, s) =>
+{
+    var c = feedComments.FirstOrDefault(x => int.TryParse(r["Id"], out var id) && (int)x["Id"] == id && (string)x["CommentType"] == "Comment");
+    if (c == null || (int)c["participantId"] != s.Account.Id)
+    {
+        return FeedResult(false, "Not your comment");
+    }
+    feedComments.Remove(c);
+    return FeedResult(true);
+});
+
+// The likes and comments on the caller's posts in the event, newest first (CommentTypeId 1 a like, 2 a comment).
+MapAuth("/ActivityFeed/GetFeedInteractions", (r, s) => new
+{
+    activityFeedInteractionLogs = feedComments
+        .Select(c => (c, post: PostByKey((string)c["PostKey"])))
+        .Where(x => x.post != null && (int)x.post["EventId"] == s.EventId && (int)x.post["ParticipantId"] == s.Account.Id)
+        .OrderByDescending(x => (int)x.c["Id"])
+        .Select(x => new { Id = (int)x.c["Id"], ActivityFeedId = (string)x.post["Key"], ParticipantId = (int)x.c["participantId"], CommentTypeId = (string)x.c["CommentType"] == "Like" ? 1 : 2, TimeStamp = (DateTime)x.c["CreatedOn"] })
+        .ToList(),
+});
+
+// One post by its key, as the feed's detail reads it.
+MapAuth("/ActivityFeed/GetActivityFeed", (r, s) => PostByKey(r["feedKeyId"]) is JsonObject post ? PostOut(post) : (object)new { });
+
 app.Run();
 
 // ---- helpers ----

@@ -12,10 +12,8 @@ namespace EventApp {
     using AndroidX.Fragment.App;
     using EventApp;
     using EventApp.CustomAndHud;
+    using EventApp.Core.HelperClasses;
     using EventApp.DialogueViews;
-    using EventApp.DialogueViews.Events;
-    using EventApp.Feed;
-    using EventApp.Utilities;
     using RenleDex.Standard.Model;
     [Activity(Label = "", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize, Exported = false, Theme = "@style/Theme.MyMaterialAppTheme")]
     public class ActivityFeedActivity : DrawerBaseActivity {

@@ -28,6 +28,7 @@ using Debug = System.Diagnostics.Debug;
 using Exception = System.Exception;
 using NetworkAccess = Microsoft.Maui.Networking.NetworkAccess;
 using Service = Android.App.Service;
+using ChatSettings = RenleDex.ChatLib.ChatSettings;
 
 
 namespace EventApp
@@ -186,6 +187,8 @@ namespace EventApp
                         UserId = myParticipant.OwningUserId,
                         RefreshToken = refreshToken,
                         ClientGuid = clientGuid,
+                        FirebaseTokenUrl = EventApp.Core.AppSettings.Current.FirebaseTokenUrl,
+                        FireBaseRefereshTokenUrl = EventApp.Core.AppSettings.Current.FirebaseRefreshTokenUrl,
                     };
 
                     _authToken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken")).Result;
@@ -195,7 +198,7 @@ namespace EventApp
                     {
                         // A false result takes the catch path, so both flags are reset just as for
                         // an exception.
-                        if (!chatFacade.InitChat(_authToken).Result)
+                        if (!chatFacade.InitChat(_authToken, getLastKey()).Result)
                         {
                             throw new Exception("Firebase error");
                         }
@@ -378,6 +381,14 @@ namespace EventApp
             isInitApproved = approved;
         }
 
+
+        public async Task RefreshChat()
+        {
+            if (chatFacade != null)
+            {
+                await chatFacade.RefreshChat(getLastKey());
+            }
+        }
 
         public async Task RefreshFirebaseToken()
         {

@@ -14,10 +14,8 @@ using System;
 using System.Net;
 using Android.Net;
 using RenleDex.Standard.DB;
-using RenleDex.Standard.Services.Utils;
 using EventApp.Core.HelperClasses;
 using System.Runtime.CompilerServices;
-using RenleDex.Standard.Services.Services;
 
 namespace EventApp
 {

@@ -8,6 +8,11 @@ namespace EventApp.Core
         public static int PointsMessageThreshold = 100;
 
         /// <summary>
+        /// Set once the chat has started and the event's participants are stored.
+        /// </summary>
+        public static bool participantListLoaded;
+
+        /// <summary>
         /// Set while the user's state still has to be pushed to the state service; the upgrade that
         /// pushes it clears the flag.
         /// </summary>

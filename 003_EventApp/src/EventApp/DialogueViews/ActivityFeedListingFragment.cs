@@ -16,7 +16,6 @@ using static EventApp.CustomAndHud.CustomAndHudDialog;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Core.Model;
-using EventApp.Fragments.Common;
 using EventApp.HelperClasses;
 using RenleDex.ChatLib;
 using RenleDex.Standard;
@@ -24,6 +23,7 @@ using RenleDex.Standard.Api;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using MessagingCenter = Microsoft.Maui.Controls.MessagingCenter;
 
@@ -669,7 +669,7 @@ namespace EventApp.DialogueViews
                 if (activityList.Count > 0)
                 {
                     ActivityFeedNewModel activityFeedNewModel = activityList[e];
-                    fragment = new AddCommentFragment(activityFeedNewModel);
+                    fragment = new AddCommentFragment(activityFeedNewModel, 0);
                     fragment.SetTargetFragment(this, Ctx.COMMENT_UPDATE);
                     NavigationFragment(fragment);
                 }

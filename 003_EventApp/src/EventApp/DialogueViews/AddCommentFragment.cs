@@ -10,10 +10,11 @@ using Android.Views;
 using AndroidX.Fragment.App;
 using Android.Widget;
 using EventApp.HelperClasses;
-using EventApp.CustomAndHud.CustomAndHudDialog;
+using static EventApp.CustomAndHud.CustomAndHudDialog;
 using RenleDex.Standard.HelperClasses;
 using AndroidX.ConstraintLayout.Widget;
 using RenleDex.Standard.Model;
+using ResponseModel = EventApp.Core.Model.ResponseModel;
 
 namespace EventApp.DialogueViews
 {
@@ -138,8 +139,8 @@ namespace EventApp.DialogueViews
         {
             try
             {
-                string eventId = Ctx._eventId;
-                string appId = Ctx._appId;
+                string eventId = Ctx._eventId.ToString();
+                string appId = Ctx._appId.ToString();
                 var eventData = Ctx._currentEventInfo;
                 // The primary colours apply only when event data exists. The call-to-action
                 // colours below read eventData without that check, so a null value lands in the
@@ -196,7 +197,7 @@ namespace EventApp.DialogueViews
                             // Editing sends the existing comment id. Both branches post their
                             // result to the UI thread, because the continuation runs on a pool
                             // thread and the views and the shared model belong to the UI.
-                            await feedClient.UpdateComments(CommentId.ToString(), FeedPostType.COMMENT.ToString(), CommentText)
+                            await feedClient.UpdateComments(CommentId.ToString(), FeedPostType.Comment.ToString(), CommentText)
                                .ContinueWith((Task<ResponseModel> t2) =>
                                {
                                    Ctx.RunOnUiThread(() =>
@@ -245,7 +246,7 @@ namespace EventApp.DialogueViews
                         }
                         else
                         {
-                            await feedClient.PostComments(this.activityFeedNewModeldata.FirebaseId, FeedPostType.COMMENT.ToString(), CommentText)
+                            await feedClient.PostComments(this.activityFeedNewModeldata.FirebaseId, FeedPostType.Comment.ToString(), CommentText)
                                 .ContinueWith((Task<ResponseModel> t2) =>
                                 {
                                     Ctx.RunOnUiThread(() =>

@@ -164,8 +164,8 @@ namespace EventApp.DialogueViews
             // colours for the rest of the screen.
             try
             {
-                string appId = Ctx._appId;
-                string eventId = Ctx._eventId;
+                string appId = Ctx._appId.ToString();
+                string eventId = Ctx._eventId.ToString();
                 var eventModel = Ctx._currentEventInfo;
                 if (eventModel != null)
                 {

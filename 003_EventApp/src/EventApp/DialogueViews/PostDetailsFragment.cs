@@ -9,7 +9,6 @@ using Android.Text.Util;
 using Android.Views;
 using Android.Widget;
 using Java.Lang;
-using EventApp.Activities;
 using EventApp.Adapter.Common;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Core.Model;
@@ -18,7 +17,6 @@ using static EventApp.CustomAndHud.CustomAndHudDialog;
 using EventApp.HelperClasses;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
-using static Android.Views.Menu;
 using AndroidX.ConstraintLayout.Widget;
 using static AndroidX.RecyclerView.Widget.RecyclerView;
 using AndroidX.RecyclerView.Widget;
@@ -31,7 +29,6 @@ using Android.Text.Style;
 using Android.Graphics.Drawables;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using Exception = System.Exception;
-using Java.Interop;
 using Android.App;
 
 namespace EventApp.DialogueViews

@@ -41,5 +41,39 @@ namespace EventApp.Core.HelperClasses
             }
             return ParticipantSQLClient.GetInstance(dbParams).GetParticipantInfo(participantId);
         }
+
+        /// <summary>
+        /// Keeps one row: the newest interaction seen, replacing the one kept before. 0 when no app
+        /// is selected.
+        /// </summary>
+        public int SaveInteractionsCount(RecentActivityCount count)
+        {
+            if (DBFactory.DBManagerParams == null)
+            {
+                return 0;
+            }
+            using (var database = new SQLite.SQLiteConnection(DBFactory.DbPath))
+            {
+                database.CreateTable<RecentActivityCount>();
+                database.DeleteAll<RecentActivityCount>();
+                return database.Insert(count);
+            }
+        }
+
+        /// <summary>
+        /// The newest interaction seen, or null when none was kept or no app is selected.
+        /// </summary>
+        public RecentActivityCount GetInteractionsCount()
+        {
+            if (DBFactory.DBManagerParams == null)
+            {
+                return null;
+            }
+            using (var database = new SQLite.SQLiteConnection(DBFactory.DbPath))
+            {
+                database.CreateTable<RecentActivityCount>();
+                return database.Table<RecentActivityCount>().FirstOrDefault();
+            }
+        }
     }
 }

@@ -10,6 +10,7 @@ using EventApp.Core.Model;
 using EventApp.HelperClasses;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 using Newtonsoft.Json;
 
 namespace EventApp.Adapter.Common

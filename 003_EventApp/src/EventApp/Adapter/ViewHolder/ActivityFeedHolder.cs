@@ -17,10 +17,9 @@ using System.Linq;
 using EventApp.Core.HelperClasses;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 using Google.Android.Material.Tabs;
 using AndroidX.ViewPager2.Widget;
-using Google.Android.Material.Theme;
-using Google.Android.Material.ImageView;
 using Java.Net;
 using Uri = Android.Net.Uri;
 

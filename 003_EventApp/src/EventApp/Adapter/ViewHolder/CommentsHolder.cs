@@ -16,6 +16,7 @@ using EventApp.Core.Model;
 
 
 using RenleDex.Standard.Model;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 namespace EventApp.Adapter.ViewHolder
 {
     /// <summary>

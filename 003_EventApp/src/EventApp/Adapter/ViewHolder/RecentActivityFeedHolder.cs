@@ -12,6 +12,7 @@ using EventApp.HelperClasses;
 using System;
 using EventApp.Core.HelperClasses;
 using RenleDex.Standard.Model;
+using AllEvents = RenleDex.Standard.Model.AllEvents;
 using RenleDex.Standard.DB;
 
 namespace EventApp.Adapter.ViewHolder

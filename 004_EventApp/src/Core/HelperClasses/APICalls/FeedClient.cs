@@ -18,7 +18,7 @@ namespace EventApp.Core.HelperClasses.APICalls
         /// </summary>
         public static IActivityFeed FeedDelegate;
         private static bool isFeedInitialized = false;
-        public const string BaseUrl = "https://manage.eventhost.example/";
+        public static string BaseUrl => AppSettings.Current.ManageUrl;
 
         private static FeedClient Instance;
         /// <summary>

@@ -1,0 +1,62 @@
+using Xunit;
+
+namespace EventApp.Tests;
+
+/// <summary>
+/// Issue 16: the activity feed of the seed's Harbour Summit 2030 (menu Activity Feed): its posts,
+/// a new post, likes and comments.
+/// </summary>
+public class FeedTests : AppTest
+{
+    public FeedTests(StandInServer server) : base(server)
+    {
+    }
+
+    /// <summary>
+    /// Signs up, joins the Summit in Workshop B (skipping the dinner question, one interest) and
+    /// opens Activity Feed from the menu; returns the feed once it has loaded.
+    /// </summary>
+    private string OpenFeed(string firstName = "Ada", string lastName = "Lovelace")
+    {
+        var screen = SignUpWithoutPassword(firstName, lastName);
+        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
+        {
+            screen = Phone.Run("wait");
+        }
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
+        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
+        Phone.Run("tap btn_JoinNow");
+        Phone.Run("item OptionsRecyclerView 1");
+        Phone.Run("tap NextButtonLayout");
+        Phone.Run("tap SkipButton");
+        Phone.Run("item recyler 0");
+        screen = Phone.Run("tap btn_continue");
+        screen = screen.Contains("recyclerView_menu") ? screen : Phone.Run("wait");
+        var feed = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.EndsWith("| Activity Feed"));
+        Phone.Run("item recyclerView_menu " + feed[1..feed.IndexOf(']')]);
+        for (int i = 0; i < 5 && (screen = Phone.Run("wait")).Contains("Please wait..."); i++)
+        {
+        }
+        return screen;
+    }
+
+    [Fact]
+    public void ANewPostIsRefusedEmptyAndThenListedFirst()
+    {
+        var screen = OpenFeed();
+        Assert.StartsWith("== ActivityFeedActivity ==", screen);
+        Assert.Contains("title (TextView): \"Activity feed\"", screen);
+
+        Phone.Run("tap postLayout");
+        screen = Phone.Run("tap tvSubmit");
+        Assert.Contains("toast: Post either text or a photo", screen);
+
+        Phone.Run("type etDescription Meet us at the harbour stand");
+        Phone.Run("tap tvSubmit");
+        screen = Phone.Run("wait 4");
+        var rows = screen.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[")).ToList();
+        Assert.Contains("| Ada Lovelace |", rows[0]);
+        Assert.Contains("| Meet us at the harbour stand | 0 likes | 0 comments |", rows[0]);
+        Assert.DoesNotContain("! crash", screen);
+    }
+}
