@@ -112,6 +112,11 @@ namespace AndroidStub
             {
                 // No screen of this app handles it: it goes to another app (browser, mail, dialler ...).
                 Notices.Add("sent to another app: " + intent);
+                if (requestCode >= 0 && caller != null)
+                {
+                    // Started for a result (camera, gallery, crop): that app has the screen until the device answers it.
+                    Pending = new PendingResult(intent, caller, requestCode);
+                }
                 return;
             }
             var attr = type.GetCustomAttribute<ActivityAttribute>();

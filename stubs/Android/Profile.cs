@@ -313,3 +313,65 @@ namespace Bumptech.Glide
         public RequestBuilder Load(Android.Graphics.Bitmap bitmap) => new RequestBuilder().Load(bitmap?.Source ?? "(picture)");
     }
 }
+
+namespace AndroidStub
+{
+    /// <summary>An intent started for a result that another app (camera, gallery, crop) took; the device answers it.</summary>
+    public sealed record PendingResult(Intent Intent, Android.App.Activity Caller, int RequestCode);
+
+    public static partial class Host
+    {
+        public static PendingResult Pending;
+
+        /// <summary>The other app closes with this result: it goes to the screen that started it.</summary>
+        public static void Answer(Android.App.Result result, Intent data)
+        {
+            var pending = Pending;
+            Pending = null;
+            if (pending != null && Activities.Contains(pending.Caller))
+            {
+                pending.Caller.PerformActivityResult(pending.RequestCode, result, data);
+                Post(ResumeTop);
+            }
+        }
+    }
+}
+
+namespace AndroidStub
+{
+    /// <summary>A browser sign-in (WebAuthenticator) waiting for the device: its page, and what to do with the address the
+    /// sign-in service sends the browser to at the end (null: the browser was closed).</summary>
+    public sealed record PendingSignIn(string Url, Action<string> Complete);
+
+    public static partial class Host
+    {
+        public static PendingSignIn SignIn;
+    }
+}
+
+namespace Android.Webkit
+{
+    public partial class WebView
+    {
+        sealed class NavigationRequest : Java.Lang.Object, IWebResourceRequest
+        {
+            public NavigationRequest(string url)
+            {
+                Url = Android.Net.Uri.Parse(url);
+            }
+
+            public Android.Net.Uri Url { get; }
+            public bool IsForMainFrame => true;
+        }
+
+        /// <summary>The page goes to another address (a link or a redirect): the client may take it over, else the view
+        /// loads it.</summary>
+        public void Navigate(string url)
+        {
+            if (client?.ShouldOverrideUrlLoading(this, new NavigationRequest(url)) != true && client?.ShouldOverrideUrlLoading(this, url) != true)
+            {
+                LoadUrl(url);
+            }
+        }
+    }
+}

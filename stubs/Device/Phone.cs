@@ -11,7 +11,7 @@ using AndroidStub;
 namespace Device
 {
     /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open (see Run).</summary>
-    public sealed class Phone : IDisposable
+    public sealed partial class Phone : IDisposable
     {
         readonly Assembly app;
         readonly UiThread ui = new UiThread();
@@ -34,6 +34,7 @@ namespace Device
             Host.Activities.Clear();
             Host.Dialogs.Clear();
             Host.Notices.Clear();
+            Host.Pending = null;
             lock (Host.Errors)
             {
                 Host.Errors.Clear();
@@ -106,8 +107,17 @@ namespace Device
                     case "open" when parts.Length == 2:
                         Open(parts[1]);
                         break;
+                    case "photo":
+                        error = ui.Invoke(() => Photo(string.Join(' ', parts.Skip(1))));
+                        break;
+                    case "cancel":
+                        error = ui.Invoke(Cancel);
+                        break;
+                    case "signin" when parts.Length == 2:
+                        error = SignIn(parts[1]);
+                        break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, photo [name], signin <account>, cancel, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -358,6 +368,14 @@ namespace Device
             foreach (var notice in Host.Notices)
             {
                 sb.AppendLine("  " + notice);
+            }
+            if (Host.Pending != null)
+            {
+                sb.AppendLine("  [another app is open: " + Host.Pending.Intent.Action + "] answer with: photo [name] | cancel");
+            }
+            if (Host.SignIn != null)
+            {
+                sb.AppendLine("  [the browser is open: " + Host.SignIn.Url + "] answer with: signin <account> | cancel");
             }
             Host.Notices.Clear();
             lock (Host.Errors)

@@ -136,4 +136,82 @@ public class ProfileTests : AppTest
         // A second start finds no account either.
         Assert.StartsWith("== MainActivity ==", StartAgain());
     }
+
+    [Fact]
+    public void APhotoFromTheGalleryIsCroppedAndSavedWithTheProfile()
+    {
+        SignUpAndJoinSummit();
+        OpenProfile();
+
+        // The camera is closed without a picture: nothing changes.
+        Phone.Run("tap imgProfileIcon");
+        var screen = Phone.Run("tap txtTakePhoto");
+        Assert.Contains("[another app is open: android.media.action.IMAGE_CAPTURE]", screen);
+        screen = Phone.Run("cancel");
+        Assert.Contains("imgProfileIcon (ImageView): @drawable/participants_placeholder", screen);
+        Assert.DoesNotContain("[another app is open", screen);
+
+        Phone.Run("tap imgProfileIcon");
+        Phone.Run("tap txtFromGallery");
+        screen = Phone.Run("photo beach");
+        Assert.Contains("[another app is open: com.android.camera.action.CROP]", screen);
+        screen = Phone.Run("photo");
+        Assert.Matches(@"imgProfileIcon \(ImageView\): \S+_cropped\.jpg", screen);
+
+        Phone.Run("tap mLinUpdate");
+        Assert.Contains("\"Your profile has been updated.\"", Phone.Run("wait"));
+        Phone.Run("tap positive");
+        StartAgain();
+        screen = OpenProfile();
+        Assert.Contains("imgProfileIcon (ImageView): " + Server.Url + "/files/participants/", screen);
+    }
+
+    [Fact]
+    public void LinkedInFillsTheNamesAndPhotoOfTheMemberSignedIn()
+    {
+        SignUpAndJoinSummit();
+        OpenProfile();
+
+        var screen = Phone.Run("tap populateFromLinkedin");
+        Assert.StartsWith("== LinkedinAuthActivity ==", screen);
+        Assert.Contains("linkedinweb_webview (WebView): " + Server.Url + "/linkedin/oauth/v2/authorization?response_type=code", screen);
+        screen = Phone.Run("signin nobody");
+        Assert.StartsWith("? No LinkedIn member 'nobody'", screen);
+
+        Phone.Run("signin grace");
+        screen = Phone.Run("wait");
+        Assert.StartsWith("== ProfileListActivity ==", screen);
+        Assert.Contains("txtFirstName (EditText): \"Grace\"", screen);
+        Assert.Contains("txtLastName (EditText): \"Hopper\"", screen);
+        Assert.Contains("imgProfileIcon (ImageView): " + Server.Url + "/linkedin/media/grace-800.jpg", screen);
+
+        Phone.Run("tap mLinUpdate");
+        Phone.Run("wait");
+        Phone.Run("tap positive");
+        StartAgain();
+        screen = OpenProfile();
+        Assert.Contains("txtFirstName (EditText): \"Grace\"", screen);
+        Assert.Contains("imgProfileIcon (ImageView): " + Server.Url + "/files/participants/", screen);
+    }
+
+    [Fact]
+    public void SigningInWithGoogleLogsOnOnlyWithTheAddressSignedUpWith()
+    {
+        var email = $"ada.{Guid.NewGuid():N}@example.org";
+        Phone.Start();
+        Phone.Run("type text_input_edit_email " + email);
+        Phone.Run("tap cb_submit");
+        Phone.Run("tap btn_submit");
+
+        var screen = Phone.Run("tap googleside_layout");
+        Assert.Contains("[the browser is open: " + Server.Url + "/mobileauth/Google]", screen);
+        screen = Phone.Run("signin grace@example.org");
+        Assert.Contains("toast: This account is not recognised.", screen);
+        Assert.StartsWith("== RegistrationCodeActivity ==", screen);
+
+        Phone.Run("tap googleside_layout");
+        screen = Phone.Run("signin " + email);
+        Assert.StartsWith("== SegmentActivity ==", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
 }

@@ -1985,6 +1985,7 @@ namespace EventApp
                             // This flag makes the save step download the photo from
                             // _imageFilePath.
                             _gotFromLinkedin = true;
+                            _imageFilePath = profilePictureString;
                             Bumptech.Glide.Glide.With(this).Load(profilePictureString)
                                     .CircleCrop()
                                     .Placeholder(Resource.Drawable.participants_placeholder)

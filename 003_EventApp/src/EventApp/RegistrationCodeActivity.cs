@@ -311,7 +311,7 @@ namespace EventApp
                 {
                     if (Networking.IsNetworkAvailable(this))
                     {
-                        var redirectUri = new Uri("https://coreservices.helpdesk.example/mobileauth/" + "Google");
+                        var redirectUri = new Uri(Core.AppSettings.Current.CoreServicesUrl + "mobileauth/" + "Google");
                         var callbackUri = new Uri("renledexevents://");
                         // WebAuthenticator returns through the callback scheme. A missing access
                         // token is treated the same as a cancel.
