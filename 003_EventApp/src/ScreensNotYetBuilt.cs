@@ -15,11 +15,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class WebviewActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class DialogActivity : Activity
     {
     }
@@ -125,17 +120,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class SettingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class TicketActivity : Activity
     {
     }
 

@@ -538,11 +538,9 @@ namespace Android.Webkit
 
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
-        public void LoadUrl(string url) => Url = url;
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
-        public void SetWebViewClient(WebViewClient client)
-        {
-        }
+        public void LoadUrl(string url) => Navigate(url);
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => ShowData(baseUrl ?? "data:" + mimeType, data);
+        public void SetWebViewClient(WebViewClient client) => this.client = client;
     }
 }
 

@@ -10,7 +10,7 @@ using AndroidStub;
 
 namespace Device
 {
-    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open (see Run).</summary>
+    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open, scan (see Run).</summary>
     public sealed class Phone : IDisposable
     {
         readonly Assembly app;
@@ -95,8 +95,12 @@ namespace Device
                     case "open" when parts.Length == 2:
                         Open(parts[1]);
                         break;
+                    case "scan" when parts.Length >= 2:
+                        // The code held in front of the camera (a QR code's text).
+                        error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
+                        break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, scan <code>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -144,6 +148,10 @@ namespace Device
             }
             // "tap <id> <n>": the n-th link (clickable span) in a text.
             var words = target.Split(' ');
+            if (words.Length == 2 && int.TryParse(words[1], out int page) && Find(words[0]) is WebView web)
+            {
+                return web.TapLink(page);
+            }
             if (words.Length == 2 && int.TryParse(words[1], out int n) && Find(words[0]) is TextView text)
             {
                 var links = Links(text);
@@ -369,7 +377,7 @@ namespace Device
                 TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
                 ProgressBar => "(busy)",
-                WebView w => w.Url ?? "(blank)",
+                WebView w => w.ScreenText,
                 Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",
                 AdapterView a => a.Count + " rows",
                 AndroidX.RecyclerView.Widget.RecyclerView r => r.ChildCount + " rows",

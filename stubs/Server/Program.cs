@@ -20,7 +20,9 @@ var app = builder.Build();
 
 // ---- seed data ----
 var seedFile = app.Configuration["Seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
-var seed = JsonNode.Parse(File.ReadAllText(seedFile)).AsObject();
+// The seed's links to pages of this server name http://127.0.0.1:5080; they point at the address it listens on.
+var self = (builder.Configuration["urls"] ?? "http://127.0.0.1:5080").Split(';')[0].TrimEnd('/');
+var seed = JsonNode.Parse(File.ReadAllText(seedFile).Replace("http://127.0.0.1:5080", self)).AsObject();
 var appInfo = seed["Application"].AsObject();
 if (!string.IsNullOrEmpty(app.Configuration["AuthMode"]))
 {
@@ -380,6 +382,102 @@ MapAuth("/groupselections/validateandpostgroupselectionresponse", (r, s) =>
 // ---- start page items (issue 4, home): the application's brand items, with their choices ----
 MapAuth("/Brand/GetBrandList", (r, s) => seed["Brands"]?.DeepClone() ?? new JsonArray());
 
+// ---- tickets, check-in, web access and the pages the in-app browser shows (issue 14) ----
+// The participant's ticket for the session's event; fetching it checks the participant in there. Its QR
+// code (a BMP image) carries the ticket's code. No ticket for the event: an empty one.
+MapAuth("/Ticket/ParticipantCheckIn", (r, s) =>
+{
+    var ticket = seed["Tickets"]?.AsArray().FirstOrDefault(t => (int)t["EventId"] == s.EventId);
+    if (ticket == null || r["eventId"] != s.EventId.ToString())
+    {
+        return new { EventId = s.EventId, Email = (string)null, TicketAttachment = (string)null, TicketType = new JsonArray() };
+    }
+    s.Account.CheckedIn.Add(s.EventId);
+    Console.WriteLine($"CHECK-IN {s.Account.FirstName} {s.Account.LastName} ({s.Account.Id}) at event {s.EventId} with the ticket");
+    var code = $"TICKET-{s.EventId}-{s.Account.Id}-" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes($"{appId}:{s.EventId}:{s.Account.Id}")))[..8];
+    var image = new QRCoder.BitmapByteQRCode(new QRCoder.QRCodeGenerator().CreateQrCode(code, QRCoder.QRCodeGenerator.ECCLevel.M)).GetGraphic(4);
+    return new
+    {
+        EventId = s.EventId,
+        Email = s.Account.Email ?? "",
+        TicketAttachment = "data:image/bmp;base64," + Convert.ToBase64String(image),
+        TicketType = ticket["TicketTypes"]?.DeepClone() ?? new JsonArray(),
+    };
+});
+
+// A code the participant scanned: the session's event's check-in code is taken (and noted), any other refused.
+MapAuth("/Participant/ParticipantScan", (r, s) =>
+{
+    var code = seed["CheckInCodes"]?.AsArray().FirstOrDefault(c => (int)c["EventId"] == s.EventId);
+    if (code == null || !string.Equals((string)code["Code"], r["value"]?.Trim(), StringComparison.Ordinal))
+    {
+        return Result(false, $"\"{r["value"]}\" is not the check-in code of {(string)EventById(s.EventId)?["Name"] ?? "this event"}.");
+    }
+    s.Account.CheckInCodeScanned.Add(s.EventId);
+    return Result(true);
+});
+
+// Self check-in at the session's event: only where the event offers it and after its check-in code was scanned.
+MapAuth("/Participant/ParticipantSelfCheckIn", (r, s) =>
+{
+    if ((bool?)EventById(s.EventId)?["EnableParticipantSelfCheckIn"] != true || !s.Account.CheckInCodeScanned.Contains(s.EventId))
+    {
+        return new { Success = false, IsAlreadyCheckIn = false };
+    }
+    bool already = !s.Account.CheckedIn.Add(s.EventId);
+    Console.WriteLine($"CHECK-IN {s.Account.FirstName} {s.Account.LastName} ({s.Account.Id}) at event {s.EventId}" + (already ? " (again)" : ""));
+    return new { Success = true, IsAlreadyCheckIn = already };
+});
+
+// The code a web page shows (its GUID) signs that page in as the participant, for the module and event it was
+// made for: scanned for another module, event or program, or with another event code, it is refused.
+var webSessions = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+MapAuth("/WebAccess/ParticipantScan", (r, s) =>
+{
+    var page = seed["WebAccessCodes"]?.AsArray().FirstOrDefault(w => string.Equals((string)w["GUID"], r["GUID"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (page == null)
+    {
+        return Result(false, "This code belongs to no web page.");
+    }
+    int eventId = (int)page["EventId"];
+    var e = EventById(eventId);
+    bool sameEntity = ((int?)page["EntityId"] ?? 0).ToString() == (string.IsNullOrEmpty(r["EntityId"]) ? "0" : r["EntityId"]);
+    bool codeOk = (string)page["WebAccessModule"] != "PrivateEvent" || string.Equals((string)e?["EventCode"], r["EventCode"], StringComparison.OrdinalIgnoreCase);
+    if ((string)page["WebAccessModule"] != r["WebAccessModule"] || eventId != s.EventId || r["EventId"] != eventId.ToString() || !sameEntity || !codeOk)
+    {
+        return Result(false, $"This code opens {(string)page["Title"]}; scan it where the app offers that.");
+    }
+    webSessions[(string)page["GUID"]] = s.Account;
+    Console.WriteLine($"WEB ACCESS {(string)page["Title"]} ({(string)page["GUID"]}) signed in as {s.Account.FirstName} {s.Account.LastName} ({s.Account.Id})");
+    return Result(true);
+});
+
+// Pages and files of this server that the seed links to (the in-app browser opens them).
+app.MapGet("/Pages/{name}", (string name) =>
+{
+    var page = seed["Pages"]?.AsArray().FirstOrDefault(p => (string)p["Name"] == name);
+    return page == null
+        ? Results.NotFound()
+        : Results.Content($"<html><head><title>{(string)page["Title"]}</title></head><body>{(string)page["Html"]}</body></html>", "text/html; charset=utf-8");
+});
+
+app.MapGet("/Files/{name}", (string name) =>
+{
+    var file = seed["Files"]?.AsArray().FirstOrDefault(f => (string)f["Name"] == name);
+    return file == null
+        ? Results.NotFound()
+        : Results.File(Encoding.UTF8.GetBytes((string)file["Content"]), (string)file["MimeType"], name);
+});
+
+// ---- test-only (issue 14): who a web page's code signed in, if anyone ----
+app.MapGet("/_test/webaccess", (string guid) =>
+{
+    lock (gate)
+    {
+        return webSessions.TryGetValue(guid ?? "", out var a) ? Results.Text($"{a.FirstName} {a.LastName}") : Results.NotFound();
+    }
+});
+
 // ---- test-only: the last code mailed to an address ----
 app.MapGet("/_test/mailbox", (string email) =>
 {
@@ -477,6 +575,7 @@ JsonObject EventOut(JsonObject e, Session s)
     o["EnableGroupSelectionOnAppLevel"] = questions.Count > 0;
     o["GroupSelectionLastModifiedDate"] = questions.Count > 0 ? questions.Max(q => groupUpdated[(int)q["Id"]]) : null;
     o["ParticipantGroups"] = new JsonArray(GroupsOf(s.Account, id).Select(g => (JsonNode)g).ToArray());
+    o["IsCheckedIn"] = s.Account.CheckedIn.Contains(id);
     return o;
 }
 
@@ -578,6 +677,7 @@ class Account
     public Dictionary<int, List<string>> Interests = new();
     public HashSet<int> Unlocked = new();
     public List<string> PushTokens = new();
+    public HashSet<int> CheckedIn = new(), CheckInCodeScanned = new();
 }
 
 record Session(Account Account, int EventId);

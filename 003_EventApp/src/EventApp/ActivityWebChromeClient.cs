@@ -10,6 +10,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Webkit;
 using Java.IO;
+using IOException = Java.IO.IOException;
 using Java.Text;
 using Java.Util;
 using AndroidX.Core.App;

@@ -111,7 +111,7 @@ namespace EventApp
         /// it is called on the UI thread, because the action then runs at once. From any other
         /// thread the action is posted, and the method returns null.
         /// </summary>
-        public static Android.App.AlertDialog ShowQuestion(this Android.App.Activity activity, string title, string positiveText, string negativeText, string body, Action<bool> clicked, bool isCancelable)
+        public static Android.App.AlertDialog ShowQuestion(this Android.App.Activity activity, string title, string positiveText, string negativeText, string body, Action<bool> clicked, bool isCancelable = true)
         {
             Android.App.AlertDialog adDialog = null;
             activity.RunOnUiThread(() =>
@@ -188,7 +188,7 @@ namespace EventApp
         /// <summary>
         /// Shows a single-button message. Exceptions are swallowed, and the caller then gets null.
         /// </summary>
-        public static Android.App.AlertDialog ShowSuccessMsg(this Android.App.Activity activity, string positiveText, string body, Action<bool> clicked, bool isCancelable)
+        public static Android.App.AlertDialog ShowSuccessMsg(this Android.App.Activity activity, string positiveText, string body, Action<bool> clicked, bool isCancelable = true)
         {
             Android.App.AlertDialog adDialog = null;
             try

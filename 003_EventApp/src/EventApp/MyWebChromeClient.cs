@@ -6,6 +6,7 @@ using Android.Content;
 using Android.OS;
 using Android.Util;
 using Java.IO;
+using IOException = Java.IO.IOException;
 using String = System.String;
 using AndroidX.Fragment.App;
 using AndroidX.Core.Content;

@@ -20,10 +20,10 @@ using RenleDex.Standard.DB;
 using EventApp.HelperClasses;
 using EventApp.Core.HelperClasses;
 using Android.Content;
-using RenleDex.Standard.Utils;
+using RenleDex.Standard.HelperClasses;
 using Activity = Android.App.Activity;
 using Color = Android.Graphics.Color;
-using EventApp.CustomAndHud.CustomAndHudDialog;
+using static EventApp.CustomAndHud.CustomAndHudDialog;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using System.Diagnostics;
@@ -106,7 +106,7 @@ namespace EventApp
 
             // Falls back to the built-in title when the event defines no custom name for the
             // Tickets menu.
-            _txtHeading.Text = EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.Tickets) ?? Resources.GetString(Resource.String.title_activity_ticket);
+            _txtHeading.Text = EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.MyTicketsMenuTitleKey) ?? Resources.GetString(Resource.String.title_activity_ticket);
             _txtSliderIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
             // FontAwesome glyph rendered with the typeface set above; it shows as a blank box with
             // any other font.

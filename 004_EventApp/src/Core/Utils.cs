@@ -191,5 +191,32 @@ namespace EventApp.Core
             }
             return string.Concat(parts);
         }
+
+        /// <summary>
+        /// A PDF link wrapped in a viewer's "url=" parameter comes percent-encoded; it is decoded there,
+        /// so that the ".pdf" test and the "url=" split of the in-app browser see the PDF's own address.
+        /// Other addresses come back as they are.
+        /// </summary>
+        public static string AdjustPdfUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+            {
+                return url;
+            }
+            int at = url.IndexOf("url=", StringComparison.OrdinalIgnoreCase);
+            if (at < 0)
+            {
+                return url;
+            }
+            var inner = url.Substring(at + 4);
+            int end = inner.IndexOf('&');
+            var value = end < 0 ? inner : inner.Substring(0, end);
+            var decoded = Uri.UnescapeDataString(value);
+            if (!decoded.ToLowerInvariant().Contains(".pdf"))
+            {
+                return url;
+            }
+            return url.Substring(0, at + 4) + decoded + (end < 0 ? "" : inner.Substring(end));
+        }
     }
 }

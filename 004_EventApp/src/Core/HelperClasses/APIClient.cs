@@ -12,7 +12,7 @@ namespace EventApp.Core.HelperClasses
     /// Activity feed calls for likes, comments and post edits. Paths and form fields are those of
     /// the shared ActivityFeedAPI. A failed call returns a ResponseModel with ErrorOccured set.
     /// </summary>
-    public class APIClient
+    public partial class APIClient
     {
         private static APIClient Instance;
 
