@@ -24,20 +24,9 @@ namespace Android.Webkit
         CacheOnly = 3,
     }
 
-    public enum MixedContentHandling
-    {
-        AlwaysAllow = 0,
-        NeverAllow = 1,
-        CompatibilityMode = 2,
-    }
-
     public partial class WebSettings
     {
-        public bool BuiltInZoomControls { get; set; }
-        public bool LoadWithOverviewMode { get; set; }
-        public bool UseWideViewPort { get; set; }
         public CacheModes CacheMode { get; set; }
-        public MixedContentHandling MixedContentMode { get; set; }
         public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android) AppleWebKit/537.36 (KHTML, like Gecko) Mobile";
     }
 
@@ -78,17 +67,7 @@ namespace Android.Webkit
 
     public partial class WebViewClient
     {
-        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon)
-        {
-        }
-
-        public virtual void OnPageFinished(WebView view, string url)
-        {
-        }
-
         public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => ShouldOverrideUrlLoading(view, request.Url.ToString());
-
-        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
     }
 
     /// <summary>No cookies are kept: the pages of the stand-in server set none.</summary>
@@ -122,8 +101,6 @@ namespace Android.Webkit
     /// </summary>
     public partial class WebView
     {
-        WebViewClient client;
-        WebChromeClient chromeClient;
         IDownloadListener downloadListener;
         readonly List<string> history = new List<string>();
         int current = -1;
@@ -133,7 +110,6 @@ namespace Android.Webkit
         public string PageText { get; private set; }
         public IReadOnlyList<(string Text, string Href)> Links { get; private set; } = new List<(string, string)>();
 
-        public void SetWebChromeClient(WebChromeClient client) => chromeClient = client;
         public void SetDownloadListener(IDownloadListener listener) => downloadListener = listener;
         public bool CanGoBack() => current > 0;
         public bool CanGoForward() => current < history.Count - 1;
@@ -773,7 +749,6 @@ namespace Android.Content
     {
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
 
         /// <summary>Files a picker hands back (none are picked on this device).</summary>
@@ -782,9 +757,6 @@ namespace Android.Content
         public Intent PutExtra(string name, Android.Net.Uri value) => Put(name, value);
         public Intent PutExtra(string name, Intent value) => Put(name, value);
         public Intent PutExtra(string name, Intent[] value) => Put(name, value);
-
-        /// <summary>The chooser for the target: the user picks among the apps that take it.</summary>
-        public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
 
         /// <summary>The activity that would take the intent: one of this app's (the device has no other app), else null.</summary>
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm) =>

@@ -307,7 +307,7 @@ namespace Android.Widget
         {
         }
 
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        public new partial class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
@@ -535,6 +535,8 @@ namespace Android.Webkit
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
+
+        WebViewClient client;
 
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();

@@ -25,6 +25,15 @@ public class TicketTests : AppTest
         var screen = SignUpWithoutPassword();
         if (!screen.StartsWith("== AddEventActivity =="))
         {
+            screen = Phone.Run("wait");
+        }
+        if (screen.StartsWith("== SegmentActivity =="))
+        {
+            // Reached only after the sign-up screen's own wait: the segment questions as SignUpWithoutPassword answers them.
+            Phone.Run("type UserResponse Harbour Labs");
+            Phone.Run("item UserSelection 1");
+            Phone.Run("item UserSelection#1 1");
+            Phone.Run("tap buttonNext");
             Phone.Run("wait");
         }
         Phone.Run("type event_code_edittext PARTNER-7Q4");

@@ -22,6 +22,7 @@ namespace RenleDex.Standard.Model
         SocialMenuTitleKey,
         MyTicketsMenuTitleKey,
         MyInformationMenuTitleKey,
+        MyInformationLabel,
         ParticipantListMenuTitleKey,
         DialogueLBLMenuTitleKey,
         InformationMenuTitleKey,
@@ -30,6 +31,8 @@ namespace RenleDex.Standard.Model
         ImageGalleryMenuTitleKey,
         SettingsMenuTitleKey,
         LiveMenuTitleKey,
-        ChangeEventMenuTitleKey
+        ChangeEventMenuTitleKey,
+        // The key of the dialogue list's own name.
+        MoreMessages
     }
 }
