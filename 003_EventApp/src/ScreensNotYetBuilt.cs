@@ -15,7 +15,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProgramListingActivity : Activity
+    public class ProgramDetailsSlideActivity : Activity
     {
     }
 
@@ -60,21 +60,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSlideFromMenuActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationListingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationSpeakerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
     {
     }
@@ -112,6 +97,22 @@ namespace EventApp
             add { }
             remove { }
         }
+
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaFullViewActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ParticipantDetailsSlideActivity : Activity
+    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -180,11 +181,6 @@ namespace EventApp
 {
     [Activity(Label = "", Exported = false)]
     public class ProgramDetailsSingleActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSingleActivity : Activity
     {
     }
 }

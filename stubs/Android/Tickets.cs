@@ -30,44 +30,9 @@ namespace Android.Webkit
         public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android) AppleWebKit/537.36 (KHTML, like Gecko) Mobile";
     }
 
-    public interface IValueCallback
-    {
-        void OnReceiveValue(object value);
-    }
-
     public interface IDownloadListener
     {
         void OnDownloadStart(string url, string userAgent, string contentDisposition, string mimetype, long contentLength);
-    }
-
-    public interface IWebResourceRequest
-    {
-        Android.Net.Uri Url { get; }
-    }
-
-    public partial class PermissionRequest : Java.Lang.Object
-    {
-        public void Deny()
-        {
-        }
-    }
-
-    public partial class WebChromeClient : Java.Lang.Object
-    {
-        public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
-
-        /// <summary>A page's request for the camera or microphone: refused unless the client grants it.</summary>
-        public virtual void OnPermissionRequest(PermissionRequest request) => request.Deny();
-
-        public abstract partial class FileChooserParams : Java.Lang.Object
-        {
-            public abstract string[] GetAcceptTypes();
-        }
-    }
-
-    public partial class WebViewClient
-    {
-        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => ShouldOverrideUrlLoading(view, request.Url.ToString());
     }
 
     /// <summary>No cookies are kept: the pages of the stand-in server set none.</summary>
@@ -102,8 +67,6 @@ namespace Android.Webkit
     public partial class WebView
     {
         IDownloadListener downloadListener;
-        readonly List<string> history = new List<string>();
-        int current = -1;
 
         public string Title { get; private set; }
         /// <summary>The page's text as the user reads it, markup removed.</summary>
@@ -111,36 +74,6 @@ namespace Android.Webkit
         public IReadOnlyList<(string Text, string Href)> Links { get; private set; } = new List<(string, string)>();
 
         public void SetDownloadListener(IDownloadListener listener) => downloadListener = listener;
-        public bool CanGoBack() => current > 0;
-        public bool CanGoForward() => current < history.Count - 1;
-
-        public void GoBack()
-        {
-            if (CanGoBack())
-            {
-                Show(history[--current]);
-            }
-        }
-
-        public void GoForward()
-        {
-            if (CanGoForward())
-            {
-                Show(history[++current]);
-            }
-        }
-
-        public void Reload()
-        {
-            if (Url != null)
-            {
-                Show(Url);
-            }
-        }
-
-        public void StopLoading()
-        {
-        }
 
         public void ClearCache(bool includeDiskFiles)
         {
@@ -186,56 +119,38 @@ namespace Android.Webkit
             var href = Links[n].Href;
             if (client?.ShouldOverrideUrlLoading(this, new ResourceRequest(Android.Net.Uri.Parse(href))) != true)
             {
-                Navigate(href);
+                LoadUrl(href);
             }
             return null;
         }
 
-        void Navigate(string url)
+        /// <summary>Fetches what the address names: a page is kept to be shown (true), a download goes to the listener (false).</summary>
+        bool Open(string url)
         {
-            if (url == null || url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+            var page = Fetch(url);
+            if (page.Download)
             {
-                // Script is not run here.
-                return;
+                downloadListener?.OnDownloadStart(url, Settings.UserAgentString, page.ContentDisposition, page.MimeType, page.Length);
+                return false;
             }
-            var previous = Url;
-            Url = url;
-            Host.Post(() =>
-            {
-                var page = Fetch(url);
-                if (page.Download)
-                {
-                    Url = previous;
-                    downloadListener?.OnDownloadStart(url, Settings.UserAgentString, page.ContentDisposition, page.MimeType, page.Length);
-                    return;
-                }
-                history.RemoveRange(current + 1, history.Count - current - 1);
-                history.Add(url);
-                current = history.Count - 1;
-                Show(url, page);
-            });
+            Title = page.Title;
+            PageText = page.Text;
+            Links = page.Links;
+            return true;
         }
 
         void ShowData(string url, string html)
         {
+            var page = Page.FromHtml(html, url);
             Url = url;
-            Host.Post(() => Show(url, Page.FromHtml(html, url)));
-        }
-
-        void Show(string url, Page page = null)
-        {
-            Url = url;
-            client?.OnPageStarted(this, url, null);
-            page ??= Fetch(url);
             Title = page.Title;
             PageText = page.Text;
             Links = page.Links;
-            client?.OnPageFinished(this, url);
         }
 
         static Page Fetch(string url)
         {
-            var uri = Android.Net.Uri.Parse(url);
+            var uri = Android.Net.Uri.Parse(url ?? "");
             if (!LocalAddress.IsLocal(uri))
             {
                 return new Page { Text = "(not reachable: this device reaches only the stand-in server)" };
@@ -251,7 +166,7 @@ namespace Android.Webkit
                     return new Page { Title = ((int)response.StatusCode).ToString(), Text = response.ReasonPhrase };
                 }
                 if (disposition?.StartsWith("attachment", StringComparison.OrdinalIgnoreCase) == true
-                    || !(type.StartsWith("text/") || type.StartsWith("image/")))
+                    || !(type.StartsWith("text/") || type.StartsWith("image/") || type.Contains("json")))
                 {
                     return new Page { Download = true, ContentDisposition = disposition, MimeType = type, Length = response.Content.Headers.ContentLength ?? -1 };
                 }
@@ -278,6 +193,7 @@ namespace Android.Webkit
             }
 
             public Android.Net.Uri Url { get; }
+            public bool IsForMainFrame => true;
         }
 
         sealed class Page
@@ -322,31 +238,6 @@ namespace AndroidStub
 
 namespace Android.Graphics
 {
-    public partial class Bitmap
-    {
-        public enum Config
-        {
-            Argb8888 = 5,
-        }
-
-        public enum CompressFormat
-        {
-            Jpeg = 0,
-            Png = 1,
-            Webp = 2,
-        }
-
-        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap { Width = width, Height = height, Source = $"blank {width}x{height}" };
-
-        /// <summary>Writes no real image: a one-line description of the bitmap.</summary>
-        public Task<bool> CompressAsync(CompressFormat format, int quality, Stream stream)
-        {
-            var bytes = System.Text.Encoding.UTF8.GetBytes(Source ?? "bitmap");
-            stream.Write(bytes, 0, bytes.Length);
-            return Task.FromResult(true);
-        }
-    }
-
     /// <summary>
     /// Decodes BMP images (the format Android and the stand-in server share without a codec here); the
     /// bitmap's source tells its size, and the text of a QR code in it as the eye of a phone's user
@@ -382,175 +273,6 @@ namespace Android.Graphics
             var result = new ZXing.QrCode.QRCodeReader().decode(new ZXing.BinaryBitmap(new ZXing.Common.HybridBinarizer(new ZXing.RGBLuminanceSource(luminance, width, height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8))));
             return new Bitmap { Width = width, Height = height, Source = result != null ? $"QR code \"{result.Text}\" ({width}x{height})" : $"image {width}x{height}" };
         }
-    }
-}
-
-namespace Android.Graphics.Pdf
-{
-    public enum PdfRenderMode
-    {
-        ForDisplay = 1,
-        ForPrint = 2,
-    }
-
-    /// <summary>Opens a PDF file; its pages render as blank bitmaps of an A4 page's size (no PDF engine here).</summary>
-    public partial class PdfRenderer : Java.Lang.Object
-    {
-        public PdfRenderer(Android.OS.ParcelFileDescriptor descriptor)
-        {
-        }
-
-        public Page OpenPage(int index) => new Page();
-
-        public void Close()
-        {
-        }
-
-        public partial class Page : Java.Lang.Object
-        {
-            public int Width => 595;
-            public int Height => 842;
-
-            public void Render(Bitmap destination, Rect destClip, Matrix transform, PdfRenderMode renderMode)
-            {
-                destination.Source = "first page of a PDF";
-            }
-
-            public void Close()
-            {
-            }
-        }
-    }
-}
-
-namespace Android.OS
-{
-    public enum ParcelFileMode
-    {
-        ReadOnly = 268435456,
-    }
-
-    public partial class ParcelFileDescriptor : Java.Lang.Object
-    {
-        public static ParcelFileDescriptor Open(Java.IO.File file, ParcelFileMode mode) =>
-            file.Exists() ? new ParcelFileDescriptor() : throw new Java.IO.FileNotFoundException(file.Path);
-
-        public void Close()
-        {
-        }
-    }
-}
-
-namespace Java.IO
-{
-    public partial class File
-    {
-        public static string Separator => "/";
-
-        public static File CreateTempFile(string prefix, string suffix, File directory)
-        {
-            Directory.CreateDirectory(directory.Path);
-            var file = new File(System.IO.Path.Combine(directory.Path, prefix + Guid.NewGuid().ToString("N")[..12] + (suffix ?? ".tmp")));
-            System.IO.File.WriteAllBytes(file.Path, Array.Empty<byte>());
-            return file;
-        }
-
-        public void DeleteOnExit()
-        {
-        }
-    }
-
-    public partial class FileOutputStream : Java.Lang.Object
-    {
-        readonly string path;
-
-        public FileOutputStream(File file)
-        {
-            path = file.Path;
-            System.IO.File.WriteAllBytes(path, Array.Empty<byte>());
-        }
-
-        public async Task WriteAsync(byte[] data)
-        {
-            using var stream = new FileStream(path, FileMode.Append);
-            await stream.WriteAsync(data);
-        }
-
-        public void Close()
-        {
-        }
-    }
-}
-
-namespace Java.Net
-{
-    /// <summary>A connection to a server: only this machine's (the stand-in server) is reached.</summary>
-    public partial class URL : Java.Lang.Object
-    {
-        readonly string spec;
-
-        public URL(string spec)
-        {
-            this.spec = spec;
-        }
-
-        public URLConnection OpenConnection() => new URLConnection(spec);
-    }
-
-    public partial class URLConnection : Java.Lang.Object
-    {
-        readonly string spec;
-
-        internal URLConnection(string spec)
-        {
-            this.spec = spec;
-        }
-
-        public Stream InputStream { get; private set; }
-
-        public async Task ConnectAsync()
-        {
-            if (!LocalAddress.IsLocal(Android.Net.Uri.Parse(spec)))
-            {
-                throw new Java.IO.IOException("not reachable: this device reaches only the stand-in server");
-            }
-            using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-            InputStream = new MemoryStream(await http.GetByteArrayAsync(spec));
-        }
-    }
-}
-
-namespace Java.Text
-{
-    /// <summary>Java's date patterns as far as .NET reads them alike (y, M, d, H, m, s).</summary>
-    public partial class SimpleDateFormat : Java.Lang.Object
-    {
-        readonly string pattern;
-
-        public SimpleDateFormat(string pattern)
-        {
-            this.pattern = pattern;
-        }
-
-        public string Format(Java.Util.Date date) => date.Value.ToString(pattern, System.Globalization.CultureInfo.InvariantCulture);
-    }
-}
-
-namespace Java.Util
-{
-    public partial class Date : Java.Lang.Object
-    {
-        public DateTime Value { get; } = DateTime.Now;
-    }
-}
-
-namespace Android.Provider
-{
-    public static partial class MediaStore
-    {
-        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
-        public const string ActionVideoCapture = "android.media.action.VIDEO_CAPTURE";
-        public const string ExtraOutput = "output";
     }
 }
 
@@ -701,13 +423,6 @@ namespace Android.Util
     }
 }
 
-namespace Android.Graphics
-{
-    public partial class Matrix : Java.Lang.Object
-    {
-    }
-}
-
 namespace Android.Views
 {
     public interface ISurfaceHolder
@@ -743,81 +458,6 @@ namespace Java.IO
     }
 }
 
-namespace Android.Content
-{
-    public partial class Intent
-    {
-        public const string CategoryOpenable = "android.intent.category.OPENABLE";
-        public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
-        public const string ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
-
-        /// <summary>Files a picker hands back (none are picked on this device).</summary>
-        public ClipData ClipData { get; set; }
-
-        public Intent PutExtra(string name, Android.Net.Uri value) => Put(name, value);
-        public Intent PutExtra(string name, Intent value) => Put(name, value);
-        public Intent PutExtra(string name, Intent[] value) => Put(name, value);
-
-        /// <summary>The activity that would take the intent: one of this app's (the device has no other app), else null.</summary>
-        public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm) =>
-            Host.FindActivity(this) is Type t ? new ComponentName(Host.AppAssembly?.GetName().Name.ToLowerInvariant() ?? "app", t.FullName) : null;
-    }
-
-    public partial class ComponentName : Java.Lang.Object
-    {
-        public ComponentName(string packageName, string className)
-        {
-            PackageName = packageName;
-            ClassName = className;
-        }
-
-        public string PackageName { get; }
-        public string ClassName { get; }
-    }
-
-    public partial class ClipData : Java.Lang.Object
-    {
-        readonly List<Item> items = new List<Item>();
-
-        public int ItemCount => items.Count;
-        public Item GetItemAt(int index) => items[index];
-
-        public partial class Item : Java.Lang.Object
-        {
-            public Android.Net.Uri Uri { get; set; }
-        }
-    }
-
-    public partial class Context
-    {
-        public Java.IO.File CacheDir
-        {
-            get
-            {
-                var dir = Path.Combine(Host.DataDir, "cache");
-                Directory.CreateDirectory(dir);
-                return new Java.IO.File(dir);
-            }
-        }
-    }
-}
-
-namespace Android.Content.PM
-{
-    public partial class PackageManager
-    {
-        public const int MatchDefaultOnly = 65536;
-    }
-}
-
-namespace Android.Net
-{
-    public partial class Uri
-    {
-        public static Uri FromFile(Java.IO.File file) => Parse("file://" + file.AbsolutePath);
-    }
-}
-
 namespace Android.Util
 {
     [Flags]
@@ -834,32 +474,10 @@ namespace Android.Util
     }
 }
 
-namespace Bumptech.Glide
+namespace Android.Content.PM
 {
-    public partial class RequestManager
+    public partial class PackageManager
     {
-        public RequestBuilder Load(Java.IO.File file) => new RequestBuilder().Load(file?.Path);
-    }
-}
-
-namespace AndroidX.Fragment.App
-{
-    public partial class Fragment
-    {
-        /// <summary>Every permission is granted on this device; the answer comes back like the system dialog's.</summary>
-        public void RequestPermissions(string[] permissions, int requestCode) =>
-            Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Android.Content.PM.Permission.Granted).ToArray()));
-
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults)
-        {
-        }
-    }
-}
-
-namespace Android.Util
-{
-    public static partial class Log
-    {
-        public static int Error(string tag, string format, params object[] args) => Error(tag, format + (args.Length > 0 ? ": " + string.Join(", ", args) : ""));
+        public const int MatchDefaultOnly = 65536;
     }
 }

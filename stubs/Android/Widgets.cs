@@ -540,7 +540,33 @@ namespace Android.Webkit
 
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
-        public void LoadUrl(string url) => Navigate(url);
+
+        /// <summary>
+        /// The page is "loaded" at once; its client hears that it started and finished after the caller's current
+        /// work, as on a phone. A "javascript:" address runs in the page shown and loads nothing; an address that is
+        /// a download goes to the download listener.
+        /// </summary>
+        public void LoadUrl(string url)
+        {
+            if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+            if (!Open(url))
+            {
+                return;
+            }
+            Url = url;
+            Went(url);
+            Host.Post(() =>
+            {
+                client?.OnPageStarted(this, url, null);
+                client?.OnPageFinished(this, url);
+            });
+        }
+
+        partial void Went(string url);
+
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => ShowData(baseUrl ?? "data:" + mimeType, data);
         public void SetWebViewClient(WebViewClient client) => this.client = client;
     }

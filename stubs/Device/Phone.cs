@@ -79,6 +79,9 @@ namespace Device
                     case "item" when parts.Length == 3 && int.TryParse(parts[2], out int row):
                         error = ui.Invoke(() => Item(parts[1], row));
                         break;
+                    case "swipe" when parts.Length == 3 && parts[2] is "left" or "right":
+                        error = ui.Invoke(() => Swipe(parts[1], parts[2] == "left"));
+                        break;
                     case "back":
                         ui.Invoke(Host.Back);
                         break;
@@ -100,7 +103,7 @@ namespace Device
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, back, wait [seconds], screen, open <uri>, scan <code>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, back, wait [seconds], screen, open <uri>, scan <code>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -162,7 +165,8 @@ namespace Device
                 ((Android.Text.Style.ClickableSpan)links[n].What).OnClick(text);
                 return null;
             }
-            var view = Find(target);
+            // A check box made in code has no id: "tap <its text>" (the top dialog's first).
+            var view = Find(target) ?? Roots().Reverse().SelectMany(All).OfType<CompoundButton>().FirstOrDefault(c => c.IsShown && c.Id == 0 && c.Text == target);
             if (view == null)
             {
                 return $"no view '{target}' on the screen";
@@ -172,6 +176,17 @@ namespace Device
                 return $"'{target}' is disabled";
             }
             view.PerformClick();
+            return null;
+        }
+
+        /// <summary>A swipe across a pager: to the left shows the next page, to the right the previous one; at either end it stays.</summary>
+        string Swipe(string target, bool toNext)
+        {
+            if (Find(target) is not AndroidX.ViewPager.Widget.ViewPager pager)
+            {
+                return $"no pager '{target}' on the screen";
+            }
+            pager.Swipe(toNext ? 1 : -1);
             return null;
         }
 
