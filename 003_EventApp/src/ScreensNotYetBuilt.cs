@@ -40,8 +40,19 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class MediaActivity : Activity
+    public class FeedImageDetailActivity : Activity
     {
+    }
+
+    /// <summary>
+    /// The decoder listener of ProgramDetailsSingleActivity.cs: asks for a mutable bitmap.
+    /// </summary>
+    class ImageDecodeListener : Java.Lang.Object, Android.Graphics.ImageDecoder.IOnHeaderDecodedListener
+    {
+        public void OnHeaderDecoded(Android.Graphics.ImageDecoder decoder, Android.Graphics.ImageDecoder.ImageInfo info, Android.Graphics.ImageDecoder.Source source)
+        {
+            decoder.MutableRequired = true;
+        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -57,16 +68,6 @@ namespace EventApp
             add { }
             remove { }
         }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ProfileListActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SettingActivity : Activity
-    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -146,6 +147,7 @@ namespace EventApp.HelperClasses
     public class BaseActivityHelper
     {
         public static System.Timers.Timer runoncet1;
+        public static bool isLicenceSlicked;
     }
 }
 

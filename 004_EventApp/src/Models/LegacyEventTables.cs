@@ -166,6 +166,10 @@ namespace EventApp.Models
         /// </summary>
         public DateTime BrandDatetime { get; set; }
         /// <summary>
+        /// When the participants were last fetched for the event.
+        /// </summary>
+        public DateTime ParticipantDatetime { get; set; }
+        /// <summary>
         /// When the participant's own information was last fetched for the event.
         /// </summary>
         public DateTime MyInformationDateTime { get; set; }
