@@ -15,11 +15,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class WebviewActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ProgramDetailsSlideActivity : Activity
     {
     }
@@ -63,16 +58,6 @@ namespace EventApp
             add { }
             remove { }
         }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class TicketActivity : Activity
-    {
     }
 
     [Activity(Label = "", Exported = false)]

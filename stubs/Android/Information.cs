@@ -133,6 +133,7 @@ namespace Android.Webkit
         void Show(string url)
         {
             Url = url;
+            Open(url);
             client?.OnPageStarted(this, url, null);
             client?.OnPageFinished(this, url);
         }

@@ -544,11 +544,15 @@ namespace Android.Webkit
         /// <summary>
         /// The page is "loaded" on the next turn of the UI thread, as a real load ends later: the client set by then
         /// (also one set just after this call) hears that it started and finished. A "javascript:" address runs in
-        /// the page shown and loads nothing.
+        /// the page shown and loads nothing; an address that is a download goes to the download listener.
         /// </summary>
         public void LoadUrl(string url)
         {
             if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+            if (!Open(url))
             {
                 return;
             }
@@ -563,7 +567,7 @@ namespace Android.Webkit
 
         partial void Went(string url);
 
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => ShowData(baseUrl ?? "data:" + mimeType, data);
         public void SetWebViewClient(WebViewClient client) => this.client = client;
     }
 }
