@@ -20,8 +20,28 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProgramDetailsSlideActivity : Activity
+    public class EvaluationActivity : Activity
     {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaFullViewActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ProgramQuestionsDetailsActivity : Activity
+    {
+    }
+
+    /// <summary>
+    /// The virtual meeting sheet of a session; shows nothing until its file compiles.
+    /// </summary>
+    public class VirtualMeetingOverlayFragment : AndroidX.Fragment.App.DialogFragment
+    {
+        public VirtualMeetingOverlayFragment(int eventId, Android.Widget.FrameLayout container, string link, RenleDex.Standard.HelperClasses.VirtualMeetingType type, string code, string adminBaseUrl, int programId, string eventCode)
+        {
+        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -92,6 +112,12 @@ namespace EventApp
     [Activity(Label = "", Exported = false)]
     public class PictureinPictureActivity : Activity
     {
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+
         public static event System.Action<string> ChatStatus
         {
             add { }
@@ -122,6 +148,14 @@ namespace EventApp
     [Activity(Label = "", Exported = false)]
     public class VideoPlayerFloatingActivity : Activity
     {
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+
+        public static int VMPLAYINGID;
+
         public static event System.Action<string> ChatStatus
         {
             add { }
@@ -193,11 +227,6 @@ namespace Ixvovik.Android.Modules.Chat.Views
 
 namespace EventApp
 {
-    [Activity(Label = "", Exported = false)]
-    public class ProgramDetailsSingleActivity : Activity
-    {
-    }
-
     [Activity(Label = "", Exported = false)]
     public class InformationDetailsSingleActivity : Activity
     {

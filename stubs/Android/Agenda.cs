@@ -1,7 +1,7 @@
 // Plain stand-in of the Android platform and AndroidX / Material / Flexbox libraries for the agenda (issue 7): TabLayout
 // keeps its tabs and tells its listener which one is selected, ViewPager with FragmentPagerAdapter shows one page (a
 // fragment) at a time and can be swiped, touch, measuring and drawing do nothing (nothing is drawn), a bottom sheet is a
-// dialog fragment, a Flow lays out nothing and just holds its views.
+// dialog fragment, a Flow lays out nothing and only keeps the views it references.
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -110,9 +110,11 @@ namespace Android.Flexbox
 
 namespace AndroidX.ConstraintLayout.Helper.Widget
 {
-    /// <summary>Lays out the views it references in rows; here it holds them as its children so they are shown.</summary>
-    public partial class Flow : ViewGroup
+    /// <summary>Lays out the views it references (views of its parent) in rows; here it only keeps the references.</summary>
+    public partial class Flow : View
     {
+        readonly List<View> referenced = new List<View>();
+
         public Flow(Context context) : base(context)
         {
         }
@@ -120,6 +122,8 @@ namespace AndroidX.ConstraintLayout.Helper.Widget
         public Flow(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
+
+        public void AddView(View view) => referenced.Add(view);
     }
 }
 
@@ -656,5 +660,48 @@ namespace Android.Text.Style
 {
     public partial class UnderlineSpan : CharacterStyle
     {
+    }
+}
+
+namespace Android.Content
+{
+    public partial class Intent
+    {
+        public const string ActionInsert = "android.intent.action.INSERT";
+    }
+}
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        /// <summary>The device runs one task.</summary>
+        public int TaskId => 1;
+    }
+}
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
+    }
+}
+
+namespace AndroidX.AppCompat.App
+{
+    /// <summary>AppCompat's alert dialog: the platform's.</summary>
+    public partial class AlertDialog : Android.App.AlertDialog
+    {
+        public AlertDialog(Context context) : base(context)
+        {
+        }
+
+        public new partial class Builder : Android.App.AlertDialog.Builder
+        {
+            public Builder(Context context) : base(context)
+            {
+            }
+        }
     }
 }

@@ -15,6 +15,13 @@ namespace RenleDex.Standard.HelperClasses
         Vimeo,
         Vonage,
         Mux,
-        RTMP
+        RTMP,
+        // Further kinds the session detail tells apart, and the spellings it uses for the ones above.
+        Vhall,
+        Webex,
+        Disable,
+        YouTube = Youtube,
+        MicrosoftTeam = MicrosoftTeams,
+        MuxRTMPCast = RTMP
     }
 }

@@ -102,7 +102,7 @@ namespace EventApp
 			// result is ignored.
 			Task.Run(() =>
 			{
-				APICalls.AnalyticsClient.Instance.TrackProgramView(programId, AuthToken, _appId);
+				AnalyticsClient.Instance.TrackProgramView(programId, AuthToken, _appId);
 			});
 		}
 

@@ -32,6 +32,8 @@ using static AndroidX.CardView.Widget.CardView;
 using AndroidX.Fragment.App;
 using VirtualMeetingItemStatus = EventApp.Core.HelperClasses.VirtualMeetingItemStatus;
 using VirtualMeetingStatusHelper = EventApp.Core.HelperClasses.VirtualMeetingStatusHelper;
+using TimeZoneHelper = EventApp.Core.HelperClasses.TimeZoneHelper;
+using VirtualMeetingType = RenleDex.Standard.HelperClasses.VirtualMeetingType;
 
 namespace EventApp;
 
@@ -1328,7 +1330,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
                     // The current time comes from the server instead of the device clock, so a
                     // wrong device time does not change whether the meeting counts as upcoming,
                     // live or ended.
-                    var now = await EventApp.Core.HelperClasses.APICalls.APIClient.getInstance().GetCurrentUtc();
+                    var now = await EventApp.Core.HelperClasses.APIClient.getInstance().GetCurrentUtc();
                     // With no meeting detail there is no time window to check, so the tap does
                     // nothing.
                     if (ProgramItemMeetingDetail != null)
@@ -1390,7 +1392,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
         {
             if (Networking.IsNetworkAvailable(Context))
             {
-                var now = await EventApp.Core.HelperClasses.APICalls.APIClient.getInstance().GetCurrentUtc();
+                var now = await EventApp.Core.HelperClasses.APIClient.getInstance().GetCurrentUtc();
                 if (ProgramItemMeetingDetail != null)
                 {
                     VirtualMeetingItemStatus virtualMeetingItemStatus = VirtualMeetingStatusHelper.GetVirtualMeetingItemStatus(ProgramItemMeetingDetail.VirtualMeetingItemStartUTC, now, ProgramItemMeetingDetail.VirtualMeetingItemEndUTC);
@@ -1431,7 +1433,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
         {
             if (Networking.IsNetworkAvailable(Context))
             {
-                var now = await EventApp.Core.HelperClasses.APICalls.APIClient.getInstance().GetCurrentUtc();
+                var now = await EventApp.Core.HelperClasses.APIClient.getInstance().GetCurrentUtc();
                 if (ProgramItemMeetingDetail != null)
                 {
                     VirtualMeetingItemStatus virtualMeetingItemStatus = VirtualMeetingStatusHelper.GetVirtualMeetingItemStatus(ProgramItemMeetingDetail.VirtualMeetingItemStartUTC, now, ProgramItemMeetingDetail.VirtualMeetingItemEndUTC);

@@ -99,6 +99,14 @@ namespace EventApp.Core
         public static double BrandScreenImageAspectRatio => 0.5;
         public static bool showSlider { get; set; }
         /// <summary>
+        /// True while a player shows in picture-in-picture.
+        /// </summary>
+        public static bool isinpicturemode { get; set; }
+        /// <summary>
+        /// Whether a session's detail offers to add it to the phone's calendar.
+        /// </summary>
+        public static bool EnableAddProgramToCalendar => true;
+        /// <summary>
         /// The session token of the current user.
         /// </summary>
         public static string AuthToken { get; set; }

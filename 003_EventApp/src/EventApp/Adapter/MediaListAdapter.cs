@@ -12,6 +12,8 @@ using Bumptech.Glide;
 using Bumptech.Glide.Request;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
+using RenleDex.Standard.HelperClasses;
+using TimeZoneHelper = EventApp.Core.HelperClasses.TimeZoneHelper;
 using RenleDex.Standard.Model;
 using Color = Android.Graphics.Color;
 

@@ -8,5 +8,7 @@ public enum MuxVodType
     Program = 0x00,
     Event = 0x01,
     CustomCategory = 0x02,
-    Live = 0x03
+    Live = 0x03,
+    // A recorded video played as it is (the session detail's YouTube and Vimeo links).
+    VodNormal = 0x04
 }

@@ -12,5 +12,7 @@ public enum VirtualMeetingItemStatus
     Deleted = 0x04,
     // The names the menu uses for a stream not yet started and for one without a status.
     Upcoming = NotStartedYet,
-    NotAvailable = None
+    NotAvailable = None,
+    // The name the session detail uses for a meeting not started yet.
+    InFuture = NotStartedYet
 }

@@ -9,6 +9,7 @@ using EventApp.Core.Model;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using ProgramQuestionResponse = RenleDex.Standard.Model.ProgramQuestionResponse;
+using ProgramQuestionType = RenleDex.Standard.Model.ProgramQuestionType;
 
 namespace EventApp.Adapter.ViewHolder
 { 
