@@ -25,11 +25,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class MediaFullViewActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ProgramQuestionsDetailsActivity : Activity
     {
     }
@@ -81,21 +76,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class ImageGalleryActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSlideFromMenuActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationListingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationSpeakerActivity : Activity
     {
     }
 
@@ -161,6 +141,17 @@ namespace EventApp
             add { }
             remove { }
         }
+
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaFullViewActivity : Activity
+    {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ParticipantDetailsSlideActivity : Activity
+    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -221,14 +212,6 @@ namespace Ixvovik.Android.Modules.Chat.Views
 {
     [global::Android.App.Activity(Label = "", Exported = false)]
     public class ChatWebActivity : global::Android.App.Activity
-    {
-    }
-}
-
-namespace EventApp
-{
-    [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSingleActivity : Activity
     {
     }
 }

@@ -679,29 +679,3 @@ namespace Android.App
         public int TaskId => 1;
     }
 }
-
-namespace Android.Views
-{
-    public partial class View
-    {
-        public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
-    }
-}
-
-namespace AndroidX.AppCompat.App
-{
-    /// <summary>AppCompat's alert dialog: the platform's.</summary>
-    public partial class AlertDialog : Android.App.AlertDialog
-    {
-        public AlertDialog(Context context) : base(context)
-        {
-        }
-
-        public new partial class Builder : Android.App.AlertDialog.Builder
-        {
-            public Builder(Context context) : base(context)
-            {
-            }
-        }
-    }
-}

@@ -541,13 +541,23 @@ namespace Android.Webkit
         public string Url { get; private set; }
         public WebSettings Settings { get; } = new WebSettings();
 
-        /// <summary>The page is "loaded" at once: its client hears that it started and finished.</summary>
+        /// <summary>
+        /// The page is "loaded" at once: its client hears that it started and finished. A "javascript:" address runs
+        /// in the page shown and loads nothing.
+        /// </summary>
         public void LoadUrl(string url)
         {
+            if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             Url = url;
+            Went(url);
             client?.OnPageStarted(this, url, null);
             client?.OnPageFinished(this, url);
         }
+
+        partial void Went(string url);
 
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
         public void SetWebViewClient(WebViewClient client) => this.client = client;

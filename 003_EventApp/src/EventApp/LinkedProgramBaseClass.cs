@@ -1,7 +1,8 @@
 namespace EventApp
 {
     /// <summary>
-    /// An item linked to a session or information page, by id and title.
+    /// A session linked to an information item or a session: its id and title, as listed under
+    /// the item.
     /// </summary>
     public class LinkedProgramBaseClass
     {

@@ -1842,7 +1842,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
 
         if (Networking.IsNetworkAvailable(context))
         {
-            UserStateManagement.Standard.Interfaces.IUserStateManagement stateManager = new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_API_KEY"));
+            UserStateManagement.Standard.Interfaces.IUserStateManagement stateManager = new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), EventApp.Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_API_KEY"));
             stateManager.PostStateEntityToServer(this._authToken, this._eventId);
         }
     }

@@ -99,10 +99,6 @@ namespace EventApp.Core
         public static double BrandScreenImageAspectRatio => 0.5;
         public static bool showSlider { get; set; }
         /// <summary>
-        /// True while a player shows in picture-in-picture.
-        /// </summary>
-        public static bool isinpicturemode { get; set; }
-        /// <summary>
         /// Whether a session's detail offers to add it to the phone's calendar.
         /// </summary>
         public static bool EnableAddProgramToCalendar => true;
@@ -114,6 +110,10 @@ namespace EventApp.Core
         /// True when programs show in the device's time zone, false in the event's.
         /// </summary>
         public static bool ShowProgramsInLocalTimeZone { get; set; }
+        /// <summary>
+        /// True while a video plays in picture-in-picture mode.
+        /// </summary>
+        public static bool isinpicturemode { get; set; }
 
         /// <summary>
         /// The deep-link service key from the settings file.

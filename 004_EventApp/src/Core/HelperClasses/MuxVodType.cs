@@ -9,6 +9,8 @@ public enum MuxVodType
     Event = 0x01,
     CustomCategory = 0x02,
     Live = 0x03,
+    // A recorded video of an information item.
+    VOD = 0x04,
     // A recorded video played as it is (the session detail's YouTube and Vimeo links).
-    VodNormal = 0x04
+    VodNormal = 0x05
 }
