@@ -50,26 +50,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class BrandChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandMultipleChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandNoActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandTextActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ChatNoProfile : Activity
     {
     }
@@ -80,7 +60,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class MediaActivity : Activity
+    public class FeedImageDetailActivity : Activity
     {
     }
 
@@ -106,17 +86,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProfileListActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SettingActivity : Activity
     {
     }
 
@@ -205,6 +175,7 @@ namespace EventApp.HelperClasses
     public class BaseActivityHelper
     {
         public static System.Timers.Timer runoncet1;
+        public static bool isLicenceSlicked;
     }
 }
 
