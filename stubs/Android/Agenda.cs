@@ -679,3 +679,139 @@ namespace Android.App
         public int TaskId => 1;
     }
 }
+
+namespace Android.App
+{
+    /// <summary>A notification as posted: its title, text and what a tap on it sends.</summary>
+    public partial class Notification : Java.Lang.Object
+    {
+        internal string Title;
+        internal string Text;
+        internal PendingIntent ContentIntent;
+        internal bool AutoCancel;
+
+        public partial class Builder : Java.Lang.Object
+        {
+            readonly Notification notification = new Notification();
+
+            public Builder(Context context)
+            {
+            }
+
+            public Builder(Context context, string channelId)
+            {
+            }
+
+            public Builder SetContentTitle(string title)
+            {
+                notification.Title = title;
+                return this;
+            }
+
+            public Builder SetContentText(string text)
+            {
+                notification.Text = text;
+                return this;
+            }
+
+            public Builder SetContentIntent(PendingIntent intent)
+            {
+                notification.ContentIntent = intent;
+                return this;
+            }
+
+            public Builder SetAutoCancel(bool autoCancel)
+            {
+                notification.AutoCancel = autoCancel;
+                return this;
+            }
+
+            public Builder SetSmallIcon(int icon) => this;
+            public Builder SetChannelId(string channelId) => this;
+
+            public Notification Build() => notification;
+        }
+    }
+
+    public partial class NotificationManager
+    {
+        /// <summary>Shows the notification on the device; one posted again under its id replaces it.</summary>
+        public void Notify(int id, Notification notification) => Host.RunOnUi(() =>
+        {
+            Host.Notifications.RemoveAll(n => n.Id == id);
+            Host.Notifications.Add((id, notification));
+        });
+
+        public void Cancel(int id) => Host.RunOnUi(() => Host.Notifications.RemoveAll(n => n.Id == id));
+    }
+}
+
+namespace AndroidStub
+{
+    public static partial class Host
+    {
+        /// <summary>The notifications on the device, oldest first.</summary>
+        public static readonly List<(int Id, Notification Notification)> Notifications = new List<(int, Notification)>();
+
+        /// <summary>The notifications as the screen shows them.</summary>
+        public static IEnumerable<string> DescribeNotifications() =>
+            Notifications.Select((n, i) => $"[notification {i}] {n.Notification.Title}: {n.Notification.Text}");
+
+        /// <summary>A tap on the n-th notification: its intent is sent (an auto-cancel one leaves the device).</summary>
+        public static string TapNotification(int n)
+        {
+            if (n < 0 || n >= Notifications.Count)
+            {
+                return $"there are {Notifications.Count} notifications";
+            }
+            var (_, notification) = Notifications[n];
+            if (notification.AutoCancel)
+            {
+                Notifications.RemoveAt(n);
+            }
+            notification.ContentIntent?.Send();
+            return null;
+        }
+
+        /// <summary>The set alarms by time: when each goes off and what it sends.</summary>
+        public static IEnumerable<string> DescribeAlarms() => AlarmManager.Set().Select((a, i) =>
+            $"[alarm {i}] {DateTimeOffset.FromUnixTimeMilliseconds(a.At).UtcDateTime:yyyy-MM-dd HH:mm} UTC: {a.Operation.Intent.ComponentType?.Name ?? a.Operation.Intent.Action}"
+            + (a.Operation.Intent.GetStringExtra("Title") is string title ? " (" + title + ")" : ""));
+
+        /// <summary>Fires the n-th set alarm now, as if its time had come.</summary>
+        public static string FireAlarm(int n) => AlarmManager.FireNow(n) ? null : $"there are {AlarmManager.Set().Count} alarms";
+
+        /// <summary>Forgets the alarms and notifications of an earlier run (a new device).</summary>
+        public static void ClearAlarmsAndNotifications()
+        {
+            foreach (var alarm in AlarmManager.Set())
+            {
+                alarm.Timer?.Dispose();
+            }
+            lock (AlarmManager.alarms)
+            {
+                AlarmManager.alarms.Clear();
+            }
+            Notifications.Clear();
+        }
+
+        /// <summary>
+        /// A system broadcast: it reaches each of the app's receivers whose [IntentFilter] names its action, as the
+        /// manifest registers them.
+        /// </summary>
+        public static string Broadcast(Intent intent)
+        {
+            var receivers = AppAssembly?.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))).ToList();
+            if (receivers == null || receivers.Count == 0)
+            {
+                return "no receiver takes " + intent.Action;
+            }
+            foreach (var type in receivers)
+            {
+                Post(() => ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(Application.Context, new Intent(intent)));
+            }
+            return null;
+        }
+    }
+}

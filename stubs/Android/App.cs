@@ -524,33 +524,28 @@ namespace Android.App
         ElapsedRealtime = 3,
     }
 
-    /// <summary>Alarms of this run: each fires its pending intent at its time (epoch milliseconds), unless cancelled.</summary>
+    /// <summary>
+    /// Alarms of this run: each fires its pending intent at its time (epoch milliseconds), unless cancelled. The device
+    /// keeps them all (one due later than a timer can wait has none) and can fire one as if its time had come.
+    /// </summary>
     public partial class AlarmManager : Java.Lang.Object
     {
         public const string ActionScheduleExactAlarmPermissionStateChanged = "android.app.action.SCHEDULE_EXACT_ALARM_PERMISSION_STATE_CHANGED";
-        static readonly List<(PendingIntent Operation, Timer Timer)> alarms = new List<(PendingIntent, Timer)>();
+        internal static readonly List<(PendingIntent Operation, Timer Timer, long At)> alarms = new List<(PendingIntent, Timer, long)>();
 
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
         {
             Cancel(operation);
             long now = type is AlarmType.Rtc or AlarmType.RtcWakeup ? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() : global::System.Environment.TickCount64;
             long due = Math.Max(0, triggerAtMillis - now);
-            if (due > int.MaxValue)
-            {
-                return;
-            }
             lock (alarms)
             {
                 Timer timer = null;
-                timer = new Timer(_ =>
+                if (due <= int.MaxValue)
                 {
-                    lock (alarms)
-                    {
-                        alarms.RemoveAll(a => a.Timer == timer);
-                    }
-                    operation.Send();
-                }, null, due, Timeout.Infinite);
-                alarms.Add((operation, timer));
+                    timer = new Timer(_ => Fire(timer), null, due, Timeout.Infinite);
+                }
+                alarms.Add((operation, timer, now + due));
             }
         }
 
@@ -560,10 +555,47 @@ namespace Android.App
             {
                 foreach (var alarm in alarms.Where(a => a.Operation.Same(operation)).ToList())
                 {
-                    alarm.Timer.Dispose();
+                    alarm.Timer?.Dispose();
                     alarms.Remove(alarm);
                 }
             }
+        }
+
+        static void Fire(Timer timer)
+        {
+            PendingIntent operation;
+            lock (alarms)
+            {
+                operation = alarms.FirstOrDefault(a => a.Timer == timer).Operation;
+                alarms.RemoveAll(a => a.Timer == timer);
+            }
+            operation?.Send();
+        }
+
+        /// <summary>The set alarms by time, as the device lists them.</summary>
+        internal static List<(PendingIntent Operation, Timer Timer, long At)> Set() 
+        {
+            lock (alarms)
+            {
+                return alarms.OrderBy(a => a.At).ToList();
+            }
+        }
+
+        /// <summary>Fires the n-th alarm (by time) now, as if its time had come; false when there is none.</summary>
+        internal static bool FireNow(int n)
+        {
+            var list = Set();
+            if (n < 0 || n >= list.Count)
+            {
+                return false;
+            }
+            lock (alarms)
+            {
+                list[n].Timer?.Dispose();
+                alarms.Remove(list[n]);
+            }
+            list[n].Operation.Send();
+            return true;
         }
     }
 

@@ -20,6 +20,11 @@ namespace Device
         {
             this.app = app;
             DataDir = Path.GetFullPath(dataDir);
+            // A device used before keeps the alarms and notifications its system holds; a new one has none.
+            if (!Directory.Exists(Path.Combine(DataDir, "Documents")))
+            {
+                Host.ClearAlarmsAndNotifications();
+            }
             // HOME is the data folder; Documents is made so that SpecialFolder.Personal/MyDocuments points into it too.
             Directory.CreateDirectory(Path.Combine(DataDir, "Documents"));
             // The app's files (preferences, databases, secure storage) live in the device's data folder.
@@ -65,7 +70,7 @@ namespace Device
             {
                 return Screen();
             }
-            string error = null;
+            string error = null, info = null;
             int horizon = 300, timeout = 20000;
             try
             {
@@ -116,12 +121,27 @@ namespace Device
                     case "signin" when parts.Length == 2:
                         error = SignIn(parts[1]);
                         break;
+                    case "alarms":
+                        // The alarms set on the device, by time.
+                        info = ui.Invoke(() => string.Join("\n", Host.DescribeAlarms().DefaultIfEmpty("no alarm is set")));
+                        break;
+                    case "alarm" when parts.Length == 2 && int.TryParse(parts[1], out int alarm):
+                        // The n-th alarm goes off now, as if its time had come.
+                        error = ui.Invoke(() => Host.FireAlarm(alarm));
+                        break;
+                    case "timeset":
+                        // The clock was set (the broadcast the system sends when the time or zone changes).
+                        error = ui.Invoke(() => Host.Broadcast(new Intent(Intent.ActionTimeSet)));
+                        break;
+                    case "notification" when parts.Length == 2 && int.TryParse(parts[1], out int shown):
+                        error = ui.Invoke(() => Host.TapNotification(shown));
+                        break;
                     case "scan" when parts.Length >= 2:
                         // The code held in front of the camera (a QR code's text).
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -130,7 +150,7 @@ namespace Device
                 error = e.Message;
             }
             Settle(horizon, timeout);
-            return (error != null ? "? " + error + "\n" : "") + Screen();
+            return (error != null ? "? " + error + "\n" : "") + (info != null ? info + "\n" : "") + Screen();
         }
 
         /// <summary>A VIEW intent for a link (deep link), sent to the activity that filters for it, else to the launcher activity.</summary>
@@ -372,6 +392,10 @@ namespace Device
                         sb.AppendLine("    buttons: " + string.Join(" | ", buttons));
                     }
                 }
+            }
+            foreach (var notification in Host.DescribeNotifications())
+            {
+                sb.AppendLine("  " + notification);
             }
             foreach (var notice in Host.Notices)
             {

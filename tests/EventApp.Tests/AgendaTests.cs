@@ -130,4 +130,44 @@ public class AgendaTests : AppTest
         Assert.Contains("- (TextView): \"My Program (1)\"", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void SavingASessionSetsItsReminderAndTakingItOffCancelsIt()
+    {
+        OpenAgenda();
+        Do("tap idTxtViewprgFav#0");
+        Do("tap idTxtViewprgFav#2");
+
+        // Five minutes before each start, in the event's time zone (Oslo, two hours ahead of UTC).
+        var screen = Do("alarms");
+        Assert.Contains("[alarm 0] 2030-09-03 15:55 UTC: AlarmReceiver (Welcome and introductions)", screen);
+        Assert.Contains("[alarm 1] 2030-09-04 05:55 UTC: AlarmReceiver (Morning walk along the harbour)", screen);
+
+        Do("tap idTxtViewprgFav#2");
+        screen = Do("alarms");
+        Assert.Contains("[alarm 0] 2030-09-03 15:55 UTC: AlarmReceiver (Welcome and introductions)", screen);
+        Assert.DoesNotContain("[alarm 1]", screen);
+    }
+
+    [Fact]
+    public void TheReminderNotifiesAndATapOpensTheSessionAndAClockChangeSetsItAgain()
+    {
+        OpenAgenda();
+        Do("tap idTxtViewprgFav#0");
+
+        var screen = Do("alarm 0");
+        Assert.Contains("[notification 0] Event reminder: The event Welcome and introductions is about to start.", screen);
+        Assert.StartsWith("no alarm is set", Do("alarms"));
+
+        screen = Do("notification 0");
+        Assert.StartsWith("== ProgramDetailsSlideActivity ==", screen);
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
+        Assert.DoesNotContain("[notification", screen);
+
+        // The clock was changed: the reminder of the session still to come is set again.
+        Do("timeset");
+        screen = Do("alarms");
+        Assert.Contains("[alarm 0] 2030-09-03 15:55 UTC: AlarmReceiver (Welcome and introductions)", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
 }

@@ -33,6 +33,7 @@ using AndroidX.ViewPager2.Widget;
 using EventApp.Adapter;
 using AndroidX.Core.Widget;
 using static Android.Content.Res.Resources;
+using Notification = RenleDex.Standard.Model.Notification;
 namespace EventApp.DialogueViews
 {
 	/// <summary>
