@@ -214,4 +214,31 @@ public class ProfileTests : AppTest
         Assert.StartsWith("== SegmentActivity ==", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void AnEMailAddressOfAnotherAccountIsNotSaved()
+    {
+        // Another participant of the application already gives this address.
+        var email = $"grace.{Guid.NewGuid():N}@example.org";
+        using (var http = new HttpClient())
+        {
+            string Post(string path, Dictionary<string, string> form) =>
+                http.PostAsync(Server.Url + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+            var created = System.Text.Json.JsonDocument.Parse(Post("/Client/CreateAccountPhoneAutoUsernameAndPassword", new() { ["appid"] = "1001", ["FirstName"] = "Grace", ["LastName"] = "Hopper" })).RootElement;
+            var auth = System.Text.Json.JsonDocument.Parse(Post("/MobileAuth/Auth", new() { ["appid"] = "1001", ["Username"] = created.GetProperty("Username").GetString(), ["Password"] = created.GetProperty("Password").GetString() })).RootElement.GetProperty("SessionIdentifier").GetString();
+            var id = System.Text.Json.JsonDocument.Parse(Post("/Participant/GetMyParticipantInfo", new() { ["auth"] = auth })).RootElement.GetProperty("Id").GetInt32();
+            Post("/Participant/UpdateMyParticipantInfo", new() { ["auth"] = auth, ["Id"] = id.ToString(), ["FirstName"] = "Grace", ["LastName"] = "Hopper", ["Email"] = email });
+        }
+        SignUpAndJoinSummit();
+        OpenProfile();
+
+        Phone.Run("type txtEmail " + email);
+        Phone.Run("tap mLinUpdate");
+        var screen = Phone.Run("wait");
+        Assert.Contains("the e-mail address or name is already in use", screen);
+
+        Phone.Run("tap positive");
+        StartAgain();
+        Assert.Contains("txtEmail (EditText): \"\" (hint: Email)", OpenProfile());
+    }
 }
