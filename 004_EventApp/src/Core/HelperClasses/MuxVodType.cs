@@ -10,5 +10,7 @@ public enum MuxVodType
     CustomCategory = 0x02,
     Live = 0x03,
     // A recorded video of an information item.
-    VOD = 0x04
+    VOD = 0x04,
+    // A recorded video played as it is (the session detail's YouTube and Vimeo links).
+    VodNormal = 0x05
 }
