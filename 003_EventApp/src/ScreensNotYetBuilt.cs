@@ -15,8 +15,23 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProgramDetailsSlideActivity : Activity
+    public class EvaluationActivity : Activity
     {
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class ProgramQuestionsDetailsActivity : Activity
+    {
+    }
+
+    /// <summary>
+    /// The virtual meeting sheet of a session; shows nothing until its file compiles.
+    /// </summary>
+    public class VirtualMeetingOverlayFragment : AndroidX.Fragment.App.DialogFragment
+    {
+        public VirtualMeetingOverlayFragment(int eventId, Android.Widget.FrameLayout container, string link, RenleDex.Standard.HelperClasses.VirtualMeetingType type, string code, string adminBaseUrl, int programId, string eventCode)
+        {
+        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -34,17 +49,6 @@ namespace EventApp
     {
     }
 
-    /// <summary>
-    /// The decoder listener of ProgramDetailsSingleActivity.cs: asks for a mutable bitmap.
-    /// </summary>
-    class ImageDecodeListener : Java.Lang.Object, Android.Graphics.ImageDecoder.IOnHeaderDecodedListener
-    {
-        public void OnHeaderDecoded(Android.Graphics.ImageDecoder decoder, Android.Graphics.ImageDecoder.ImageInfo info, Android.Graphics.ImageDecoder.Source source)
-        {
-            decoder.MutableRequired = true;
-        }
-    }
-
     [Activity(Label = "", Exported = false)]
     public class ParticipantActivity : Activity
     {
@@ -53,6 +57,12 @@ namespace EventApp
     [Activity(Label = "", Exported = false)]
     public class PictureinPictureActivity : Activity
     {
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+
         public static event System.Action<string> ChatStatus
         {
             add { }
@@ -63,17 +73,20 @@ namespace EventApp
     [Activity(Label = "", Exported = false)]
     public class VideoPlayerFloatingActivity : Activity
     {
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+
+        public static int VMPLAYINGID;
+
         public static event System.Action<string> ChatStatus
         {
             add { }
             remove { }
         }
 
-        public static event System.Action<string> VideoPlayingStatus
-        {
-            add { }
-            remove { }
-        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -130,14 +143,6 @@ namespace Ixvovik.Android.Modules.Chat.Views
 {
     [global::Android.App.Activity(Label = "", Exported = false)]
     public class ChatWebActivity : global::Android.App.Activity
-    {
-    }
-}
-
-namespace EventApp
-{
-    [Activity(Label = "", Exported = false)]
-    public class ProgramDetailsSingleActivity : Activity
     {
     }
 }
