@@ -1311,8 +1311,8 @@ MapAuth("/ActivityFeed/PostComment", (r, s) =>
     {
         return FeedResult(false, "No such post");
     }
-    NewComment(post, s.Account.Id, "Comment", r["Comment"], DateTime.UtcNow);
-    return FeedResult(true);
+    var comment = NewComment(post, s.Account.Id, "Comment", r["Comment"], DateTime.UtcNow);
+    return new { ErrorOccured = false, ErrorMessage = (string)null, Success = true, FeedPostCommentId = ((int)comment["Id"]).ToString(), FeedPostId = ((int)post["Id"]).ToString(), FireBaseId = (string)post["Key"] };
 });
 
 MapAuth("/ActivityFeed/DeletePostComment", (r, s) =>

@@ -59,4 +59,32 @@ public class FeedTests : AppTest
         Assert.Contains("| Meet us at the harbour stand | 0 likes | 0 comments |", rows[0]);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void APostIsLikedAndCommentedAndItsDetailListsTheLikers()
+    {
+        OpenFeed("Grace", "Hopper");
+        Phone.Run("tap postLayout");
+        Phone.Run("type etDescription Slides are online");
+        Phone.Run("tap tvSubmit");
+        Phone.Run("wait 4");
+
+        var screen = Phone.Run("tap LikeIcon#0");
+        Assert.Contains("| Slides are online | 1 like | 0 comments |", screen);
+
+        Phone.Run("tap CommentIcon#0");
+        screen = Phone.Run("tap submitButton");
+        Assert.Contains("toast: Please write something", screen);
+        Phone.Run("type commentEditText Thanks, Grace");
+        Phone.Run("tap submitButton");
+        screen = Phone.Run("wait 2");
+        // The comment is sent, and the post opens with it.
+        Assert.Contains("| Slides are online | 1 like | 1 comment |", screen);
+        Assert.Contains("Description (TextView): \"Slides are online\"", screen);
+        Assert.Contains("| Grace Hopper | Thanks, Grace |", screen);
+
+        screen = Phone.Run("tap Likes#1");
+        Assert.Contains("LikeRecyclerView (RecyclerView): 1 rows", screen);
+        Assert.Contains("| Grace Hopper | Just now", screen);
+    }
 }
