@@ -10,7 +10,7 @@ using AndroidStub;
 
 namespace Device
 {
-    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open (see Run).</summary>
+    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open, scan (see Run).</summary>
     public sealed class Phone : IDisposable
     {
         readonly Assembly app;
@@ -106,8 +106,12 @@ namespace Device
                     case "open" when parts.Length == 2:
                         Open(parts[1]);
                         break;
+                    case "scan" when parts.Length >= 2:
+                        // The code held in front of the camera (a QR code's text).
+                        error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
+                        break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -155,6 +159,10 @@ namespace Device
             }
             // "tap <id> <n>": the n-th link (clickable span) in a text.
             var words = target.Split(' ');
+            if (words.Length == 2 && int.TryParse(words[1], out int page) && Find(words[0]) is WebView web)
+            {
+                return web.TapLink(page);
+            }
             if (words.Length == 2 && int.TryParse(words[1], out int n) && Find(words[0]) is TextView text)
             {
                 var links = Links(text);
@@ -424,7 +432,7 @@ namespace Device
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
                 SeekBar b => $"{b.Progress} (of {b.Min}..{b.Max})",
                 ProgressBar => "(busy)",
-                WebView w => w.Url ?? "(blank)",
+                WebView w => w.ScreenText,
                 Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",
                 AdapterView a => a.Count + " rows",
                 AndroidX.RecyclerView.Widget.RecyclerView r => r.ChildCount + " rows",
