@@ -10,8 +10,8 @@ using AndroidStub;
 
 namespace Device
 {
-    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open, scan (see Run).</summary>
-    public sealed class Phone : IDisposable
+    /// <summary>One phone running one app. Commands: tap, type, item, back, wait, screen, open, scan, photo, signin, cancel (see Run).</summary>
+    public sealed partial class Phone : IDisposable
     {
         readonly Assembly app;
         readonly UiThread ui = new UiThread();
@@ -34,6 +34,7 @@ namespace Device
             Host.Activities.Clear();
             Host.Dialogs.Clear();
             Host.Notices.Clear();
+            Host.Pending = null;
             lock (Host.Errors)
             {
                 Host.Errors.Clear();
@@ -106,12 +107,21 @@ namespace Device
                     case "open" when parts.Length == 2:
                         Open(parts[1]);
                         break;
+                    case "photo":
+                        error = ui.Invoke(() => Photo(string.Join(' ', parts.Skip(1))));
+                        break;
+                    case "cancel":
+                        error = ui.Invoke(Cancel);
+                        break;
+                    case "signin" when parts.Length == 2:
+                        error = SignIn(parts[1]);
+                        break;
                     case "scan" when parts.Length >= 2:
                         // The code held in front of the camera (a QR code's text).
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -366,6 +376,14 @@ namespace Device
             foreach (var notice in Host.Notices)
             {
                 sb.AppendLine("  " + notice);
+            }
+            if (Host.Pending != null)
+            {
+                sb.AppendLine("  [another app is open: " + Host.Pending.Intent.Action + "] answer with: photo [name] | cancel");
+            }
+            if (Host.SignIn != null)
+            {
+                sb.AppendLine("  [the browser is open: " + Host.SignIn.Url + "] answer with: signin <account> | cancel");
             }
             Host.Notices.Clear();
             lock (Host.Errors)
