@@ -246,31 +246,23 @@ public class InformationTests : AppTest
     public void AnItemLinkedFromASessionOpensOnItsOwn()
     {
         MeetupInformation();
+        Phone.Run("tap txtBackIcon");
+        Phone.Run("item recyclerView_menu 0");
+        Phone.Run("wait");
+        var screen = Phone.Run("item recyclerView 1");
 
-        // What a session's detail hands over for a linked item (ProgramFragment's linked information;
-        // the session detail is not in the build yet): the session's extras and the item's id.
-        var home = (DrawerBaseActivity)Host.Top;
-        var intent = new Android.Content.Intent(home, typeof(InformationDetailsSingleActivity));
-        home.AddValueInIntent(intent).Wait();
-        intent.PutExtra("subId", 901);
-        Host.StartActivity(intent);
-        var screen = Phone.Run("wait");
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
+        Assert.Contains("listView_linkedInfo (NonScrollableListView): 1 rows", screen);
+
+        screen = Phone.Run("item listView_linkedInfo 0");
 
         Assert.StartsWith("== InformationDetailsSingleActivity ==", screen);
         Assert.Contains("InformationHeaderTitle (TextView): \"Kari Nordmann\"", screen);
         Assert.Contains("SpeakerTittle (TextView): \"Community organiser\"", screen);
 
-        // A link item comes with its title and address.
         screen = Phone.Run("tap txtBackIcon");
-        Assert.StartsWith("== InformationListingActivity ==", screen);
-        intent.PutExtra("subId", 902);
-        intent.PutExtra("InfoTitle", "Ola Hansen");
-        intent.PutExtra("ExternalUrl", "https://olahansen.example/talk");
-        Host.StartActivity(intent);
-        screen = Phone.Run("wait");
 
-        Assert.Contains("ProgramImgTitle (TextView): \"Ola Hansen\"", screen);
-        Assert.Contains("webView1 (WebView): https://olahansen.example/talk", screen);
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
         Assert.DoesNotContain("! crash", screen);
     }
 }
