@@ -46,6 +46,7 @@ var photos = new Dictionary<string, byte[]>();
 var linkedinCodes = new Dictionary<string, JsonObject>();
 var linkedinTokens = new Dictionary<string, JsonObject>();
 var providerTokens = new Dictionary<string, (string Provider, string Email)>();
+var microsoftCodes = new Dictionary<string, (string Email, string ClientId)>();
 // A small JPEG: LinkedIn's display images.
 var samplePhoto = Convert.FromBase64String("/9j/4AAQSkZJRgABAQEASABIAAD/2wBDAP//////////////////////////////////////////////////////////////////////////////////////wgALCAABAAEBAREA/8QAFBABAAAAAAAAAAAAAAAAAAAAAP/aAAgBAQABPxA=");
 var started = DateTime.UtcNow;
@@ -992,6 +993,51 @@ app.MapGet("/mobileauth/{provider}", (string provider, string account) =>
         providerTokens[token] = (provider.ToLowerInvariant(), account);
         return Results.Redirect("renledexevents://#access_token=" + token);
     }
+});
+
+// Microsoft stand-in (MicrosoftLoginUrl in the settings; MSAL's authority): the sign-in page; signing in with an e-mail
+// address returns to the app's redirect address with a one-time code (and MSAL's state), which buys an access token and
+// an id token that names the address.
+app.MapGet("/microsoft/{tenant}/oauth2/v2.0/authorize", (string redirect_uri, string state, string client_id, string account) =>
+{
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(account))
+        {
+            return Results.Content("<html><body><h1>Sign in to your Microsoft account</h1><form><input name='account'/></form></body></html>", "text/html");
+        }
+        if (!Regex.IsMatch(account, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+        {
+            return Results.Text($"No Microsoft account '{account}'", statusCode: 404);
+        }
+        var code = Hex(8);
+        microsoftCodes[code] = (account, client_id);
+        return Results.Redirect(redirect_uri + "?code=" + code + "&state=" + Uri.EscapeDataString(state ?? ""));
+    }
+});
+
+Map("/microsoft/{tenant}/oauth2/v2.0/token", r =>
+{
+    if (r["grant_type"] != "authorization_code" || r["code"] == null || !microsoftCodes.Remove(r["code"], out var signedIn))
+    {
+        return Results.Json(new { error = "invalid_grant", error_description = "The code is unknown or used" }, statusCode: 400);
+    }
+    string B64(string json) => Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    var uid = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(signedIn.Email.ToLowerInvariant())))[..32].ToLowerInvariant();
+    const string tenant = "9188040d-6c67-4c5b-b112-36a304b66dad";
+    long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    var idToken = B64("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + B64(new JsonObject
+    {
+        ["aud"] = signedIn.ClientId, ["iss"] = $"https://login.microsoftonline.com/{tenant}/v2.0", ["iat"] = now, ["nbf"] = now, ["exp"] = now + 3600,
+        ["name"] = signedIn.Email, ["oid"] = uid, ["preferred_username"] = signedIn.Email, ["sub"] = uid, ["tid"] = tenant, ["ver"] = "2.0",
+    }.ToJsonString()) + ".";
+    var token = Hex(16);
+    providerTokens[token] = ("microsoft", signedIn.Email);
+    return new Dictionary<string, object>
+    {
+        ["token_type"] = "Bearer", ["scope"] = "User.Read openid profile", ["expires_in"] = 3600, ["ext_expires_in"] = 3600,
+        ["access_token"] = token, ["id_token"] = idToken, ["client_info"] = B64($"{{\"uid\":\"{uid}\",\"utid\":\"{tenant}\"}}"),
+    };
 });
 
 // A confirmed-e-mail account recognized by a provider's token that names its address: the device gets a password.

@@ -241,4 +241,19 @@ public class ProfileTests : AppTest
         StartAgain();
         Assert.Contains("txtEmail (EditText): \"\" (hint: Email)", OpenProfile());
     }
+
+    [Fact]
+    public void SigningInWithMicrosoftLogsOnWithTheAccountSignedIn()
+    {
+        var email = $"ada.{Guid.NewGuid():N}@example.org";
+        Phone.Start();
+        Phone.Run("type text_input_edit_email " + email);
+        Phone.Run("tap cb_submit");
+        Phone.Run("tap btn_submit");
+
+        var screen = Phone.Run("tap microsoftside_layout");
+        Assert.Contains("[the browser is open: " + Server.Url + "/microsoft/common/oauth2/v2.0/authorize?", screen);
+        screen = Phone.Run("signin " + email);
+        Assert.StartsWith("== SegmentActivity ==", screen);
+    }
 }

@@ -45,6 +45,10 @@ namespace EventApp.Core
         /// </summary>
         public string CoreServicesUrl { get; set; }
         /// <summary>
+        /// The Microsoft sign-in service (MSAL's authority host).
+        /// </summary>
+        public string MicrosoftLoginUrl { get; set; }
+        /// <summary>
         /// The user state service's base address (UserStateManagement's StateManager).
         /// </summary>
         public string StateManagementUrl { get; set; }

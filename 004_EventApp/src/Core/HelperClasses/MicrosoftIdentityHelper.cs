@@ -1,4 +1,5 @@
 using Microsoft.Identity.Client;
+using Microsoft.Identity.Client.Extensibility;
 using System;
 using System.Threading.Tasks;
 
@@ -14,10 +15,12 @@ public class MicrosoftIdentityHelper
     private static MicrosoftIdentityHelper instance;
     public static object ParentWindow { get; set; }
     public string[] Scopes = new string[] { "User.Read" };
+    private static readonly MicrosoftSignInHost SignInHost = new MicrosoftSignInHost();
     private MicrosoftIdentityHelper()
     {
         PCA = PublicClientApplicationBuilder.Create("00000000-0000-0000-0000-000000000000")
             .WithRedirectUri("msal00000000-0000-0000-0000-000000000000://auth")
+            .WithHttpClientFactory(SignInHost)
             .Build();
     }
 
@@ -48,7 +51,7 @@ public class MicrosoftIdentityHelper
         ParentWindow = parentWindow;
         try
         {
-            authResult = await PCA.AcquireTokenInteractive(Scopes).WithParentActivityOrWindow(ParentWindow).ExecuteAsync();
+            authResult = await PCA.AcquireTokenInteractive(Scopes).WithParentActivityOrWindow(ParentWindow).WithCustomWebUi(SignInHost).ExecuteAsync();
 
         }
         catch (Exception ex)
