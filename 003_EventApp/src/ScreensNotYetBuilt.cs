@@ -105,11 +105,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ParticipantActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class PictureinPictureActivity : Activity
     {
         public static event System.Action<string> ChatStatus
@@ -167,27 +162,6 @@ namespace EventApp
         public static System.Threading.Tasks.Task GetNewFirebaseTokenIfExpired()
         {
             return System.Threading.Tasks.Task.CompletedTask;
-        }
-    }
-}
-
-namespace EventApp.CustomView.RewardsToastMessages
-{
-    /// <summary>
-    /// The points toast; shows nothing until its file compiles.
-    /// </summary>
-    public class CustomToastMessageRewards
-    {
-        public static void DisplayRewardsToast(Activity ctx)
-        {
-        }
-
-        public static void DisplayRewardsToast(Activity ctx, string icon, string message)
-        {
-        }
-
-        public static void DisplayDialogueToast(Activity ctx, string icon, string message)
-        {
         }
     }
 }

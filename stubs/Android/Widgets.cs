@@ -371,6 +371,7 @@ namespace Android.Widget
         Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
+        bool IsEmpty => Count == 0;
     }
 
     public interface IListAdapter : IAdapter

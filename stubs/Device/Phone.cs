@@ -142,6 +142,12 @@ namespace Device
                     return null;
                 }
             }
+            // In a dialog, "tap <text>" also takes a radio button or check box the code built there without an id.
+            if (dialog != null && All(dialog.Window.DecorView).FirstOrDefault(v => v.IsShown && v is CompoundButton c && target.Equals(c.Text, StringComparison.OrdinalIgnoreCase)) is View choice)
+            {
+                choice.PerformClick();
+                return null;
+            }
             // "tap <id> <n>": the n-th link (clickable span) in a text.
             var words = target.Split(' ');
             if (words.Length == 2 && int.TryParse(words[1], out int n) && Find(words[0]) is TextView text)

@@ -30,6 +30,8 @@ namespace RenleDex.Standard.Model
         ImageGalleryMenuTitleKey,
         SettingsMenuTitleKey,
         LiveMenuTitleKey,
-        ChangeEventMenuTitleKey
+        ChangeEventMenuTitleKey,
+        // The key of the event's own name for its participants.
+        Attendees
     }
 }

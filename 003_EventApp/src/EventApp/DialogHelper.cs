@@ -188,7 +188,7 @@ namespace EventApp
         /// <summary>
         /// Shows a single-button message. Exceptions are swallowed, and the caller then gets null.
         /// </summary>
-        public static Android.App.AlertDialog ShowSuccessMsg(this Android.App.Activity activity, string positiveText, string body, Action<bool> clicked, bool isCancelable)
+        public static Android.App.AlertDialog ShowSuccessMsg(this Android.App.Activity activity, string positiveText, string body, Action<bool> clicked, bool isCancelable = true)
         {
             Android.App.AlertDialog adDialog = null;
             try

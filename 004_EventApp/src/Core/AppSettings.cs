@@ -35,6 +35,10 @@ namespace EventApp.Core
         public string FirebaseRefreshTokenUrl { get; set; }
         public string BranchKey { get; set; }
         /// <summary>
+        /// The user-state service's base address (the code names https://statemanagement.example/).
+        /// </summary>
+        public string StateManagementUrl { get; set; }
+        /// <summary>
         /// True for the launcher app, which hosts several apps chosen from My Apps; false (the
         /// default) for a single-app build.
         /// </summary>

@@ -7,7 +7,6 @@ using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Model;
 using EventApp.Core;
 using RenleDex.Standard.Model;
 using Color = Android.Graphics.Color;
