@@ -1,7 +1,7 @@
-// Plain stand-in of the Android platform and libraries for the participants job: touch and scroll listeners and
-// measuring (a nested list), list filtering, StickyListHeaders' list, the classic ViewPager with FragmentPagerAdapter
-// (a pager shows its current page), the contacts provider's names (an insert goes to the contacts app, which the
-// device shows), and children of a LinearLayout getting its layout parameters, as inflation gives them.
+// Plain stand-in of the Android platform and libraries for the participants job (issue 11): scroll listeners and
+// measure specs (a nested list), list filtering, StickyListHeaders' list, the contacts provider's names (an insert
+// goes to the contacts app; the device shows what it hands over), shape drawables inflated as GradientDrawable, and
+// children of a LinearLayout getting its layout parameters, as inflation gives them.
 using Android.Content;
 using Android.OS;
 using Android.Util;
@@ -12,26 +12,6 @@ using Java.Lang;
 
 namespace Android.Views
 {
-    public enum MotionEventActions
-    {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3,
-    }
-
-    public sealed partial class MotionEvent : Java.Lang.Object
-    {
-        public MotionEventActions Action { get; set; }
-    }
-
-    public enum MeasureSpecMode
-    {
-        Unspecified = 0,
-        Exactly = 1073741824,
-        AtMost = -2147483648,
-    }
-
     public enum ImportantForAccessibility
     {
         Auto = 0,
@@ -42,23 +22,7 @@ namespace Android.Views
 
     public partial class View
     {
-        IOnTouchListener touchListener;
-
-        public interface IOnTouchListener
-        {
-            bool OnTouch(View v, MotionEvent e);
-        }
-
         public ImportantForAccessibility ImportantForAccessibility { get; set; }
-
-        public void SetOnTouchListener(IOnTouchListener listener) => touchListener = listener;
-
-        /// <summary>No layout pass measures views here; Measure asks the view as a parent would.</summary>
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
-
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-        }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
@@ -79,13 +43,6 @@ namespace Android.Views
     {
         /// <summary>The layout parameters a child inflated into this group gets (those of the group's kind).</summary>
         internal virtual LayoutParams ChildParams(LayoutParams p) => p;
-    }
-}
-
-namespace Android.OS
-{
-    public interface IParcelable
-    {
     }
 }
 
@@ -195,101 +152,6 @@ namespace StickyListHeaders
     }
 }
 
-namespace AndroidX.ViewPager.Widget
-{
-    public abstract partial class PagerAdapter : Java.Lang.Object
-    {
-        public abstract int Count { get; }
-        public virtual ICharSequence GetPageTitleFormatted(int position) => null;
-        internal abstract View Page(ViewPager pager, int position);
-    }
-
-    /// <summary>A pager shows its current page; the others are made when they become current.</summary>
-    public partial class ViewPager : ViewGroup
-    {
-        readonly Dictionary<int, View> pages = new Dictionary<int, View>();
-        PagerAdapter adapter;
-
-        public ViewPager(Context context) : base(context)
-        {
-        }
-
-        public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public int CurrentItem { get; private set; }
-
-        public PagerAdapter Adapter
-        {
-            get => adapter;
-            set
-            {
-                adapter = value;
-                pages.Clear();
-                RemoveAllViews();
-                CurrentItem = 0;
-                Host.Post(ShowCurrent);
-            }
-        }
-
-        public void SetCurrentItem(int item, bool smoothScroll)
-        {
-            CurrentItem = System.Math.Max(0, System.Math.Min(item, (adapter?.Count ?? 1) - 1));
-            Host.Post(ShowCurrent);
-        }
-
-        void ShowCurrent()
-        {
-            if (adapter == null || adapter.Count == 0)
-            {
-                return;
-            }
-            if (!pages.ContainsKey(CurrentItem))
-            {
-                pages[CurrentItem] = adapter.Page(this, CurrentItem);
-            }
-            foreach (var page in pages)
-            {
-                page.Value.Visibility = page.Key == CurrentItem ? ViewStates.Visible : ViewStates.Gone;
-            }
-        }
-    }
-}
-
-namespace AndroidX.Fragment.App
-{
-    public partial class Fragment
-    {
-        public virtual void SetMenuVisibility(bool menuVisible)
-        {
-        }
-    }
-
-    /// <summary>Pages that are fragments: each page's fragment is added into its page when the page is made.</summary>
-    public abstract partial class FragmentPagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
-    {
-        readonly FragmentManager manager;
-
-        protected FragmentPagerAdapter(FragmentManager fm)
-        {
-            manager = fm;
-        }
-
-        public abstract Fragment GetItem(int position);
-
-        internal override View Page(AndroidX.ViewPager.Widget.ViewPager pager, int position)
-        {
-            var page = new FrameLayout(pager.Context);
-            pager.AddView(page);
-            var fragment = GetItem(position);
-            manager.AddNow(page, fragment);
-            fragment.SetMenuVisibility(true);
-            return page;
-        }
-    }
-}
-
 namespace Android.Content
 {
     public partial class Intent
@@ -364,94 +226,11 @@ namespace Android.Text
     }
 }
 
-namespace Android.Views
-{
-    public partial class View
-    {
-        /// <summary>This view or the first descendant whose tag equals the one given.</summary>
-        public View FindViewWithTag(Java.Lang.Object tag)
-        {
-            if (Tag != null && tag != null && Equals(Tag.Value, tag.Value))
-            {
-                return this;
-            }
-            if (this is ViewGroup group)
-            {
-                for (int i = 0; i < group.ChildCount; i++)
-                {
-                    var found = group.GetChildAt(i).FindViewWithTag(tag);
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return null;
-        }
-    }
-}
-
 namespace Android.Widget
 {
-    /// <summary>Radio buttons of which one is checked: checking one unchecks the others.</summary>
-    public partial class RadioGroup : LinearLayout
-    {
-        public RadioGroup(Context context) : base(context)
-        {
-        }
-
-        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public override void AddView(View child, int index)
-        {
-            base.AddView(child, index);
-            if (child is RadioButton button)
-            {
-                button.CheckedChange += (sender, e) =>
-                {
-                    if (e.IsChecked)
-                    {
-                        for (int i = 0; i < ChildCount; i++)
-                        {
-                            if (GetChildAt(i) is RadioButton other && other != button)
-                            {
-                                other.Checked = false;
-                            }
-                        }
-                    }
-                };
-            }
-        }
-    }
-
-    public partial class ImageView
-    {
-        public enum ScaleType
-        {
-            Matrix = 0,
-            FitXy = 1,
-            FitStart = 2,
-            FitCenter = 3,
-            FitEnd = 4,
-            Center = 5,
-            CenterCrop = 6,
-            CenterInside = 7,
-        }
-
-        public void SetScaleType(ScaleType scaleType)
-        {
-        }
-    }
-
     public partial class EditText
     {
         public Android.Text.InputTypes InputType { get; set; }
-
-        public void SetSingleLine(bool singleLine)
-        {
-        }
     }
 }
 
@@ -469,5 +248,13 @@ namespace AndroidStub
             }
             return " with " + string.Join(", ", extras.KeySet().OrderBy(k => k, StringComparer.Ordinal).Select(k => k + "=" + extras.Get(k)));
         }
+    }
+}
+
+namespace AndroidX.ViewPager.Widget
+{
+    public abstract partial class PagerAdapter
+    {
+        public virtual ICharSequence GetPageTitleFormatted(int position) => null;
     }
 }

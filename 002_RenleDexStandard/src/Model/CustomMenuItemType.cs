@@ -22,6 +22,7 @@ namespace RenleDex.Standard.Model
         SocialMenuTitleKey,
         MyTicketsMenuTitleKey,
         MyInformationMenuTitleKey,
+        MyInformationLabel,
         ParticipantListMenuTitleKey,
         DialogueLBLMenuTitleKey,
         InformationMenuTitleKey,
@@ -31,6 +32,12 @@ namespace RenleDex.Standard.Model
         SettingsMenuTitleKey,
         LiveMenuTitleKey,
         ChangeEventMenuTitleKey,
+        // The key of the dialogue list's own name.
+        MoreMessages,
+        // The keys the agenda reads its own names under.
+        Agenda,
+        Programs,
+        ProgramStaticText,
         // The key of the event's own name for its participants.
         Attendees
     }
