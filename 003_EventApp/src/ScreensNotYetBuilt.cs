@@ -65,21 +65,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSlideFromMenuActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationListingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationSpeakerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class MediaActivity : Activity
     {
     }
@@ -122,6 +107,17 @@ namespace EventApp
             add { }
             remove { }
         }
+
+        public static event System.Action<string> VideoPlayingStatus
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    [Activity(Label = "", Exported = false)]
+    public class MediaFullViewActivity : Activity
+    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -169,11 +165,6 @@ namespace EventApp
 {
     [Activity(Label = "", Exported = false)]
     public class ProgramDetailsSingleActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class InformationDetailsSingleActivity : Activity
     {
     }
 }
