@@ -23,20 +23,6 @@ namespace Android.Views
     public partial class View
     {
         public ImportantForAccessibility ImportantForAccessibility { get; set; }
-
-        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
-        {
-        }
-
-        public void ScrollBy(int x, int y)
-        {
-        }
-
-        public static partial class MeasureSpec
-        {
-            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
-            public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
-        }
     }
 
     public partial class ViewGroup
@@ -48,13 +34,6 @@ namespace Android.Views
 
 namespace Android.Widget
 {
-    public enum ScrollState
-    {
-        Idle = 0,
-        TouchScroll = 1,
-        Fling = 2,
-    }
-
     public partial class LinearLayout
     {
         internal override ViewGroup.LayoutParams ChildParams(ViewGroup.LayoutParams p)
@@ -70,31 +49,6 @@ namespace Android.Widget
             }
             return lp;
         }
-    }
-
-    public abstract partial class AbsListView
-    {
-        IOnScrollListener scrollListener;
-
-        public interface IOnScrollListener
-        {
-            void OnScroll(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount);
-            void OnScrollStateChanged(AbsListView view, ScrollState scrollState);
-        }
-
-        public void SetOnScrollListener(IOnScrollListener listener) => scrollListener = listener;
-
-        public new partial class LayoutParams : ViewGroup.LayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height)
-            {
-            }
-        }
-    }
-
-    public partial class ListView
-    {
-        public int DividerHeight { get; set; }
     }
 
     public interface IFilterable

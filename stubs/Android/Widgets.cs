@@ -365,13 +365,12 @@ namespace Android.Widget
         Down = 130,
     }
 
-    public interface IAdapter
+    public partial interface IAdapter
     {
         int Count { get; }
         Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
-        bool IsEmpty => Count == 0;
     }
 
     public interface IListAdapter : IAdapter
@@ -543,8 +542,9 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
 
         /// <summary>
-        /// The page is "loaded" at once: its client hears that it started and finished. A "javascript:" address runs
-        /// in the page shown and loads nothing.
+        /// The page is "loaded" on the next turn of the UI thread, as a real load ends later: the client set by then
+        /// (also one set just after this call) hears that it started and finished. A "javascript:" address runs in
+        /// the page shown and loads nothing.
         /// </summary>
         public void LoadUrl(string url)
         {
@@ -554,8 +554,11 @@ namespace Android.Webkit
             }
             Url = url;
             Went(url);
-            client?.OnPageStarted(this, url, null);
-            client?.OnPageFinished(this, url);
+            Host.Post(() =>
+            {
+                client?.OnPageStarted(this, url, null);
+                client?.OnPageFinished(this, url);
+            });
         }
 
         partial void Went(string url);
