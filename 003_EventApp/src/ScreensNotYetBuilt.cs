@@ -45,8 +45,19 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class MediaActivity : Activity
+    public class FeedImageDetailActivity : Activity
     {
+    }
+
+    /// <summary>
+    /// The decoder listener of ProgramDetailsSingleActivity.cs: asks for a mutable bitmap.
+    /// </summary>
+    class ImageDecodeListener : Java.Lang.Object, Android.Graphics.ImageDecoder.IOnHeaderDecodedListener
+    {
+        public void OnHeaderDecoded(Android.Graphics.ImageDecoder decoder, Android.Graphics.ImageDecoder.ImageInfo info, Android.Graphics.ImageDecoder.Source source)
+        {
+            decoder.MutableRequired = true;
+        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -60,17 +71,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProfileListActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SettingActivity : Activity
     {
     }
 
@@ -130,6 +131,7 @@ namespace EventApp.HelperClasses
     public class BaseActivityHelper
     {
         public static System.Timers.Timer runoncet1;
+        public static bool isLicenceSlicked;
     }
 }
 

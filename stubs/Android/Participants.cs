@@ -168,26 +168,6 @@ namespace Android.Graphics.Drawables
     }
 }
 
-namespace Android.Text
-{
-    [System.Flags]
-    public enum InputTypes
-    {
-        Null = 0,
-        ClassText = 1,
-        TextFlagCapSentences = 16384,
-        TextFlagMultiLine = 131072,
-    }
-}
-
-namespace Android.Widget
-{
-    public partial class EditText
-    {
-        public Android.Text.InputTypes InputType { get; set; }
-    }
-}
-
 namespace AndroidStub
 {
     public static partial class Host

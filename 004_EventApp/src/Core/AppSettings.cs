@@ -35,6 +35,16 @@ namespace EventApp.Core
         public string FirebaseRefreshTokenUrl { get; set; }
         public string BranchKey { get; set; }
         /// <summary>
+        /// The LinkedIn sign-in service (authorization page, token exchange and profile API) and the
+        /// app's client id there.
+        /// </summary>
+        public string LinkedinUrl { get; set; }
+        public string LinkedinClientId { get; set; }
+        /// <summary>
+        /// The maker's core services (mobile sign-in with Google).
+        /// </summary>
+        public string CoreServicesUrl { get; set; }
+        /// <summary>
         /// The user state service's base address (UserStateManagement's StateManager).
         /// </summary>
         public string StateManagementUrl { get; set; }
