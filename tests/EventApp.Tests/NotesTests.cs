@@ -94,7 +94,8 @@ public class NotesTests : AppTest
     {
         JoinPartnerDay();
 
-        var screen = Phone.Run("item recyclerView_menu 1");
+        var row = Phone.Run("screen").Split('\n').Select(l => l.Trim()).First(l => l.EndsWith("| My Information"));
+        var screen = Phone.Run("item recyclerView_menu " + row[1..row.IndexOf(']')]);
 
         Assert.StartsWith("== MyInformationActivity ==", screen);
         Assert.Contains("MyInfoListView (ListView): 3 rows", screen);
@@ -137,7 +138,8 @@ public class NotesTests : AppTest
     {
         JoinPartnerDay();
 
-        var screen = Phone.Run("item recyclerView_menu 4");
+        var notes = Phone.Run("screen").Split('\n').Select(l => l.Trim()).First(l => l.EndsWith("| Notes"));
+        var screen = Phone.Run("item recyclerView_menu " + notes[1..notes.IndexOf(']')]);
         Assert.StartsWith("== NotesActivity ==", screen);
         Assert.Contains("emptyList (TextView): \"No notes yet. Tap + to write one.\"", screen);
 
