@@ -106,14 +106,6 @@ namespace StickyListHeaders
     }
 }
 
-namespace Android.Content
-{
-    public partial class Intent
-    {
-        public const string ActionInsert = "android.intent.action.INSERT";
-    }
-}
-
 namespace Android.Provider
 {
     /// <summary>The contacts provider's names; an insert intent goes to the contacts app (another app).</summary>
