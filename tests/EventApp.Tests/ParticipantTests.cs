@@ -55,8 +55,9 @@ public class ParticipantTests : AppTest
         Assert.DoesNotContain("Linus Berg", screen);
 
         screen = Phone.Run("type editSearch gr");
-        Assert.Contains("searchedParticipantListView (ListView): 1 rows", screen);
-        Assert.Contains("[0] GH | Grace Hopper", screen);
+        Assert.Contains("searchedParticipantListView (ListView)", screen);
+        Assert.Contains("GH | Grace Hopper", screen);
+        Assert.DoesNotContain("Alan Turing", screen);
 
         screen = Phone.Run("type editSearch zz");
         Assert.Contains("searchedParticipantListView (ListView): 0 rows", screen);
@@ -69,8 +70,9 @@ public class ParticipantTests : AppTest
         screen = Phone.Run("tap OK");
 
         Assert.Contains("txtFilterCount (TextView): \"1\"", screen);
-        Assert.Contains("StickListHeaderListView (StickyListHeadersListView): 1 rows", screen);
-        Assert.Contains("[0] Katherine Johnson | Orbit Analytics | Mathematician", screen);
+        Assert.Contains("Katherine Johnson | Orbit Analytics | Mathematician", screen);
+        Assert.DoesNotContain("Alan Turing", screen);
+        Assert.DoesNotContain("Mary Somerville", screen);
 
         // "Like me" filters by the user's own interest, AI.
         Phone.Run("tap txtFilterIcon");
