@@ -43,6 +43,25 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// The chat partners kept locally (their block state); empty when no app is selected.
+        /// </summary>
+        public List<ChatParticipant> ListChatParticipants()
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            return dbParams == null ? new List<ChatParticipant>() : RenleDexSQLClient.GetInstance(dbParams).GetRecords<ChatParticipant>(x => true).Result;
+        }
+
+        public ChatParticipant GetChatParticipantById(int participantId)
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            return dbParams == null ? null : RenleDexSQLClient.GetInstance(dbParams).GetRecords<ChatParticipant>(x => x.Id == participantId).Result.FirstOrDefault();
+        }
+
+        public void UpdateChatParticipant(ChatParticipant chatParticipant) => RenleDexSQLClient.GetInstance(DBFactory.DBManagerParams).UpdateRecord(chatParticipant);
+
+        public void SaveChatParticipant(ChatParticipant chatParticipant) => RenleDexSQLClient.GetInstance(DBFactory.DBManagerParams).AddRecord(chatParticipant);
+
+        /// <summary>
         /// Keeps one row: the newest interaction seen, replacing the one kept before. 0 when no app
         /// is selected.
         /// </summary>
