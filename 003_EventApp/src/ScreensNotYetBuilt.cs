@@ -30,11 +30,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ChatNoProfile : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ImageGalleryActivity : Activity
     {
     }
@@ -100,22 +95,6 @@ namespace EventApp
     public class VirtualMeetingHelperActivity : Activity
     {
     }
-
-    /// <summary>
-    /// The chat service's state flags.
-    /// </summary>
-    public class ChatHelperDroid
-    {
-        public static bool IsChatInitializing { get; set; }
-        public static bool IsChatInitialized { get; set; }
-        public static bool isInitApproved = true;
-        public static bool isAppStarted;
-
-        public static System.Threading.Tasks.Task GetNewFirebaseTokenIfExpired()
-        {
-            return System.Threading.Tasks.Task.CompletedTask;
-        }
-    }
 }
 
 namespace EventApp.CustomView.RewardsToastMessages
@@ -148,14 +127,6 @@ namespace EventApp.HelperClasses
     {
         public static System.Timers.Timer runoncet1;
         public static bool isLicenceSlicked;
-    }
-}
-
-namespace Ixvovik.Android.Modules.Chat.Views
-{
-    [global::Android.App.Activity(Label = "", Exported = false)]
-    public class ChatWebActivity : global::Android.App.Activity
-    {
     }
 }
 

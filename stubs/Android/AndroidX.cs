@@ -12,7 +12,7 @@ using AndroidStub;
 
 namespace AndroidX.Fragment.App
 {
-    public partial class FragmentActivity : Activity
+    public partial class FragmentActivity : Android.App.Activity
     {
         FragmentManager fragments;
 
@@ -430,9 +430,9 @@ namespace AndroidX.Core.App
 {
     public static partial class ActivityCompat
     {
-        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
-        public static void FinishAffinity(Activity activity) => activity.FinishAffinity();
+        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
+        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
+        public static void FinishAffinity(Android.App.Activity activity) => activity.FinishAffinity();
     }
 }
 

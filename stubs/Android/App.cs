@@ -25,7 +25,7 @@ namespace Android.App
         {
         }
 
-        public static Context Context => instance ??= new Application();
+        public static Context Context => instance ??= ForApp();
     }
 
     public partial class Activity : ContextThemeWrapper

@@ -116,12 +116,16 @@ namespace Device
                     case "signin" when parts.Length == 2:
                         error = SignIn(parts[1]);
                         break;
+                    case "page" when parts.Length >= 2:
+                        // The hosted web page's script calls the app's method (the chat's web front end).
+                        error = Page(string.Join(' ', parts.Skip(1)));
+                        break;
                     case "scan" when parts.Length >= 2:
                         // The code held in front of the camera (a QR code's text).
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, page <method> [json args], quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }

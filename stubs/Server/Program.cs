@@ -1009,6 +1009,219 @@ Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
     return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
 });
 
+// ---- chat (issue 17): the chat's user token and Firebase sign-in (custom token, refresh), the Realtime Database's
+// chats/{base64(user)} and chats/{base64(user)}-sent nodes (read once, or streamed), messages posted through the
+// server, blocks, and the web chat's social token ----
+var chatSeed = seed["Chat"]?.AsObject();
+var chatMembers = chatSeed?["Members"]?.AsArray().Select(m => m.AsObject()).ToList() ?? new List<JsonObject>();
+var chatCustomTokens = new Dictionary<string, string>();
+var chatIdTokens = new Dictionary<string, (string User, DateTime Expires)>();
+var chatRefreshTokens = new Dictionary<string, string>();
+// Node name (base64 of the user id, "-sent" for what the user sent) -> messages by key, in key order.
+var chatNodes = new Dictionary<string, SortedDictionary<string, JsonObject>>();
+var chatStreams = new List<(string Node, System.Threading.Channels.Channel<string> Out)>();
+var chatBlocks = new List<(int Id, int By, int Blocked)>();
+long chatSeq = 0;
+
+string ChatNode(string user) => Convert.ToBase64String(Encoding.UTF8.GetBytes(user));
+
+JsonObject ChatAccountOf(int id) => accounts.FirstOrDefault(a => a.Id == id && !a.Deleted) is Account a
+    ? new JsonObject { ["Id"] = a.Id, ["UserName"] = a.UserName }
+    : chatMembers.FirstOrDefault(m => (int)m["Id"] == id);
+
+// Writes the message under a new key to the receiver's node and to the sender's "-sent" node, and tells open streams.
+void ChatWrite(int from, string fromUser, int to, string toUser, string text, string clientGuid)
+{
+    var key = "-M" + (started.Ticks / 10000 + ++chatSeq).ToString("D15");
+    var message = new JsonObject { ["ToPId"] = to, ["FrPId"] = from, ["Msg"] = text, ["Time"] = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture), ["AppId"] = appId.ToString(), ["ClientGuid"] = clientGuid };
+    foreach (var node in new[] { ChatNode(toUser), ChatNode(fromUser) + "-sent" })
+    {
+        if (!chatNodes.TryGetValue(node, out var messages))
+        {
+            chatNodes[node] = messages = new SortedDictionary<string, JsonObject>(StringComparer.Ordinal);
+        }
+        messages[key] = message.DeepClone().AsObject();
+        foreach (var stream in chatStreams.Where(x => x.Node == node))
+        {
+            stream.Out.Writer.TryWrite(new JsonObject { ["path"] = "/" + key, ["data"] = message.DeepClone() }.ToJsonString());
+        }
+    }
+}
+
+// The user's chat token for Firebase sign-in; on the first one the seed's members greet the user.
+Map("/Messaging/GetUserToken", r =>
+{
+    if (SessionOf(r) is not Session s || string.IsNullOrEmpty(s.Account.UserName))
+    {
+        return new { Success = false, Token = (string)null };
+    }
+    if (!chatNodes.ContainsKey(ChatNode(s.Account.UserName)))
+    {
+        chatNodes[ChatNode(s.Account.UserName)] = new SortedDictionary<string, JsonObject>(StringComparer.Ordinal);
+        foreach (var m in chatMembers.Where(m => !string.IsNullOrEmpty((string)m["Greeting"])))
+        {
+            ChatWrite((int)m["Id"], (string)m["UserName"], s.Account.Id, s.Account.UserName, (string)m["Greeting"], null);
+        }
+    }
+    var token = Hex(16);
+    chatCustomTokens[token] = s.Account.UserName;
+    return new { Success = true, Token = token };
+});
+
+// Firebase's token exchange: a custom token (once) or a refresh token gives an id token for an hour.
+async Task<string> ChatTokenField(HttpRequest request, string name)
+{
+    var body = await new StreamReader(request.Body).ReadToEndAsync();
+    var m = Regex.Match(body, "[\"']" + name + "[\"']\\s*:\\s*[\"']([^\"']*)[\"']");
+    return m.Success ? m.Groups[1].Value : null;
+}
+
+(string Id, string Refresh) ChatSignIn(string user)
+{
+    var id = Hex(16);
+    var refresh = Hex(16);
+    chatIdTokens[id] = (user, DateTime.UtcNow.AddHours(1));
+    chatRefreshTokens[refresh] = user;
+    return (id, refresh);
+}
+
+app.MapPost("/identitytoolkit/v3/relyingparty/verifyCustomToken", async (HttpRequest request, string key) =>
+{
+    var token = await ChatTokenField(request, "token");
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(key) || token == null || !chatCustomTokens.Remove(token, out var user))
+        {
+            return Results.Json(new { error = new { code = 400, message = "INVALID_CUSTOM_TOKEN" } }, statusCode: 400);
+        }
+        var (id, refresh) = ChatSignIn(user);
+        return Results.Json(new { kind = "identitytoolkit#VerifyCustomTokenResponse", idToken = id, refreshToken = refresh, expiresIn = "3600" });
+    }
+});
+
+app.MapPost("/securetoken/v1/token", async (HttpRequest request, string key) =>
+{
+    var refreshToken = await ChatTokenField(request, "refresh_token");
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(key) || refreshToken == null || !chatRefreshTokens.Remove(refreshToken, out var user))
+        {
+            return Results.Json(new { error = new { code = 400, message = "INVALID_REFRESH_TOKEN" } }, statusCode: 400);
+        }
+        var (id, refresh) = ChatSignIn(user);
+        return Results.Json(new { access_token = id, refresh_token = refresh, expires_in = "3600", token_type = "Bearer" });
+    }
+});
+
+// The Realtime Database (REST): a user reads only their own nodes; "Accept: text/event-stream" streams them.
+app.MapGet("/firebase/chats/{node}.json", async (HttpContext context, string node, string auth) =>
+{
+    System.Threading.Channels.Channel<string> channel = null;
+    string snapshot;
+    lock (gate)
+    {
+        if (auth == null || !chatIdTokens.TryGetValue(auth, out var signedIn) || signedIn.Expires < DateTime.UtcNow
+            || (node != ChatNode(signedIn.User) && node != ChatNode(signedIn.User) + "-sent"))
+        {
+            context.Response.StatusCode = 401;
+            return Results.Json(new { error = "Permission denied" }, statusCode: 401);
+        }
+        var all = new JsonObject();
+        foreach (var m in chatNodes.GetValueOrDefault(node) ?? new SortedDictionary<string, JsonObject>())
+        {
+            all[m.Key] = m.Value.DeepClone();
+        }
+        snapshot = all.Count == 0 ? "null" : all.ToJsonString();
+        if (context.Request.Headers.Accept.ToString().Contains("text/event-stream"))
+        {
+            channel = System.Threading.Channels.Channel.CreateUnbounded<string>();
+            chatStreams.Add((node, channel));
+        }
+    }
+    if (channel == null)
+    {
+        return Results.Content(snapshot, "application/json");
+    }
+    context.Response.ContentType = "text/event-stream";
+    try
+    {
+        await context.Response.WriteAsync("event: put\ndata: {\"path\":\"/\",\"data\":" + snapshot + "}\n\n", context.RequestAborted);
+        await context.Response.Body.FlushAsync(context.RequestAborted);
+        await foreach (var data in channel.Reader.ReadAllAsync(context.RequestAborted))
+        {
+            await context.Response.WriteAsync("event: put\ndata: " + data + "\n\n", context.RequestAborted);
+            await context.Response.Body.FlushAsync(context.RequestAborted);
+        }
+    }
+    catch (OperationCanceledException)
+    {
+    }
+    finally
+    {
+        lock (gate)
+        {
+            chatStreams.RemoveAll(x => x.Out == channel);
+        }
+    }
+    return Results.Empty;
+});
+
+// A message to a participant (form: ToPid, Msg; or JSON {chatMessageDTO}); refused ("NotAllowed") when either blocked the other.
+Map("/Messaging/PostChatMessage", r =>
+{
+    if (SessionOf(r) is not Session s)
+    {
+        return new { Success = false, Reason = "NotSignedIn" };
+    }
+    var dto = r.Body?["chatMessageDTO"];
+    int.TryParse(dto != null ? dto["ToPId"]?.ToString() : r["ToPid"], out int to);
+    var text = dto != null ? (string)dto["Msg"] : r["Msg"];
+    var receiver = ChatAccountOf(to);
+    if (receiver == null || string.IsNullOrWhiteSpace(text))
+    {
+        return new { Success = false, Reason = "Invalid" };
+    }
+    if (chatBlocks.Any(b => (b.By == s.Account.Id && b.Blocked == to) || (b.By == to && b.Blocked == s.Account.Id)))
+    {
+        return new { Success = false, Reason = "NotAllowed" };
+    }
+    ChatWrite(s.Account.Id, s.Account.UserName, to, (string)receiver["UserName"], text, dto != null ? (string)dto["ClientGuid"] : r["ClientGuid"]);
+    return new { Success = true, Reason = (string)null };
+});
+
+MapAuth("/Messaging/BlockParticipant", (r, s) =>
+{
+    if (!int.TryParse(r["participantId"], out int id) || ChatAccountOf(id) == null || id == s.Account.Id)
+    {
+        return Result(false, "Unknown participant");
+    }
+    if (!chatBlocks.Any(b => b.By == s.Account.Id && b.Blocked == id))
+    {
+        chatBlocks.Add((chatBlocks.Count + 1, s.Account.Id, id));
+    }
+    return Result(true);
+});
+
+MapAuth("/Messaging/UnblockParticipant", (r, s) =>
+{
+    int.TryParse(r["participantId"], out int id);
+    return Result(chatBlocks.RemoveAll(b => b.By == s.Account.Id && b.Blocked == id) > 0, "Not blocked");
+});
+
+MapAuth("/Messaging/ListBlockedParticipants", (r, s) => new
+{
+    ListOfChatBlocks = chatBlocks.Where(b => b.By == s.Account.Id).Select(b => new { ApplicationId = appId, ParticipantId = b.By, BlockedParticipantId = b.Blocked, b.Id }).ToList(),
+});
+
+// The web chat's credential: a token (a JWT that expires in an hour) and the team of the application.
+MapAuth("/Social/GetSocialToken", (r, s) =>
+{
+    string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    var exp = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
+    var payload = $"{{\"sub\":\"{appId}-{s.Account.Id}\",\"exp\":{exp}}}";
+    return new { Token = B64("{\"alg\":\"HS256\",\"typ\":\"JWT\"}") + "." + B64(payload) + "." + B64(Hex(16)), Team = "team-" + appId };
+});
+
 app.Run();
 
 // ---- helpers ----

@@ -7,6 +7,9 @@ namespace RenleDex.Standard.ServiceLayer
   {
     Available,
     Expired,
-    NotAvailable
+    NotAvailable,
+    // The names the web chat (ChatWebActivity) checks.
+    Success = Available,
+    None = NotAvailable
   }
 }

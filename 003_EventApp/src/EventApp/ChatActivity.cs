@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using Android.Views;
-using RenleDex.Standard.Interfaces.Chat;
 using Ixvovik.Android.HelperClasses;
 using Ixvovik.Android.Models.Chat;
 using EventApp.ChatViews;

@@ -9,9 +9,9 @@ using EventApp.HelperClasses;
 using EventApp.Core;
 using EventApp.Core.Model;
 using EventApp.Core.HelperClasses;
+using ChatStartMessage = RenleDex.Standard.Model.ChatStartMessage;
 using EventApp.ChatViews;
 using Android.Content.Res;
-using EventApp.Shared.HelperClasses;
 
 namespace EventApp
 {

@@ -28,6 +28,7 @@ using Debug = System.Diagnostics.Debug;
 using Exception = System.Exception;
 using NetworkAccess = Microsoft.Maui.Networking.NetworkAccess;
 using Service = Android.App.Service;
+using ChatSettings = RenleDex.ChatLib.ChatSettings;
 
 
 namespace EventApp
@@ -186,16 +187,19 @@ namespace EventApp
                         UserId = myParticipant.OwningUserId,
                         RefreshToken = refreshToken,
                         ClientGuid = clientGuid,
+                        FirebaseTokenUrl = EventApp.Core.AppSettings.Current.FirebaseTokenUrl,
+                        FireBaseRefereshTokenUrl = EventApp.Core.AppSettings.Current.FirebaseRefreshTokenUrl,
                     };
 
                     _authToken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken")).Result;
 
                     chatFacade = new ChatFacade(chatSettings);
+                    chatFacade._refreshToken = refreshToken;
                     try
                     {
                         // A false result takes the catch path, so both flags are reset just as for
                         // an exception.
-                        if (!chatFacade.InitChat(_authToken).Result)
+                        if (!chatFacade.InitChat(_authToken, AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastKey")).Result).Result)
                         {
                             throw new Exception("Firebase error");
                         }
@@ -378,6 +382,18 @@ namespace EventApp
             isInitApproved = approved;
         }
 
+
+        /// <summary>
+        /// Reads the messages newer than the stored LastKey again; nothing before a facade exists.
+        /// </summary>
+        public async Task RefreshChat()
+        {
+            if (chatFacade != null)
+            {
+                int appId = await EventApp.Core.HelperClasses.SecureStorageWrapper.GetCurrentAppId();
+                await chatFacade.RefreshChat(await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "LastKey")));
+            }
+        }
 
         public async Task RefreshFirebaseToken()
         {

@@ -5,14 +5,12 @@ using Android.Views;
 using Android.Widget;
 using Android.OS;
 using System.Threading.Tasks;
-using RenleDex.Standard.Interfaces;
 using Android.Content;
 using Android.Content.PM;
 using RenleDex.Standard.HelperClasses;
 using Newtonsoft.Json;
 using AndroidX.ConstraintLayout.Widget;
 using RenleDex.Standard.Model;
-using EventApp.BroadCastReceivers;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
 

@@ -3,12 +3,12 @@ using System.Threading.Tasks;
 namespace RenleDex.Standard.Interface.Chat
 {
   /// <summary>
-  /// GetFontSize is synchronous, while the other two calls return tasks.
+  /// What the chat's web page asks the app for (ChatWebActivity answers): colours, credential, font size.
   /// </summary>
   public interface IChatInformation
   {
-    Task<string> GetApplicationColors();
-    Task<string> GetClientCredential();
+    string GetApplicationColors();
+    string GetClientCredential();
     int GetFontSize();
   }
 }

@@ -15,7 +15,10 @@ namespace RenleDex.Standard.Model.Chat
     public enum ChatPageType
     {
         ChannelListing,
-        ChannelDetail
+        ChannelDetail,
+        // The names the web chat (ChatWebActivity) sends.
+        List = ChannelListing,
+        Chat = ChannelDetail
     }
 
     /// <summary>
@@ -26,6 +29,9 @@ namespace RenleDex.Standard.Model.Chat
         Participant,
         Push,
         Program,
-        Watchlive
+        Watchlive,
+        Topic,
+        Chat,
+        GroupChat
     }
 }

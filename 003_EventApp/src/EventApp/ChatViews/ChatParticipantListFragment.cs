@@ -300,9 +300,9 @@ namespace EventApp.ChatViews
             // Connection callbacks may arrive off the UI thread, so all view work is posted to it.
             _activity.RunOnUiThread(() =>
             {
-                // The list is reloaded only on Connected. Other states only update the status
+                // The list is reloaded only once initialized. Other states only update the status
                 // views.
-                if (status == ChatConnectionStatus.Connected)
+                if (status == ChatConnectionStatus.Initialized)
                 {
                     UpdateChatParticipantsLocalList();
                 }

@@ -7,7 +7,7 @@ namespace EventApp.Core.HelperClasses
     /// Chat-side lookups in the local store. Participants are read from the shared participant
     /// table, as DBManager.GetMyInfo does.
     /// </summary>
-    public class ChatSQLClient
+    public partial class ChatSQLClient
     {
         private static ChatSQLClient Instance;
 

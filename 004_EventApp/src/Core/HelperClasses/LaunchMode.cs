@@ -8,5 +8,12 @@ public enum LaunchMode : byte
     Normal = 0x00,
     Push = 0x01,
     Reminder = 0x02,
-    Deeplink = 0x03
+    Deeplink = 0x03,
+    // How the web chat (ChatWebActivity) reads COME_FROM: nothing or Normal opens the chat list, a
+    // push (1) a channel, a program its chat, the live stream's chat (7) the group chat.
+    Home = Normal,
+    Chat = Push,
+    ProgramChat = 0x04,
+    Topics = 0x05,
+    GroupChat = 0x07
 }

@@ -31,7 +31,7 @@ namespace EventApp.Core.HelperClasses.APICalls
 
         public ChatAPIClient()
         {
-            _baseUrl = "https://manage.eventhost.example/";
+            _baseUrl = AppSettings.Current.ManageUrl;
         }
 
         /// <summary>

@@ -8,7 +8,9 @@ using Ixvovik.Android.Models.Chat;
 using EventApp.Core.HelperClasses;
 using Microsoft.Maui.Controls;
 using EventApp.Core.HelperClasses.APICalls;
-using Ixvovik.Core.Model;
+using ChatMessage = RenleDex.Standard.Model.ChatMessage;
+using ChatStartMessage = RenleDex.Standard.Model.ChatStartMessage;
+using RenleDex.Standard.HelperClasses;
 using RenleDex.ChatLib;
 
 namespace Ixvovik.Android.ServiceLayers.Chat

@@ -9,6 +9,7 @@ using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
 using Ixvovik.Android.Models.Chat;
 using Microsoft.Maui.Controls;
+using RenleDex.Standard.HelperClasses;
 
 namespace Ixvovik.Android.ServiceLayers.Chat
 {
@@ -37,7 +38,7 @@ namespace Ixvovik.Android.ServiceLayers.Chat
 
             foreach (Participant participant in participants)
             {
-                Ixvovik.Core.Model.ChatMessage chatMessage = ChatSQLClient.getInstance().GetLastMessage(participant.Id);
+                RenleDex.Standard.Model.ChatMessage chatMessage = ChatSQLClient.getInstance().GetLastMessage(participant.Id);
 
                 if (myParticipantId == participant.Id || chatMessage is null)
                 {
@@ -142,7 +143,7 @@ namespace Ixvovik.Android.ServiceLayers.Chat
 
 			          bool blockStatus = ChatSQLClient.getInstance().IsParticipantBlocked(participant.Id);
 
-			          Ixvovik.Core.Model.ChatMessage chatMessage = ChatSQLClient.getInstance().
+			          RenleDex.Standard.Model.ChatMessage chatMessage = ChatSQLClient.getInstance().
 				                                                                    GetLastMessage(participant.Id);
                       if (blockStatus)
                       {

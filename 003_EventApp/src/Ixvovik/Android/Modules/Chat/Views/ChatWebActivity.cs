@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System.Diagnostics;
 using Ixvovik.Chat.CustomViews;
 using Ixvovik.Core.Interfaces.Chat;
+using RenleDex.Standard.Interface.Chat;
 using LaunchMode = EventApp.Core.HelperClasses.LaunchMode;
 
 namespace Ixvovik.Android.Modules.Chat.Views;
