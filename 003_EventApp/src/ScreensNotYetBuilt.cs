@@ -55,11 +55,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ParticipantActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class PictureinPictureActivity : Activity
     {
         public static event System.Action<string> VideoPlayingStatus
@@ -100,34 +95,8 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ParticipantDetailsSlideActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class VirtualMeetingHelperActivity : Activity
     {
-    }
-}
-
-namespace EventApp.CustomView.RewardsToastMessages
-{
-    /// <summary>
-    /// The points toast; shows nothing until its file compiles.
-    /// </summary>
-    public class CustomToastMessageRewards
-    {
-        public static void DisplayRewardsToast(Activity ctx)
-        {
-        }
-
-        public static void DisplayRewardsToast(Activity ctx, string icon, string message)
-        {
-        }
-
-        public static void DisplayDialogueToast(Activity ctx, string icon, string message)
-        {
-        }
     }
 }
 

@@ -421,7 +421,7 @@ namespace AndroidX.Core.Content
     {
         public static int GetColor(Context context, int id) => context.Resources.GetColor(id);
         public static ColorStateList GetColorStateList(Context context, int id) => ColorStateList.ValueOf(context.Resources.GetColor(id));
-        public static Drawable GetDrawable(Context context, int id) => new Drawable { Source = "@drawable/" + ResourceTable.Name(id) };
+        public static Drawable GetDrawable(Context context, int id) => Drawable.FromReference("@drawable/" + ResourceTable.Name(id));
         public static Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
     }
 }

@@ -111,7 +111,7 @@ namespace AndroidStub
             if (type == null)
             {
                 // No screen of this app handles it: it goes to another app (browser, mail, dialler ...).
-                Notices.Add("sent to another app: " + intent);
+                Notices.Add("sent to another app: " + intent + HandedOver(intent));
                 if (requestCode >= 0 && caller != null)
                 {
                     // Started for a result (camera, gallery, crop): that app has the screen until the device answers it.

@@ -55,7 +55,7 @@ namespace Android.Views
                 {
                     Background = background.StartsWith("#") || background.StartsWith("@color/") || background.StartsWith("@android:color/")
                         ? new ColorDrawable(background.StartsWith("#") ? Color.ParseColor(background) : Context.Resources.GetColor(ResourceTable.Reference(background)))
-                        : new Drawable { Source = background };
+                        : Drawable.FromReference(background);
                 }
             }
         }
@@ -772,7 +772,9 @@ namespace AndroidStub
                     Inflate(context, new XmlAttributes(child, context).Reference("layout"), group, true);
                     continue;
                 }
-                group.AddView(Create(context, child));
+                var view = Create(context, child);
+                view.LayoutParameters = group.ChildParams(view.LayoutParameters);
+                group.AddView(view);
             }
         }
 

@@ -207,8 +207,8 @@ namespace Device
                 ((Android.Text.Style.ClickableSpan)links[n].What).OnClick(text);
                 return null;
             }
-            // A check box made in code has no id: "tap <its text>" (the top dialog's first).
-            var view = Find(target) ?? Roots().Reverse().SelectMany(All).OfType<CompoundButton>().FirstOrDefault(c => c.IsShown && c.Id == 0 && c.Text == target);
+            // A check box or radio button made in code has no id (or a number of its own): "tap <its text>" (the top dialog's first).
+            var view = Find(target) ?? Roots().Reverse().SelectMany(All).OfType<CompoundButton>().FirstOrDefault(c => c.IsShown && ResourceTable.Name(c.Id) == null && c.Text == target);
             if (view == null)
             {
                 return $"no view '{target}' on the screen";

@@ -1268,6 +1268,119 @@ MapAuth("/Social/GetSocialToken", (r, s) =>
     return new { Token = B64("{\"alg\":\"HS256\",\"typ\":\"JWT\"}") + "." + B64(payload) + "." + B64(Hex(16)), Team = "team-" + appId };
 });
 
+// ---- participants, leaderboard and points (issue 11) ----
+// The event's participants: the seed's, and the accounts that joined the event (with their interests there).
+var seedParticipants = seed["Participants"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
+var gamificationRules = seed["GamificationRules"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
+// Points earned: the seed's, then what clients submit (event, participant, rule, item).
+var earned = (seed["GamificationPoints"]?.AsArray() ?? new JsonArray()).Select(x => new EarnedPoint((int)x["EventId"], (int)x["ParticipantId"], (int)x["RuleId"], (string)x["ItemId"])).ToList();
+var advertisementClicks = new List<(int AccountId, string AdvertisementId)>();
+const int WelcomePointsRule = 9;
+
+bool Joined(Account a, int eventId) => sessions.Values.Any(x => x.Account == a && x.EventId == eventId);
+
+JsonObject ParticipantOut(JsonObject p, int eventId)
+{
+    var o = p.DeepClone().AsObject();
+    o.Remove("Events");
+    o["ParticipantId"] = (int)p["Id"];
+    o["EventId"] = eventId;
+    o["Interests"] = p["Interests"]?[eventId.ToString()]?.DeepClone() ?? new JsonArray();
+    o["ParticipantGroups"] = new JsonArray();
+    return o;
+}
+
+MapAuth("/Participant/Index", (r, s) =>
+{
+    var list = seedParticipants.Where(p => p["Events"].AsArray().Any(e => (int)e == s.EventId)).Select(p => ParticipantOut(p, s.EventId)).ToList();
+    DateTime? since = DateTime.TryParse(r["modifiedSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) ? d : null;
+    if (since >= started)
+    {
+        list.Clear();
+    }
+    foreach (var a in accounts.Where(a => Joined(a, s.EventId) && (since == null || a.Modified >= since)))
+    {
+        list.Add(new JsonObject
+        {
+            ["Id"] = a.Id, ["ParticipantId"] = a.Id, ["EventId"] = s.EventId, ["FirstName"] = a.FirstName, ["LastName"] = a.LastName,
+            ["Email"] = a.Email ?? "", ["Company"] = "", ["Title"] = "",
+            ["Interests"] = new JsonArray((a.Interests.TryGetValue(s.EventId, out var i) ? i : new List<string>()).Select(x => (JsonNode)x).ToArray()),
+            ["ParticipantGroups"] = new JsonArray(GroupsOf(a, s.EventId).Select(x => (JsonNode)x).ToArray()),
+        });
+    }
+    return new { Participants = list, DeletedParticipants = new List<int>(), RequestTime = DateTime.UtcNow };
+});
+
+IEnumerable<JsonObject> RulesOf(int eventId) => gamificationRules.Where(x => (int)x["EventId"] == eventId);
+
+// What a participant earned in the event: the welcome points for joining it (when it has that rule), and each point earned.
+List<(int RuleId, string ItemId, int Points)> PointsOf(int participantId, int eventId)
+{
+    var list = new List<(int, string, int)>();
+    var welcome = RulesOf(eventId).FirstOrDefault(x => (int)x["RuleId"] == WelcomePointsRule);
+    if (welcome != null && accounts.FirstOrDefault(a => a.Id == participantId) is Account a && Joined(a, eventId))
+    {
+        list.Add((WelcomePointsRule, participantId.ToString(), (int)welcome["Points"]));
+    }
+    foreach (var e in earned.Where(x => x.EventId == eventId && x.ParticipantId == participantId))
+    {
+        var rule = RulesOf(eventId).FirstOrDefault(x => (int)x["RuleId"] == e.RuleId);
+        list.Add((e.RuleId, e.ItemId, (int?)rule?["Points"] ?? 0));
+    }
+    return list;
+}
+
+MapAuth("/Gamification/GetAllGamificationRulesForEvent", (r, s) =>
+    RulesOf(s.EventId).Select(x => new { RuleId = (int)x["RuleId"], RuleName = (string)x["RuleName"], Points = (int)x["Points"], Frequency = (string)x["Frequency"] }).ToList());
+
+// The ranks: everyone with points in the event, most points first (the top ten), and the caller's own rank and points.
+MapAuth("/Gamification/GetTopParticipantRanksinEvent", (r, s) =>
+{
+    var ids = seedParticipants.Select(p => (int)p["Id"]).Concat(accounts.Select(a => a.Id)).Distinct();
+    var ranked = ids.Select(id => (Id: id, Points: PointsOf(id, s.EventId).Sum(x => x.Points))).Where(x => x.Points > 0)
+        .OrderByDescending(x => x.Points).ThenBy(x => x.Id).Select((x, i) => new { ParticipantId = x.Id, Rank = i + 1, x.Points }).ToList();
+    var mine = ranked.FirstOrDefault(x => x.ParticipantId == s.Account.Id);
+    return new
+    {
+        EventName = (string)EventById(s.EventId)?["Name"],
+        MyRank = new
+        {
+            ParticipantId = s.Account.Id, Rank = mine?.Rank ?? 0, Points = mine?.Points ?? 0,
+            ParticipantGamificationPoints = PointsOf(s.Account.Id, s.EventId).Select(x => new { ParticipantId = s.Account.Id, x.RuleId, x.ItemId, x.Points }).ToList(),
+        },
+        ParticipantsRanks = ranked.Take(10).ToList(),
+    };
+});
+
+// A rule the event has, earned once in the event (frequency 1) or once per item (N).
+MapAuth("/Gamification/SubmitRule", (r, s) =>
+{
+    var rule = RulesOf(s.EventId).FirstOrDefault(x => ((int)x["RuleId"]).ToString() == r["gamificationRuleId"]);
+    if (rule == null)
+    {
+        return Result(false, "The event has no such rule");
+    }
+    int ruleId = (int)rule["RuleId"];
+    var mine = earned.Where(x => x.EventId == s.EventId && x.ParticipantId == s.Account.Id && x.RuleId == ruleId);
+    if (((string)rule["Frequency"]).Trim() == "1" ? mine.Any() : mine.Any(x => x.ItemId == r["itemId"]))
+    {
+        return Result(false, "Already earned");
+    }
+    earned.Add(new EarnedPoint(s.EventId, s.Account.Id, ruleId, r["itemId"]));
+    return Result(true);
+});
+
+MapAuth("/Analytics/ReportAdvertisementClick", (r, s) =>
+{
+    var known = EventById(s.EventId)?["Advertisements"]?.AsArray().Any(x => ((int)x["id"]).ToString() == r["id"]) == true;
+    if (!known)
+    {
+        return Result(false, "Unknown advertisement");
+    }
+    advertisementClicks.Add((s.Account.Id, r["id"]));
+    return Result(true);
+});
+
 app.Run();
 
 // ---- helpers ----
@@ -1474,3 +1587,5 @@ record GroupAnswer(int Id, Account Account, int EventId, int QuestionId, int Opt
 record DialogueAnswer(Account Account, int ItemId, string Route, string Text, List<(int Id, int Val)> Data);
 
 record BrandAnswer(Account Account, int EventId, int BrandId, List<int> Options, string Text, DateTime At);
+
+record EarnedPoint(int EventId, int ParticipantId, int RuleId, string ItemId);

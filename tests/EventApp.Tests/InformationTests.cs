@@ -15,14 +15,32 @@ public class InformationTests : AppTest
     {
     }
 
+    /// <summary>
+    /// Signs up from the first start and returns the event list; a slow sign-up is waited for, and its
+    /// segment questions answered when they come after the wait.
+    /// </summary>
+    private string EventList()
+    {
+        var screen = SignUpWithoutPassword();
+        for (int i = 0; i < 4 && !screen.StartsWith("== AddEventActivity =="); i++)
+        {
+            if (screen.StartsWith("== SegmentActivity ==") && screen.Contains("recyclerview (RecyclerView): 3 rows"))
+            {
+                Phone.Run("type UserResponse Harbour Labs");
+                Phone.Run("item UserSelection 1");
+                Phone.Run("item UserSelection#1 1");
+                screen = Phone.Run("tap buttonNext");
+                continue;
+            }
+            screen = Phone.Run("wait");
+        }
+        return screen;
+    }
+
     /// <summary>Signs up, joins the seed's Community Meetup and opens menu Information.</summary>
     private string MeetupInformation()
     {
-        var screen = SignUpWithoutPassword();
-        for (int i = 0; i < 3 && !screen.Contains("Community Meetup"); i++)
-        {
-            screen = Phone.Run("wait");
-        }
+        var screen = EventList();
         var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
         Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
         Phone.Run("tap btn_JoinNow");
@@ -36,11 +54,7 @@ public class InformationTests : AppTest
     /// </summary>
     private string SummitHome()
     {
-        var screen = SignUpWithoutPassword();
-        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
-        {
-            screen = Phone.Run("wait");
-        }
+        var screen = EventList();
         var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
         Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
         Phone.Run("tap btn_JoinNow");
@@ -65,14 +79,14 @@ public class InformationTests : AppTest
         var screen = MeetupInformation();
 
         Assert.StartsWith("== InformationListingActivity ==", screen);
-        Assert.Contains("folderRecyclerView (RecyclerView): 2 rows", screen);
+        Assert.Contains("folderRecyclerView (RecyclerView): 3 rows", screen);
         Assert.Contains("Partners", screen);
         Assert.Contains("Speakers", screen);
         Assert.Contains("itemsRecyclerView (RecyclerView): 3 rows", screen);
         Assert.Contains("| Welcome", screen);
 
         // The crew's notes are for the crew's group only.
-        screen = Phone.Run("item folderRecyclerView 1");
+        screen = Phone.Run("item folderRecyclerView 2");
 
         Assert.StartsWith("== InformationSpeakerActivity ==", screen);
         Assert.Contains("lblMainHeaderTitle (TextView): \"Speakers\"", screen);
@@ -225,6 +239,30 @@ public class InformationTests : AppTest
 
         Assert.StartsWith("== InformationDetailsSlideActivity ==", screen);
         Assert.Contains("addressTitle (TextView): \"Torget 1, Bergen\"", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
+    public void AnItemLinkedFromASessionOpensOnItsOwn()
+    {
+        MeetupInformation();
+        Phone.Run("tap txtBackIcon");
+        Phone.Run("item recyclerView_menu 0");
+        Phone.Run("wait");
+        var screen = Phone.Run("item recyclerView 1");
+
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
+        Assert.Contains("listView_linkedInfo (NonScrollableListView): 1 rows", screen);
+
+        screen = Phone.Run("item listView_linkedInfo 0");
+
+        Assert.StartsWith("== InformationDetailsSingleActivity ==", screen);
+        Assert.Contains("InformationHeaderTitle (TextView): \"Kari Nordmann\"", screen);
+        Assert.Contains("SpeakerTittle (TextView): \"Community organiser\"", screen);
+
+        screen = Phone.Run("tap txtBackIcon");
+
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
         Assert.DoesNotContain("! crash", screen);
     }
 }

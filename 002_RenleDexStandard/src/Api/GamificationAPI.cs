@@ -183,6 +183,12 @@ namespace RenleDex.Standard.Api
                 }
                 DBClient.DeleteRecordsWithChildren(new List<EventLeaderboard>() { offlinePersistedEventLeaderboard });
             }
+            else
+            {
+                // Points saved as synced before any leaderboard was stored (the welcome points)
+                // come again in the server's list, so they are not kept twice.
+                DBClient.DeleteRecordsWithoutChildren<ParticipantGamificationPoint>(x => x.eventid == eventId && x.SynchedWithServer);
+            }
 
             // Child rows get the event id so that queries filtering on eventid, such as
             // GetParticipantEventPoints, can find them.

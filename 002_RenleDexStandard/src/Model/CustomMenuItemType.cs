@@ -37,6 +37,8 @@ namespace RenleDex.Standard.Model
         // The keys the agenda reads its own names under.
         Agenda,
         Programs,
-        ProgramStaticText
+        ProgramStaticText,
+        // The key of the event's own name for its participants.
+        Attendees
     }
 }

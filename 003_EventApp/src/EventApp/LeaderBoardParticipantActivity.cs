@@ -5,24 +5,17 @@ using Android.OS;
 using Android.Provider;
 using Android.Runtime;
 using Android.Text;
-using Android.Text.Format;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using AndroidX.Core.Util;
 using AndroidX.Fragment.App;
-using AndroidX.ViewPager.Widget;
 using AndroidX.ViewPager2.Widget;
-using Bumptech.Glide.Util;
-using Google.Android.Material.BottomSheet;
-using Google.Android.Material.Tabs;
-using Java.Sql;
 using Java.Util;
-using Org.Json;
 using System;
 using System.Threading.Tasks;
 using RenleDex.Standard.HelperClasses;
+using EventApp.HelperClasses;
 using RenleDex.Standard.Model;
 
 namespace EventApp

@@ -11,7 +11,6 @@ using Android.Graphics.Drawables;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
-using Android.Speech;
 using Android.Text;
 using Android.Text.Method;
 using Android.Text.Style;
@@ -28,7 +27,7 @@ using EventApp.Core.HelperClasses;
 using EventApp.Core.HelperClasses.APICalls;
 using EventApp.Core.HelperClasses.UserStateAPI;
 using EventApp.Core.Model;
-using EventApp.CustomAndHud.CustomAndHudDialog;
+using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
 using EventApp.Models;
 using RenleDex.Standard;
@@ -40,10 +39,13 @@ using Newtonsoft.Json;
 using StickyListHeaders;
 using UserStateManagement.Standard.Helpers;
 using UserStateManagement.Standard.Model;
-using static Android.Text.Method.TextKeyListener;
 using static Android.Widget.TextView;
 using static Android.Widget.Toast;
 using static EventApp.Core.Gamification.GamificationClass;
+using ChatBlockedParticipantsResponse = EventApp.Core.Model.ChatBlockedParticipantsResponse;
+using EventAdvertisements = RenleDex.Standard.Model.EventAdvertisements;
+using LeaderboardParticipant = RenleDex.Standard.Model.LeaderboardParticipant;
+using ParticipantInterest = RenleDex.Standard.Model.ParticipantInterest;
 
 namespace EventApp
 {
@@ -999,6 +1001,9 @@ namespace EventApp
                     emptyList.Text = EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.Attendees).IsValidString()
                         ? Resources.GetString(Resource.String.custom_participants_no_match) : Resources.GetString(Resource.String.participants_no_match);
                     PopulateSearchTableItems();
+                    // The search adapter holds a copy of the rows, so it is made again from the synced ones.
+                    ParticipantSearchListingAdapter = new ParticipantListSearchAdapter(this, Resource.Layout.participant_list, SearchTableItems.ToArray(), _currentEventInfo.CustomBrandingTheme);
+                    searchedParticipantListView.Adapter = ParticipantSearchListingAdapter;
                 }
                 // Any filter choice other than "1" means FilterListItems is used in place of all
                 // participants.
@@ -1060,7 +1065,7 @@ namespace EventApp
                             await responseTask;
                             if (responseTask.IsCompleted)
                             {
-                                await new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_LICENSE_KEY")).GetStateEntityFromServer(_authToken, _eventId);
+                                await new StateManager(new StateManagerParams(new UserStateLocalDB(), EventApp.Core.AppSettings.Current.StateManagementUrl, "YOUR_LICENSE_KEY")).GetStateEntityFromServer(_authToken, _eventId);
                                 RunOnUiThread(() =>
                                 {
                                     SetValuesFromDatabase();

@@ -308,6 +308,7 @@ namespace EventApp
                             // be tappable.
                             var text = _listItems.Notes.Replace("\r\n", "<br>");
                             Util.SetTextViewHTML(lblDecsription, Context, EventApp.Core.Utils.MarkPhoneAndEmails(text));
+                            lblDecsription.Visibility = ViewStates.Visible;
                             lblDecsription.MovementMethod = LinkMovementMethod.Instance;
                         }
                         if (_listItems.Title.IsValidString())
@@ -754,7 +755,7 @@ namespace EventApp
                         // so the dialog closes without waiting for it.
                         Task.Run(() =>
                         {
-                            IUserStateManagement userStateApi = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_KEY"));
+                            IUserStateManagement userStateApi = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new UserStateLocalDB(), EventApp.Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_KEY"));
                             userStateApi.PostStateEntityToServer(_authToken, Convert.ToInt32(_eventId));
                         });
                     }
@@ -797,7 +798,7 @@ namespace EventApp
                 {
                     Task.Run(() =>
                     {
-                        IUserStateManagement userStateApi = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_KEY"));
+                        IUserStateManagement userStateApi = new StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new UserStateLocalDB(), EventApp.Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_KEY"));
                         userStateApi.PostStateEntityToServer(_authToken, Convert.ToInt32(_eventId));
                     });
                 }

@@ -11,7 +11,7 @@ using RenleDex.Standard;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
-using Util = EventApp.Core.HelperClasses.Util;
+using Util = EventApp.Util;
 
 namespace EventApp
 {

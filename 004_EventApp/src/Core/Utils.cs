@@ -181,6 +181,11 @@ namespace EventApp.Core
             return RenleDex.Standard.HelperClasses.ParticipantsHelper.GetNameInitialsForParticipant(firstName, lastName);
         }
 
+        /// <summary>
+        /// The initials a participant without a photo shows; the same as GetNameInitials.
+        /// </summary>
+        public static string getUserFirstandLastChar(string firstName, string lastName) => GetNameInitials(firstName, lastName);
+
         public static bool IsEmail(string text)
         {
             return !string.IsNullOrWhiteSpace(text) && RenleDex.Standard.HelperClasses.EmailHelper.IsEmailValid(text);

@@ -18,7 +18,9 @@ namespace EventApp.Core.Gamification
     {
         All,
         SyncedWithServer,
-        NotSyncedWithServer
+        NotSyncedWithServer,
+        // Every record, as All: the points the user's activity earned.
+        Activity
     }
     
     /// <summary>

@@ -42,11 +42,6 @@ namespace EventApp.Core.HelperClasses
             return GetMessagesByParticipantId(id).LastOrDefault();
         }
 
-        public ChatParticipant GetChatParticipantById(int id)
-        {
-            return Db.GetRecordsWithOutChildren<ChatParticipant>(p => p.Id == id).FirstOrDefault();
-        }
-
         /// <summary>The stored participants that have a chat row.</summary>
         public List<Participant> GetChatParticipants()
         {

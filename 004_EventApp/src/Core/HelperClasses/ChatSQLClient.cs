@@ -41,5 +41,24 @@ namespace EventApp.Core.HelperClasses
             }
             return ParticipantSQLClient.GetInstance(dbParams).GetParticipantInfo(participantId);
         }
+
+        /// <summary>
+        /// The chat partners kept locally (their block state); empty when no app is selected.
+        /// </summary>
+        public List<ChatParticipant> ListChatParticipants()
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            return dbParams == null ? new List<ChatParticipant>() : RenleDexSQLClient.GetInstance(dbParams).GetRecords<ChatParticipant>(x => true).Result;
+        }
+
+        public ChatParticipant GetChatParticipantById(int participantId)
+        {
+            var dbParams = DBFactory.DBManagerParams;
+            return dbParams == null ? null : RenleDexSQLClient.GetInstance(dbParams).GetRecords<ChatParticipant>(x => x.Id == participantId).Result.FirstOrDefault();
+        }
+
+        public void UpdateChatParticipant(ChatParticipant chatParticipant) => RenleDexSQLClient.GetInstance(DBFactory.DBManagerParams).UpdateRecord(chatParticipant);
+
+        public void SaveChatParticipant(ChatParticipant chatParticipant) => RenleDexSQLClient.GetInstance(DBFactory.DBManagerParams).AddRecord(chatParticipant);
     }
 }

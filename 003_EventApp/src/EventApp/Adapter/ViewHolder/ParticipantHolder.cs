@@ -3,34 +3,22 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using RenleDex.Standard;
-using UserStateManagement.Model;
 using Android.Content;
-using EventApp.Fragments;
 using RenleDex.Standard.HelperClasses;
-using EventApp.Standard.Service;
-using EventApp.Standard.Service.IService;
 using EventApp.HelperClasses;
 using Android.Preferences;
-using EventApp.Core.CustomControl;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using AndroidX.Core.View;
-using EventApp.Views;
 using Java.Lang;
 using RenleDex.Standard.Model;
 using Bumptech.Glide.Request;
 using EventApp.Core;
-using static Android.Content.ClipData;
 using Android.Text.Util;
 using AndroidX.AppCompat.App;
-using Bumptech.Glide.Load.Resource.Bitmap;
-using EventApp.Applications;
 using Orientation = Android.Widget.Orientation;
-using EventApp.Fragments.Dashboard;
 using EventApp.Models;
-using Android.Text.Format;
-using static Android.Graphics.ColorSpace;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace EventApp.Adapter.ViewHolder
@@ -70,7 +58,7 @@ namespace EventApp.Adapter.ViewHolder
             // larger text has room.
             if (this.ItemView.Context.Resources.Configuration.FontScale > Util.FontScaleFactor)
             {
-                int DP = (int)EventApp.HelperClasses.Util.DipToPixels(this.ItemView.Context, 90);
+                int DP = (int)EventApp.Util.DipToPixels(this.ItemView.Context, 90);
                 RelativeLayout.LayoutParams params_adjust = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, DP);
                 ListLinearLayout.LayoutParameters = params_adjust;
             }
@@ -100,7 +88,7 @@ namespace EventApp.Adapter.ViewHolder
                     // By default the badge fills with the background colour and uses the font
                     // colour for the letters; on a light background the two are swapped so the
                     // badge stays legible.
-                    if (!HelperClasses.Util.IsColorDark(Color.ParseColor(customBrandingTheme.PrimaryBackgroundColor)))
+                    if (!Util.IsColorDark(Color.ParseColor(customBrandingTheme.PrimaryBackgroundColor)))
                     {
                         drw.SetColor(Color.ParseColor(customBrandingTheme.PrimaryFontColor));
                         drw.SetStroke(1, Color.ParseColor(customBrandingTheme.PrimaryFontColor));

@@ -6,6 +6,7 @@ using EventApp.Core;
 using EventApp.HelperClasses;
 using EventApp.Models;
 using RenleDex.Standard;
+using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 
 namespace EventApp.Adapter.ViewHolder
@@ -50,7 +51,7 @@ namespace EventApp.Adapter.ViewHolder
             // Above the font scale threshold the row gets a fixed height of 90 dp.
             if (this.ItemView.Context.Resources.Configuration.FontScale > Util.FontScaleFactor)
             {
-                int DP = (int)EventApp.HelperClasses.Util.DipToPixels(this.ItemView.Context, 90);
+                int DP = (int)EventApp.Util.DipToPixels(this.ItemView.Context, 90);
                 RelativeLayout.LayoutParams params_adjust = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, DP);
                 LinListLayout.LayoutParameters = params_adjust;
             }
@@ -74,7 +75,7 @@ namespace EventApp.Adapter.ViewHolder
                     drw.SetStroke(1, Android.Graphics.Color.ParseColor(_customBranding.PrimaryBackgroundColor));
                     // On a light primary background the fill and text colours swap so the initials
                     // stay readable.
-                    if (!HelperClasses.Util.IsColorDark(Android.Graphics.Color.ParseColor(_customBranding.PrimaryBackgroundColor)))
+                    if (!Util.IsColorDark(Android.Graphics.Color.ParseColor(_customBranding.PrimaryBackgroundColor)))
                     {
                         drw.SetColor(Android.Graphics.Color.ParseColor(_customBranding.PrimaryFontColor));
                         drw.SetStroke(1, Android.Graphics.Color.ParseColor(_customBranding.PrimaryFontColor));
