@@ -155,6 +155,8 @@ public abstract class AppTest : IDisposable
         Phone.Run("type text_input_edit_last_name " + lastName);
         Phone.Run("tap cb_submit");
         var screen = Phone.Run("tap btn_submit");
+        // The sign-up call runs off the UI thread; on a busy machine it may still be under way.
+        screen = screen.StartsWith("== MainActivity ==") ? Phone.Run("wait") : screen;
         if (screen.StartsWith("== SegmentActivity =="))
         {
             Phone.Run("type UserResponse Harbour Labs");

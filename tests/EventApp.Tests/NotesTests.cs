@@ -1,5 +1,3 @@
-using Android.Content;
-using AndroidStub;
 using Xunit;
 
 namespace EventApp.Tests;
@@ -24,6 +22,7 @@ public class NotesTests : AppTest
         Assert.StartsWith("== AddEventActivity ==", screen);
         Phone.Run("type event_code_edittext PARTNER-7Q4");
         Phone.Run("tap eventSearchButton");
+        Phone.Run("wait");
         Phone.Run("tap btn_JoinNow");
         return Phone.Run("wait");
     }
@@ -33,7 +32,8 @@ public class NotesTests : AppTest
     {
         JoinPartnerDay();
 
-        var screen = Phone.Run("tap event_header");
+        Phone.Run("tap event_header");
+        var screen = Phone.Run("wait");
 
         Assert.StartsWith("== AboutTheEventActivity ==", screen);
         Assert.Contains("lblHeader (TextView): \"Partner Day\"", screen);
@@ -51,50 +51,70 @@ public class NotesTests : AppTest
     }
 
     /// <summary>
-    /// The map as a session's or an information item's location opens it (ProgramFragment,
-    /// InformationFragment): coordinates, address and title as extras.
+    /// Signs up as Jon Berg and joins the seed's Harbour Summit in Workshop B (its information
+    /// folders pinned to the menu); returns the home screen, its menu open.
     /// </summary>
-    private string OpenMap(double latitude, double longitude, string address)
+    private string JoinSummitInWorkshopB()
     {
-        var intent = new Intent(Host.Top, typeof(MapActivity));
-        var bundle = new Android.OS.Bundle();
-        bundle.PutDouble("Longitude", longitude);
-        bundle.PutDouble("Latitude", latitude);
-        bundle.PutString("Address", address);
-        bundle.PutString("Title", "Roadmap session");
-        intent.PutExtras(bundle);
-        Host.StartActivity(intent, Host.Top);
+        var screen = SignUpWithoutPassword("Jon", "Berg");
+        screen = screen.StartsWith("== AddEventActivity ==") ? screen : Phone.Run("wait");
+        Assert.StartsWith("== AddEventActivity ==", screen);
+        Phone.Run("item eventListRecyclerView " + Row(screen, "Harbour Summit 2030"));
+        Phone.Run("tap btn_JoinNow");
+        Phone.Run("wait");
+        Phone.Run("item OptionsRecyclerView 1");
+        Phone.Run("tap NextButtonLayout");
+        Phone.Run("tap SkipButton");
+        Phone.Run("item recyler 0");
+        Phone.Run("tap btn_continue");
         return Phone.Run("wait");
     }
 
-    [Fact]
-    public void ALocationOpensTheMapWithItsMarkerAndAPlaceWithoutCoordinatesNone()
+    /// <summary>The index of the list row that holds the text.</summary>
+    private static string Row(string screen, string text)
     {
-        JoinPartnerDay();
-        Phone.Run("back");
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains(text));
+        return row[1..row.IndexOf(']')];
+    }
 
-        var screen = OpenMap(60.3951, 5.3220, "Bryggen 1, Hall B");
+    [Fact]
+    public void AnInformationItemsLocationOpensTheMapAndAPlaceWithoutCoordinatesDoesNot()
+    {
+        var screen = JoinSummitInWorkshopB();
+        // A pinned folder opened before the event's information has arrived may list nothing yet
+        // (the fetch it starts is not awaited); on the app's next start it lists the items.
+        Phone.Run("item recyclerView_menu " + Row(screen, "| Venue"));
+        Phone.Run("wait");
+        screen = StartAgain();
+        Phone.Run("item recyclerView_menu " + Row(screen, "| Venue"));
+        Phone.Run("wait");
+        Phone.Run("item InformationListView 1");
+        Phone.Run("wait");
+
+        screen = Phone.Run("tap addressTitle");
 
         Assert.StartsWith("== MapActivity ==", screen);
         Assert.Contains("txtProgramTitle (TextView): \"Map\"", screen);
-        Assert.Contains("map at 60.3951, 5.322; marker Bryggen 1, Hall B (60.3951, 5.322)", screen);
+        Assert.Contains("map at 60.3975, 5.3237; marker Bryggen 1 (60.3975, 5.3237)", screen);
 
         screen = Phone.Run("tap txtBackIcon");
-        Assert.StartsWith("== BrandActivity ==", screen);
+        Assert.Contains("InformationHeaderTitle (TextView): \"Getting there\"", screen);
 
-        // A place without coordinates: the map stays hidden.
-        screen = OpenMap(0, 0, "Online");
-        Assert.StartsWith("== MapActivity ==", screen);
-        Assert.DoesNotContain("map at", screen);
+        // The parking has an address but no coordinates: no map.
+        screen = Phone.Run("swipe viewPager left");
+        Assert.Contains("InformationHeaderTitle (TextView): \"Parking\"", screen);
+        screen = Phone.Run("tap addressTitle");
+        Assert.StartsWith("== InformationDetailsSlideActivity ==", screen);
         Assert.DoesNotContain("! crash", screen);
     }
 
     [Fact]
     public void MyInformationShowsTheRowsTheServerHasForTheParticipant()
     {
-        JoinPartnerDay();
+        var screen = JoinPartnerDay();
 
-        var screen = Phone.Run("item recyclerView_menu 1");
+        Phone.Run("item recyclerView_menu " + Row(screen, "| My Information"));
+        screen = Phone.Run("wait");
 
         Assert.StartsWith("== MyInformationActivity ==", screen);
         Assert.Contains("MyInfoListView (ListView): 3 rows", screen);
@@ -107,24 +127,12 @@ public class NotesTests : AppTest
     [Fact]
     public void MyInformationWithNoRowsForTheParticipantShowsTheEmptyLabel()
     {
-        // The Summit's rows are for Workshop A only; this participant picks Workshop B.
-        var screen = SignUpWithoutPassword("Jon", "Berg");
-        screen = screen.StartsWith("== AddEventActivity ==") ? screen : Phone.Run("wait");
-        Assert.StartsWith("== AddEventActivity ==", screen);
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        Phone.Run("tap btn_continue");
-        screen = Phone.Run("wait");
+        // The Summit's rows are for Workshop A only.
+        var screen = JoinSummitInWorkshopB();
         Assert.Contains("| My Information", screen);
-        var item = screen.Split('\n').Select(l => l.Trim()).First(l => l.EndsWith("| My Information"));
 
-        screen = Phone.Run("item recyclerView_menu " + item[1..item.IndexOf(']')]);
-        screen = screen.Contains("emptyList") ? screen : Phone.Run("wait");
+        Phone.Run("item recyclerView_menu " + Row(screen, "| My Information"));
+        screen = Phone.Run("wait");
 
         Assert.StartsWith("== MyInformationActivity ==", screen);
         Assert.Contains("emptyList (TextView): \"No information for you yet.\"", screen);
@@ -135,9 +143,9 @@ public class NotesTests : AppTest
     [Fact]
     public void NotesAreAddedReadEditedAndDeletedAndAnEmptyNoteIsNotKept()
     {
-        JoinPartnerDay();
+        var screen = JoinPartnerDay();
 
-        var screen = Phone.Run("item recyclerView_menu 4");
+        screen = Phone.Run("item recyclerView_menu " + Row(screen, "| Notes"));
         Assert.StartsWith("== NotesActivity ==", screen);
         Assert.Contains("emptyList (TextView): \"No notes yet. Tap + to write one.\"", screen);
 
@@ -167,8 +175,7 @@ public class NotesTests : AppTest
         Assert.Matches(@"\] [^|]* \| [^|]* \| Ask about the roadmap", screen);
 
         // Edited, then deleted.
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.EndsWith("Ask about the roadmap"));
-        Phone.Run("item NotesListView " + row[1..row.IndexOf(']')]);
+        Phone.Run("item NotesListView " + Row(screen, "Ask about the roadmap"));
         Phone.Run("type txtAnswer Ask about the Q3 roadmap");
         screen = Phone.Run("tap txtShare");
         Assert.Contains("sent to another app: Intent { act=android.intent.action.CHOOSER of Intent { act=android.intent.action.SEND typ=text/plain text=\"Ask about the Q3 roadmap\"", screen);
