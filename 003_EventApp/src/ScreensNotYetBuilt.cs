@@ -35,26 +35,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class BrandChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandMultipleChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandNoActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandTextActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ChatNoProfile : Activity
     {
     }
@@ -65,8 +45,19 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class MediaActivity : Activity
+    public class FeedImageDetailActivity : Activity
     {
+    }
+
+    /// <summary>
+    /// The decoder listener of ProgramDetailsSingleActivity.cs: asks for a mutable bitmap.
+    /// </summary>
+    class ImageDecodeListener : Java.Lang.Object, Android.Graphics.ImageDecoder.IOnHeaderDecodedListener
+    {
+        public void OnHeaderDecoded(Android.Graphics.ImageDecoder decoder, Android.Graphics.ImageDecoder.ImageInfo info, Android.Graphics.ImageDecoder.Source source)
+        {
+            decoder.MutableRequired = true;
+        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -85,17 +76,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ProfileListActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SettingActivity : Activity
     {
     }
 
@@ -181,6 +162,7 @@ namespace EventApp.HelperClasses
     public class BaseActivityHelper
     {
         public static System.Timers.Timer runoncet1;
+        public static bool isLicenceSlicked;
     }
 }
 
