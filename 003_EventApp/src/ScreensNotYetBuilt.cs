@@ -60,11 +60,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ParticipantActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class PictureinPictureActivity : Activity
     {
         public static event System.Action<string> VideoPlayingStatus
@@ -105,11 +100,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ParticipantDetailsSlideActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class VirtualMeetingHelperActivity : Activity
     {
     }
@@ -127,27 +117,6 @@ namespace EventApp
         public static System.Threading.Tasks.Task GetNewFirebaseTokenIfExpired()
         {
             return System.Threading.Tasks.Task.CompletedTask;
-        }
-    }
-}
-
-namespace EventApp.CustomView.RewardsToastMessages
-{
-    /// <summary>
-    /// The points toast; shows nothing until its file compiles.
-    /// </summary>
-    public class CustomToastMessageRewards
-    {
-        public static void DisplayRewardsToast(Activity ctx)
-        {
-        }
-
-        public static void DisplayRewardsToast(Activity ctx, string icon, string message)
-        {
-        }
-
-        public static void DisplayDialogueToast(Activity ctx, string icon, string message)
-        {
         }
     }
 }
