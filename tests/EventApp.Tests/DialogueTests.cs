@@ -1,0 +1,217 @@
+using EventApp.Adapter.Common;
+using EventApp.Core;
+using EventApp.Core.HelperClasses;
+using RenleDex.Standard.HelperClasses;
+using RenleDex.Standard.Model;
+using Xunit;
+
+namespace EventApp.Tests;
+
+/// <summary>
+/// Issue 10: the dialogues of the seed's Harbour Summit (menu Dialogue) - the list, its folders and
+/// filter, each kind of item answered, the results and the user state posted to the state service.
+/// </summary>
+public class DialogueTests : AppTest
+{
+    public DialogueTests(StandInServer server) : base(server)
+    {
+    }
+
+    /// <summary>
+    /// Signs up, joins the Harbour Summit (its workshop and one interest) and returns the home screen.
+    /// </summary>
+    private string JoinSummit(string firstName)
+    {
+        var screen = SignUpWithoutPassword(firstName, "Dahl");
+        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
+        {
+            screen = Phone.Run("wait");
+        }
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
+        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
+        Phone.Run("tap btn_JoinNow");
+        Phone.Run("item OptionsRecyclerView 1");
+        Phone.Run("tap NextButtonLayout");
+        Phone.Run("tap SkipButton");
+        Phone.Run("item recyler 0");
+        Phone.Run("tap btn_continue");
+        return Phone.Run("wait");
+    }
+
+    /// <summary>
+    /// Taps the menu row whose text holds the label given; returns the screen once it settled.
+    /// </summary>
+    private string OpenMenu(string screen, string label)
+    {
+        if (!screen.Contains("| " + label))
+        {
+            screen = Phone.Run("wait");
+        }
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains("| " + label));
+        Phone.Run("item recyclerView_menu " + row[1..row.IndexOf(']')]);
+        return Phone.Run("wait");
+    }
+
+    [Fact]
+    public void MenuDialogueListsTheItemsAndFoldersAndFiltersThem()
+    {
+        var screen = OpenMenu(JoinSummit("Ida"), "Dialogue");
+
+        Assert.StartsWith("== DialogActivity ==", screen);
+        Assert.Contains("rv_top_recyclerView (RecyclerView): 5 rows", screen);
+        Assert.Contains("| Rate the venue", screen);
+        Assert.Contains("| Welcome to the summit", screen);
+        Assert.Contains("rv_rv_folder_recycler_view (RecyclerView): 2 rows", screen);
+        Assert.Contains("| 3 items | Feedback", screen);
+        Assert.Contains("| 2 items | Workshops", screen);
+
+        // A folder lists its own items.
+        screen = Phone.Run("item rv_rv_folder_recycler_view 1");
+        Assert.Contains("txt_titlename (TextView): \"Workshops\"", screen);
+        Assert.Contains("folderItemRecycleView (RecyclerView): 2 rows", screen);
+        Phone.Run("back");
+
+        // Only the answered ones: none yet.
+        Phone.Run("tap filter_img");
+        Phone.Run("tap answersRadioBtn");
+        screen = Phone.Run("tap btnApply");
+        Assert.Contains("txt_empty_list (TextView): \"No dialogues match the filter.\"", screen);
+        Assert.DoesNotContain("rv_top_recyclerView", screen);
+
+        screen = Phone.Run("tap clear_filter");
+        Assert.Contains("rv_top_recyclerView (RecyclerView): 5 rows", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
+    public void ScalingAndRankingItemsAreAnsweredAndShowTheirResults()
+    {
+        OpenMenu(JoinSummit("Ole"), "Dialogue");
+
+        Phone.Run("item rv_top_recyclerView 0");
+        var screen = Phone.Run("wait");
+        Assert.Contains("titleTextView (TextView): \"Rate the venue\"", screen);
+        Assert.Contains("scalingSeekBar (SeekBar): 3 (of 1..5)", screen);
+
+        Phone.Run("slide scalingSeekBar 4");
+        screen = Phone.Run("slide scalingSeekBar#1 5");
+        Assert.Contains("[1] 5. Strongly agree | The sound is good", screen);
+
+        Phone.Run("tap submitButton");
+        screen = Phone.Run("wait");
+        Assert.Contains($"ResponseWebView (WebView): {Server.Url}/api/GetResultsClient/Dialogue/9001/", screen);
+        Assert.Contains("submitButton (Button): \"Edit response\"", screen);
+
+        // The ranking: the last talk dragged to the top.
+        Phone.Run("back");
+        Phone.Run("item rv_top_recyclerView 1");
+        screen = Phone.Run("wait");
+        Assert.Contains("| 1 | Opening keynote", screen);
+
+        screen = Phone.Run("drag rv_dialogue_list 3 1");
+        Assert.Contains("| 1 | Design systems", screen);
+        Assert.Contains("| 2 | Opening keynote", screen);
+
+        Phone.Run("tap submitButton");
+        screen = Phone.Run("wait");
+        Assert.Contains("/api/GetResultsClient/Dialogue/9003/", screen);
+
+        // The results page counts what the participants posted (other tests answer too).
+        using var http = new HttpClient();
+        var token = screen.Split("/9003/")[1].Split('\n')[0].Trim();
+        var page = http.GetStringAsync($"{Server.Url}/api/GetResultsClient/Dialogue/9003/{token}").Result;
+        Assert.Matches(@"Rank the talks: [1-9]\d* answers", page);
+        Assert.Contains("Design systems: average 1", page);
+    }
+
+    [Fact]
+    public void TextAndChoiceItemsAreAnsweredAndTheUnreadCountDrops()
+    {
+        var home = JoinSummit("Siv");
+        OpenMenu(home, "Dialogue");
+
+        // A text answer: Save waits for some text.
+        Phone.Run("item rv_top_recyclerView 2");
+        var screen = Phone.Run("wait");
+        Assert.Contains("SubmitButton (Button): \"SAVE\" [disabled]", screen);
+        Phone.Run("type UserResponse More coffee");
+        Phone.Run("tap SubmitButton");
+        screen = Phone.Run("wait");
+        Assert.Contains("UserResponse (EditText): \"More coffee\"", screen);
+        Assert.DoesNotContain("SubmitButton", screen);
+
+        // A single choice behind a code: a wrong code first.
+        Phone.Run("back");
+        Phone.Run("item rv_top_recyclerView 3");
+        screen = Phone.Run("wait");
+        Assert.Contains("etAccessCode (EditText): \"\"", screen);
+        Phone.Run("type etAccessCode HARBOR");
+        screen = Phone.Run("tap Button");
+        Assert.Contains("toast: Wrong code", screen);
+        Assert.DoesNotContain("combineRecycleview", screen);
+
+        Phone.Run("type etAccessCode HARBOUR");
+        screen = Phone.Run("tap Button");
+        Assert.Contains("[1] Design", screen);
+        screen = Phone.Run("item combineRecycleview 1");
+        Assert.Contains("radioOption (RadioButton): [x] \"Design\"", screen);
+        Phone.Run("tap Submit");
+        screen = Phone.Run("wait");
+        Assert.Contains("/api/GetResultsClient/Dialogue/9007/", screen);
+
+        // Started again, the home screen's menu counts the 8 items not opened; the list marks the
+        // answered ones.
+        screen = StartAgain();
+        Assert.Contains("| Dialogue | 8", screen);
+        screen = OpenMenu(screen, "Dialogue");
+        var rows = screen.Split('\n').Where(l => l.Contains("| just now |")).ToList();
+        Assert.Contains("\uf00c", rows.Single(l => l.Contains("What should we improve?")));
+        Assert.DoesNotContain("\uf00c", rows.Single(l => l.Contains("Rate the venue")));
+    }
+
+    [Fact]
+    public void TheAnswersArePostedToTheStateServiceAtTheSettingsAddress()
+    {
+        OpenMenu(JoinSummit("Per"), "Dialogue");
+        Phone.Run("item rv_top_recyclerView 0");
+        Phone.Run("wait");
+        Phone.Run("slide scalingSeekBar 2");
+        Phone.Run("tap submitButton");
+        var screen = Phone.Run("wait");
+        var token = screen.Split("/9001/")[1].Split('\n')[0].Trim();
+
+        using var http = new HttpClient();
+        var state = http.GetStringAsync($"{AppSettings.Current.StateManagementUrl}api/UserState/301?auth={token}").Result;
+
+        Assert.StartsWith(Server.Url, AppSettings.Current.StateManagementUrl);
+        Assert.Contains("\"DialogueResponses\":[{\"Id\":9001", state);
+        Assert.Contains("{\"NotificationItemId\":90011,\"NotificationItemValue\":2}", state);
+    }
+
+    [Fact]
+    public void TheScreensTypeNamesReadTheServersTypes()
+    {
+        // The list and choice screens compare the server's type names with their own names.
+        Assert.Equal(DialoguesItemType.SurveyOptions, "ChoiceAction".ToEnum(DialoguesItemType.NoAction));
+        Assert.Equal(DialoguesItemType.OpinionScale, "ChoiceAction".ToEnum(DialoguesItemType.NoAction));
+        Assert.Equal(DialoguesItemType.SelectMultiple, "MultipleChoiceAction".ToEnum(DialoguesItemType.NoAction));
+        Assert.Equal(DialoguesItemType.PickCorrect, "CorrectAnswerChoice".ToEnum(DialoguesItemType.NoAction));
+        Assert.Equal(DialoguesItemType.PollDialogue, "TextMultipleAnswersOption".ToEnum(DialoguesItemType.NoAction));
+        Assert.Equal(DialoguesItemType.Scale, "ScalingAction".ToEnum(DialoguesItemType.NoAction));
+        Assert.NotEqual(DialoguesItemType.TextDialogue, DialoguesItemType.PollDialogue);
+    }
+
+    [Fact]
+    public void ARankingSwapLeavesTheHeaderRowInPlace()
+    {
+        var options = new List<NotificationOption> { new() { Id = 1 }, new() { Id = 2 }, new() { Id = 3 } };
+        var callback = new ItemMoveCallback(null, options);
+
+        callback.Swap(3, 1);
+        Assert.Equal(new[] { 3, 2, 1 }, options.Select(o => o.Id));
+
+        // Row 0 is the header: a move onto it changes nothing.
+        callback.Swap(0, 2);
+        Assert.Equal(new[] { 3, 2, 1 }, options.Select(o => o.Id));
+    }
+}
