@@ -15,11 +15,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class WebviewActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ProgramDetailsSlideActivity : Activity
     {
     }
@@ -35,26 +30,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class BrandChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandMultipleChoiceActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandNoActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class BrandTextActionActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ChatNoProfile : Activity
     {
     }
@@ -65,8 +40,19 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class MediaActivity : Activity
+    public class FeedImageDetailActivity : Activity
     {
+    }
+
+    /// <summary>
+    /// The decoder listener of ProgramDetailsSingleActivity.cs: asks for a mutable bitmap.
+    /// </summary>
+    class ImageDecodeListener : Java.Lang.Object, Android.Graphics.ImageDecoder.IOnHeaderDecodedListener
+    {
+        public void OnHeaderDecoded(Android.Graphics.ImageDecoder decoder, Android.Graphics.ImageDecoder.ImageInfo info, Android.Graphics.ImageDecoder.Source source)
+        {
+            decoder.MutableRequired = true;
+        }
     }
 
     [Activity(Label = "", Exported = false)]
@@ -82,26 +68,6 @@ namespace EventApp
             add { }
             remove { }
         }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ProfileListActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class QRScannerActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class SettingActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class TicketActivity : Activity
-    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -181,6 +147,7 @@ namespace EventApp.HelperClasses
     public class BaseActivityHelper
     {
         public static System.Timers.Timer runoncet1;
+        public static bool isLicenceSlicked;
     }
 }
 

@@ -365,7 +365,7 @@ namespace Android.Widget
         Down = 130,
     }
 
-    public interface IAdapter
+    public partial interface IAdapter
     {
         int Count { get; }
         Java.Lang.Object GetItem(int position);
@@ -542,8 +542,9 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
 
         /// <summary>
-        /// The page is "loaded" at once: its client hears that it started and finished. A "javascript:" address runs
-        /// in the page shown and loads nothing.
+        /// The page is "loaded" on the next turn of the UI thread, as a real load ends later: the client set by then
+        /// (also one set just after this call) hears that it started and finished. A "javascript:" address runs in
+        /// the page shown and loads nothing; an address that is a download goes to the download listener.
         /// </summary>
         public void LoadUrl(string url)
         {
@@ -551,15 +552,22 @@ namespace Android.Webkit
             {
                 return;
             }
+            if (!Open(url))
+            {
+                return;
+            }
             Url = url;
             Went(url);
-            client?.OnPageStarted(this, url, null);
-            client?.OnPageFinished(this, url);
+            Host.Post(() =>
+            {
+                client?.OnPageStarted(this, url, null);
+                client?.OnPageFinished(this, url);
+            });
         }
 
         partial void Went(string url);
 
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Url = baseUrl ?? "data:" + mimeType;
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => ShowData(baseUrl ?? "data:" + mimeType, data);
         public void SetWebViewClient(WebViewClient client) => this.client = client;
     }
 }

@@ -118,7 +118,7 @@ public class DialogueTests : AppTest
 
         // The results page counts what the participants posted (other tests answer too).
         using var http = new HttpClient();
-        var token = screen.Split("/9003/")[1].Split('\n')[0].Trim();
+        var token = screen.Split("/9003/")[1].Split('\n', ' ')[0];
         var page = http.GetStringAsync($"{Server.Url}/api/GetResultsClient/Dialogue/9003/{token}").Result;
         Assert.Matches(@"Rank the talks: [1-9]\d* answers", page);
         Assert.Contains("Design systems: average 1", page);
@@ -178,7 +178,7 @@ public class DialogueTests : AppTest
         Phone.Run("slide scalingSeekBar 2");
         Phone.Run("tap submitButton");
         var screen = Phone.Run("wait");
-        var token = screen.Split("/9001/")[1].Split('\n')[0].Trim();
+        var token = screen.Split("/9001/")[1].Split('\n', ' ')[0];
 
         using var http = new HttpClient();
         var state = http.GetStringAsync($"{AppSettings.Current.StateManagementUrl}api/UserState/301?auth={token}").Result;

@@ -112,6 +112,19 @@ namespace EventApp.Core
         public static bool isinpicturemode { get; set; }
 
         /// <summary>
+        /// The code the LinkedIn sign-in page hands back; set by the sign-in screen, read when the
+        /// profile comes back to the front, cleared when the profile opens.
+        /// </summary>
+        public static string RedirectionCode { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The app's LinkedIn registration (client id, scope, redirect address), from the settings file.
+        /// </summary>
+        public static string ClientId => AppSettings.Current.LinkedinClientId;
+        public static string Scope => "r_liteprofile";
+        public static string RedirectUri => AppSettings.Current.ManageUrl + "Linkedin/Redirect";
+
+        /// <summary>
         /// The deep-link service key from the settings file.
         /// </summary>
         public static string BranchTestKey => AppSettings.Current.BranchKey;
@@ -226,6 +239,33 @@ namespace EventApp.Core
                 parts[i] = string.Concat(linked);
             }
             return string.Concat(parts);
+        }
+
+        /// <summary>
+        /// A PDF link wrapped in a viewer's "url=" parameter comes percent-encoded; it is decoded there,
+        /// so that the ".pdf" test and the "url=" split of the in-app browser see the PDF's own address.
+        /// Other addresses come back as they are.
+        /// </summary>
+        public static string AdjustPdfUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+            {
+                return url;
+            }
+            int at = url.IndexOf("url=", StringComparison.OrdinalIgnoreCase);
+            if (at < 0)
+            {
+                return url;
+            }
+            var inner = url.Substring(at + 4);
+            int end = inner.IndexOf('&');
+            var value = end < 0 ? inner : inner.Substring(0, end);
+            var decoded = Uri.UnescapeDataString(value);
+            if (!decoded.ToLowerInvariant().Contains(".pdf"))
+            {
+                return url;
+            }
+            return url.Substring(0, at + 4) + decoded + (end < 0 ? "" : inner.Substring(end));
         }
     }
 }
