@@ -98,4 +98,36 @@ public class AgendaTests : AppTest
         Assert.DoesNotContain("Welcome and introductions", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void ASessionOpensItsDetailAndSwipesToTheNext()
+    {
+        OpenAgenda();
+
+        var screen = Do("item recyclerView 1");
+        Assert.StartsWith("== ProgramDetailsSlideActivity ==", screen);
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
+        Assert.Contains("- (TextView): \"Community\"", screen);
+        Assert.Contains("txt_programTime (TextView): \"Tuesday, September 3, 2030 \\n6:00 PM - 6:15 PM\"", screen);
+        Assert.Contains("txt_programAddress (TextView): \"Main hall, Kirkegata 10, Stavanger\"", screen);
+        Assert.Contains("txt_programDescription (TextView): \"Who is here, what is planned, where the pizza is.\"", screen);
+
+        // The pager holds the sessions without a track: the next is the pizza, the last the walk.
+        screen = Do("swipe viewpager left");
+        Assert.Contains("txt_programInformationTitle (TextView): \"Pizza and networking\"", screen);
+        Assert.Contains("txt_programTime (TextView): \"Tuesday, September 3, 2030 \\n8:30 PM\"", screen);
+        Do("swipe viewpager left");
+        screen = Do("swipe viewpager left");
+        Assert.Contains("txt_programInformationTitle (TextView): \"Morning walk along the harbour\"", screen);
+
+        // Saved from its detail, the session counts in My Program; the calendar gets it to keep.
+        Do("tap txt_program_favicon");
+        Do("tap txt_program_addcalendaricon");
+        screen = Do("tap positive");
+        Assert.Contains("sent to another app: Intent { act=android.intent.action.INSERT dat=content://com.android.calendar/events", screen);
+        screen = Do("back");
+        Assert.StartsWith("== ProgramListingActivity ==", screen);
+        Assert.Contains("- (TextView): \"My Program (1)\"", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
 }

@@ -136,4 +136,109 @@ public class ProfileTests : AppTest
         // A second start finds no account either.
         Assert.StartsWith("== MainActivity ==", StartAgain());
     }
+
+    [Fact]
+    public void APhotoFromTheGalleryIsCroppedAndSavedWithTheProfile()
+    {
+        SignUpAndJoinSummit();
+        OpenProfile();
+
+        // The camera is closed without a picture: nothing changes.
+        Phone.Run("tap imgProfileIcon");
+        var screen = Phone.Run("tap txtTakePhoto");
+        Assert.Contains("[another app is open: android.media.action.IMAGE_CAPTURE]", screen);
+        screen = Phone.Run("cancel");
+        Assert.Contains("imgProfileIcon (ImageView): @drawable/participants_placeholder", screen);
+        Assert.DoesNotContain("[another app is open", screen);
+
+        Phone.Run("tap imgProfileIcon");
+        Phone.Run("tap txtFromGallery");
+        screen = Phone.Run("photo beach");
+        Assert.Contains("[another app is open: com.android.camera.action.CROP]", screen);
+        screen = Phone.Run("photo");
+        Assert.Matches(@"imgProfileIcon \(ImageView\): \S+_cropped\.jpg", screen);
+
+        Phone.Run("tap mLinUpdate");
+        Assert.Contains("\"Your profile has been updated.\"", Phone.Run("wait"));
+        Phone.Run("tap positive");
+        StartAgain();
+        screen = OpenProfile();
+        Assert.Contains("imgProfileIcon (ImageView): " + Server.Url + "/files/participants/", screen);
+    }
+
+    [Fact]
+    public void LinkedInFillsTheNamesAndPhotoOfTheMemberSignedIn()
+    {
+        SignUpAndJoinSummit();
+        OpenProfile();
+
+        var screen = Phone.Run("tap populateFromLinkedin");
+        Assert.StartsWith("== LinkedinAuthActivity ==", screen);
+        Assert.Contains("linkedinweb_webview (WebView): " + Server.Url + "/linkedin/oauth/v2/authorization?response_type=code", screen);
+        screen = Phone.Run("signin nobody");
+        Assert.StartsWith("? No LinkedIn member 'nobody'", screen);
+
+        Phone.Run("signin grace");
+        screen = Phone.Run("wait");
+        Assert.StartsWith("== ProfileListActivity ==", screen);
+        Assert.Contains("txtFirstName (EditText): \"Grace\"", screen);
+        Assert.Contains("txtLastName (EditText): \"Hopper\"", screen);
+        Assert.Contains("imgProfileIcon (ImageView): " + Server.Url + "/linkedin/media/grace-800.jpg", screen);
+
+        Phone.Run("tap mLinUpdate");
+        Phone.Run("wait");
+        Phone.Run("tap positive");
+        StartAgain();
+        screen = OpenProfile();
+        Assert.Contains("txtFirstName (EditText): \"Grace\"", screen);
+        Assert.Contains("imgProfileIcon (ImageView): " + Server.Url + "/files/participants/", screen);
+    }
+
+    [Fact]
+    public void SigningInWithGoogleLogsOnOnlyWithTheAddressSignedUpWith()
+    {
+        var email = $"ada.{Guid.NewGuid():N}@example.org";
+        Phone.Start();
+        Phone.Run("type text_input_edit_email " + email);
+        Phone.Run("tap cb_submit");
+        Phone.Run("tap btn_submit");
+
+        var screen = Phone.Run("tap googleside_layout");
+        Assert.Contains("[the browser is open: " + Server.Url + "/mobileauth/Google]", screen);
+        screen = Phone.Run("signin grace@example.org");
+        Assert.Contains("toast: This account is not recognised.", screen);
+        Assert.StartsWith("== RegistrationCodeActivity ==", screen);
+
+        Phone.Run("tap googleside_layout");
+        screen = Phone.Run("signin " + email);
+        Assert.StartsWith("== SegmentActivity ==", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
+    public void AnEMailAddressOfAnotherAccountIsNotSaved()
+    {
+        // Another participant of the application already gives this address.
+        var email = $"grace.{Guid.NewGuid():N}@example.org";
+        using (var http = new HttpClient())
+        {
+            string Post(string path, Dictionary<string, string> form) =>
+                http.PostAsync(Server.Url + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+            var created = System.Text.Json.JsonDocument.Parse(Post("/Client/CreateAccountPhoneAutoUsernameAndPassword", new() { ["appid"] = "1001", ["FirstName"] = "Grace", ["LastName"] = "Hopper" })).RootElement;
+            var auth = System.Text.Json.JsonDocument.Parse(Post("/MobileAuth/Auth", new() { ["appid"] = "1001", ["Username"] = created.GetProperty("Username").GetString(), ["Password"] = created.GetProperty("Password").GetString() })).RootElement.GetProperty("SessionIdentifier").GetString();
+            var id = System.Text.Json.JsonDocument.Parse(Post("/Participant/GetMyParticipantInfo", new() { ["auth"] = auth })).RootElement.GetProperty("Id").GetInt32();
+            Post("/Participant/UpdateMyParticipantInfo", new() { ["auth"] = auth, ["Id"] = id.ToString(), ["FirstName"] = "Grace", ["LastName"] = "Hopper", ["Email"] = email });
+        }
+        SignUpAndJoinSummit();
+        OpenProfile();
+
+        Phone.Run("type txtEmail " + email);
+        Phone.Run("tap mLinUpdate");
+        var screen = Phone.Run("wait");
+        Assert.Contains("the e-mail address or name is already in use", screen);
+
+        Phone.Run("tap positive");
+        StartAgain();
+        Assert.Contains("txtEmail (EditText): \"\" (hint: Email)", OpenProfile());
+    }
 }
