@@ -170,4 +170,25 @@ public class AgendaTests : AppTest
         Assert.Contains("[alarm 0] 2030-09-03 15:55 UTC: AlarmReceiver (Welcome and introductions)", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void ASessionsSpeakerLeadsToAnotherSessionOpenedAlone()
+    {
+        OpenAgenda();
+        Do("item recyclerView 1");
+        var screen = Do("wait");
+        Assert.Contains("listView_linkedInfo (NonScrollableListView): 1 rows", screen);
+        Assert.Contains("| Grace Hopper |", screen);
+
+        Do("item listView_linkedInfo 0");
+        screen = Do("wait");
+        Assert.StartsWith("== InformationDetailsSingleActivity ==", screen);
+        Assert.Contains("| Design systems in practice | Tuesday, Sep 3, 2030 | 6:30 PM - 6:45 PM", screen);
+
+        screen = Do("item LinkedProgramListView 1");
+        Assert.StartsWith("== ProgramDetailsSingleActivity ==", screen);
+        Assert.Contains("txt_programInformationTitle (TextView): \"Design systems in practice\"", screen);
+        Assert.Contains("txt_programDescription (TextView): \"What a small team keeps in its design system.\"", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
 }
