@@ -14,16 +14,6 @@ namespace EventApp
     {
     }
 
-    [Activity(Label = "", Exported = false)]
-    public class EvaluationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ProgramQuestionsDetailsActivity : Activity
-    {
-    }
-
     /// <summary>
     /// The virtual meeting sheet of a session; shows nothing until its file compiles.
     /// </summary>

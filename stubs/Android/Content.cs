@@ -60,6 +60,7 @@ namespace Android.Content
                         AlarmService => new AlarmManager(),
                         DownloadService => new DownloadManager(),
                         WindowService => new AndroidStub.WindowManager(),
+                        ActivityService => new ActivityManager(),
                         _ => null,
                     };
                     services[name] = service;

@@ -238,6 +238,7 @@ namespace Android.Text
         Null = 0,
         ClassText = 1,
         TextFlagCapSentences = 16384,
+        TextFlagMultiLine = 131072,
     }
 }
 

@@ -88,6 +88,9 @@ namespace Device
                     case "slide" when parts.Length == 3 && int.TryParse(parts[2], out int value):
                         error = ui.Invoke(() => Find(parts[1]) is SeekBar bar ? (bar.Enabled ? Slide(bar, value) : $"'{parts[1]}' is disabled") : $"no slider '{parts[1]}' on the screen");
                         break;
+                    case "rate" when parts.Length == 3 && float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float stars):
+                        error = ui.Invoke(() => Find(parts[1]) is RatingBar stars2 ? (stars2.Enabled ? Rate(stars2, stars) : $"'{parts[1]}' is disabled") : $"no rating bar '{parts[1]}' on the screen");
+                        break;
                     case "drag" when parts.Length == 3 && parts[2].Split(' ') is [var f, var t] && int.TryParse(f, out int from) && int.TryParse(t, out int to):
                         error = ui.Invoke(() => Find(parts[1]) is AndroidX.RecyclerView.Widget.RecyclerView list
                             ? (list.DragRow(from, to) ? null : $"rows {from} and {to} of '{parts[1]}' can't be dragged")
@@ -141,7 +144,7 @@ namespace Device
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -214,6 +217,12 @@ namespace Device
                 return $"'{target}' is disabled";
             }
             view.PerformClick();
+            return null;
+        }
+
+        static string Rate(RatingBar bar, float stars)
+        {
+            bar.Rate(stars);
             return null;
         }
 
@@ -297,7 +306,8 @@ namespace Device
             }
             foreach (var root in Roots().Reverse())
             {
-                var found = All(root).Where(v => v.IsShown && v.Id != 0 && ResourceTable.Name(v.Id) == idName).Skip(skip).FirstOrDefault();
+                // A view made in code has no id: its class name stands for it (e.g. "EditText#1").
+                var found = All(root).Where(v => v.IsShown && (v.Id != 0 ? ResourceTable.Name(v.Id) == idName : v.GetType().Name == idName)).Skip(skip).FirstOrDefault();
                 if (found != null)
                 {
                     return found;
@@ -473,6 +483,7 @@ namespace Device
                 TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
                 SeekBar b => $"{b.Progress} (of {b.Min}..{b.Max})",
+                RatingBar r => $"{r.Rating:0.#} of {r.NumStars} stars",
                 ProgressBar => "(busy)",
                 WebView w => w.ScreenText,
                 Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",

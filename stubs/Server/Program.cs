@@ -430,7 +430,8 @@ Map("/api/DialogueIngestor", r =>
     }
     foreach (var item in body["Items"]?.AsArray() ?? new JsonArray())
     {
-        var n = Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
+        var n = (string)body["Route"] == "program" ? SessionQuestion(s.EventId, (int?)body["ProgramId"] ?? -1, (int?)item["ItemId"] ?? -1)
+            : Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
         var data = item["Data"]?.AsArray().Select(x => ((int)x["Id"], (int?)x["Val"] ?? 0)).ToList() ?? new List<(int, int)>();
         var options = n?["NotificationOptions"]?.AsArray().Select(o => (int)o["Id"]).ToList() ?? new List<int>();
         string text = (string)item["Text"];
@@ -667,8 +668,8 @@ MapAuth("/Program/ListProgram", (r, s) =>
         ProgramItems = sessions,
         Tags = agenda?["Tags"]?.DeepClone() ?? new JsonArray(),
         TrackInformations = agenda?["Tracks"]?.DeepClone() ?? new JsonArray(),
-        EvaluationQuestions = new JsonArray(),
-        ParticipantQuestions = new JsonArray(),
+        EvaluationQuestions = since ? new JsonArray() : agenda?["EvaluationQuestions"]?.DeepClone() ?? new JsonArray(),
+        ParticipantQuestions = since ? new JsonArray() : agenda?["ParticipantQuestions"]?.DeepClone() ?? new JsonArray(),
         DeletedPrograms = new JsonArray(),
         DeletedTrackInformations = new JsonArray(),
         DeletedEvaluationQuestions = new JsonArray(),
@@ -1055,9 +1056,55 @@ Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
     return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
 });
 
+// ---- session questions and evaluation (issue 15): a session's questions are answered through the dialogue
+// ingestor (Route "program", above); its evaluation is posted here ----
+var evaluations = new Dictionary<(int Account, int ProgramId), List<(int QuestionId, string Answer)>>();
+
+// The answers (form: ProgramId, ProgramEvaluationsDtos[i].EvaluationQuestionId / .Answer) to the evaluation questions
+// of a session of the session's event; a later post replaces the earlier one. Refused: a session without those
+// questions, no answers, or a grade that is not a whole number of stars from 1 to 5.
+MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
+{
+    int programId = int.TryParse(r["ProgramId"], out var pid) ? pid : -1;
+    var session = seed["Agenda"]?[s.EventId.ToString()]?["Sessions"]?.AsArray().FirstOrDefault(p => (int)p["Id"] == programId);
+    var asked = session?["EvaluationQuestionIds"]?.AsArray().Select(x => int.Parse(x.ToString())).ToList() ?? new List<int>();
+    var answers = new List<(int QuestionId, string Answer)>();
+    for (int i = 0; r[$"ProgramEvaluationsDtos[{i}].EvaluationQuestionId"] is string id; i++)
+    {
+        answers.Add((int.TryParse(id, out var q) ? q : -1, r[$"ProgramEvaluationsDtos[{i}].Answer"]));
+    }
+    var questions = seed["Agenda"]?[s.EventId.ToString()]?["EvaluationQuestions"]?.AsArray() ?? new JsonArray();
+    bool BadGrade((int QuestionId, string Answer) a) => (string)questions.FirstOrDefault(q => (int)q["Id"] == a.QuestionId)?["Type"] == "Grade"
+        && !(int.TryParse(a.Answer, out var stars) && stars >= 1 && stars <= 5);
+    if (answers.Count == 0 || answers.Any(a => !asked.Contains(a.QuestionId) || string.IsNullOrWhiteSpace(a.Answer) || BadGrade(a)))
+    {
+        return Problem("invalid evaluation", "The session can't take these answers");
+    }
+    evaluations[(s.Account.Id, programId)] = answers;
+    return new { Success = true, ErrorOccured = false };
+});
+
 app.Run();
 
 // ---- helpers ----
+
+// A question of a session (Route "program" of the dialogue ingestor) in the form the ingestor checks: its options
+// as NotificationOptions; null when the session of the event does not ask it.
+JsonObject SessionQuestion(int eventId, int programId, int questionId)
+{
+    var agenda = seed["Agenda"]?[eventId.ToString()];
+    var session = agenda?["Sessions"]?.AsArray().FirstOrDefault(p => (int)p["Id"] == programId);
+    if (session?["ProgramQuestionIds"]?.AsArray().Any(x => x.ToString() == questionId.ToString()) != true
+        || agenda?["ParticipantQuestions"]?.AsArray().FirstOrDefault(q => (int)q["id"] == questionId) is not JsonObject q)
+    {
+        return null;
+    }
+    return new JsonObject
+    {
+        ["Id"] = questionId,
+        ["NotificationOptions"] = new JsonArray(q["programQuestionOptions"]?.AsArray().Select(o => (JsonNode)new JsonObject { ["Id"] = (int)o["Id"] }).ToArray() ?? Array.Empty<JsonNode>()),
+    };
+}
 void Map(string path, Func<Req, object> handler)
 {
     app.MapMethods(path, new[] { "GET", "POST" }, async (HttpRequest request) =>

@@ -450,7 +450,7 @@ namespace EventApp
                             CustomAndHudDialog.Shared.Dismiss();
                             CallFinalMessage("Success");
 
-                            IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_API_KEY"));
+                            IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_API_KEY"));
                             stateManager.PostStateEntityToServer(_authToken, _eventId);
                         }                        
                     });

@@ -8,17 +8,11 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
-using EventApp.Core.ControllerEx;
 using EventApp.Core.HelperClasses;
-using EventApp.Core.ModelEx;
-using EventApp.Core.SqlQueries;
 using EventApp.HelperClasses;
-using EventApp.Helpers.CustomAlertDialogs;
-using Google.Android.Material.FloatingActionButton;
 using RenleDex.Standard;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
-using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using System;
 
 namespace EventApp

@@ -361,7 +361,7 @@ namespace EventApp
                                 // The success result uses HandleClicked as its callback, which
                                 // closes the page and returns the question id to the host.
                                 DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.success), Resources.GetString(Resource.String.saved_successful), HandleClicked,true);
-                                ((UserStateManagement.Standard.Interfaces.IUserStateManagement)new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_KEY"))).PostStateEntityToServer(_authToken, this._eventId);
+                                ((UserStateManagement.Standard.Interfaces.IUserStateManagement)new UserStateManagement.Standard.Helpers.StateManager(new UserStateManagement.Standard.Model.StateManagerParams(new EventApp.Core.HelperClasses.UserStateAPI.UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_KEY"))).PostStateEntityToServer(_authToken, this._eventId);
 
                             }
                             else

@@ -23,9 +23,9 @@ using AndroidX.Core.Widget;
 using Google.Android.Material.AppBar;
 using AndroidX.AppCompat.App;
 using RenleDex.Standard.Model;
+using ProgramQuestionResponse = RenleDex.Standard.Model.ProgramQuestionResponse;
 
 using RenleDex.Standard.DB;
-using AndroidX.CoordinatorLayout.Widget;
 using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Api;
 
@@ -309,7 +309,7 @@ namespace EventApp
 
                                     // The state sync is only started after a successful post. Its
                                     // result is not awaited here.
-                                    new StateManager(new StateManagerParams(new UserStateLocalDB(), "https://statemanagement.example/", "YOUR_STATE_MANAGEMENT_KEY")).PostStateEntityToServer(_authToken, _eventId);
+                                    new StateManager(new StateManagerParams(new UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_KEY")).PostStateEntityToServer(_authToken, _eventId);
                                 }
                                 else
                                 {

@@ -39,7 +39,7 @@ namespace EventApp
 {
 
 
-    public static class Util
+    public static partial class Util
     {
         public static double FontScaleFactor = 1.09;
         public static float TabFontScaleFactor = 1.5f;

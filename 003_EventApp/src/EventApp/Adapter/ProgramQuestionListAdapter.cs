@@ -8,16 +8,13 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Bumptech.Glide;
-using Bumptech.Glide.Load.Resource.Gif;
 using Bumptech.Glide.Request;
 using EventApp.Adapter.ViewHolder;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
-using Java.Interop;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
 using Newtonsoft.Json;
-using static Android.Provider.ContactsContract;
 
 namespace EventApp.Adapter
 {

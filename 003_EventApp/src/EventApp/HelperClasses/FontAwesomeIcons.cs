@@ -7,5 +7,6 @@ namespace EventApp.HelperClasses
     {
         public static string CircleXMark => FontAwesomeCodeHelper.REDCROSSICON;
         public static string Xmark => FontAwesomeCodeHelper.CROSSICON;
+        public static string AngleLeft => "\uF104";
     }
 }

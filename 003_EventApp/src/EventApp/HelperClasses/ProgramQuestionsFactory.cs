@@ -31,10 +31,10 @@ namespace EventApp.HelperClasses
             {
                 switch (ProgramQuestion.Type)
                 {
-                    case ProgramQuestionType.text:
+                    case ProgramQuestionType.Text:
                         fragment = new ProgramQuestionsTextActionFragment(ProgramQuestion, programid);
                         break;
-                    case ProgramQuestionType.choice:
+                    case ProgramQuestionType.ChoiceAction:
                         fragment = new ProgramQuestionsSingleChoiceFragment(ProgramQuestion, programid);
                         break;
                 }
