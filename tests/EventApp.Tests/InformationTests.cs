@@ -257,8 +257,8 @@ public class InformationTests : AppTest
         screen = Phone.Run("item listView_linkedInfo 0");
 
         Assert.StartsWith("== InformationDetailsSingleActivity ==", screen);
-        Assert.Contains("InformationHeaderTitle (TextView): \"Kari Nordmann\"", screen);
-        Assert.Contains("SpeakerTittle (TextView): \"Community organiser\"", screen);
+        Assert.Contains("InformationHeaderTitle (TextView): \"Grace Hopper\"", screen);
+        Assert.Contains("SpeakerTittle (TextView): \"Language designer\"", screen);
 
         screen = Phone.Run("tap txtBackIcon");
 
