@@ -245,7 +245,7 @@ namespace Android.App
     /// The system's view of running processes, tasks and services: this app's process, in the foreground while an
     /// activity is on the screen; its top activity; no services keep running in the background.
     /// </summary>
-    public class ActivityManager : Java.Lang.Object
+    public partial class ActivityManager : Java.Lang.Object
     {
         public class RunningAppProcessInfo : Java.Lang.Object
         {

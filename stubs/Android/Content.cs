@@ -60,7 +60,7 @@ namespace Android.Content
                         AlarmService => new AlarmManager(),
                         DownloadService => new DownloadManager(),
                         WindowService => new AndroidStub.WindowManager(),
-                        ActivityService => new Android.App.ActivityManager(),
+                        ActivityService => new ActivityManager(),
                         _ => null,
                     };
                     services[name] = service;
