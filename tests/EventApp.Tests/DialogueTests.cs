@@ -9,7 +9,8 @@ namespace EventApp.Tests;
 
 /// <summary>
 /// Issue 10: the dialogues of the seed's Harbour Summit (menu Dialogue) - the list, its folders and
-/// filter, each kind of item answered, the results and the user state posted to the state service.
+/// filter, each kind of item answered, the results, the linked session and information item, and the
+/// user state posted to the state service.
 /// </summary>
 public class DialogueTests : AppTest
 {
@@ -167,6 +168,36 @@ public class DialogueTests : AppTest
         var rows = screen.Split('\n').Where(l => l.Contains("| just now |")).ToList();
         Assert.Contains("\uf00c", rows.Single(l => l.Contains("What should we improve?")));
         Assert.DoesNotContain("\uf00c", rows.Single(l => l.Contains("Rate the venue")));
+    }
+
+    [Fact]
+    public void ResultsShowInTheItemAndItsLinkedSessionAndInformationOpenTheirScreens()
+    {
+        OpenMenu(JoinSummit("Eva"), "Dialogue");
+
+        // Before answering, View response turns the item to its results page; View question back.
+        Phone.Run("item rv_top_recyclerView 0");
+        Phone.Run("wait");
+        var screen = Phone.Run("tap viewResponseButton");
+        Assert.Matches(@"ResponseWebView \(WebView\): .*/api/GetResultsClient/Dialogue/9001/.* text: ""Rate the venue: \d+ answers", screen);
+        screen = Phone.Run("tap viewResponseButton");
+        Assert.Contains("scalingSeekBar (SeekBar)", screen);
+
+        // The welcome item links a session of the agenda and an information item.
+        Phone.Run("back");
+        Phone.Run("item rv_top_recyclerView 4");
+        screen = Phone.Run("wait");
+        Assert.Contains("[0] Opening keynote", screen);
+        Assert.Contains("[1] Venue guide", screen);
+
+        screen = Phone.Run("item recyclerViewLinkedItems 0");
+        Assert.StartsWith("== ProgramDetailsSingleActivity ==", screen);
+        Assert.Contains("txt_programInformationTitle (TextView): \"Opening keynote\"", screen);
+
+        Phone.Run("back");
+        screen = Phone.Run("item recyclerViewLinkedItems 1");
+        Assert.StartsWith("== InformationDetailsSingleActivity ==", screen);
+        Assert.Contains("InformationHeaderTitle (TextView): \"Venue guide\"", screen);
     }
 
     [Fact]
