@@ -272,7 +272,7 @@ namespace Android.Graphics.Drawables
 
     public partial class Drawable
     {
-        public int IntrinsicHeight => -1;
+        public virtual int IntrinsicHeight => -1;
 
         public void SetBounds(int left, int top, int right, int bottom)
         {

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content.PM;
 using Android.Webkit;
 using Android.Widget;
-using EventApp.Helpers;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -13,9 +12,6 @@ using static EventApp.WebviewActivity;
 using EventApp.Core;
 using EventApp.Core.HelperClasses;
 using EventApp.HelperClasses;
-using EventApp.SocialMediaFeeds;
-using EventApp.Core.Models.GoldMembershipModels;
-using EventApp.Core.Models;
 using Android.Graphics;
 using Android.Text.Method;
 

@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.Runtime;
 using Android.Webkit;
 using Android.Widget;
-using EventApp.Helpers;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -3,7 +3,6 @@ using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Font = Microsoft.Maui.Font;
 
 namespace EventApp.HelperClasses
 {

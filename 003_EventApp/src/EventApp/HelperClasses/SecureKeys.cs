@@ -9,5 +9,6 @@ namespace EventApp.HelperClasses
     {
         public const string GlobalEventId = SecureStorageKey.GlobalEventId;
         public const string AuthToken = SecureStorageKey.AuthToken;
+        public const string EventLang = SecureStorageKey.EventLang;
     }
 }

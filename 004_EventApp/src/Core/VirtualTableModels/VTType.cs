@@ -12,5 +12,12 @@ public enum VTType
     Information = 1,
     Participant = 2,
     Dialogue = 3,
-    MyInformation = 4
+    MyInformation = 4,
+    // The names the full-text search's rows go by: a session, a question and answer (a kind of its
+    // own), a person, a dialogue and an information document.
+    PROGRAM = Program,
+    QA = 5,
+    FAMILY = Participant,
+    DIALOGUE = Dialogue,
+    INFORMATIONDOCUMENT = Information
 }
