@@ -168,6 +168,47 @@ public abstract class AppTest : IDisposable
     }
 
     /// <summary>
+    /// Signs up by name and joins the seed's Harbour Summit 2030 in Workshop B, skipping the dinner
+    /// question and picking one interest; returns the home screen, its menu open.
+    /// </summary>
+    protected string JoinSummit(string firstName = "Ada", string lastName = "Lovelace")
+    {
+        var screen = SignUpWithoutPassword(firstName, lastName);
+        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
+        {
+            screen = Phone.Run("wait");
+        }
+        Phone.Run("item eventListRecyclerView " + Row(screen, "Harbour Summit 2030"));
+        Phone.Run("tap btn_JoinNow");
+        Phone.Run("item OptionsRecyclerView 1");
+        Phone.Run("tap NextButtonLayout");
+        Phone.Run("tap SkipButton");
+        Phone.Run("item recyler 0");
+        Phone.Run("tap btn_continue");
+        return Phone.Run("wait");
+    }
+
+    /// <summary>
+    /// Taps the menu row whose text holds the label given; returns the screen once it settled.
+    /// </summary>
+    protected string OpenMenu(string screen, string label)
+    {
+        if (!screen.Contains("| " + label))
+        {
+            screen = Phone.Run("wait");
+        }
+        Phone.Run("item recyclerView_menu " + Row(screen, "| " + label));
+        return Phone.Run("wait");
+    }
+
+    /// <summary>The index of the first list row holding the text.</summary>
+    protected static string Row(string screen, string text)
+    {
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains(text));
+        return row[1..row.IndexOf(']')];
+    }
+
+    /// <summary>
     /// A started app leaves process-wide state behind that a new install would not have: the
     /// menu's refresh timer and the event's language. Both are put back for the next test.
     /// </summary>

@@ -17,41 +17,6 @@ public class DialogueTests : AppTest
     {
     }
 
-    /// <summary>
-    /// Signs up, joins the Harbour Summit (its workshop and one interest) and returns the home screen.
-    /// </summary>
-    private string JoinSummit(string firstName)
-    {
-        var screen = SignUpWithoutPassword(firstName, "Dahl");
-        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
-        {
-            screen = Phone.Run("wait");
-        }
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        Phone.Run("tap btn_continue");
-        return Phone.Run("wait");
-    }
-
-    /// <summary>
-    /// Taps the menu row whose text holds the label given; returns the screen once it settled.
-    /// </summary>
-    private string OpenMenu(string screen, string label)
-    {
-        if (!screen.Contains("| " + label))
-        {
-            screen = Phone.Run("wait");
-        }
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains("| " + label));
-        Phone.Run("item recyclerView_menu " + row[1..row.IndexOf(']')]);
-        return Phone.Run("wait");
-    }
-
     [Fact]
     public void MenuDialogueListsTheItemsAndFoldersAndFiltersThem()
     {

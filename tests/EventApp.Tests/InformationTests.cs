@@ -48,31 +48,6 @@ public class InformationTests : AppTest
         return Phone.Run("item recyclerView_menu 1");
     }
 
-    /// <summary>
-    /// Signs up and joins the seed's Harbour Summit 2030 in Workshop B, skipping the dinner question and
-    /// picking one interest; returns the home screen with the drawer open.
-    /// </summary>
-    private string SummitHome()
-    {
-        var screen = EventList();
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        Phone.Run("tap btn_continue");
-        return Phone.Run("wait");
-    }
-
-    /// <summary>The row number of a drawer entry.</summary>
-    private static string MenuRow(string screen, string title)
-    {
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.EndsWith("| " + title));
-        return row[1..row.IndexOf(']')];
-    }
-
     [Fact]
     public void MenuInformationShowsFoldersAndItemsAFolderItsListAndTheItemsSwipeOn()
     {
@@ -117,14 +92,14 @@ public class InformationTests : AppTest
     [Fact]
     public void FoldersPinnedToTheDrawerOpenTheirListTheirOneItemOrNothingForOtherGroups()
     {
-        var screen = SummitHome();
+        var screen = JoinSummit();
 
         Assert.Contains("| Venue", screen);
         Assert.Contains("| Wi-Fi", screen);
         Assert.Contains("| Workshop A room", screen);
 
         // Several items: the folder's list, with the item for this participant's workshop (B).
-        screen = Phone.Run("item recyclerView_menu " + MenuRow(screen, "Venue"));
+        screen = OpenMenu(screen, "Venue");
 
         Assert.StartsWith("== InformationSpeakerActivity ==", screen);
         Assert.Contains("lblMainHeaderTitle (TextView): \"Venue\"", screen);
@@ -133,7 +108,7 @@ public class InformationTests : AppTest
 
         // One item: its page at once.
         screen = Phone.Run("tap txtBackIcon");
-        screen = Phone.Run("item recyclerView_menu " + MenuRow(screen, "Wi-Fi"));
+        screen = OpenMenu(screen, "Wi-Fi");
 
         Assert.StartsWith("== InformationDetailsSlideFromMenuActivity ==", screen);
         Assert.Contains("InformationHeaderTitle (TextView): \"Wi-Fi\"", screen);
@@ -141,7 +116,7 @@ public class InformationTests : AppTest
 
         // Only for Workshop A: an empty list here.
         screen = Phone.Run("tap txtBackIcon");
-        screen = Phone.Run("item recyclerView_menu " + MenuRow(screen, "Workshop A room"));
+        screen = OpenMenu(screen, "Workshop A room");
 
         Assert.StartsWith("== InformationSpeakerActivity ==", screen);
         Assert.Contains("InformationListView (ListView): 0 rows", screen);
@@ -202,8 +177,8 @@ public class InformationTests : AppTest
     [Fact]
     public void AFileGoesToThePhonesViewerAndAPlaceToTheMap()
     {
-        var screen = SummitHome();
-        Phone.Run("item recyclerView_menu " + MenuRow(screen, "Venue"));
+        var screen = JoinSummit();
+        OpenMenu(screen, "Venue");
 
         screen = Phone.Run("item InformationListView 0");
 

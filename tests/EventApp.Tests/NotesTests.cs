@@ -50,37 +50,10 @@ public class NotesTests : AppTest
         Assert.DoesNotContain("! crash", screen);
     }
 
-    /// <summary>
-    /// Signs up as Jon Berg and joins the seed's Harbour Summit in Workshop B (its information
-    /// folders pinned to the menu); returns the home screen, its menu open.
-    /// </summary>
-    private string JoinSummitInWorkshopB()
-    {
-        var screen = SignUpWithoutPassword("Jon", "Berg");
-        screen = screen.StartsWith("== AddEventActivity ==") ? screen : Phone.Run("wait");
-        Assert.StartsWith("== AddEventActivity ==", screen);
-        Phone.Run("item eventListRecyclerView " + Row(screen, "Harbour Summit 2030"));
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("wait");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        Phone.Run("tap btn_continue");
-        return Phone.Run("wait");
-    }
-
-    /// <summary>The index of the list row that holds the text.</summary>
-    private static string Row(string screen, string text)
-    {
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains(text));
-        return row[1..row.IndexOf(']')];
-    }
-
     [Fact]
     public void AnInformationItemsLocationOpensTheMapAndAPlaceWithoutCoordinatesDoesNot()
     {
-        var screen = JoinSummitInWorkshopB();
+        var screen = JoinSummit("Jon", "Berg");
         // A pinned folder opened before the event's information has arrived may list nothing yet
         // (the fetch it starts is not awaited); on the app's next start it lists the items.
         Phone.Run("item recyclerView_menu " + Row(screen, "| Venue"));
@@ -128,7 +101,7 @@ public class NotesTests : AppTest
     public void MyInformationWithNoRowsForTheParticipantShowsTheEmptyLabel()
     {
         // The Summit's rows are for Workshop A only.
-        var screen = JoinSummitInWorkshopB();
+        var screen = JoinSummit("Jon", "Berg");
         Assert.Contains("| My Information", screen);
 
         Phone.Run("item recyclerView_menu " + Row(screen, "| My Information"));

@@ -20,26 +20,9 @@ public class ParticipantTests : AppTest
     /// </summary>
     private string OpenParticipantsOfTheSummit(string firstName, string lastName)
     {
-        var screen = SignUpWithoutPassword(firstName, lastName);
-        screen = screen.StartsWith("== AddEventActivity ==") ? screen : Phone.Run("wait");
-        Phone.Run("item eventListRecyclerView " + Row(screen, "Harbour Summit 2030"));
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        Phone.Run("tap btn_continue");
-        screen = Phone.Run("wait");
+        var screen = JoinSummit(firstName, lastName);
         Assert.StartsWith("== BrandActivity ==", screen);
-        Phone.Run("item recyclerView_menu " + Row(screen, "| Participants"));
-        return Phone.Run("wait");
-    }
-
-    /// <summary>The index of the first list row holding the text.</summary>
-    private static string Row(string screen, string text)
-    {
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains(text));
-        return row[1..row.IndexOf(']')];
+        return OpenMenu(screen, "Participants");
     }
 
     [Fact]

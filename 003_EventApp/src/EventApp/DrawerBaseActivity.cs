@@ -162,6 +162,28 @@ namespace EventApp
          ));
             });
         }
+        /// <summary>
+        /// The caller's standard extras (AddValueInIntent) when it passed them, else the stored
+        /// values.
+        /// </summary>
+        protected async Task GetValuesFromIntentOrPrefsAsync()
+        {
+            if ((_appId = Intent.GetIntExtra("_appId", 0)) > 0)
+            {
+                _eventId = Intent.GetIntExtra("_eventId", 0);
+                participantId = Intent.GetIntExtra("participantId", 0);
+                _participantGroups = Intent.GetStringExtra("participantGroups");
+                _authToken = Intent.GetStringExtra("_authToken");
+                _applicationInfo = Util.GetObject<ApplicationInformation>(Intent, "applicationInfo");
+                _currentEventInfo = Util.GetObject<AllEvents>(Intent, "_currentEventInfo");
+                _myParticipantInfo = Util.GetObject<Participant>(Intent, "_myParticipantInfo");
+            }
+            else
+            {
+                await GetValuesFromPrefsAsync();
+            }
+        }
+
         private const int SCANNER_REQUEST = 7;
         /// <summary>
         /// Loads the current app id, event id, auth token, app, event and participant records from

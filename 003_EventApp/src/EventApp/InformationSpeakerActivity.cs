@@ -67,20 +67,7 @@ namespace EventApp
         /// </summary>
         private async void LoadAsync()
         {
-            if ((_appId = Intent.GetIntExtra("_appId", 0)) > 0)
-            {
-                _eventId = Intent.GetIntExtra("_eventId", 0);
-                participantId = Intent.GetIntExtra("participantId", 0);
-                _participantGroups = Intent.GetStringExtra("participantGroups");
-                _authToken = Intent.GetStringExtra("_authToken");
-                _applicationInfo = Util.GetObject<ApplicationInformation>(Intent, "applicationInfo");
-                _currentEventInfo = Util.GetObject<AllEvents>(Intent, "_currentEventInfo");
-                _myParticipantInfo = Util.GetObject<Participant>(Intent, "_myParticipantInfo");
-            }
-            else
-            {
-                await GetValuesFromPrefsAsync();
-            }
+            await GetValuesFromIntentOrPrefsAsync();
             customBranding = _currentEventInfo?.CustomBrandingTheme;
             // As the listing: the server's changes first when there is a connection (a pinned
             // folder may be opened before the listing ever was).

@@ -37,21 +37,7 @@ namespace EventApp
             // the views are looked up afterwards on the UI thread.
             Task.Run(async () =>
             {
-                _appId = Intent.GetIntExtra("_appId", 0);
-                if (_appId > 0)
-                {
-                    _eventId = Intent.GetIntExtra("_eventId", 0);
-                    participantId = Intent.GetIntExtra("participantId", 0);
-                    _participantGroups = Intent.GetStringExtra("participantGroups");
-                    _authToken = Intent.GetStringExtra("_authToken");
-                    _applicationInfo = Util.GetObject<ApplicationInformation>(Intent, "applicationInfo");
-                    _currentEventInfo = Util.GetObject<AllEvents>(Intent, "_currentEventInfo");
-                    _myParticipantInfo = Util.GetObject<Participant>(Intent, "_myParticipantInfo");
-                }
-                else
-                {
-                    await GetValuesFromPrefsAsync();
-                }
+                await GetValuesFromIntentOrPrefsAsync();
                 if (_currentEventInfo != null)
                 {
                     eventCode = _currentEventInfo.EventCode;
