@@ -14,16 +14,6 @@ namespace EventApp
     {
     }
 
-    [Activity(Label = "", Exported = false)]
-    public class EvaluationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ProgramQuestionsDetailsActivity : Activity
-    {
-    }
-
     /// <summary>
     /// The virtual meeting sheet of a session; shows nothing until its file compiles.
     /// </summary>
@@ -36,11 +26,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class WelcomeActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ChatNoProfile : Activity
     {
     }
 
@@ -93,7 +78,6 @@ namespace EventApp
     public class VirtualMeetingHelperActivity : Activity
     {
     }
-
 }
 
 namespace EventApp.HelperClasses
@@ -105,13 +89,5 @@ namespace EventApp.HelperClasses
     {
         public static System.Timers.Timer runoncet1;
         public static bool isLicenceSlicked;
-    }
-}
-
-namespace Ixvovik.Android.Modules.Chat.Views
-{
-    [global::Android.App.Activity(Label = "", Exported = false)]
-    public class ChatWebActivity : global::Android.App.Activity
-    {
     }
 }

@@ -54,13 +54,13 @@ namespace Android.Content
                     service = name switch
                     {
                         ConnectivityService => new Android.Net.ConnectivityManager(),
-                        ActivityService => new ActivityManager(),
                         InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                         NotificationService => new NotificationManager(),
                         AccessibilityService => new Android.Views.Accessibility.AccessibilityManager(),
                         AlarmService => new AlarmManager(),
                         DownloadService => new DownloadManager(),
                         WindowService => new AndroidStub.WindowManager(),
+                        ActivityService => new ActivityManager(),
                         _ => null,
                     };
                     services[name] = service;

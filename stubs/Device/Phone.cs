@@ -56,7 +56,6 @@ namespace Device
         /// <summary>Starts the activity marked MainLauncher = true and returns the first screen.</summary>
         public string Start()
         {
-            Android.App.Application.StartProcess(app);
             var launcher = Host.MainLauncher(app) ?? throw new InvalidOperationException("No activity has [Activity(MainLauncher = true)] in " + app.GetName().Name);
             Host.StartActivity(new Intent { ComponentType = launcher, Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask));
             Settle();
@@ -88,6 +87,9 @@ namespace Device
                         break;
                     case "slide" when parts.Length == 3 && int.TryParse(parts[2], out int value):
                         error = ui.Invoke(() => Find(parts[1]) is SeekBar bar ? (bar.Enabled ? Slide(bar, value) : $"'{parts[1]}' is disabled") : $"no slider '{parts[1]}' on the screen");
+                        break;
+                    case "rate" when parts.Length == 3 && float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float stars):
+                        error = ui.Invoke(() => Find(parts[1]) is RatingBar stars2 ? (stars2.Enabled ? Rate(stars2, stars) : $"'{parts[1]}' is disabled") : $"no rating bar '{parts[1]}' on the screen");
                         break;
                     case "drag" when parts.Length == 3 && parts[2].Split(' ') is [var f, var t] && int.TryParse(f, out int from) && int.TryParse(t, out int to):
                         error = ui.Invoke(() => Find(parts[1]) is AndroidX.RecyclerView.Widget.RecyclerView list
@@ -122,6 +124,10 @@ namespace Device
                     case "signin" when parts.Length == 2:
                         error = SignIn(parts[1]);
                         break;
+                    case "page" when parts.Length >= 2:
+                        // The hosted web page's script calls the app's method (the chat's web front end).
+                        error = Page(string.Join(' ', parts.Skip(1)));
+                        break;
                     case "alarms":
                         // The alarms set on the device, by time.
                         info = ui.Invoke(() => string.Join("\n", Host.DescribeAlarms().DefaultIfEmpty("no alarm is set")));
@@ -142,7 +148,7 @@ namespace Device
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, page <method> [json args], quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -215,6 +221,12 @@ namespace Device
                 return $"'{target}' is disabled";
             }
             view.PerformClick();
+            return null;
+        }
+
+        static string Rate(RatingBar bar, float stars)
+        {
+            bar.Rate(stars);
             return null;
         }
 
@@ -298,7 +310,8 @@ namespace Device
             }
             foreach (var root in Roots().Reverse())
             {
-                var found = All(root).Where(v => v.IsShown && v.Id != 0 && ResourceTable.Name(v.Id) == idName).Skip(skip).FirstOrDefault();
+                // A view made in code has no id: its class name stands for it (e.g. "EditText#1").
+                var found = All(root).Where(v => v.IsShown && (v.Id != 0 ? ResourceTable.Name(v.Id) == idName : v.GetType().Name == idName)).Skip(skip).FirstOrDefault();
                 if (found != null)
                 {
                     return found;
@@ -474,6 +487,7 @@ namespace Device
                 TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
                 ImageView i when name != null => i.ImageSource ?? "(no image)",
                 SeekBar b => $"{b.Progress} (of {b.Min}..{b.Max})",
+                RatingBar r => $"{r.Rating:0.#} of {r.NumStars} stars",
                 ProgressBar => "(busy)",
                 WebView w => w.ScreenText,
                 Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",

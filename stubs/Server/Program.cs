@@ -430,7 +430,8 @@ Map("/api/DialogueIngestor", r =>
     }
     foreach (var item in body["Items"]?.AsArray() ?? new JsonArray())
     {
-        var n = Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
+        var n = (string)body["Route"] == "program" ? SessionQuestion(s.EventId, (int?)body["ProgramId"] ?? -1, (int?)item["ItemId"] ?? -1)
+            : Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
         var data = item["Data"]?.AsArray().Select(x => ((int)x["Id"], (int?)x["Val"] ?? 0)).ToList() ?? new List<(int, int)>();
         var options = n?["NotificationOptions"]?.AsArray().Select(o => (int)o["Id"]).ToList() ?? new List<int>();
         string text = (string)item["Text"];
@@ -667,8 +668,8 @@ MapAuth("/Program/ListProgram", (r, s) =>
         ProgramItems = sessions,
         Tags = agenda?["Tags"]?.DeepClone() ?? new JsonArray(),
         TrackInformations = agenda?["Tracks"]?.DeepClone() ?? new JsonArray(),
-        EvaluationQuestions = new JsonArray(),
-        ParticipantQuestions = new JsonArray(),
+        EvaluationQuestions = since ? new JsonArray() : agenda?["EvaluationQuestions"]?.DeepClone() ?? new JsonArray(),
+        ParticipantQuestions = since ? new JsonArray() : agenda?["ParticipantQuestions"]?.DeepClone() ?? new JsonArray(),
         DeletedPrograms = new JsonArray(),
         DeletedTrackInformations = new JsonArray(),
         DeletedEvaluationQuestions = new JsonArray(),
@@ -1055,6 +1056,219 @@ Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
     return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
 });
 
+// ---- chat (issue 17): the chat's user token and Firebase sign-in (custom token, refresh), the Realtime Database's
+// chats/{base64(user)} and chats/{base64(user)}-sent nodes (read once, or streamed), messages posted through the
+// server, blocks, and the web chat's social token ----
+var chatSeed = seed["Chat"]?.AsObject();
+var chatMembers = chatSeed?["Members"]?.AsArray().Select(m => m.AsObject()).ToList() ?? new List<JsonObject>();
+var chatCustomTokens = new Dictionary<string, string>();
+var chatIdTokens = new Dictionary<string, (string User, DateTime Expires)>();
+var chatRefreshTokens = new Dictionary<string, string>();
+// Node name (base64 of the user id, "-sent" for what the user sent) -> messages by key, in key order.
+var chatNodes = new Dictionary<string, SortedDictionary<string, JsonObject>>();
+var chatStreams = new List<(string Node, System.Threading.Channels.Channel<string> Out)>();
+var chatBlocks = new List<(int Id, int By, int Blocked)>();
+long chatSeq = 0;
+
+string ChatNode(string user) => Convert.ToBase64String(Encoding.UTF8.GetBytes(user));
+
+JsonObject ChatAccountOf(int id) => accounts.FirstOrDefault(a => a.Id == id && !a.Deleted) is Account a
+    ? new JsonObject { ["Id"] = a.Id, ["UserName"] = a.UserName }
+    : chatMembers.FirstOrDefault(m => (int)m["Id"] == id);
+
+// Writes the message under a new key to the receiver's node and to the sender's "-sent" node, and tells open streams.
+void ChatWrite(int from, string fromUser, int to, string toUser, string text, string clientGuid)
+{
+    var key = "-M" + (started.Ticks / 10000 + ++chatSeq).ToString("D15");
+    var message = new JsonObject { ["ToPId"] = to, ["FrPId"] = from, ["Msg"] = text, ["Time"] = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture), ["AppId"] = appId.ToString(), ["ClientGuid"] = clientGuid };
+    foreach (var node in new[] { ChatNode(toUser), ChatNode(fromUser) + "-sent" })
+    {
+        if (!chatNodes.TryGetValue(node, out var messages))
+        {
+            chatNodes[node] = messages = new SortedDictionary<string, JsonObject>(StringComparer.Ordinal);
+        }
+        messages[key] = message.DeepClone().AsObject();
+        foreach (var stream in chatStreams.Where(x => x.Node == node))
+        {
+            stream.Out.Writer.TryWrite(new JsonObject { ["path"] = "/" + key, ["data"] = message.DeepClone() }.ToJsonString());
+        }
+    }
+}
+
+// The user's chat token for Firebase sign-in; on the first one the seed's members greet the user.
+Map("/Messaging/GetUserToken", r =>
+{
+    if (SessionOf(r) is not Session s || string.IsNullOrEmpty(s.Account.UserName))
+    {
+        return new { Success = false, Token = (string)null };
+    }
+    if (!chatNodes.ContainsKey(ChatNode(s.Account.UserName)))
+    {
+        chatNodes[ChatNode(s.Account.UserName)] = new SortedDictionary<string, JsonObject>(StringComparer.Ordinal);
+        foreach (var m in chatMembers.Where(m => !string.IsNullOrEmpty((string)m["Greeting"])))
+        {
+            ChatWrite((int)m["Id"], (string)m["UserName"], s.Account.Id, s.Account.UserName, (string)m["Greeting"], null);
+        }
+    }
+    var token = Hex(16);
+    chatCustomTokens[token] = s.Account.UserName;
+    return new { Success = true, Token = token };
+});
+
+// Firebase's token exchange: a custom token (once) or a refresh token gives an id token for an hour.
+async Task<string> ChatTokenField(HttpRequest request, string name)
+{
+    var body = await new StreamReader(request.Body).ReadToEndAsync();
+    var m = Regex.Match(body, "[\"']" + name + "[\"']\\s*:\\s*[\"']([^\"']*)[\"']");
+    return m.Success ? m.Groups[1].Value : null;
+}
+
+(string Id, string Refresh) ChatSignIn(string user)
+{
+    var id = Hex(16);
+    var refresh = Hex(16);
+    chatIdTokens[id] = (user, DateTime.UtcNow.AddHours(1));
+    chatRefreshTokens[refresh] = user;
+    return (id, refresh);
+}
+
+app.MapPost("/identitytoolkit/v3/relyingparty/verifyCustomToken", async (HttpRequest request, string key) =>
+{
+    var token = await ChatTokenField(request, "token");
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(key) || token == null || !chatCustomTokens.Remove(token, out var user))
+        {
+            return Results.Json(new { error = new { code = 400, message = "INVALID_CUSTOM_TOKEN" } }, statusCode: 400);
+        }
+        var (id, refresh) = ChatSignIn(user);
+        return Results.Json(new { kind = "identitytoolkit#VerifyCustomTokenResponse", idToken = id, refreshToken = refresh, expiresIn = "3600" });
+    }
+});
+
+app.MapPost("/securetoken/v1/token", async (HttpRequest request, string key) =>
+{
+    var refreshToken = await ChatTokenField(request, "refresh_token");
+    lock (gate)
+    {
+        if (string.IsNullOrEmpty(key) || refreshToken == null || !chatRefreshTokens.Remove(refreshToken, out var user))
+        {
+            return Results.Json(new { error = new { code = 400, message = "INVALID_REFRESH_TOKEN" } }, statusCode: 400);
+        }
+        var (id, refresh) = ChatSignIn(user);
+        return Results.Json(new { access_token = id, refresh_token = refresh, expires_in = "3600", token_type = "Bearer" });
+    }
+});
+
+// The Realtime Database (REST): a user reads only their own nodes; "Accept: text/event-stream" streams them.
+app.MapGet("/firebase/chats/{node}.json", async (HttpContext context, string node, string auth) =>
+{
+    System.Threading.Channels.Channel<string> channel = null;
+    string snapshot;
+    lock (gate)
+    {
+        if (auth == null || !chatIdTokens.TryGetValue(auth, out var signedIn) || signedIn.Expires < DateTime.UtcNow
+            || (node != ChatNode(signedIn.User) && node != ChatNode(signedIn.User) + "-sent"))
+        {
+            context.Response.StatusCode = 401;
+            return Results.Json(new { error = "Permission denied" }, statusCode: 401);
+        }
+        var all = new JsonObject();
+        foreach (var m in chatNodes.GetValueOrDefault(node) ?? new SortedDictionary<string, JsonObject>())
+        {
+            all[m.Key] = m.Value.DeepClone();
+        }
+        snapshot = all.Count == 0 ? "null" : all.ToJsonString();
+        if (context.Request.Headers.Accept.ToString().Contains("text/event-stream"))
+        {
+            channel = System.Threading.Channels.Channel.CreateUnbounded<string>();
+            chatStreams.Add((node, channel));
+        }
+    }
+    if (channel == null)
+    {
+        return Results.Content(snapshot, "application/json");
+    }
+    context.Response.ContentType = "text/event-stream";
+    try
+    {
+        await context.Response.WriteAsync("event: put\ndata: {\"path\":\"/\",\"data\":" + snapshot + "}\n\n", context.RequestAborted);
+        await context.Response.Body.FlushAsync(context.RequestAborted);
+        await foreach (var data in channel.Reader.ReadAllAsync(context.RequestAborted))
+        {
+            await context.Response.WriteAsync("event: put\ndata: " + data + "\n\n", context.RequestAborted);
+            await context.Response.Body.FlushAsync(context.RequestAborted);
+        }
+    }
+    catch (OperationCanceledException)
+    {
+    }
+    finally
+    {
+        lock (gate)
+        {
+            chatStreams.RemoveAll(x => x.Out == channel);
+        }
+    }
+    return Results.Empty;
+});
+
+// A message to a participant (form: ToPid, Msg; or JSON {chatMessageDTO}); refused ("NotAllowed") when either blocked the other.
+Map("/Messaging/PostChatMessage", r =>
+{
+    if (SessionOf(r) is not Session s)
+    {
+        return new { Success = false, Reason = "NotSignedIn" };
+    }
+    var dto = r.Body?["chatMessageDTO"];
+    int.TryParse(dto != null ? dto["ToPId"]?.ToString() : r["ToPid"], out int to);
+    var text = dto != null ? (string)dto["Msg"] : r["Msg"];
+    var receiver = ChatAccountOf(to);
+    if (receiver == null || string.IsNullOrWhiteSpace(text))
+    {
+        return new { Success = false, Reason = "Invalid" };
+    }
+    if (chatBlocks.Any(b => (b.By == s.Account.Id && b.Blocked == to) || (b.By == to && b.Blocked == s.Account.Id)))
+    {
+        return new { Success = false, Reason = "NotAllowed" };
+    }
+    ChatWrite(s.Account.Id, s.Account.UserName, to, (string)receiver["UserName"], text, dto != null ? (string)dto["ClientGuid"] : r["ClientGuid"]);
+    return new { Success = true, Reason = (string)null };
+});
+
+MapAuth("/Messaging/BlockParticipant", (r, s) =>
+{
+    if (!int.TryParse(r["participantId"], out int id) || ChatAccountOf(id) == null || id == s.Account.Id)
+    {
+        return Result(false, "Unknown participant");
+    }
+    if (!chatBlocks.Any(b => b.By == s.Account.Id && b.Blocked == id))
+    {
+        chatBlocks.Add((chatBlocks.Count + 1, s.Account.Id, id));
+    }
+    return Result(true);
+});
+
+MapAuth("/Messaging/UnblockParticipant", (r, s) =>
+{
+    int.TryParse(r["participantId"], out int id);
+    return Result(chatBlocks.RemoveAll(b => b.By == s.Account.Id && b.Blocked == id) > 0, "Not blocked");
+});
+
+MapAuth("/Messaging/ListBlockedParticipants", (r, s) => new
+{
+    ListOfChatBlocks = chatBlocks.Where(b => b.By == s.Account.Id).Select(b => new { ApplicationId = appId, ParticipantId = b.By, BlockedParticipantId = b.Blocked, b.Id }).ToList(),
+});
+
+// The web chat's credential: a token (a JWT that expires in an hour) and the team of the application.
+MapAuth("/Social/GetSocialToken", (r, s) =>
+{
+    string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    var exp = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
+    var payload = $"{{\"sub\":\"{appId}-{s.Account.Id}\",\"exp\":{exp}}}";
+    return new { Token = B64("{\"alg\":\"HS256\",\"typ\":\"JWT\"}") + "." + B64(payload) + "." + B64(Hex(16)), Team = "team-" + appId };
+});
+
 // ---- participants, leaderboard and points (issue 11) ----
 // The event's participants: the seed's, and the accounts that joined the event (with their interests there).
 var seedParticipants = seed["Participants"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
@@ -1089,7 +1303,7 @@ MapAuth("/Participant/Index", (r, s) =>
     {
         list.Add(new JsonObject
         {
-            ["Id"] = a.Id, ["ParticipantId"] = a.Id, ["EventId"] = s.EventId, ["FirstName"] = a.FirstName, ["LastName"] = a.LastName,
+            ["Id"] = a.Id, ["ParticipantId"] = a.Id, ["OwningUserId"] = a.UserName, ["EventId"] = s.EventId, ["FirstName"] = a.FirstName, ["LastName"] = a.LastName,
             ["Email"] = a.Email ?? "", ["Company"] = "", ["Title"] = "",
             ["Interests"] = new JsonArray((a.Interests.TryGetValue(s.EventId, out var i) ? i : new List<string>()).Select(x => (JsonNode)x).ToArray()),
             ["ParticipantGroups"] = new JsonArray(GroupsOf(a, s.EventId).Select(x => (JsonNode)x).ToArray()),
@@ -1168,14 +1382,40 @@ MapAuth("/Analytics/ReportAdvertisementClick", (r, s) =>
     return Result(true);
 });
 
+// ---- session questions and evaluation (issue 15): a session's questions are answered through the dialogue
+// ingestor (Route "program", above); its evaluation is posted here ----
+var evaluations = new Dictionary<(int Account, int ProgramId), List<(int QuestionId, string Answer)>>();
 
-// ---- activity feed (issue 16): the chat's sign-in (its user token and the Firebase token exchange), the Realtime
-// Database paths the feed reads (activityfeed/{app}/{Base64 of the event id}; chats, empty), the posts, likes and comments
-// clients send, the recent interactions with one's own posts ----
+// The answers (form: ProgramId, ProgramEvaluationsDtos[i].EvaluationQuestionId / .Answer) to the evaluation questions
+// of a session of the session's event; a later post replaces the earlier one. Refused: a session without those
+// questions, no answers, or a grade that is not a whole number of stars from 1 to 5.
+MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
+{
+    int programId = int.TryParse(r["ProgramId"], out var pid) ? pid : -1;
+    var session = seed["Agenda"]?[s.EventId.ToString()]?["Sessions"]?.AsArray().FirstOrDefault(p => (int)p["Id"] == programId);
+    var asked = session?["EvaluationQuestionIds"]?.AsArray().Select(x => int.Parse(x.ToString())).ToList() ?? new List<int>();
+    var answers = new List<(int QuestionId, string Answer)>();
+    for (int i = 0; r[$"ProgramEvaluationsDtos[{i}].EvaluationQuestionId"] is string id; i++)
+    {
+        answers.Add((int.TryParse(id, out var q) ? q : -1, r[$"ProgramEvaluationsDtos[{i}].Answer"]));
+    }
+    var questions = seed["Agenda"]?[s.EventId.ToString()]?["EvaluationQuestions"]?.AsArray() ?? new JsonArray();
+    bool BadGrade((int QuestionId, string Answer) a) => (string)questions.FirstOrDefault(q => (int)q["Id"] == a.QuestionId)?["Type"] == "Grade"
+        && !(int.TryParse(a.Answer, out var stars) && stars >= 1 && stars <= 5);
+    if (answers.Count == 0 || answers.Any(a => !asked.Contains(a.QuestionId) || string.IsNullOrWhiteSpace(a.Answer) || BadGrade(a)))
+    {
+        return Problem("invalid evaluation", "The session can't take these answers");
+    }
+    evaluations[(s.Account.Id, programId)] = answers;
+    return new { Success = true, ErrorOccured = false };
+});
+
+// ---- activity feed (issue 16): the Realtime Database paths the feed reads (activityfeed/{app}/{Base64 of the event
+// id}), signed in through the chat's token exchange (above), the posts, likes and comments clients send, the recent
+// interactions with one's own posts ----
 var feedPosts = new List<JsonObject>();
 var feedComments = new List<JsonObject>();
 var feedPhotos = new Dictionary<string, byte[]>();
-var firebaseTokens = new Dictionary<string, Account>();
 int feedKeys = 0, feedIds = 0, feedCommentIds = 0;
 string FeedKey() => "-Feed" + (++feedKeys).ToString("D6");
 
@@ -1231,52 +1471,6 @@ JsonObject PostOut(JsonObject post)
 
 JsonObject PostByKey(string key) => feedPosts.FirstOrDefault(x => (string)x["Key"] == key && !(bool)x["IsDeleted"]);
 
-// The chat's user token for a session, then Firebase's exchange of it (and of its refresh token) for an id token.
-Map("/Messaging/GetUserToken", r =>
-{
-    var s = SessionOf(r);
-    if (s == null)
-    {
-        return new { Success = false, Token = (string)null };
-    }
-    var token = "custom-" + Guid.NewGuid().ToString("N");
-    firebaseTokens[token] = s.Account;
-    return new { Success = true, Token = token };
-});
-
-object FirebaseSignIn(Account a, bool refresh)
-{
-    var id = "id-" + Guid.NewGuid().ToString("N");
-    var again = "refresh-" + Guid.NewGuid().ToString("N");
-    firebaseTokens[id] = a;
-    firebaseTokens[again] = a;
-    return refresh
-        ? new Dictionary<string, object> { ["access_token"] = id, ["refresh_token"] = again, ["expires_in"] = "3600" }
-        : new Dictionary<string, object> { ["idToken"] = id, ["refreshToken"] = again, ["expiresIn"] = "3600" };
-}
-
-// The exchange's body is JSON as the chat writes it (single-quoted names and values).
-Dictionary<string, string> LooseJson(string body) => Regex.Matches(body, @"['""](\w+)['""]\s*:\s*['""]([^'""]*)['""]")
-    .GroupBy(m => m.Groups[1].Value).ToDictionary(g => g.Key, g => g.First().Groups[2].Value);
-
-app.MapPost("/identitytoolkit/v3/relyingparty/verifyCustomToken", async (HttpRequest request) =>
-{
-    var body = LooseJson(await new StreamReader(request.Body).ReadToEndAsync());
-    lock (gate)
-    {
-        return firebaseTokens.TryGetValue(body.GetValueOrDefault("token", ""), out var a) ? Results.Json(FirebaseSignIn(a, false)) : Results.StatusCode(400);
-    }
-});
-
-app.MapPost("/securetoken/v1/token", async (HttpRequest request) =>
-{
-    var body = LooseJson(await new StreamReader(request.Body).ReadToEndAsync());
-    lock (gate)
-    {
-        return firebaseTokens.TryGetValue(body.GetValueOrDefault("refresh_token", ""), out var a) ? Results.Json(FirebaseSignIn(a, true)) : Results.StatusCode(400);
-    }
-});
-
 // Realtime Database reads (?auth= an id token): a node as JSON, filtered as Firebase's REST queries do (orderBy "$key" or
 // a child, startAt, endAt, limitToFirst, limitToLast); with Accept: text/event-stream the node as one "put", then kept open.
 app.MapGet("/firebase/{**path}", async (HttpContext ctx, string path) =>
@@ -1285,7 +1479,7 @@ app.MapGet("/firebase/{**path}", async (HttpContext ctx, string path) =>
     JsonNode node;
     lock (gate)
     {
-        if (!firebaseTokens.ContainsKey(q["auth"].ToString()))
+        if (!chatIdTokens.TryGetValue(q["auth"].ToString(), out var signedIn) || signedIn.Expires < DateTime.UtcNow)
         {
             return Results.Json(new { error = "Permission denied" }, statusCode: 401);
         }
@@ -1503,6 +1697,24 @@ MapAuth("/ActivityFeed/GetActivityFeed", (r, s) => PostByKey(r["feedKeyId"]) is 
 app.Run();
 
 // ---- helpers ----
+
+// A question of a session (Route "program" of the dialogue ingestor) in the form the ingestor checks: its options
+// as NotificationOptions; null when the session of the event does not ask it.
+JsonObject SessionQuestion(int eventId, int programId, int questionId)
+{
+    var agenda = seed["Agenda"]?[eventId.ToString()];
+    var session = agenda?["Sessions"]?.AsArray().FirstOrDefault(p => (int)p["Id"] == programId);
+    if (session?["ProgramQuestionIds"]?.AsArray().Any(x => x.ToString() == questionId.ToString()) != true
+        || agenda?["ParticipantQuestions"]?.AsArray().FirstOrDefault(q => (int)q["id"] == questionId) is not JsonObject q)
+    {
+        return null;
+    }
+    return new JsonObject
+    {
+        ["Id"] = questionId,
+        ["NotificationOptions"] = new JsonArray(q["programQuestionOptions"]?.AsArray().Select(o => (JsonNode)new JsonObject { ["Id"] = (int)o["Id"] }).ToArray() ?? Array.Empty<JsonNode>()),
+    };
+}
 void Map(string path, Func<Req, object> handler)
 {
     app.MapMethods(path, new[] { "GET", "POST" }, async (HttpRequest request) =>

@@ -194,11 +194,12 @@ namespace EventApp
                     _authToken = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken")).Result;
 
                     chatFacade = new ChatFacade(chatSettings);
+                    chatFacade._refreshToken = refreshToken;
                     try
                     {
                         // A false result takes the catch path, so both flags are reset just as for
                         // an exception.
-                        if (!chatFacade.InitChat(_authToken, getLastKey()).Result)
+                        if (!chatFacade.InitChat(_authToken, AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastKey")).Result).Result)
                         {
                             throw new Exception("Firebase error");
                         }
@@ -382,11 +383,15 @@ namespace EventApp
         }
 
 
+        /// <summary>
+        /// Reads the messages newer than the stored LastKey again; nothing before a facade exists.
+        /// </summary>
         public async Task RefreshChat()
         {
             if (chatFacade != null)
             {
-                await chatFacade.RefreshChat(getLastKey());
+                int appId = await EventApp.Core.HelperClasses.SecureStorageWrapper.GetCurrentAppId();
+                await chatFacade.RefreshChat(await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, "LastKey")));
             }
         }
 

@@ -1,7 +1,7 @@
 namespace EventApp.HelperClasses
 {
     /// <summary>
-    /// Tells whether the app is in the foreground: one of its screens is shown.
+    /// Whether the app is in the foreground: one of its screens is shown.
     /// </summary>
     public class ForegroundChecker
     {
