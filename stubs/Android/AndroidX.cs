@@ -117,7 +117,11 @@ namespace AndroidX.Fragment.App
         }
 
         public void StartActivity(Intent intent) => RequireActivity().StartActivity(intent);
-        public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            RequireActivity().FragmentRequests[requestCode] = this;
+            RequireActivity().StartActivityForResult(intent, requestCode);
+        }
 
         internal virtual void Create(ViewGroup container)
         {

@@ -231,7 +231,16 @@ namespace Android.App
         }
 
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
-        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+        /// <summary>A fragment's request (Fragment.StartActivityForResult) is answered to that fragment, as FragmentActivity does.</summary>
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            if (FragmentRequests.Remove(requestCode, out var fragment))
+            {
+                fragment.OnActivityResult(requestCode, (int)resultCode, data);
+                return;
+            }
+            OnActivityResult(requestCode, resultCode, data);
+        }
     }
 
     /// <summary>A window shown over the activity; the device prints it and takes taps on it.</summary>

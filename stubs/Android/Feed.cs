@@ -97,3 +97,12 @@ namespace Android.Graphics
             => new Bitmap { Source = src.Source, Width = dstWidth, Height = dstHeight };
     }
 }
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        /// <summary>The fragments waiting for a result, by their request code.</summary>
+        internal readonly System.Collections.Generic.Dictionary<int, AndroidX.Fragment.App.Fragment> FragmentRequests = new System.Collections.Generic.Dictionary<int, AndroidX.Fragment.App.Fragment>();
+    }
+}

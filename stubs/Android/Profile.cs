@@ -182,7 +182,7 @@ namespace Android.Graphics
         {
             using var copy = new System.IO.MemoryStream();
             stream.CopyTo(copy);
-            return new Bitmap { Bytes = copy.ToArray() };
+            return new Bitmap { Bytes = copy.ToArray(), Source = (stream as System.IO.FileStream)?.Name };
         }
 
         public static Bitmap DecodeFile(string pathName) =>

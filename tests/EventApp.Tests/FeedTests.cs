@@ -83,8 +83,97 @@ public class FeedTests : AppTest
         Assert.Contains("Description (TextView): \"Slides are online\"", screen);
         Assert.Contains("| Grace Hopper | Thanks, Grace |", screen);
 
-        screen = Phone.Run("tap Likes#1");
+        screen = TapLast("Likes");
         Assert.Contains("LikeRecyclerView (RecyclerView): 1 rows", screen);
         Assert.Contains("| Grace Hopper | Just now", screen);
+    }
+
+    /// <summary>Posts the text from the feed; returns the feed once the post is listed.</summary>
+    private string Post(string text)
+    {
+        Phone.Run("tap postLayout");
+        Phone.Run("type etDescription " + text);
+        Phone.Run("tap tvSubmit");
+        return Phone.Run("wait 4");
+    }
+
+    /// <summary>Taps the last view with the id (the post's detail shows over the list's rows).</summary>
+    private string TapLast(string id)
+    {
+        for (int n = 30; n > 0; n--)
+        {
+            var screen = Phone.Run($"tap {id}#{n}");
+            if (!screen.StartsWith("? no view"))
+            {
+                return screen;
+            }
+        }
+        return Phone.Run("tap " + id);
+    }
+
+    [Fact]
+    public void APostWithAPhotoFromTheDeviceOpensItsDetailAndThePhoto()
+    {
+        OpenFeed("Alan", "Turing");
+        Phone.Run("tap postLayout");
+        Phone.Run("tap tvAddIcon");
+        var screen = Phone.Run("item dialog 1");
+        Assert.Contains("[another app is open: android.intent.action.PICK]", screen);
+        screen = Phone.Run("photo harbour");
+        Assert.Matches("ivSelectedImage \\(ImageView\\): \\S+harbour", screen);
+        Phone.Run("type etDescription Our stand");
+        Phone.Run("tap tvSubmit");
+        Phone.Run("wait 4");
+
+        screen = Phone.Run("tap itemLayout#0");
+        Assert.Contains("Description (TextView): \"Our stand\"", screen);
+        Assert.Matches("imageView \\(ImageView\\): http://127.0.0.1:\\d+/files/feed/\\w+\\.jpeg", screen);
+        screen = TapLast("imageView");
+        Assert.StartsWith("== FeedImageDetailActivity ==", screen);
+        Assert.Matches("GalleryImage \\(ImageView\\): http://127.0.0.1:\\d+/files/feed/\\w+\\.jpeg", screen);
+    }
+
+    [Fact]
+    public void OnesOwnPostIsEditedAndDeleted()
+    {
+        OpenFeed("Hedy", "Lamarr");
+        Post("Our stand");
+        Phone.Run("tap PostSign#0");
+        var screen = Phone.Run("item dialog 0");
+        Assert.Contains("tvHeading (TextView): \"Edit post\"", screen);
+        Phone.Run("type etDescription Our stand is B12");
+        screen = Phone.Run("tap tvSubmit");
+        Assert.Contains("[0] HL | Hedy Lamarr |  | Just now | Our stand is B12 |", screen);
+
+        Phone.Run("tap PostSign#0");
+        Phone.Run("item dialog 1");
+        screen = Phone.Run("wait 2");
+        Assert.DoesNotContain("Our stand is B12", screen);
+    }
+
+    [Fact]
+    public void OnesOwnCommentIsEditedAndDeleted()
+    {
+        OpenFeed("Edsger", "Dijkstra");
+        Post("Demo at three");
+        Phone.Run("tap CommentIcon#0");
+        Phone.Run("type commentEditText Come by");
+        Phone.Run("tap submitButton");
+        Phone.Run("wait 2");
+        Phone.Run("tap postSign#0");
+        var screen = Phone.Run("item dialog 0");
+        Assert.Contains("txtHeading (TextView): \"Edit comment\"", screen);
+        Phone.Run("type commentEditText Come by at noon");
+        Phone.Run("tap submitButton");
+        Phone.Run("wait 2");
+        Phone.Run("back");
+        screen = Phone.Run("tap itemLayout#0");
+        Assert.Contains("| Edsger Dijkstra | Come by at noon |", screen);
+
+        Phone.Run("tap postSign#0");
+        Phone.Run("item dialog 1");
+        screen = Phone.Run("wait 2");
+        Assert.Contains("Comments (TextView): \"0 comments\"", screen);
+        Assert.DoesNotContain("Come by at noon", screen);
     }
 }
