@@ -111,18 +111,6 @@ namespace EventApp
     }
 }
 
-namespace EventApp.HelperClasses
-{
-    /// <summary>
-    /// The legacy base helper's menu refresh timer.
-    /// </summary>
-    public class BaseActivityHelper
-    {
-        public static System.Timers.Timer runoncet1;
-        public static bool isLicenceSlicked;
-    }
-}
-
 namespace Ixvovik.Android.Modules.Chat.Views
 {
     [global::Android.App.Activity(Label = "", Exported = false)]

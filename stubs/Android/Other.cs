@@ -1,5 +1,6 @@
 // Plain stand-in of the Android platform and AndroidX parts that only the files no job reaches call (issue 21:
-// the unused helpers, the full-text search, the social-media pages): the members of Drawable that a drawable
+// the legacy BaseActivityHelper, the unused helpers, the full-text search, the social-media pages): SlidingMenuSharp's
+// sliding menu, which keeps its settings and never slides; the members of Drawable that a drawable
 // of the app's own overrides; the span that indents a paragraph's first lines; a relative layout's rules;
 // the display's real metrics and the (absent) hardware keys; AppCompat's search field, whose text box raises
 // the query's changes.
@@ -45,6 +46,7 @@ namespace Android.Widget
 {
     public enum LayoutRules
     {
+        Below = 3,
         AlignParentLeft = 9,
         CenterVertical = 15,
         AlignParentRight = 11,
@@ -58,6 +60,7 @@ namespace Android.Widget
             /// <summary>The rules set, each with its anchor (-1 for true).</summary>
             public System.Collections.Generic.Dictionary<LayoutRules, int> Rules { get; } = new();
             public void AddRule(LayoutRules verb) => Rules[verb] = -1;
+            public void AddRule(LayoutRules verb, int subject) => Rules[verb] = subject;
         }
     }
 
@@ -149,5 +152,28 @@ namespace Android.Widget
     public partial class ImageView
     {
         public void SetColorFilter(Color color) => ColorFilter = new PorterDuffColorFilter(color.ToArgb(), PorterDuff.Mode.SrcAtop);
+    }
+}
+
+namespace SlidingMenuSharp
+{
+    public enum TouchMode
+    {
+        Margin,
+        Fullscreen,
+        None,
+    }
+
+    /// <summary>The menu behind a screen's content (SlidingMenuSharp): it keeps what it is set to and never slides.</summary>
+    public partial class SlidingMenu
+    {
+        public TouchMode TouchModeAbove { get; set; }
+
+        /// <summary>The widths of the menu and its shadow, as dimension resources; nothing is drawn.</summary>
+        public int BehindWidthRes { get; set; }
+        public int ShadowWidthRes { get; set; }
+
+        /// <summary>Raised when the menu is slid open; nothing slides it here.</summary>
+        public event System.EventHandler Opened;
     }
 }

@@ -39,6 +39,13 @@ namespace RenleDex.Standard.Model
         Programs,
         ProgramStaticText,
         // The key of the event's own name for its participants.
-        Attendees
+        Attendees,
+        // The keys the legacy menu helper (BaseActivityHelper) reads its names under.
+        LiveStream,
+        PersonalQR,
+        Programme,
+        Categories,
+        ParticipantList,
+        ImageArchive
     }
 }

@@ -21,6 +21,13 @@ namespace RenleDex.Standard.Model
     WebApp,
     CheckIn,
     // No menu entry chosen (the event list resets to it).
-    None
+    None,
+    // The names the legacy menu helper (BaseActivityHelper) gives the same entries.
+    Ticket = MyTickets,
+    Polls = Dialogue,
+    SocialWalll = Social,
+    Setting = Settings,
+    CustomFolder = PinnedInformation,
+    WebAccess = WebApp
   }
 }

@@ -60,6 +60,16 @@ namespace EventApp.Core
         public static bool ShowMoreBind;
 
         /// <summary>
+        /// Whether the legacy menu shows its full-text search field; nothing turns it on.
+        /// </summary>
+        public static bool EnableFTS;
+
+        /// <summary>
+        /// The pinned folder row of the legacy menu tapped last (its row id, counted from 1; -1 for none).
+        /// </summary>
+        public static int PinnedItemClick;
+
+        /// <summary>
         /// The text with its first letter capital and the others small, e.g. "GENERAL topics" gives
         /// "General topics".
         /// </summary>

@@ -33,6 +33,9 @@ using Android.Content.Res;
 using System.Timers;
 using Ixvovik.Android;
 using Android.Provider;
+using DBFactory = EventApp.Core.HelperClasses.DBFactory;
+using TimeZoneHelper = EventApp.Core.HelperClasses.TimeZoneHelper;
+using VirtualMeetingStatusHelper = EventApp.Core.HelperClasses.VirtualMeetingStatusHelper;
 
 namespace EventApp.HelperClasses
 {
@@ -591,7 +594,7 @@ namespace EventApp.HelperClasses
                 try
                 {
                     var _notifications =
-                        await Api.DialogueAPI.GetInstance(Util.DBManagerParams).GetNotifications(_authToken, Convert.ToString(_eventId));
+                        await RenleDex.Standard.Api.DialogueAPI.GetInstance(Util.DBManagerParams).GetNotifications(_authToken, Convert.ToString(_eventId));
 
 
                     // The badge is updated only when the server returns at least one notification.
@@ -1498,7 +1501,7 @@ namespace EventApp.HelperClasses
                                     meetingIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
                                     meetingIntent.PutExtra("ProgramItemId", "0");
                                     meetingIntent.PutExtra("virtualmeetingType", "youtube");
-                                    meetingIntent.PutExtra("ComesFrom", MuxVodType.LiveVideo.ToString());
+                                    meetingIntent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
                                     meetingIntent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
                                     _activity.StartActivity(meetingIntent);
                                 }
@@ -1551,7 +1554,7 @@ namespace EventApp.HelperClasses
                                     meetingIntent.PutExtra("ProgramItemId", "0");
                                     meetingIntent.PutExtra("virtualmeetingType", "vimeo");
                                     meetingIntent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
-                                    meetingIntent.PutExtra("ComesFrom", MuxVodType.LiveVideo.ToString());
+                                    meetingIntent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
                                     _activity.StartActivity(meetingIntent);
                                 }
                             }
@@ -1584,7 +1587,7 @@ namespace EventApp.HelperClasses
                                         meetingIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
                                         meetingIntent.PutExtra("virtualmeetingType", "vonage");
                                         meetingIntent.PutExtra("ProgramItemId", "0");
-                                        meetingIntent.PutExtra("ComesFrom", MuxVodType.LiveVideo.ToString());
+                                        meetingIntent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
                                         meetingIntent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
                                         _activity.StartActivity(meetingIntent);
                                     }
@@ -1638,7 +1641,7 @@ namespace EventApp.HelperClasses
                                     meetingIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
                                     meetingIntent.PutExtra("virtualmeetingType", "rtmp");
                                     meetingIntent.PutExtra("ProgramItemId", "0");
-                                    meetingIntent.PutExtra("ComesFrom", MuxVodType.LiveVideo.ToString());
+                                    meetingIntent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
                                     meetingIntent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
                                     _activity.StartActivity(meetingIntent);
                                 }

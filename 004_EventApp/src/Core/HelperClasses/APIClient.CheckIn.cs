@@ -41,6 +41,15 @@ namespace EventApp.Core.HelperClasses
         }
 
         /// <summary>
+        /// The legacy menu's check-in button: checking in is the participant's self check-in, true when
+        /// the server took it. The server has no check-out, so that answers false.
+        /// </summary>
+        public async Task<bool> SetCheckInStatus(string AuthToken, bool checkedIn)
+        {
+            return checkedIn && (await ParticipantSelfCheckIn(AuthToken).ConfigureAwait(false)).Success;
+        }
+
+        /// <summary>
         /// A code the participant scanned at the event (its check-in code).
         /// </summary>
         public Task<string> ParticipantScan(string value, string AuthToken)

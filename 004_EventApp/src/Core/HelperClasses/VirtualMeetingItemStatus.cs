@@ -14,5 +14,9 @@ public enum VirtualMeetingItemStatus
     Upcoming = NotStartedYet,
     NotAvailable = None,
     // The name the session detail uses for a meeting not started yet.
-    InFuture = NotStartedYet
+    InFuture = NotStartedYet,
+    // The names the legacy menu helper (BaseActivityHelper) uses for a stream not started yet and one
+    // that has ended.
+    NOT_ACTIVE_YET = NotStartedYet,
+    ALREADY_DONE = Ended
 }
