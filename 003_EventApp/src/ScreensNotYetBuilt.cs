@@ -89,15 +89,3 @@ namespace EventApp
     {
     }
 }
-
-namespace EventApp.HelperClasses
-{
-    /// <summary>
-    /// The legacy base helper's menu refresh timer.
-    /// </summary>
-    public class BaseActivityHelper
-    {
-        public static System.Timers.Timer runoncet1;
-        public static bool isLicenceSlicked;
-    }
-}
