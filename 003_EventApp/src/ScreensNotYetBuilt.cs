@@ -9,11 +9,6 @@ namespace EventApp
 {
 
 
-    [Activity(Label = "", Exported = false)]
-    public class RenledexGoActivity : Activity
-    {
-    }
-
     /// <summary>
     /// The virtual meeting sheet of a session; shows nothing until its file compiles.
     /// </summary>
@@ -22,11 +17,6 @@ namespace EventApp
         public VirtualMeetingOverlayFragment(int eventId, Android.Widget.FrameLayout container, string link, RenleDex.Standard.HelperClasses.VirtualMeetingType type, string code, string adminBaseUrl, int programId, string eventCode)
         {
         }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class WelcomeActivity : Activity
-    {
     }
 
     [Activity(Label = "", Exported = false)]

@@ -376,8 +376,8 @@ namespace Android.Widget
         public bool Focusable { get; set; }
         public bool OutsideTouchable { get; set; }
         public bool IsShowing { get; private set; }
-        public void ShowAsDropDown(View anchor, int xoff, int yoff) => IsShowing = true;
-        public void Dismiss() => IsShowing = false;
+        public void ShowAsDropDown(View anchor, int xoff, int yoff) => Show();
+        public void Dismiss() => Hide();
     }
 }
 

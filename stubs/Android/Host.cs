@@ -215,13 +215,18 @@ namespace AndroidStub
             }
         }
 
-        /// <summary>The device's Back key: an open dialog is cancelled first, else the top activity handles it.</summary>
+        /// <summary>The device's Back key: an open dialog is cancelled first, then a pop-up closed, else the top activity handles it.</summary>
         public static void Back()
         {
             var dialog = ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
                 dialog.OnBack();
+                return;
+            }
+            if (ShownPopups.LastOrDefault() is Android.Widget.PopupWindow popup)
+            {
+                popup.Dismiss();
                 return;
             }
             // The key goes to the activity's OnKeyUp, whose default handling calls OnBackPressed.

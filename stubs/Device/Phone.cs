@@ -326,6 +326,10 @@ namespace Device
             {
                 yield return Host.Top.Window.DecorView;
             }
+            foreach (var popup in Host.ShownPopups)
+            {
+                yield return popup.ContentView;
+            }
             foreach (var dialog in Host.ShownDialogs)
             {
                 yield return dialog.Window.DecorView;
@@ -381,6 +385,11 @@ namespace Device
             if (top != null)
             {
                 Describe(top.Window.DecorView, sb, "  ");
+            }
+            foreach (var popup in Host.ShownPopups)
+            {
+                sb.AppendLine("  [popup]");
+                Describe(popup.ContentView, sb, "    ");
             }
             foreach (var dialog in Host.ShownDialogs)
             {

@@ -48,8 +48,12 @@ namespace Device
                 if (line == "restart")
                 {
                     // The app is closed and started again on the same data: a second start of an
-                    // installed app.
+                    // installed app, in a new process, so without the databases it had open.
                     phone.Dispose();
+                    RenleDex.Standard.DB.RenleDexSQLClient.Dispose();
+                    EventApp.Core.HelperClasses.SQLClient.DisposeSQLClient(true);
+                    EventApp.Core.HelperClasses.ChatSQLClient.DisposeSQLClient(true);
+                    EventApp.Core.HelperClasses.APIClient.DisposeInstance();
                     phone = new Phone(app, data, online);
                     screen.WriteLine(phone.Start());
                     continue;

@@ -29,10 +29,21 @@ if (!string.IsNullOrEmpty(app.Configuration["AuthMode"]))
     appInfo["authenticationMode"] = app.Configuration["AuthMode"];
 }
 int appId = (int)appInfo["appid"];
+// The launcher's apps (issue 20): the application and the seed's other applications, each with its own accounts and events.
+var apps = new[] { appInfo }.Concat(seed["OtherApplications"]?.AsArray().Select(x => x.AsObject()) ?? Enumerable.Empty<JsonObject>()).ToList();
 var policy = seed["PrivacyPolicy"].AsObject();
 appInfo["PrivacyPolicyId"] = (int)policy["Id"];
 var segmentation = seed["Segmentation"].AsObject();
 var events = seed["Events"].AsArray().Select(e => e.AsObject()).ToList();
+foreach (var other in apps.Skip(1))
+{
+    foreach (var e in other["Events"]?.AsArray().Select(x => x.DeepClone().AsObject()) ?? Enumerable.Empty<JsonObject>())
+    {
+        e["ApplicationId"] = (int)other["appid"];
+        events.Add(e);
+    }
+    other.Remove("Events");
+}
 var information = seed["Information"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
 
 // ---- state kept in memory ----
@@ -79,11 +90,11 @@ app.Use((ctx, next) =>
 app.UseRouting();
 
 // ---- application, time, privacy policy ----
-Map("/Client/GetApplicationInfo", r => r["appId"] == appId.ToString() ? appInfo : NotFound());
+Map("/Client/GetApplicationInfo", r => (object)apps.FirstOrDefault(x => x["appid"].ToString() == r["appId"]) ?? NotFound());
 
 Map("/Client/GetCurrentUTC", r => DateTime.UtcNow);
 
-Map("/PrivacyPolicy/GetCurrentPolicy", r => r["appid"] == appId.ToString() || SessionOf(r) != null ? policy : NotFound());
+Map("/PrivacyPolicy/GetCurrentPolicy", r => AppOf(r) != 0 || SessionOf(r) != null ? policy : NotFound());
 
 Map("/PrivacyPolicy/GetPrivacyPolicyInformationCombined", r =>
 {
@@ -108,11 +119,11 @@ MapAuth("/PrivacyPolicy/AcceptPolicy", (r, s) =>
 // ---- accounts and log-in ----
 Map("/Client/CreateAccountPhoneAutoUsernameAndPassword", r =>
 {
-    if (r["appid"] != appId.ToString())
+    if (AppOf(r) == 0)
     {
         return new { Success = false, ErrorCode = "UnknownApplication", Username = (string)null, Password = (string)null };
     }
-    var a = NewAccount();
+    var a = NewAccount(AppOf(r));
     a.UserName = "user" + Hex(4);
     a.Password = Hex(8);
     a.FirstName = r["FirstName"] ?? "";
@@ -122,7 +133,7 @@ Map("/Client/CreateAccountPhoneAutoUsernameAndPassword", r =>
 
 Map("/MobileAuth/Auth", r =>
 {
-    var a = accounts.FirstOrDefault(x => x.Password != null && r["appid"] == appId.ToString()
+    var a = accounts.FirstOrDefault(x => x.Password != null && x.AppId == AppOf(r)
         && string.Equals(x.UserName, r["Username"], StringComparison.OrdinalIgnoreCase) && x.Password == r["Password"]);
     return LogOn(a, "Invalid username or password");
 });
@@ -130,14 +141,14 @@ Map("/MobileAuth/Auth", r =>
 Map("/Client/CreateAccountConfirmedEmail", r =>
 {
     var email = r["email"]?.Trim();
-    if (r["appid"] != appId.ToString() || email == null || !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+    if (AppOf(r) == 0 || email == null || !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
     {
         return new { Success = false, ErrorCode = "InvalidEmail", Username = (string)null, Password = (string)null };
     }
-    var a = accounts.FirstOrDefault(x => string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
+    var a = accounts.FirstOrDefault(x => x.AppId == AppOf(r) && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
     if (a == null)
     {
-        a = NewAccount();
+        a = NewAccount(AppOf(r));
         a.UserName = a.Email = email;
     }
     if (!string.IsNullOrEmpty(r["FirstName"]))
@@ -155,8 +166,8 @@ Map("/Client/CreateAccountConfirmedEmail", r =>
 
 Map("/Client/VerifyAccountConfirmedEmail", r =>
 {
-    var a = accounts.FirstOrDefault(x => string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
-    if (r["appid"] != appId.ToString() || a == null || a.Code == null || a.Code != r["code"]?.Trim() || a.CodePhoneId != (r["phoneId"] ?? ""))
+    var a = accounts.FirstOrDefault(x => x.AppId == AppOf(r) && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (AppOf(r) == 0 || a == null || a.Code == null || a.Code != r["code"]?.Trim() || a.CodePhoneId != (r["phoneId"] ?? ""))
     {
         return new { Success = false, ErrorCode = "InvalidCode", AccountResponse = "AccountNotRecognized", AccountResponseText = "The code does not match", Password = (string)null };
     }
@@ -168,7 +179,7 @@ Map("/Client/VerifyAccountConfirmedEmail", r =>
 
 Map("/Client/LogOnConfirmedEmail", r =>
 {
-    var a = accounts.FirstOrDefault(x => r["appid"] == appId.ToString() && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase)
+    var a = accounts.FirstOrDefault(x => x.AppId == AppOf(r) && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase)
         && x.DevicePasswords.TryGetValue(r["phoneId"] ?? "", out var p) && p == r["password"]);
     return LogOn(a, "Unknown e-mail, device or password");
 });
@@ -191,7 +202,7 @@ MapAuth("/MobileAuth/ListApplicationInstances", (r, s) =>
 
 MapAuth("/MobileAuth/GetEventByEventCode", (r, s) =>
 {
-    var e = events.FirstOrDefault(x => string.Equals((string)x["EventCode"], r["eventCode"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    var e = events.FirstOrDefault(x => AppOfEvent(x) == s.Account.AppId && string.Equals((string)x["EventCode"], r["eventCode"]?.Trim(), StringComparison.OrdinalIgnoreCase));
     if (e == null)
     {
         return new { Id = 0 };
@@ -209,7 +220,7 @@ Map("/MobileAuth/ChangeEventWithDeviceType", r =>
     {
         return EventChange(false, null, "Auth_InvalidCredentials");
     }
-    var e = events.FirstOrDefault(x => ((int)x["Id"]).ToString() == r["applicationInstanceId"]);
+    var e = events.FirstOrDefault(x => AppOfEvent(x) == s.Account.AppId && ((int)x["Id"]).ToString() == r["applicationInstanceId"]);
     if (e == null)
     {
         return EventChange(false, r["auth"], "Auth_InvalidInstance");
@@ -250,7 +261,7 @@ MapAuth("/Participant/GetMyParticipantInfo", (r, s) =>
     var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(appId + ":" + a.UserName)))[..16].ToLowerInvariant();
     return new
     {
-        a.Id, ParticipantId = a.Id, OwningUserId = a.UserName, ApplicationId = appId.ToString(), s.EventId,
+        a.Id, ParticipantId = a.Id, OwningUserId = a.UserName, ApplicationId = a.AppId.ToString(), s.EventId,
         a.FirstName, a.LastName, Email = a.Email ?? "", UserHash = hash, a.PhotoUrl,
         Phone = a.Profile.GetValueOrDefault("Phone", ""), Company = a.Profile.GetValueOrDefault("Company", ""), Title = a.Profile.GetValueOrDefault("Title", ""),
         Website = a.Profile.GetValueOrDefault("Website", ""), Notes = a.Profile.GetValueOrDefault("Notes", ""),
@@ -848,7 +859,7 @@ app.MapPost("/Participant/UpdateMyParticipantInfo", async (HttpRequest request) 
             return Results.Json(Result(false, "First and last name are required"));
         }
         if (email.Length > 0 && (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")
-            || accounts.Any(x => x != a && !x.Deleted && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase))))
+            || accounts.Any(x => x != a && x.AppId == a.AppId && !x.Deleted && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase))))
         {
             return Results.Json(Result(false, "The e-mail address is invalid or already in use"));
         }
@@ -1044,8 +1055,8 @@ Map("/microsoft/{tenant}/oauth2/v2.0/token", r =>
 // A confirmed-e-mail account recognized by a provider's token that names its address: the device gets a password.
 Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
 {
-    var a = accounts.FirstOrDefault(x => !x.Deleted && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
-    if (r["appid"] != appId.ToString() || a == null || r["authtoken"] == null || !providerTokens.TryGetValue(r["authtoken"], out var signedIn)
+    var a = accounts.FirstOrDefault(x => !x.Deleted && x.AppId == AppOf(r) && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (AppOf(r) == 0 || a == null || r["authtoken"] == null || !providerTokens.TryGetValue(r["authtoken"], out var signedIn)
         || signedIn.Provider != r["authenticationservice"]?.ToLowerInvariant() || !string.Equals(signedIn.Email, a.Email, StringComparison.OrdinalIgnoreCase))
     {
         return new { Success = false, ErrorCode = "InvalidToken", AccountResponse = "AccountNotRecognized", AccountResponseText = "The sign-in does not match this e-mail address", Password = (string)null };
@@ -1197,9 +1208,21 @@ MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
     return new { Success = true, ErrorOccured = false };
 });
 
+// ---- launcher (issue 20): the apps a launcher adds by their code or encoded name, named by an id only the server reads ----
+Map("/Client/GetContainerAppByCode", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["Code"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));
+
+Map("/Client/GetAppByEncodedName", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["EncodedName"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));
+
+Map("/Client/GetContainerAppInfo", r => (object)apps.FirstOrDefault(x => EncryptedAppId(x) == r["appIdEncrypted"]) ?? NotFound());
+
 app.Run();
 
 // ---- helpers ----
+
+// A launcher's look-up of an app (issue 20): whether it is there, and its id as the launcher calls hand it on.
+object ContainerApp(JsonObject a) => new { Success = a != null, ApplicationId = a == null ? null : EncryptedAppId(a) };
+
+string EncryptedAppId(JsonObject a) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("app:" + a["appid"])))[..16];
 
 // A question of a session (Route "program" of the dialogue ingestor) in the form the ingestor checks: its options
 // as NotificationOptions; null when the session of the event does not ask it.
@@ -1248,9 +1271,9 @@ string NewSession(Account a, int eventId)
     return token;
 }
 
-Account NewAccount()
+Account NewAccount(int app)
 {
-    var a = new Account { Id = 101 + accounts.Count };
+    var a = new Account { Id = 101 + accounts.Count, AppId = app };
     accounts.Add(a);
     return a;
 }
@@ -1284,7 +1307,13 @@ JsonObject InformationOut(int eventId, JsonObject item)
 
 JsonObject EventById(int id) => events.FirstOrDefault(e => (int)e["Id"] == id);
 
-bool Visible(JsonObject e, Account a) => (bool?)e["RequiresApplicationCode"] != true || a.Unlocked.Contains((int)e["Id"]);
+bool Visible(JsonObject e, Account a) => AppOfEvent(e) == a.AppId && ((bool?)e["RequiresApplicationCode"] != true || a.Unlocked.Contains((int)e["Id"]));
+
+// The known application a request names by its appid, or 0.
+int AppOf(Req r) => apps.FirstOrDefault(x => x["appid"].ToString() == r["appid"]) is JsonObject a ? (int)a["appid"] : 0;
+
+// An event's application: the seed names it for another application's events.
+int AppOfEvent(JsonObject e) => (int?)e["ApplicationId"] ?? appId;
 
 JsonObject EventOut(JsonObject e, Session s)
 {
@@ -1396,7 +1425,7 @@ record Req(Dictionary<string, string> Fields, JsonNode Body, string Basic)
 
 class Account
 {
-    public int Id;
+    public int Id, AppId;
     public string UserName, Password, Email, FirstName = "", LastName = "", Code, CodePhoneId;
     public int AcceptedPolicyId;
     public DateTime Modified = DateTime.UtcNow;

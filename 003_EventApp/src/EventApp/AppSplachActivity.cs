@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using EventApp.Core.HelperClasses;
+using RenleDex.LauncherLib;
 using RenleDex.LauncherLib.API;
 
 namespace EventApp
@@ -36,8 +37,20 @@ namespace EventApp
             else if (int.TryParse(Intent.GetStringExtra("activeAppId"), out int activeAppId) && activeAppId > 0)
             {
                 appId = activeAppId;
+                // The app opened from My Apps is the one the launcher opens on its next start.
+                LauncherApp.UpdateMyAppStatusInDB(appId.ToString(), true, MobileOS.Android);
+            }
+            if (appId != previousAppId)
+            {
+                // The app opened from its code or link gets its own database: the one open before
+                // and its clients are closed (the list in My Apps does the same before it comes here).
+                RenleDex.Standard.DB.RenleDexSQLClient.Dispose();
+                SQLClient.DisposeSQLClient(true);
+                ChatSQLClient.DisposeSQLClient(true);
+                APIClient.DisposeInstance();
             }
             await SecureStorageWrapper.SetAppId(appId);
+            DBFactory.Database();
             isSwitchApp = appId != previousAppId;
 
             Intent intent = new Intent(this, typeof(SecondSplashActivity));

@@ -82,5 +82,10 @@ namespace EventApp
         /// Font Awesome's chevron-left glyph, for a back button in the Font Awesome typeface.
         /// </summary>
         public const string ChevronLeft = "\uf053";
+
+        /// <summary>
+        /// Font Awesome's search (magnifier) glyph.
+        /// </summary>
+        public const string SearchIcon = "\uf002";
     }
 }

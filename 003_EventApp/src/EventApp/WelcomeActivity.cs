@@ -247,12 +247,10 @@ namespace EventApp
                                     if (appId == "false")
                                     {
                                         CommonHelper.Instance.ShowOkDialog(this, Resources.GetString(Resource.String.your_organisation_isnt_using_this_tool));
-                                        return;
                                     }
                                     if (string.IsNullOrEmpty(appId))
                                     {
                                         CommonHelper.Instance.ShowOkDialog(this, Resources.GetString(Resource.String.no_such_app_exists));
-                                        return;
                                     }
                                 }
                             }

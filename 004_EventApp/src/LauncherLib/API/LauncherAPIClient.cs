@@ -14,7 +14,7 @@ namespace RenleDex.LauncherLib.API
         /// </summary>
         public static Task<ContainerAppResponseModel> GetAppByEncodedName(string encodedName)
         {
-            return ApplicationAPI.GetInstance(DBFactory.DBManagerParams).GetAppByEncodedName(encodedName);
+            return ApplicationAPI.GetInstance(Params()).GetAppByEncodedName(encodedName);
         }
 
         /// <summary>
@@ -22,14 +22,25 @@ namespace RenleDex.LauncherLib.API
         /// </summary>
         public static async Task<string> GetContainerAppByCode(string appCode)
         {
-            var response = await ApplicationAPI.GetInstance(DBFactory.DBManagerParams).GetContainerAppByCode(appCode);
+            var response = await ApplicationAPI.GetInstance(Params()).GetContainerAppByCode(appCode);
             return response != null && response.Success ? response.ApplicationId : null;
         }
 
         public static Task<ApplicationInformation> GetContainerAppInfo(string encryptedAppId)
         {
-            var dbParams = DBFactory.DBManagerParams;
+            var dbParams = Params();
             return ApplicationAPI.GetInstance(dbParams).GetContainerAppInfo(dbParams.AppCode, encryptedAppId);
+        }
+
+        /// <summary>
+        /// The current app's parameters. The application calls keep what they fetch in its
+        /// database, so it is made first: before any app is open, the launcher's calls use one of
+        /// their own.
+        /// </summary>
+        private static RenleDex.Standard.DB.DBManagerParams Params()
+        {
+            DBFactory.Database();
+            return DBFactory.DBManagerParams;
         }
     }
 }

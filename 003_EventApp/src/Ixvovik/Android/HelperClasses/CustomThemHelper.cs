@@ -7,7 +7,6 @@ using EventApp.Core.HelperClasses;
 using RenleDex.Standard;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.Model;
-using Microsoft.Maui.Controls.PlatformConfiguration;
 using TextAlignment = Android.Views.TextAlignment;
 
 namespace Ixvovik.Android.HelperClasses

@@ -1,0 +1,144 @@
+using EventApp.Core;
+using RenleDex.LauncherLib;
+using RenleDex.LauncherLib.DB;
+using Xunit;
+
+namespace EventApp.Tests;
+
+/// <summary>
+/// Issue 20: the launcher build ("LauncherMode": true) - an app added by its code on the first
+/// start, then My Apps with a second app, opening and switching between them.
+/// </summary>
+public class LauncherTests : AppTest, IDisposable
+{
+    public LauncherTests(StandInServer server) : base(server)
+    {
+        AppSettings.Current.LauncherMode = true;
+    }
+
+    public new void Dispose()
+    {
+        AppSettings.Current.LauncherMode = false;
+        base.Dispose();
+    }
+
+    /// <summary>Signs up in the open app with a confirmed e-mail address and the mailed code; returns the screen after.</summary>
+    private string SignUpByEmail(string email)
+    {
+        Phone.Run("type text_input_edit_email " + email);
+        Phone.Run("tap cb_submit");
+        Phone.Run("tap btn_submit");
+        string code;
+        using (var http = new HttpClient())
+        {
+            code = http.GetStringAsync(Server.Url + "/_test/mailbox?email=" + email).Result;
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            Phone.Run($"type editText{i + 1} {code[i]}");
+        }
+        var screen = Phone.Run("tap next_button");
+        screen = screen.StartsWith("== RegistrationCodeActivity ==") ? Phone.Run("wait") : screen;
+        if (screen.StartsWith("== SegmentActivity =="))
+        {
+            Phone.Run("type UserResponse Harbour Labs");
+            Phone.Run("item UserSelection 1");
+            Phone.Run("item UserSelection#1 1");
+            screen = Phone.Run("tap buttonNext");
+        }
+        return screen;
+    }
+
+    /// <summary>Joins the listed event with this name from the event choice; returns the home screen.</summary>
+    private string Join(string screen, string eventName)
+    {
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains(eventName));
+        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
+        Phone.Run("tap btn_JoinNow");
+        return Phone.Run("wait");
+    }
+
+    /// <summary>From an app's home: the event choice, its help pop-up and back to My Apps.</summary>
+    private string OpenMyApps()
+    {
+        Phone.Run("tap txtSelectEventIcon");
+        Phone.Run("tap helpIcon");
+        return Phone.Run("tap HelpLayout");
+    }
+
+    [Fact]
+    public void FirstStartAddsTheAppOfACodeAndOpensItsSignUp()
+    {
+        var screen = Phone.Start();
+        Assert.StartsWith("== RenledexGoActivity ==", screen);
+
+        screen = Phone.Run("tap txtSearch");
+        Assert.Contains("Please enter the app code.", screen);
+        Phone.Run("tap positive");
+        Phone.Run("type editTextSearch nope");
+        screen = Phone.Run("tap txtSearch");
+        Assert.StartsWith("== RenledexGoActivity ==", screen);
+        Assert.Contains("This app is not published. Please check the app code.", screen);
+        Assert.Empty(LauncherSQLClient.GetInstance().GetMyAllApps());
+
+        Phone.Run("tap positive");
+        Phone.Run("type editTextSearch harbour");
+        screen = Phone.Run("tap txtSearch");
+        Assert.StartsWith("== MainActivity ==", screen);
+        Assert.Contains("image_app_icon (ImageView): https://files.example/harbour/icon.png", screen);
+        var app = Assert.Single(LauncherSQLClient.GetInstance().GetMyAllApps());
+        Assert.Equal(("1001", "Harbour Events"), (app.EncryptedAppId, app.Name));
+
+        screen = SignUpByEmail("ada@example.org");
+        Assert.StartsWith("== AddEventActivity ==", screen);
+        Assert.Equal("1001", LauncherApp.GetActiveAppIdFromDB(MobileOS.Android));
+    }
+
+    [Fact]
+    public void MyAppsAddsASecondAppAndSwitchesBetweenThemEachOnItsOwnDatabase()
+    {
+        Phone.Start();
+        Phone.Run("type editTextSearch harbour");
+        Phone.Run("tap txtSearch");
+        var screen = Join(SignUpByEmail("ada@example.org"), "Community Meetup");
+        Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
+
+        screen = OpenMyApps();
+        Assert.StartsWith("== WelcomeActivity ==", screen);
+        Assert.Contains("listview (ListView): 1 rows", screen);
+        Phone.Run("type mTxtAppCode nope");
+        screen = Phone.Run("tap imageSearchIcon");
+        Assert.Contains("No such app exists.", screen);
+        Phone.Run("tap positive");
+        Phone.Run("type mTxtAppCode fjord");
+        screen = Phone.Run("tap imageSearchIcon");
+        Assert.Contains("Fjord Forum was added to My Apps.", screen);
+        screen = Phone.Run("tap positive");
+        Assert.Contains("[0] Harbour Events", screen);
+        Assert.Contains("[1] Fjord Forum", screen);
+
+        // The second app signs up on its own, with its own events.
+        screen = Phone.Run("item listview 1");
+        screen = screen.StartsWith("== MainActivity ==") ? screen : Phone.Run("wait");
+        Assert.Contains("image_app_icon (ImageView): https://files.example/fjord/icon.png", screen);
+        screen = SignUpByEmail("ada@example.org");
+        Assert.Contains("Fjord Forum 2031", screen);
+        Assert.DoesNotContain("Community Meetup", screen);
+        screen = Join(screen, "Fjord Forum 2031");
+        Assert.Contains("txtEventName (TextView): \"Fjord Forum 2031\"", screen);
+
+        // Back to the first app, straight to its home.
+        OpenMyApps();
+        screen = Phone.Run("item listview 0");
+        screen = screen.StartsWith("== BrandActivity ==") ? screen : Phone.Run("wait");
+        Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
+        Assert.True(File.Exists(Path.Combine(Phone.DataDir, "EventApp_56_1001.sqlite")));
+        Assert.True(File.Exists(Path.Combine(Phone.DataDir, "EventApp_56_1002.sqlite")));
+
+        // The app opened last is the one a later start opens.
+        screen = StartAgain();
+        screen = screen.StartsWith("== BrandActivity ==") ? screen : Phone.Run("wait");
+        Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+}
