@@ -94,18 +94,10 @@ namespace SlidingMenuSharp
         LeftRight,
     }
 
-    public enum TouchMode
-    {
-        Margin,
-        Fullscreen,
-        None,
-    }
-
     /// <summary>The menu behind the content: keeps its flags; whether it shows is a flag too.</summary>
-    public class SlidingMenu
+    public partial class SlidingMenu
     {
         public MenuMode Mode { get; set; }
-        public TouchMode TouchModeAbove { get; set; }
         public bool IsMenuShowing { get; set; }
         public bool IsSlidingEnabled { get; set; } = true;
         public bool Enabled { get; set; } = true;

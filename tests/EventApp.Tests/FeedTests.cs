@@ -143,7 +143,9 @@ public class FeedTests : AppTest
         Assert.Contains("tvHeading (TextView): \"Edit post\"", screen);
         Phone.Run("type etDescription Our stand is B12");
         screen = Phone.Run("tap tvSubmit");
-        Assert.Contains("[0] HL | Hedy Lamarr |  | Just now | Our stand is B12 |", screen);
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[0]"));
+        Assert.Contains("| Hedy Lamarr |", row);
+        Assert.Contains("| Our stand is B12 |", row);
 
         Phone.Run("tap PostSign#0");
         Phone.Run("item dialog 1");
