@@ -14,16 +14,6 @@ namespace EventApp
     {
     }
 
-    /// <summary>
-    /// The virtual meeting sheet of a session; shows nothing until its file compiles.
-    /// </summary>
-    public class VirtualMeetingOverlayFragment : AndroidX.Fragment.App.DialogFragment
-    {
-        public VirtualMeetingOverlayFragment(int eventId, Android.Widget.FrameLayout container, string link, RenleDex.Standard.HelperClasses.VirtualMeetingType type, string code, string adminBaseUrl, int programId, string eventCode)
-        {
-        }
-    }
-
     [Activity(Label = "", Exported = false)]
     public class WelcomeActivity : Activity
     {
@@ -40,57 +30,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ImageGalleryActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class FeedImageDetailActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class PictureinPictureActivity : Activity
-    {
-        public static event System.Action<string> VideoPlayingStatus
-        {
-            add { }
-            remove { }
-        }
-
-        public static event System.Action<string> ChatStatus
-        {
-            add { }
-            remove { }
-        }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class VideoPlayerFloatingActivity : Activity
-    {
-        public static event System.Action<string> VideoPlayingStatus
-        {
-            add { }
-            remove { }
-        }
-
-        public static int VMPLAYINGID;
-
-        public static event System.Action<string> ChatStatus
-        {
-            add { }
-            remove { }
-        }
-
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class MediaFullViewActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class VirtualMeetingHelperActivity : Activity
     {
     }
 

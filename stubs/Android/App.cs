@@ -50,7 +50,7 @@ namespace Android.App
         public virtual LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public string LocalClassName => GetType().FullName;
         public string Title { get; set; }
-        public ScreenOrientation RequestedOrientation { get; set; }
+        public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
         public View CurrentFocus => null;
 
         protected internal virtual void OnCreate(Bundle savedInstanceState)

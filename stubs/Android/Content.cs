@@ -61,6 +61,7 @@ namespace Android.Content
                         DownloadService => new DownloadManager(),
                         WindowService => new AndroidStub.WindowManager(),
                         ActivityService => new ActivityManager(),
+                        AppOpsService => new AppOpsManager(),
                         _ => null,
                     };
                     services[name] = service;

@@ -218,10 +218,8 @@ namespace Android.Content
     {
         public Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
 
-        /// <summary>No receiver is registered on the device, so a broadcast reaches nobody.</summary>
-        public void SendBroadcast(Intent intent)
-        {
-        }
+        /// <summary>The broadcast reaches the receivers registered for its action (RegisterReceiver).</summary>
+        public void SendBroadcast(Intent intent) => Host.SendBroadcast(intent);
     }
 }
 

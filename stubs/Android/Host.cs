@@ -183,6 +183,12 @@ namespace AndroidStub
             {
                 if (!Activities.Contains(activity))
                 {
+                    if (PictureInPicture == activity)
+                    {
+                        // The small window's player finishes: the screen beneath stays as it is.
+                        PictureInPicture = null;
+                        Destroy(activity);
+                    }
                     return;
                 }
                 Destroy(activity);

@@ -151,6 +151,10 @@ namespace Android.Webkit
         static Page Fetch(string url)
         {
             var uri = Android.Net.Uri.Parse(url ?? "");
+            if (url?.StartsWith(AssetPrefix) == true)
+            {
+                return Asset(url);
+            }
             if (!LocalAddress.IsLocal(uri))
             {
                 return new Page { Text = "(not reachable: this device reaches only the stand-in server)" };

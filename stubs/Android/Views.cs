@@ -237,6 +237,7 @@ namespace Android.Views
         LayoutStable = 256,
         LayoutHideNavigation = 512,
         LayoutFullscreen = 1024,
+        Immersive = 2048,
         ImmersiveSticky = 4096,
         LightStatusBar = 8192,
     }

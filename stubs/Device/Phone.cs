@@ -143,8 +143,27 @@ namespace Device
                         // The code held in front of the camera (a QR code's text).
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
+                    case "pip":
+                        // The small picture-in-picture window: tapped open (full screen again), or its close button.
+                        error = ui.Invoke(() =>
+                        {
+                            if (Host.PictureInPicture == null)
+                            {
+                                return "no picture-in-picture window";
+                            }
+                            if (parts.Length > 1 && parts[1] == "close")
+                            {
+                                Host.ClosePictureInPicture();
+                            }
+                            else
+                            {
+                                Host.ExpandPictureInPicture();
+                            }
+                            return null;
+                        });
+                        break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, pip [close], quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -377,7 +396,7 @@ namespace Device
         {
             var sb = new StringBuilder();
             var top = Host.Top;
-            sb.AppendLine(top == null ? "== (no screen: the app is closed) ==" : "== " + top.GetType().Name + " ==");
+            sb.AppendLine(top == null ? "== (no screen: the app is closed) ==" : "== " + top.GetType().Name + (top.RequestedOrientation == Android.Content.PM.ScreenOrientation.Landscape ? " (landscape)" : "") + " ==");
             if (top != null)
             {
                 Describe(top.Window.DecorView, sb, "  ");
@@ -402,6 +421,12 @@ namespace Device
                         sb.AppendLine("    buttons: " + string.Join(" | ", buttons));
                     }
                 }
+            }
+            if (Host.PictureInPicture is Activity pip)
+            {
+                // The small window of a player that went to picture-in-picture: what it plays.
+                var player = All(pip.Window.DecorView).FirstOrDefault(v => v.IsShown && v is WebView or VideoView);
+                sb.AppendLine("  [picture-in-picture] " + pip.GetType().Name + (player != null ? ": " + Line(player) : "") + "  (pip: open it, pip close: close it)");
             }
             foreach (var notification in Host.DescribeNotifications())
             {
@@ -481,7 +506,8 @@ namespace Device
                 EditText e => Quote(e.Text) + (e.Text.Length == 0 && (e.Hint ?? (e.Parent as Google.Android.Material.TextField.TextInputLayout)?.Hint) is string hint ? " (hint: " + hint + ")" : "") + (e.Error != null ? " (error: " + e.Error + ")" : ""),
                 TextView t when t.Text.Length == 0 && t.Hint != null => Quote(t.Text) + " (hint: " + t.Hint + ")",
                 TextView t when name != null || t.Text.Length > 0 => Quote(t.Text),
-                ImageView i when name != null => i.ImageSource ?? "(no image)",
+                ImageView i when name != null || (i.Parent as View)?.Id == Android.Resource.Id.Content => i.ImageSource ?? "(no image)",
+                VideoView v => v.ScreenText,
                 SeekBar b => $"{b.Progress} (of {b.Min}..{b.Max})",
                 RatingBar r => $"{r.Rating:0.#} of {r.NumStars} stars",
                 ProgressBar => "(busy)",

@@ -1197,6 +1197,82 @@ MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
     return new { Success = true, ErrorOccured = false };
 });
 
+// ---- image gallery, live streams and virtual meetings (issue 18): the event's images (thumbnail and original, served
+// here as BMP pictures of the seed's sizes); an event's "LiveStream" in the seed becomes its LiveStreamingDto, starting
+// and ending the seed's hours from the server's start; the other events' streams are off ----
+foreach (var e in events)
+{
+    if (e["LiveStream"] is JsonObject live)
+    {
+        e.Remove("LiveStream");
+        var dto = live.DeepClone().AsObject();
+        var start = started.AddHours((double)dto["StartsInHours"]);
+        var end = started.AddHours((double)dto["EndsInHours"]);
+        dto.Remove("StartsInHours");
+        dto.Remove("EndsInHours");
+        dto["EventId"] = (int)e["Id"];
+        dto["EnableLiveStreaming"] = true;
+        dto["LiveStreamingStartDateUtc"] = start;
+        dto["LiveStreamingEndDateUtc"] = end;
+        dto["LiveStreamingStartDate"] = start;
+        dto["LiveStreamingEndDate"] = end;
+        e["LiveStreamingDto"] = dto;
+    }
+    else
+    {
+        // An event without a stream still has its (disabled) stream settings, as the players read them.
+        e["LiveStreamingDto"] = new JsonObject { ["EventId"] = (int)e["Id"], ["EnableLiveStreaming"] = false };
+    }
+}
+
+JsonArray GalleryOf(int eventId) => seed["ImageArchive"]?.AsArray().FirstOrDefault(x => (int)x["EventId"] == eventId)?["Images"]?.AsArray() ?? new JsonArray();
+
+// The images of the session's event (both addresses URL-encoded, as the app expects them).
+MapAuth("/Event/GetImageArchive", (r, s) => GalleryOf(s.EventId).Select(i => new
+{
+    ThumbUrl = Uri.EscapeDataString($"{self}/gallery/{s.EventId}/{(string)i["Name"]}-thumb.bmp"),
+    OriginalUrl = Uri.EscapeDataString($"{self}/gallery/{s.EventId}/{(string)i["Name"]}.bmp"),
+    ImageTitle = (string)i["Title"],
+}).ToList());
+
+// An image of an event's gallery: a plain picture of its size (a thumbnail a quarter of it).
+app.MapGet("/gallery/{eventId:int}/{file}", (int eventId, string file) =>
+{
+    lock (gate)
+    {
+        var name = Path.GetFileNameWithoutExtension(file);
+        bool thumb = name.EndsWith("-thumb");
+        var image = GalleryOf(eventId).FirstOrDefault(i => (string)i["Name"] == (thumb ? name[..^6] : name));
+        if (image == null)
+        {
+            return NotFound();
+        }
+        int w = (int)image["Width"], h = (int)image["Height"];
+        return Results.Bytes(Bmp(thumb ? Math.Max(1, w / 4) : w, thumb ? Math.Max(1, h / 4) : h), "image/bmp");
+    }
+});
+
+// A grey 24-bit BMP picture of the size given.
+static byte[] Bmp(int width, int height)
+{
+    int row = (width * 3 + 3) / 4 * 4;
+    var bytes = new byte[54 + row * height];
+    bytes[0] = (byte)'B';
+    bytes[1] = (byte)'M';
+    BitConverter.GetBytes(bytes.Length).CopyTo(bytes, 2);
+    BitConverter.GetBytes(54).CopyTo(bytes, 10);
+    BitConverter.GetBytes(40).CopyTo(bytes, 14);
+    BitConverter.GetBytes(width).CopyTo(bytes, 18);
+    BitConverter.GetBytes(height).CopyTo(bytes, 22);
+    BitConverter.GetBytes((short)1).CopyTo(bytes, 26);
+    BitConverter.GetBytes((short)24).CopyTo(bytes, 28);
+    for (int i = 54; i < bytes.Length; i++)
+    {
+        bytes[i] = 0xCC;
+    }
+    return bytes;
+}
+
 app.Run();
 
 // ---- helpers ----

@@ -22,6 +22,11 @@ namespace RenleDex.Standard.HelperClasses
         Disable,
         YouTube = Youtube,
         MicrosoftTeam = MicrosoftTeams,
-        MuxRTMPCast = RTMP
+        MuxRTMPCast = RTMP,
+        // The meeting helper's spellings, and the kind it gives any other meeting service.
+        MicrsoftTeams = MicrosoftTeams,
+        GotoMeeting = GoToMeeting,
+        GotoWebinar = GoToWebinar,
+        Unknown = Disable + 1
     }
 }

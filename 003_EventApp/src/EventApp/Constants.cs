@@ -14,5 +14,7 @@ namespace EventApp.Core
         public const string GlobalEventId = SecureStorageKey.GlobalEventId;
         public const string MyUserName = SecureStorageKey.MYUSERNAME;
         public const string MyPassword = SecureStorageKey.MYPASSWORD;
+        // The extra naming the session a player plays.
+        public const string ProgramItemId = nameof(ProgramItemId);
     }
 }

@@ -8,7 +8,6 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Media;
-using Android.Media.Audiofx;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
@@ -29,15 +28,13 @@ using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using ChatLib = RenleDex.ChatLib;
 using AndroidX.Core.View;
-using AndroidX.AppCompat.Widget;
 using Google.Android.Material.Tabs;
 using AndroidX.ViewPager2.Widget;
-using Android.Service.Voice;
 using System.Web;
 using EventApp.Core.AppAsync;
-using Android.Speech.Tts;
 using Try = System.Action;
 using JAction = Java.Lang.IRunnable;
+using LaunchMode = Android.Content.PM.LaunchMode;
 namespace EventApp
 {
 	/// <summary>
@@ -146,7 +143,7 @@ namespace EventApp
 		/// </summary>
 		void SetWebView()
 		{
-			var URLPrefix = "https://manage.example/";
+			var URLPrefix = Networking.ManageUrl;
 
 			string sourceFormat = "<html><meta name='viewport' content='width=device-width, initial-scale=1.0'><iframe src='";
 			string endFormat = "'width='100%' height='100%' frameborder='0' id='vonageframe' style='position: absolute; top: 0; left: 0; width: 100 %; height: 100 %;'></iframe></html>";

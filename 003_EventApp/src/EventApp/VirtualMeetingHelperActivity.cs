@@ -16,14 +16,13 @@ using Android.Webkit;
 using Android.Widget;
 using EventApp.Core.AppAsync;
 using EventApp.Core.HelperClasses;
-using EventApp.Core.ModelClass;
-using EventApp.Core.ViewModels;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using RenleDex.Standard;
 using RenleDex.Standard.DB;
 using RenleDex.Standard.HelperClasses;
 using EventApp.HelperClasses;
+using VirtualMeetingType = RenleDex.Standard.HelperClasses.VirtualMeetingType;
 
 namespace EventApp
 {

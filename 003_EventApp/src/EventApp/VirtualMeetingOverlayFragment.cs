@@ -18,14 +18,13 @@ using Android.OS;
 using Android.Media;
 using Android.Views.InputMethods;
 using AndroidX.Core.App;
-using RenleDex.Standard.Interfaces;
 using RenleDex.Standard.HelperClasses;
 using UserStateManagement.Standard;
 using Android;
 using Microsoft.Maui.Networking;
-using static Microsoft.Maui.ApplicationModel.Permissions;
 using Trace = System.Diagnostics.Trace;
 using EventApp.Core.HelperClasses;
+using VirtualMeetingType = RenleDex.Standard.HelperClasses.VirtualMeetingType;
 
 namespace EventApp
 {

@@ -3,6 +3,7 @@ using Android.Runtime;
 using Android.Webkit;
 using AndroidX.AppCompat.App;
 using EventApp.CustomAndHud;
+using EventApp.Core.HelperClasses;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;

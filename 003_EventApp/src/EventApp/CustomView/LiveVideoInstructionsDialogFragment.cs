@@ -7,6 +7,7 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using EventApp.Core.HelperClasses;
 using EventApp.Core.Model;
+using DialogFragment = AndroidStub.App.DialogFragment;
 
 namespace EventApp.CustomView
 {

@@ -5,13 +5,10 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
 using System;
-using Android.Graphics.PDF;
 using Android.Graphics;
 using Java.IO;
-using static Android.Provider.ContactsContract.CommonDataKinds;
 using Java.Net;
 using System.Net.Http;
-using Java.Sql;
 
 namespace EventApp.HelperClasses
 {

@@ -1,5 +1,4 @@
 using Android.App;
-using Android.Locations;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;

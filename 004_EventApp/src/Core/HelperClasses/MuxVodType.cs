@@ -12,5 +12,8 @@ public enum MuxVodType
     // A recorded video of an information item.
     VOD = 0x04,
     // A recorded video played as it is (the session detail's YouTube and Vimeo links).
-    VodNormal = 0x05
+    VodNormal = 0x05,
+    // The event's live stream, and one of the streams that run at the same time, as the players tell them.
+    LiveStreaming = 0x06,
+    ConcurrentLiveStreaming = 0x07
 }
