@@ -28,6 +28,7 @@ using RenleDex.Standard.HelperClasses;
 using RenleDex.Standard.Model;
 using ChatLib = RenleDex.ChatLib;
 using AndroidX.Core.View;
+using AndroidX.AppCompat.Widget;
 using Google.Android.Material.Tabs;
 using AndroidX.ViewPager2.Widget;
 using System.Web;
