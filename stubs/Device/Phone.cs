@@ -40,6 +40,9 @@ namespace Device
             Host.Dialogs.Clear();
             Host.Notices.Clear();
             Host.Pending = null;
+            // A new start of the app: no picture-in-picture window and no receiver registered at run time.
+            Host.PictureInPicture = null;
+            Host.Receivers.Clear();
             lock (Host.Errors)
             {
                 Host.Errors.Clear();

@@ -1,4 +1,5 @@
 using Android.Views;
+using SlidingMenuSharp;
 
 namespace EventApp;
 
