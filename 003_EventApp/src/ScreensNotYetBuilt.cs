@@ -10,16 +10,6 @@ namespace EventApp
 
 
     [Activity(Label = "", Exported = false)]
-    public class RenledexGoActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class WelcomeActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ActivityFeedActivity : Activity
     {
     }
