@@ -3,7 +3,7 @@
 // sliding menu, which keeps its settings and never slides; the members of Drawable that a drawable
 // of the app's own overrides; the span that indents a paragraph's first lines; a relative layout's rules;
 // the display's real metrics and the (absent) hardware keys; AppCompat's search field, whose text box raises
-// the query's changes.
+// the query's changes; a list's empty view.
 using Android.Graphics;
 
 namespace Android.Graphics.Drawables
@@ -175,5 +175,35 @@ namespace SlidingMenuSharp
 
         /// <summary>Raised when the menu is slid open; nothing slides it here.</summary>
         public event System.EventHandler Opened;
+    }
+}
+
+namespace Android.Widget
+{
+    public partial class AdapterView
+    {
+        Android.Views.View emptyView;
+
+        /// <summary>The view shown instead of the list while its adapter has no rows (set when the view is set).</summary>
+        public Android.Views.View EmptyView
+        {
+            get => emptyView;
+            set
+            {
+                emptyView = value;
+                if (emptyView != null)
+                {
+                    emptyView.Visibility = Count == 0 ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
+                }
+            }
+        }
+    }
+
+    public partial class AbsListView
+    {
+        /// <summary>The rows are asked from the adapter each time the screen is shown, so nothing is kept to redraw.</summary>
+        public void InvalidateViews()
+        {
+        }
     }
 }

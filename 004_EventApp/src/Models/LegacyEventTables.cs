@@ -220,16 +220,36 @@ namespace EventApp.Models
         public int IsSelected { get; set; }
     }
 
+    /// <summary>
+    /// A social-media feed of an event (news, RSS, Facebook, Twitter) as the social-media screen
+    /// lists it.
+    /// </summary>
     public class NewsFeeds
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        public int eventId { get; set; }
+        public int feedId { get; set; }
+        public string Name { get; set; }
+        public string FeedType { get; set; }
+        public string Source { get; set; }
     }
 
+    /// <summary>
+    /// One item of a social-media feed: a news item (title, text, link) or a tweet (its author).
+    /// </summary>
     public class NewsRSSFeeds
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
+        public int feedId { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string Link { get; set; }
+        public string PubDate { get; set; }
+        public string ProfileImageUrl { get; set; }
+        public string ProfileName { get; set; }
+        public string ScreenName { get; set; }
     }
 
     /// <summary>
