@@ -1114,9 +1114,13 @@ Map("/Messaging/GetUserToken", r =>
     return new { Success = true, Token = token };
 });
 
-// Firebase's token exchange: a custom token (once) or a refresh token gives an id token for an hour.
+// Firebase's token exchange (JSON or form): a custom token (once) or a refresh token gives an id token for an hour.
 async Task<string> ChatTokenField(HttpRequest request, string name)
 {
+    if (request.HasFormContentType)
+    {
+        return (await request.ReadFormAsync())[name].FirstOrDefault();
+    }
     var body = await new StreamReader(request.Body).ReadToEndAsync();
     var m = Regex.Match(body, "[\"']" + name + "[\"']\\s*:\\s*[\"']([^\"']*)[\"']");
     return m.Success ? m.Groups[1].Value : null;

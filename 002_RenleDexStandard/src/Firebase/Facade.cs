@@ -83,6 +83,7 @@ namespace RenleDex.Standard.Firebase
         /// <param name="sender"></param>
         /// <param name="m"></param>
         public delegate void NewChatMessageEventHandler(object sender, ChatMessageEventArgs m);
+        public event NewChatMessageEventHandler NewMessage;
         //Used to unsubscribe from message firehose listener
         public IDisposable Unsubsrciber { get; private set; }
 
@@ -159,7 +160,7 @@ namespace RenleDex.Standard.Firebase
 
         /// <summary>
         /// Fills result with up to the last 500 messages and sets up a live query from the newest
-        /// key onward. It returns false, after logging, on any error.
+        /// key onward, whose messages raise NewMessage. It returns false, after logging, on any error.
         /// </summary>
         private async Task<bool> SetupListener(string chatToken, string newestChatMessageId)
         {
@@ -256,6 +257,7 @@ namespace RenleDex.Standard.Firebase
                                 .AsObservable<FirebaseChatMessage>();
                     }
                 }
+                Unsubsrciber = myObservable.Subscribe(x => NewMessage?.Invoke(this, new ChatMessageEventArgs { Key = x.Key, Message = x.Object }));
             }
             catch (Exception e)
             {
