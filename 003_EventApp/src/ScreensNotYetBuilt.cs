@@ -9,21 +9,6 @@ namespace EventApp
 {
 
 
-    [Activity(Label = "", Exported = false)]
-    public class RenledexGoActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class EvaluationActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ProgramQuestionsDetailsActivity : Activity
-    {
-    }
-
     /// <summary>
     /// The virtual meeting sheet of a session; shows nothing until its file compiles.
     /// </summary>
@@ -32,11 +17,6 @@ namespace EventApp
         public VirtualMeetingOverlayFragment(int eventId, Android.Widget.FrameLayout container, string link, RenleDex.Standard.HelperClasses.VirtualMeetingType type, string code, string adminBaseUrl, int programId, string eventCode)
         {
         }
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class WelcomeActivity : Activity
-    {
     }
 
     [Activity(Label = "", Exported = false)]
@@ -51,11 +31,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class FeedImageDetailActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
-    public class ParticipantActivity : Activity
     {
     }
 
@@ -100,45 +75,7 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ParticipantDetailsSlideActivity : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class VirtualMeetingHelperActivity : Activity
     {
-    }
-}
-
-namespace EventApp.CustomView.RewardsToastMessages
-{
-    /// <summary>
-    /// The points toast; shows nothing until its file compiles.
-    /// </summary>
-    public class CustomToastMessageRewards
-    {
-        public static void DisplayRewardsToast(Activity ctx)
-        {
-        }
-
-        public static void DisplayRewardsToast(Activity ctx, string icon, string message)
-        {
-        }
-
-        public static void DisplayDialogueToast(Activity ctx, string icon, string message)
-        {
-        }
-    }
-}
-
-namespace EventApp.HelperClasses
-{
-    /// <summary>
-    /// The legacy base helper's menu refresh timer.
-    /// </summary>
-    public class BaseActivityHelper
-    {
-        public static System.Timers.Timer runoncet1;
-        public static bool isLicenceSlicked;
     }
 }

@@ -94,18 +94,10 @@ namespace SlidingMenuSharp
         LeftRight,
     }
 
-    public enum TouchMode
-    {
-        Margin,
-        Fullscreen,
-        None,
-    }
-
     /// <summary>The menu behind the content: keeps its flags; whether it shows is a flag too.</summary>
-    public class SlidingMenu
+    public partial class SlidingMenu
     {
         public MenuMode Mode { get; set; }
-        public TouchMode TouchModeAbove { get; set; }
         public bool IsMenuShowing { get; set; }
         public bool IsSlidingEnabled { get; set; } = true;
         public bool Enabled { get; set; } = true;
@@ -245,7 +237,7 @@ namespace Android.App
     /// The system's view of running processes, tasks and services: this app's process, in the foreground while an
     /// activity is on the screen; its top activity; no services keep running in the background.
     /// </summary>
-    public class ActivityManager : Java.Lang.Object
+    public partial class ActivityManager : Java.Lang.Object
     {
         public class RunningAppProcessInfo : Java.Lang.Object
         {

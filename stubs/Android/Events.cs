@@ -243,6 +243,7 @@ namespace Android.Graphics
         public enum Mode
         {
             SrcIn = 5,
+            SrcAtop = 9,
         }
     }
 
@@ -271,7 +272,7 @@ namespace Android.Graphics.Drawables
 
     public partial class Drawable
     {
-        public int IntrinsicHeight => -1;
+        public virtual int IntrinsicHeight => -1;
 
         public void SetBounds(int left, int top, int right, int bottom)
         {
@@ -375,8 +376,8 @@ namespace Android.Widget
         public bool Focusable { get; set; }
         public bool OutsideTouchable { get; set; }
         public bool IsShowing { get; private set; }
-        public void ShowAsDropDown(View anchor, int xoff, int yoff) => IsShowing = true;
-        public void Dismiss() => IsShowing = false;
+        public void ShowAsDropDown(View anchor, int xoff, int yoff) => Show();
+        public void Dismiss() => Hide();
     }
 }
 

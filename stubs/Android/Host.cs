@@ -111,7 +111,7 @@ namespace AndroidStub
             if (type == null)
             {
                 // No screen of this app handles it: it goes to another app (browser, mail, dialler ...).
-                Notices.Add("sent to another app: " + intent);
+                Notices.Add("sent to another app: " + intent + HandedOver(intent));
                 if (requestCode >= 0 && caller != null)
                 {
                     // Started for a result (camera, gallery, crop): that app has the screen until the device answers it.
@@ -215,13 +215,18 @@ namespace AndroidStub
             }
         }
 
-        /// <summary>The device's Back key: an open dialog is cancelled first, else the top activity handles it.</summary>
+        /// <summary>The device's Back key: an open dialog is cancelled first, then a pop-up closed, else the top activity handles it.</summary>
         public static void Back()
         {
             var dialog = ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
                 dialog.OnBack();
+                return;
+            }
+            if (ShownPopups.LastOrDefault() is Android.Widget.PopupWindow popup)
+            {
+                popup.Dismiss();
                 return;
             }
             // The key goes to the activity's OnKeyUp, whose default handling calls OnBackPressed.

@@ -29,10 +29,21 @@ if (!string.IsNullOrEmpty(app.Configuration["AuthMode"]))
     appInfo["authenticationMode"] = app.Configuration["AuthMode"];
 }
 int appId = (int)appInfo["appid"];
+// The launcher's apps (issue 20): the application and the seed's other applications, each with its own accounts and events.
+var apps = new[] { appInfo }.Concat(seed["OtherApplications"]?.AsArray().Select(x => x.AsObject()) ?? Enumerable.Empty<JsonObject>()).ToList();
 var policy = seed["PrivacyPolicy"].AsObject();
 appInfo["PrivacyPolicyId"] = (int)policy["Id"];
 var segmentation = seed["Segmentation"].AsObject();
 var events = seed["Events"].AsArray().Select(e => e.AsObject()).ToList();
+foreach (var other in apps.Skip(1))
+{
+    foreach (var e in other["Events"]?.AsArray().Select(x => x.DeepClone().AsObject()) ?? Enumerable.Empty<JsonObject>())
+    {
+        e["ApplicationId"] = (int)other["appid"];
+        events.Add(e);
+    }
+    other.Remove("Events");
+}
 var information = seed["Information"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
 
 // ---- state kept in memory ----
@@ -79,11 +90,11 @@ app.Use((ctx, next) =>
 app.UseRouting();
 
 // ---- application, time, privacy policy ----
-Map("/Client/GetApplicationInfo", r => r["appId"] == appId.ToString() ? appInfo : NotFound());
+Map("/Client/GetApplicationInfo", r => (object)apps.FirstOrDefault(x => x["appid"].ToString() == r["appId"]) ?? NotFound());
 
 Map("/Client/GetCurrentUTC", r => DateTime.UtcNow);
 
-Map("/PrivacyPolicy/GetCurrentPolicy", r => r["appid"] == appId.ToString() || SessionOf(r) != null ? policy : NotFound());
+Map("/PrivacyPolicy/GetCurrentPolicy", r => AppOf(r) != 0 || SessionOf(r) != null ? policy : NotFound());
 
 Map("/PrivacyPolicy/GetPrivacyPolicyInformationCombined", r =>
 {
@@ -108,11 +119,11 @@ MapAuth("/PrivacyPolicy/AcceptPolicy", (r, s) =>
 // ---- accounts and log-in ----
 Map("/Client/CreateAccountPhoneAutoUsernameAndPassword", r =>
 {
-    if (r["appid"] != appId.ToString())
+    if (AppOf(r) == 0)
     {
         return new { Success = false, ErrorCode = "UnknownApplication", Username = (string)null, Password = (string)null };
     }
-    var a = NewAccount();
+    var a = NewAccount(AppOf(r));
     a.UserName = "user" + Hex(4);
     a.Password = Hex(8);
     a.FirstName = r["FirstName"] ?? "";
@@ -122,7 +133,7 @@ Map("/Client/CreateAccountPhoneAutoUsernameAndPassword", r =>
 
 Map("/MobileAuth/Auth", r =>
 {
-    var a = accounts.FirstOrDefault(x => x.Password != null && r["appid"] == appId.ToString()
+    var a = accounts.FirstOrDefault(x => x.Password != null && x.AppId == AppOf(r)
         && string.Equals(x.UserName, r["Username"], StringComparison.OrdinalIgnoreCase) && x.Password == r["Password"]);
     return LogOn(a, "Invalid username or password");
 });
@@ -130,14 +141,14 @@ Map("/MobileAuth/Auth", r =>
 Map("/Client/CreateAccountConfirmedEmail", r =>
 {
     var email = r["email"]?.Trim();
-    if (r["appid"] != appId.ToString() || email == null || !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+    if (AppOf(r) == 0 || email == null || !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
     {
         return new { Success = false, ErrorCode = "InvalidEmail", Username = (string)null, Password = (string)null };
     }
-    var a = accounts.FirstOrDefault(x => string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
+    var a = accounts.FirstOrDefault(x => x.AppId == AppOf(r) && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
     if (a == null)
     {
-        a = NewAccount();
+        a = NewAccount(AppOf(r));
         a.UserName = a.Email = email;
     }
     if (!string.IsNullOrEmpty(r["FirstName"]))
@@ -155,8 +166,8 @@ Map("/Client/CreateAccountConfirmedEmail", r =>
 
 Map("/Client/VerifyAccountConfirmedEmail", r =>
 {
-    var a = accounts.FirstOrDefault(x => string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
-    if (r["appid"] != appId.ToString() || a == null || a.Code == null || a.Code != r["code"]?.Trim() || a.CodePhoneId != (r["phoneId"] ?? ""))
+    var a = accounts.FirstOrDefault(x => x.AppId == AppOf(r) && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (AppOf(r) == 0 || a == null || a.Code == null || a.Code != r["code"]?.Trim() || a.CodePhoneId != (r["phoneId"] ?? ""))
     {
         return new { Success = false, ErrorCode = "InvalidCode", AccountResponse = "AccountNotRecognized", AccountResponseText = "The code does not match", Password = (string)null };
     }
@@ -168,7 +179,7 @@ Map("/Client/VerifyAccountConfirmedEmail", r =>
 
 Map("/Client/LogOnConfirmedEmail", r =>
 {
-    var a = accounts.FirstOrDefault(x => r["appid"] == appId.ToString() && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase)
+    var a = accounts.FirstOrDefault(x => x.AppId == AppOf(r) && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase)
         && x.DevicePasswords.TryGetValue(r["phoneId"] ?? "", out var p) && p == r["password"]);
     return LogOn(a, "Unknown e-mail, device or password");
 });
@@ -191,7 +202,7 @@ MapAuth("/MobileAuth/ListApplicationInstances", (r, s) =>
 
 MapAuth("/MobileAuth/GetEventByEventCode", (r, s) =>
 {
-    var e = events.FirstOrDefault(x => string.Equals((string)x["EventCode"], r["eventCode"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    var e = events.FirstOrDefault(x => AppOfEvent(x) == s.Account.AppId && string.Equals((string)x["EventCode"], r["eventCode"]?.Trim(), StringComparison.OrdinalIgnoreCase));
     if (e == null)
     {
         return new { Id = 0 };
@@ -209,7 +220,7 @@ Map("/MobileAuth/ChangeEventWithDeviceType", r =>
     {
         return EventChange(false, null, "Auth_InvalidCredentials");
     }
-    var e = events.FirstOrDefault(x => ((int)x["Id"]).ToString() == r["applicationInstanceId"]);
+    var e = events.FirstOrDefault(x => AppOfEvent(x) == s.Account.AppId && ((int)x["Id"]).ToString() == r["applicationInstanceId"]);
     if (e == null)
     {
         return EventChange(false, r["auth"], "Auth_InvalidInstance");
@@ -250,7 +261,7 @@ MapAuth("/Participant/GetMyParticipantInfo", (r, s) =>
     var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(appId + ":" + a.UserName)))[..16].ToLowerInvariant();
     return new
     {
-        a.Id, ParticipantId = a.Id, OwningUserId = a.UserName, ApplicationId = appId.ToString(), s.EventId,
+        a.Id, ParticipantId = a.Id, OwningUserId = a.UserName, ApplicationId = a.AppId.ToString(), s.EventId,
         a.FirstName, a.LastName, Email = a.Email ?? "", UserHash = hash, a.PhotoUrl,
         Phone = a.Profile.GetValueOrDefault("Phone", ""), Company = a.Profile.GetValueOrDefault("Company", ""), Title = a.Profile.GetValueOrDefault("Title", ""),
         Website = a.Profile.GetValueOrDefault("Website", ""), Notes = a.Profile.GetValueOrDefault("Notes", ""),
@@ -430,7 +441,8 @@ Map("/api/DialogueIngestor", r =>
     }
     foreach (var item in body["Items"]?.AsArray() ?? new JsonArray())
     {
-        var n = Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
+        var n = (string)body["Route"] == "program" ? SessionQuestion(s.EventId, (int?)body["ProgramId"] ?? -1, (int?)item["ItemId"] ?? -1)
+            : Dialogues(s.EventId).FirstOrDefault(x => (int)x["Id"] == ((int?)item["ItemId"] ?? -1));
         var data = item["Data"]?.AsArray().Select(x => ((int)x["Id"], (int?)x["Val"] ?? 0)).ToList() ?? new List<(int, int)>();
         var options = n?["NotificationOptions"]?.AsArray().Select(o => (int)o["Id"]).ToList() ?? new List<int>();
         string text = (string)item["Text"];
@@ -667,8 +679,8 @@ MapAuth("/Program/ListProgram", (r, s) =>
         ProgramItems = sessions,
         Tags = agenda?["Tags"]?.DeepClone() ?? new JsonArray(),
         TrackInformations = agenda?["Tracks"]?.DeepClone() ?? new JsonArray(),
-        EvaluationQuestions = new JsonArray(),
-        ParticipantQuestions = new JsonArray(),
+        EvaluationQuestions = since ? new JsonArray() : agenda?["EvaluationQuestions"]?.DeepClone() ?? new JsonArray(),
+        ParticipantQuestions = since ? new JsonArray() : agenda?["ParticipantQuestions"]?.DeepClone() ?? new JsonArray(),
         DeletedPrograms = new JsonArray(),
         DeletedTrackInformations = new JsonArray(),
         DeletedEvaluationQuestions = new JsonArray(),
@@ -847,7 +859,7 @@ app.MapPost("/Participant/UpdateMyParticipantInfo", async (HttpRequest request) 
             return Results.Json(Result(false, "First and last name are required"));
         }
         if (email.Length > 0 && (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")
-            || accounts.Any(x => x != a && !x.Deleted && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase))))
+            || accounts.Any(x => x != a && x.AppId == a.AppId && !x.Deleted && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase))))
         {
             return Results.Json(Result(false, "The e-mail address is invalid or already in use"));
         }
@@ -1043,8 +1055,8 @@ Map("/microsoft/{tenant}/oauth2/v2.0/token", r =>
 // A confirmed-e-mail account recognized by a provider's token that names its address: the device gets a password.
 Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
 {
-    var a = accounts.FirstOrDefault(x => !x.Deleted && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
-    if (r["appid"] != appId.ToString() || a == null || r["authtoken"] == null || !providerTokens.TryGetValue(r["authtoken"], out var signedIn)
+    var a = accounts.FirstOrDefault(x => !x.Deleted && x.AppId == AppOf(r) && string.Equals(x.Email, r["email"]?.Trim(), StringComparison.OrdinalIgnoreCase));
+    if (AppOf(r) == 0 || a == null || r["authtoken"] == null || !providerTokens.TryGetValue(r["authtoken"], out var signedIn)
         || signedIn.Provider != r["authenticationservice"]?.ToLowerInvariant() || !string.Equals(signedIn.Email, a.Email, StringComparison.OrdinalIgnoreCase))
     {
         return new { Success = false, ErrorCode = "InvalidToken", AccountResponse = "AccountNotRecognized", AccountResponseText = "The sign-in does not match this e-mail address", Password = (string)null };
@@ -1272,9 +1284,180 @@ MapAuth("/Social/GetSocialToken", (r, s) =>
     return new { Token = B64("{\"alg\":\"HS256\",\"typ\":\"JWT\"}") + "." + B64(payload) + "." + B64(Hex(16)), Team = "team-" + appId };
 });
 
+// ---- participants, leaderboard and points (issue 11) ----
+// The event's participants: the seed's, and the accounts that joined the event (with their interests there).
+var seedParticipants = seed["Participants"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
+var gamificationRules = seed["GamificationRules"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
+// Points earned: the seed's, then what clients submit (event, participant, rule, item).
+var earned = (seed["GamificationPoints"]?.AsArray() ?? new JsonArray()).Select(x => new EarnedPoint((int)x["EventId"], (int)x["ParticipantId"], (int)x["RuleId"], (string)x["ItemId"])).ToList();
+var advertisementClicks = new List<(int AccountId, string AdvertisementId)>();
+const int WelcomePointsRule = 9;
+
+bool Joined(Account a, int eventId) => sessions.Values.Any(x => x.Account == a && x.EventId == eventId);
+
+JsonObject ParticipantOut(JsonObject p, int eventId)
+{
+    var o = p.DeepClone().AsObject();
+    o.Remove("Events");
+    o["ParticipantId"] = (int)p["Id"];
+    o["EventId"] = eventId;
+    o["Interests"] = p["Interests"]?[eventId.ToString()]?.DeepClone() ?? new JsonArray();
+    o["ParticipantGroups"] = new JsonArray();
+    return o;
+}
+
+MapAuth("/Participant/Index", (r, s) =>
+{
+    var list = seedParticipants.Where(p => p["Events"].AsArray().Any(e => (int)e == s.EventId)).Select(p => ParticipantOut(p, s.EventId)).ToList();
+    DateTime? since = DateTime.TryParse(r["modifiedSince"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) ? d : null;
+    if (since >= started)
+    {
+        list.Clear();
+    }
+    foreach (var a in accounts.Where(a => Joined(a, s.EventId) && (since == null || a.Modified >= since)))
+    {
+        list.Add(new JsonObject
+        {
+            ["Id"] = a.Id, ["ParticipantId"] = a.Id, ["OwningUserId"] = a.UserName, ["EventId"] = s.EventId, ["FirstName"] = a.FirstName, ["LastName"] = a.LastName,
+            ["Email"] = a.Email ?? "", ["Company"] = "", ["Title"] = "",
+            ["Interests"] = new JsonArray((a.Interests.TryGetValue(s.EventId, out var i) ? i : new List<string>()).Select(x => (JsonNode)x).ToArray()),
+            ["ParticipantGroups"] = new JsonArray(GroupsOf(a, s.EventId).Select(x => (JsonNode)x).ToArray()),
+        });
+    }
+    return new { Participants = list, DeletedParticipants = new List<int>(), RequestTime = DateTime.UtcNow };
+});
+
+IEnumerable<JsonObject> RulesOf(int eventId) => gamificationRules.Where(x => (int)x["EventId"] == eventId);
+
+// What a participant earned in the event: the welcome points for joining it (when it has that rule), and each point earned.
+List<(int RuleId, string ItemId, int Points)> PointsOf(int participantId, int eventId)
+{
+    var list = new List<(int, string, int)>();
+    var welcome = RulesOf(eventId).FirstOrDefault(x => (int)x["RuleId"] == WelcomePointsRule);
+    if (welcome != null && accounts.FirstOrDefault(a => a.Id == participantId) is Account a && Joined(a, eventId))
+    {
+        list.Add((WelcomePointsRule, participantId.ToString(), (int)welcome["Points"]));
+    }
+    foreach (var e in earned.Where(x => x.EventId == eventId && x.ParticipantId == participantId))
+    {
+        var rule = RulesOf(eventId).FirstOrDefault(x => (int)x["RuleId"] == e.RuleId);
+        list.Add((e.RuleId, e.ItemId, (int?)rule?["Points"] ?? 0));
+    }
+    return list;
+}
+
+MapAuth("/Gamification/GetAllGamificationRulesForEvent", (r, s) =>
+    RulesOf(s.EventId).Select(x => new { RuleId = (int)x["RuleId"], RuleName = (string)x["RuleName"], Points = (int)x["Points"], Frequency = (string)x["Frequency"] }).ToList());
+
+// The ranks: everyone with points in the event, most points first (the top ten), and the caller's own rank and points.
+MapAuth("/Gamification/GetTopParticipantRanksinEvent", (r, s) =>
+{
+    var ids = seedParticipants.Select(p => (int)p["Id"]).Concat(accounts.Select(a => a.Id)).Distinct();
+    var ranked = ids.Select(id => (Id: id, Points: PointsOf(id, s.EventId).Sum(x => x.Points))).Where(x => x.Points > 0)
+        .OrderByDescending(x => x.Points).ThenBy(x => x.Id).Select((x, i) => new { ParticipantId = x.Id, Rank = i + 1, x.Points }).ToList();
+    var mine = ranked.FirstOrDefault(x => x.ParticipantId == s.Account.Id);
+    return new
+    {
+        EventName = (string)EventById(s.EventId)?["Name"],
+        MyRank = new
+        {
+            ParticipantId = s.Account.Id, Rank = mine?.Rank ?? 0, Points = mine?.Points ?? 0,
+            ParticipantGamificationPoints = PointsOf(s.Account.Id, s.EventId).Select(x => new { ParticipantId = s.Account.Id, x.RuleId, x.ItemId, x.Points }).ToList(),
+        },
+        ParticipantsRanks = ranked.Take(10).ToList(),
+    };
+});
+
+// A rule the event has, earned once in the event (frequency 1) or once per item (N).
+MapAuth("/Gamification/SubmitRule", (r, s) =>
+{
+    var rule = RulesOf(s.EventId).FirstOrDefault(x => ((int)x["RuleId"]).ToString() == r["gamificationRuleId"]);
+    if (rule == null)
+    {
+        return Result(false, "The event has no such rule");
+    }
+    int ruleId = (int)rule["RuleId"];
+    var mine = earned.Where(x => x.EventId == s.EventId && x.ParticipantId == s.Account.Id && x.RuleId == ruleId);
+    if (((string)rule["Frequency"]).Trim() == "1" ? mine.Any() : mine.Any(x => x.ItemId == r["itemId"]))
+    {
+        return Result(false, "Already earned");
+    }
+    earned.Add(new EarnedPoint(s.EventId, s.Account.Id, ruleId, r["itemId"]));
+    return Result(true);
+});
+
+MapAuth("/Analytics/ReportAdvertisementClick", (r, s) =>
+{
+    var known = EventById(s.EventId)?["Advertisements"]?.AsArray().Any(x => ((int)x["id"]).ToString() == r["id"]) == true;
+    if (!known)
+    {
+        return Result(false, "Unknown advertisement");
+    }
+    advertisementClicks.Add((s.Account.Id, r["id"]));
+    return Result(true);
+});
+
+// ---- session questions and evaluation (issue 15): a session's questions are answered through the dialogue
+// ingestor (Route "program", above); its evaluation is posted here ----
+var evaluations = new Dictionary<(int Account, int ProgramId), List<(int QuestionId, string Answer)>>();
+
+// The answers (form: ProgramId, ProgramEvaluationsDtos[i].EvaluationQuestionId / .Answer) to the evaluation questions
+// of a session of the session's event; a later post replaces the earlier one. Refused: a session without those
+// questions, no answers, or a grade that is not a whole number of stars from 1 to 5.
+MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
+{
+    int programId = int.TryParse(r["ProgramId"], out var pid) ? pid : -1;
+    var session = seed["Agenda"]?[s.EventId.ToString()]?["Sessions"]?.AsArray().FirstOrDefault(p => (int)p["Id"] == programId);
+    var asked = session?["EvaluationQuestionIds"]?.AsArray().Select(x => int.Parse(x.ToString())).ToList() ?? new List<int>();
+    var answers = new List<(int QuestionId, string Answer)>();
+    for (int i = 0; r[$"ProgramEvaluationsDtos[{i}].EvaluationQuestionId"] is string id; i++)
+    {
+        answers.Add((int.TryParse(id, out var q) ? q : -1, r[$"ProgramEvaluationsDtos[{i}].Answer"]));
+    }
+    var questions = seed["Agenda"]?[s.EventId.ToString()]?["EvaluationQuestions"]?.AsArray() ?? new JsonArray();
+    bool BadGrade((int QuestionId, string Answer) a) => (string)questions.FirstOrDefault(q => (int)q["Id"] == a.QuestionId)?["Type"] == "Grade"
+        && !(int.TryParse(a.Answer, out var stars) && stars >= 1 && stars <= 5);
+    if (answers.Count == 0 || answers.Any(a => !asked.Contains(a.QuestionId) || string.IsNullOrWhiteSpace(a.Answer) || BadGrade(a)))
+    {
+        return Problem("invalid evaluation", "The session can't take these answers");
+    }
+    evaluations[(s.Account.Id, programId)] = answers;
+    return new { Success = true, ErrorOccured = false };
+});
+
+// ---- launcher (issue 20): the apps a launcher adds by their code or encoded name, named by an id only the server reads ----
+Map("/Client/GetContainerAppByCode", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["Code"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));
+
+Map("/Client/GetAppByEncodedName", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["EncodedName"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));
+
+Map("/Client/GetContainerAppInfo", r => (object)apps.FirstOrDefault(x => EncryptedAppId(x) == r["appIdEncrypted"]) ?? NotFound());
+
 app.Run();
 
 // ---- helpers ----
+
+// A launcher's look-up of an app (issue 20): whether it is there, and its id as the launcher calls hand it on.
+object ContainerApp(JsonObject a) => new { Success = a != null, ApplicationId = a == null ? null : EncryptedAppId(a) };
+
+string EncryptedAppId(JsonObject a) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("app:" + a["appid"])))[..16];
+
+// A question of a session (Route "program" of the dialogue ingestor) in the form the ingestor checks: its options
+// as NotificationOptions; null when the session of the event does not ask it.
+JsonObject SessionQuestion(int eventId, int programId, int questionId)
+{
+    var agenda = seed["Agenda"]?[eventId.ToString()];
+    var session = agenda?["Sessions"]?.AsArray().FirstOrDefault(p => (int)p["Id"] == programId);
+    if (session?["ProgramQuestionIds"]?.AsArray().Any(x => x.ToString() == questionId.ToString()) != true
+        || agenda?["ParticipantQuestions"]?.AsArray().FirstOrDefault(q => (int)q["id"] == questionId) is not JsonObject q)
+    {
+        return null;
+    }
+    return new JsonObject
+    {
+        ["Id"] = questionId,
+        ["NotificationOptions"] = new JsonArray(q["programQuestionOptions"]?.AsArray().Select(o => (JsonNode)new JsonObject { ["Id"] = (int)o["Id"] }).ToArray() ?? Array.Empty<JsonNode>()),
+    };
+}
 void Map(string path, Func<Req, object> handler)
 {
     app.MapMethods(path, new[] { "GET", "POST" }, async (HttpRequest request) =>
@@ -1305,9 +1488,9 @@ string NewSession(Account a, int eventId)
     return token;
 }
 
-Account NewAccount()
+Account NewAccount(int app)
 {
-    var a = new Account { Id = 101 + accounts.Count };
+    var a = new Account { Id = 101 + accounts.Count, AppId = app };
     accounts.Add(a);
     return a;
 }
@@ -1341,7 +1524,13 @@ JsonObject InformationOut(int eventId, JsonObject item)
 
 JsonObject EventById(int id) => events.FirstOrDefault(e => (int)e["Id"] == id);
 
-bool Visible(JsonObject e, Account a) => (bool?)e["RequiresApplicationCode"] != true || a.Unlocked.Contains((int)e["Id"]);
+bool Visible(JsonObject e, Account a) => AppOfEvent(e) == a.AppId && ((bool?)e["RequiresApplicationCode"] != true || a.Unlocked.Contains((int)e["Id"]));
+
+// The known application a request names by its appid, or 0.
+int AppOf(Req r) => apps.FirstOrDefault(x => x["appid"].ToString() == r["appid"]) is JsonObject a ? (int)a["appid"] : 0;
+
+// An event's application: the seed names it for another application's events.
+int AppOfEvent(JsonObject e) => (int?)e["ApplicationId"] ?? appId;
 
 JsonObject EventOut(JsonObject e, Session s)
 {
@@ -1453,7 +1642,7 @@ record Req(Dictionary<string, string> Fields, JsonNode Body, string Basic)
 
 class Account
 {
-    public int Id;
+    public int Id, AppId;
     public string UserName, Password, Email, FirstName = "", LastName = "", Code, CodePhoneId;
     public int AcceptedPolicyId;
     public DateTime Modified = DateTime.UtcNow;
@@ -1478,3 +1667,5 @@ record GroupAnswer(int Id, Account Account, int EventId, int QuestionId, int Opt
 record DialogueAnswer(Account Account, int ItemId, string Route, string Text, List<(int Id, int Val)> Data);
 
 record BrandAnswer(Account Account, int EventId, int BrandId, List<int> Options, string Text, DateTime At);
+
+record EarnedPoint(int EventId, int ParticipantId, int RuleId, string ItemId);

@@ -155,6 +155,8 @@ public abstract class AppTest : IDisposable
         Phone.Run("type text_input_edit_last_name " + lastName);
         Phone.Run("tap cb_submit");
         var screen = Phone.Run("tap btn_submit");
+        // The sign-up call runs off the UI thread; on a busy machine it may still be under way.
+        screen = screen.StartsWith("== MainActivity ==") ? Phone.Run("wait") : screen;
         if (screen.StartsWith("== SegmentActivity =="))
         {
             Phone.Run("type UserResponse Harbour Labs");
@@ -163,6 +165,47 @@ public abstract class AppTest : IDisposable
             screen = Phone.Run("tap buttonNext");
         }
         return screen;
+    }
+
+    /// <summary>
+    /// Signs up by name and joins the seed's Harbour Summit 2030 in Workshop B, skipping the dinner
+    /// question and picking one interest; returns the home screen, its menu open.
+    /// </summary>
+    protected string JoinSummit(string firstName = "Ada", string lastName = "Lovelace")
+    {
+        var screen = SignUpWithoutPassword(firstName, lastName);
+        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
+        {
+            screen = Phone.Run("wait");
+        }
+        Phone.Run("item eventListRecyclerView " + Row(screen, "Harbour Summit 2030"));
+        Phone.Run("tap btn_JoinNow");
+        Phone.Run("item OptionsRecyclerView 1");
+        Phone.Run("tap NextButtonLayout");
+        Phone.Run("tap SkipButton");
+        Phone.Run("item recyler 0");
+        Phone.Run("tap btn_continue");
+        return Phone.Run("wait");
+    }
+
+    /// <summary>
+    /// Taps the menu row whose text holds the label given; returns the screen once it settled.
+    /// </summary>
+    protected string OpenMenu(string screen, string label)
+    {
+        if (!screen.Contains("| " + label))
+        {
+            screen = Phone.Run("wait");
+        }
+        Phone.Run("item recyclerView_menu " + Row(screen, "| " + label));
+        return Phone.Run("wait");
+    }
+
+    /// <summary>The index of the first list row holding the text.</summary>
+    protected static string Row(string screen, string text)
+    {
+        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.Contains(text));
+        return row[1..row.IndexOf(']')];
     }
 
     /// <summary>

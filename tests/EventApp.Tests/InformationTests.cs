@@ -15,48 +15,37 @@ public class InformationTests : AppTest
     {
     }
 
+    /// <summary>
+    /// Signs up from the first start and returns the event list; a slow sign-up is waited for, and its
+    /// segment questions answered when they come after the wait.
+    /// </summary>
+    private string EventList()
+    {
+        var screen = SignUpWithoutPassword();
+        for (int i = 0; i < 4 && !screen.StartsWith("== AddEventActivity =="); i++)
+        {
+            if (screen.StartsWith("== SegmentActivity ==") && screen.Contains("recyclerview (RecyclerView): 3 rows"))
+            {
+                Phone.Run("type UserResponse Harbour Labs");
+                Phone.Run("item UserSelection 1");
+                Phone.Run("item UserSelection#1 1");
+                screen = Phone.Run("tap buttonNext");
+                continue;
+            }
+            screen = Phone.Run("wait");
+        }
+        return screen;
+    }
+
     /// <summary>Signs up, joins the seed's Community Meetup and opens menu Information.</summary>
     private string MeetupInformation()
     {
-        var screen = SignUpWithoutPassword();
-        for (int i = 0; i < 3 && !screen.Contains("Community Meetup"); i++)
-        {
-            screen = Phone.Run("wait");
-        }
+        var screen = EventList();
         var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
         Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
         Phone.Run("tap btn_JoinNow");
         Phone.Run("wait");
         return Phone.Run("item recyclerView_menu 1");
-    }
-
-    /// <summary>
-    /// Signs up and joins the seed's Harbour Summit 2030 in Workshop B, skipping the dinner question and
-    /// picking one interest; returns the home screen with the drawer open.
-    /// </summary>
-    private string SummitHome()
-    {
-        var screen = SignUpWithoutPassword();
-        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
-        {
-            screen = Phone.Run("wait");
-        }
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        Phone.Run("tap btn_continue");
-        return Phone.Run("wait");
-    }
-
-    /// <summary>The row number of a drawer entry.</summary>
-    private static string MenuRow(string screen, string title)
-    {
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.EndsWith("| " + title));
-        return row[1..row.IndexOf(']')];
     }
 
     [Fact]
@@ -65,14 +54,14 @@ public class InformationTests : AppTest
         var screen = MeetupInformation();
 
         Assert.StartsWith("== InformationListingActivity ==", screen);
-        Assert.Contains("folderRecyclerView (RecyclerView): 2 rows", screen);
+        Assert.Contains("folderRecyclerView (RecyclerView): 3 rows", screen);
         Assert.Contains("Partners", screen);
         Assert.Contains("Speakers", screen);
         Assert.Contains("itemsRecyclerView (RecyclerView): 3 rows", screen);
         Assert.Contains("| Welcome", screen);
 
         // The crew's notes are for the crew's group only.
-        screen = Phone.Run("item folderRecyclerView 1");
+        screen = Phone.Run("item folderRecyclerView 2");
 
         Assert.StartsWith("== InformationSpeakerActivity ==", screen);
         Assert.Contains("lblMainHeaderTitle (TextView): \"Speakers\"", screen);
@@ -103,14 +92,14 @@ public class InformationTests : AppTest
     [Fact]
     public void FoldersPinnedToTheDrawerOpenTheirListTheirOneItemOrNothingForOtherGroups()
     {
-        var screen = SummitHome();
+        var screen = JoinSummit();
 
         Assert.Contains("| Venue", screen);
         Assert.Contains("| Wi-Fi", screen);
         Assert.Contains("| Workshop A room", screen);
 
         // Several items: the folder's list, with the item for this participant's workshop (B).
-        screen = Phone.Run("item recyclerView_menu " + MenuRow(screen, "Venue"));
+        screen = OpenMenu(screen, "Venue");
 
         Assert.StartsWith("== InformationSpeakerActivity ==", screen);
         Assert.Contains("lblMainHeaderTitle (TextView): \"Venue\"", screen);
@@ -119,7 +108,7 @@ public class InformationTests : AppTest
 
         // One item: its page at once.
         screen = Phone.Run("tap txtBackIcon");
-        screen = Phone.Run("item recyclerView_menu " + MenuRow(screen, "Wi-Fi"));
+        screen = OpenMenu(screen, "Wi-Fi");
 
         Assert.StartsWith("== InformationDetailsSlideFromMenuActivity ==", screen);
         Assert.Contains("InformationHeaderTitle (TextView): \"Wi-Fi\"", screen);
@@ -127,7 +116,7 @@ public class InformationTests : AppTest
 
         // Only for Workshop A: an empty list here.
         screen = Phone.Run("tap txtBackIcon");
-        screen = Phone.Run("item recyclerView_menu " + MenuRow(screen, "Workshop A room"));
+        screen = OpenMenu(screen, "Workshop A room");
 
         Assert.StartsWith("== InformationSpeakerActivity ==", screen);
         Assert.Contains("InformationListView (ListView): 0 rows", screen);
@@ -188,8 +177,8 @@ public class InformationTests : AppTest
     [Fact]
     public void AFileGoesToThePhonesViewerAndAPlaceToTheMap()
     {
-        var screen = SummitHome();
-        Phone.Run("item recyclerView_menu " + MenuRow(screen, "Venue"));
+        var screen = JoinSummit();
+        OpenMenu(screen, "Venue");
 
         screen = Phone.Run("item InformationListView 0");
 
@@ -225,6 +214,30 @@ public class InformationTests : AppTest
 
         Assert.StartsWith("== InformationDetailsSlideActivity ==", screen);
         Assert.Contains("addressTitle (TextView): \"Torget 1, Bergen\"", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
+    public void AnItemLinkedFromASessionOpensOnItsOwn()
+    {
+        MeetupInformation();
+        Phone.Run("tap txtBackIcon");
+        Phone.Run("item recyclerView_menu 0");
+        Phone.Run("wait");
+        var screen = Phone.Run("item recyclerView 1");
+
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
+        Assert.Contains("listView_linkedInfo (NonScrollableListView): 1 rows", screen);
+
+        screen = Phone.Run("item listView_linkedInfo 0");
+
+        Assert.StartsWith("== InformationDetailsSingleActivity ==", screen);
+        Assert.Contains("InformationHeaderTitle (TextView): \"Grace Hopper\"", screen);
+        Assert.Contains("SpeakerTittle (TextView): \"Language designer\"", screen);
+
+        screen = Phone.Run("tap txtBackIcon");
+
+        Assert.Contains("txt_programInformationTitle (TextView): \"Welcome and introductions\"", screen);
         Assert.DoesNotContain("! crash", screen);
     }
 }

@@ -37,6 +37,15 @@ namespace RenleDex.Standard.Model
         // The keys the agenda reads its own names under.
         Agenda,
         Programs,
-        ProgramStaticText
+        ProgramStaticText,
+        // The key of the event's own name for its participants.
+        Attendees,
+        // The keys the legacy menu helper (BaseActivityHelper) reads its names under.
+        LiveStream,
+        PersonalQR,
+        Programme,
+        Categories,
+        ParticipantList,
+        ImageArchive
     }
 }

@@ -116,9 +116,11 @@ namespace EventApp.Core.HelperClasses
         {
             lock (conn)
             {
+                // Read before the transaction, so it starts with a write: a transaction that reads
+                // first can't wait for another connection's write and fails with "database is locked".
+                var old = conn.Table<Brand>().Where(x => x.eventId == eventId).Select(x => x.brandId).ToList();
                 conn.RunInTransaction(() =>
                 {
-                    var old = conn.Table<Brand>().Where(x => x.eventId == eventId).Select(x => x.brandId).ToList();
                     conn.Execute("DELETE FROM Brand WHERE eventId = ?", eventId);
                     foreach (var id in old.Concat(options.Select(x => x.brandId)).Distinct())
                     {
