@@ -58,6 +58,7 @@ namespace Device
         {
             var launcher = Host.MainLauncher(app) ?? throw new InvalidOperationException("No activity has [Activity(MainLauncher = true)] in " + app.GetName().Name);
             Host.StartActivity(new Intent { ComponentType = launcher, Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask));
+            GivePushToken();
             Settle();
             return Screen();
         }
@@ -139,12 +140,16 @@ namespace Device
                     case "notification" when parts.Length == 2 && int.TryParse(parts[1], out int shown):
                         error = ui.Invoke(() => Host.TapNotification(shown));
                         break;
+                    case "push":
+                        // A push message for the app, as the push service delivers it.
+                        error = ui.Invoke(() => Push(line.Trim().Substring(4)));
+                        break;
                     case "scan" when parts.Length >= 2:
                         // The code held in front of the camera (a QR code's text).
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, push key=value ..., quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }

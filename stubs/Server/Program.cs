@@ -180,7 +180,12 @@ Map("/PushNotification/RegisterAndroidFCM", r =>
     {
         return Results.Json(new { Success = "false" }, statusCode: s == null ? 401 : 400);
     }
-    s.Account.PushTokens.Add(r["uri"]);
+    // A device registers its token again after each log-on; it is kept once.
+    if (!s.Account.PushTokens.Contains(r["uri"]))
+    {
+        s.Account.PushTokens.Add(r["uri"]);
+    }
+    Console.WriteLine($"PUSH TOKEN of {s.Account.Email ?? s.Account.UserName} ({s.Account.FirstName} {s.Account.LastName}): {r["uri"]}");
     return new { Success = "true" };
 });
 
@@ -1195,6 +1200,16 @@ MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
     }
     evaluations[(s.Account.Id, programId)] = answers;
     return new { Success = true, ErrorOccured = false };
+});
+
+// ---- push messages (issue 19): test-only, whose account registered a device's push token, if anyone's ----
+app.MapGet("/_test/pushtoken", (string token) =>
+{
+    lock (gate)
+    {
+        var a = accounts.FirstOrDefault(x => x.PushTokens.Contains(token ?? ""));
+        return a == null ? Results.NotFound() : Results.Text($"{a.FirstName} {a.LastName}");
+    }
 });
 
 app.Run();

@@ -21,6 +21,8 @@ namespace RenleDex.Standard.Model
     WebApp,
     CheckIn,
     // No menu entry chosen (the event list resets to it).
-    None
+    None,
+    // The start page: no menu entry is marked (a push opening a dialogue sets it).
+    Dashboard
   }
 }

@@ -412,13 +412,6 @@ namespace EventApp
                     setValues(2);
                 else
                     setValues(1);
-                // pushPosition stays -1 unless SetValuesFromDatabase found the pushed brand in the
-                // list. The click is simulated only when a real index is known.
-                if (ComeFrom == "Push" && pushPosition > -1)
-                {
-                    ComeFrom = null;
-                    listView.PerformItemClick(listView.Adapter.GetView(pushPosition, null, null), pushPosition, pushPosition);
-                }
             }
             catch (System.Exception)
             {
@@ -521,6 +514,13 @@ namespace EventApp
                 adapter = new BrandListAdapter(this, tableItems);
 
                 listView.Adapter = adapter;
+                // pushPosition stays -1 unless the pushed brand is in the list. The click is
+                // simulated only when a real index is known, and once: the push mark is cleared.
+                if (ComeFrom == "Push" && pushPosition > -1)
+                {
+                    Intent.PutExtra("ComeFrom", string.Empty);
+                    listView.PerformItemClick(listView.Adapter.GetView(pushPosition, null, null), pushPosition, pushPosition);
+                }
 
                 if (adapter.IsEmpty)
                 {

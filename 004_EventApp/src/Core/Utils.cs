@@ -1,6 +1,6 @@
 namespace EventApp.Core
 {
-    public static class Utils
+    public static partial class Utils
     {
         /// <summary>
         /// Points per congratulation milestone: a message comes at every multiple of it.

@@ -57,6 +57,11 @@ namespace EventApp.HelperClasses
             return SecureStorageWrapper.Get(FCMTokenKey);
         }
 
+        public void SetFCMToken(string token)
+        {
+            SecureStorageWrapper.Set(FCMTokenKey, token);
+        }
+
         /// <summary>
         /// Removes every known key of the app, and of its event when one is given.
         /// </summary>

@@ -67,7 +67,7 @@ namespace EventApp.HelperClasses
             var i = 0;
             do
             {
-                MessagingCenter.Send(new global::EventApp.Core.Model.ChatStartMessage(), "KeyboardHeight");
+                MessagingCenter.Send(new global::RenleDex.Standard.Model.ChatStartMessage(), "KeyboardHeight");
                 keyBoardSize = FormsEntryActivity.KeyboardHeight;
                 System.Threading.Tasks.Task.Delay(30).Wait();
                 i++;

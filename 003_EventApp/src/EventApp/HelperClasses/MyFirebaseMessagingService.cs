@@ -12,10 +12,9 @@ using Java.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenleDex.Standard.Constants;
 using RenleDex.Standard.Model;
-using static RenleDex.Standard.Constants.StorageConstants;
 using RenleDex.Standard.Api;
+using Notification = Android.App.Notification;
 
 namespace EventApp.HelperClasses
 {
@@ -114,7 +113,7 @@ namespace EventApp.HelperClasses
                 {
                     string appTitle = string.Empty;
                     string appId = applicationId;
-                    var allSubscribedApps = LauncherSQLClient.GetInstance(RenleDex.LauncherLib.MobileOS.ANDROID).GetMyAllApps();
+                    var allSubscribedApps = LauncherSQLClient.GetInstance(RenleDex.LauncherLib.MobileOS.Android).GetMyAllApps();
                     if (allSubscribedApps != null && allSubscribedApps.Count > 0)
                     {
                         appTitle = allSubscribedApps.Where(x => x.EncryptedAppId.Equals(appId)).FirstOrDefault()?.Name ?? string.Empty;
@@ -196,7 +195,7 @@ namespace EventApp.HelperClasses
                 string NOTIFICATION_CHANNEL_ID = "renledex_channel_01";
                 string NOTIFICATION_CHANNEL_NAME = "Ixvovik";
 
-                var db = DBFactory.Database();
+                DBFactory.Database();
                 var notificationManager = GetSystemService(Context.NotificationService) as NotificationManager;
                 // Channels are required from API 26; creating an existing channel again is
                 // harmless.

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Util;
 
 using Android.Content;
-using Android.Gms.Common;
 using Android.Runtime;
 using Android.Util;
 using Android.OS;
@@ -14,9 +13,6 @@ using Android.Content.Res;
 using EventApp.Core.HelperClasses;
 using RenleDex.Standard.Model;
 using RenleDex.LauncherLib;
-using static RenleDex.Standard.Constants.StorageConstants;
-using static RenleDex.LauncherLib.LauncherConstants;
-using Chat.Droid.Models;
 
 namespace EventApp.HelperClasses
 {
