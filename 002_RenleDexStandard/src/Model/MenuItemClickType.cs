@@ -23,6 +23,13 @@ namespace RenleDex.Standard.Model
     // No menu entry chosen (the event list resets to it).
     None,
     // The start page: no menu entry is marked (a push opening a dialogue sets it).
-    Dashboard
+    Dashboard,
+    // The names the legacy menu helper (BaseActivityHelper) gives the same entries.
+    Ticket = MyTickets,
+    Polls = Dialogue,
+    SocialWalll = Social,
+    Setting = Settings,
+    CustomFolder = PinnedInformation,
+    WebAccess = WebApp
   }
 }
