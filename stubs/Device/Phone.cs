@@ -331,6 +331,10 @@ namespace Device
             {
                 yield return Host.Top.Window.DecorView;
             }
+            foreach (var popup in Host.ShownPopups)
+            {
+                yield return popup.ContentView;
+            }
             foreach (var dialog in Host.ShownDialogs)
             {
                 yield return dialog.Window.DecorView;
@@ -386,6 +390,11 @@ namespace Device
             if (top != null)
             {
                 Describe(top.Window.DecorView, sb, "  ");
+            }
+            foreach (var popup in Host.ShownPopups)
+            {
+                sb.AppendLine("  [popup]");
+                Describe(popup.ContentView, sb, "    ");
             }
             foreach (var dialog in Host.ShownDialogs)
             {
