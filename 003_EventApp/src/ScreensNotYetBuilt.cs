@@ -25,11 +25,6 @@ namespace EventApp
     }
 
     [Activity(Label = "", Exported = false)]
-    public class ChatNoProfile : Activity
-    {
-    }
-
-    [Activity(Label = "", Exported = false)]
     public class ImageGalleryActivity : Activity
     {
     }
@@ -81,30 +76,6 @@ namespace EventApp
 
     [Activity(Label = "", Exported = false)]
     public class VirtualMeetingHelperActivity : Activity
-    {
-    }
-
-    /// <summary>
-    /// The chat service's state flags.
-    /// </summary>
-    public class ChatHelperDroid
-    {
-        public static bool IsChatInitializing { get; set; }
-        public static bool IsChatInitialized { get; set; }
-        public static bool isInitApproved = true;
-        public static bool isAppStarted;
-
-        public static System.Threading.Tasks.Task GetNewFirebaseTokenIfExpired()
-        {
-            return System.Threading.Tasks.Task.CompletedTask;
-        }
-    }
-}
-
-namespace Ixvovik.Android.Modules.Chat.Views
-{
-    [global::Android.App.Activity(Label = "", Exported = false)]
-    public class ChatWebActivity : global::Android.App.Activity
     {
     }
 }

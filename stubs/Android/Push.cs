@@ -2,8 +2,8 @@
 // context the device creates for the message it hands over; the messaging service gets the device's push token once
 // (OnNewToken) and each message the device delivers (HandleIntent, the message's data as the intent's extras; the base
 // class turns them into a RemoteMessage for OnMessageReceived), and receivers whose filter names the messaging action get
-// it as a broadcast, as the manifest registers them; a wake lock keeps nothing awake; the app's process counts as in the
-// foreground while one of its screens is shown; a notification's old-style event info sets its title, text and tap.
+// it as a broadcast, as the manifest registers them; a wake lock keeps nothing awake; a notification's old-style event
+// info sets its title, text and tap.
 using System.Reflection;
 using Android.App;
 using Android.Content;
@@ -13,23 +13,6 @@ using Firebase.Messaging;
 
 namespace Android.App
 {
-    /// <summary>A service: a context of the app, made by the system for what it hands over.</summary>
-    public abstract partial class Service : ContextWrapper
-    {
-        protected Service() : base(Application.Context)
-        {
-        }
-    }
-
-    public enum Importance
-    {
-        Foreground = 100,
-        Visible = 200,
-        Service = 300,
-        Cached = 400,
-        Gone = 1000,
-    }
-
     [Flags]
     public enum NotificationDefaults
     {
@@ -37,35 +20,6 @@ namespace Android.App
         Vibrate = 2,
         Lights = 4,
         All = -1,
-    }
-
-    public partial class ActivityManager
-    {
-        /// <summary>The app's one process: in the foreground while one of its screens is shown.</summary>
-        public IList<RunningAppProcessInfo> RunningAppProcesses => new List<RunningAppProcessInfo>
-        {
-            new RunningAppProcessInfo
-            {
-                Importance = Host.Top != null ? Importance.Foreground : Importance.Cached,
-                PkgList = new[] { Application.Context.PackageName },
-            },
-        };
-
-        public IList<RunningTaskInfo> GetRunningTasks(int maxNum) => Host.Top == null ? new List<RunningTaskInfo>() : new List<RunningTaskInfo>
-        {
-            new RunningTaskInfo { TopActivity = new ComponentName(Application.Context.PackageName, Host.Top.GetType().FullName) },
-        };
-
-        public partial class RunningAppProcessInfo : Java.Lang.Object
-        {
-            public Importance Importance { get; set; }
-            public string[] PkgList { get; set; }
-        }
-
-        public partial class RunningTaskInfo : Java.Lang.Object
-        {
-            public ComponentName TopActivity { get; set; }
-        }
     }
 
     public partial class Notification

@@ -125,6 +125,10 @@ namespace Device
                     case "signin" when parts.Length == 2:
                         error = SignIn(parts[1]);
                         break;
+                    case "page" when parts.Length >= 2:
+                        // The hosted web page's script calls the app's method (the chat's web front end).
+                        error = Page(string.Join(' ', parts.Skip(1)));
+                        break;
                     case "alarms":
                         // The alarms set on the device, by time.
                         info = ui.Invoke(() => string.Join("\n", Host.DescribeAlarms().DefaultIfEmpty("no alarm is set")));
@@ -149,7 +153,7 @@ namespace Device
                         error = ui.Invoke(() => Camera.Show(string.Join(' ', parts.Skip(1))) ? null : "the camera is not on");
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, push key=value ..., quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, page <method> [json args], push key=value ..., quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }

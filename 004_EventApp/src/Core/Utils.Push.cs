@@ -4,10 +4,9 @@ namespace EventApp.Core
     {
         /// <summary>
         /// The device's status flags that the shared code reads through IDeviceInfo: a feed post
-        /// being sent, the chat page open, the event's participants stored for the chat.
+        /// being sent, the chat page open.
         /// </summary>
         public static bool isActivityFeedPosting;
         public static bool isChatPageOpen;
-        public static bool participantListLoaded;
     }
 }
