@@ -14,7 +14,6 @@ using EventApp.CustomAndHud;
 using EventApp.HelperClasses;
 using RenleDex.Standard.Api;
 using RenleDex.Standard.Model;
-using AllEvents = RenleDex.Standard.Model.AllEvents;
 
 namespace EventApp
 {
@@ -38,21 +37,7 @@ namespace EventApp
             // The caller's standard extras, else the stored values, as on the other menu screens.
             Task.Run(async () =>
             {
-                _appId = Intent.GetIntExtra("_appId", 0);
-                if (_appId > 0)
-                {
-                    _eventId = Intent.GetIntExtra("_eventId", 0);
-                    participantId = Intent.GetIntExtra("participantId", 0);
-                    _participantGroups = Intent.GetStringExtra("participantGroups");
-                    _authToken = Intent.GetStringExtra("_authToken");
-                    _applicationInfo = Util.GetObject<ApplicationInformation>(Intent, "applicationInfo");
-                    _currentEventInfo = Util.GetObject<AllEvents>(Intent, "_currentEventInfo");
-                    _myParticipantInfo = Util.GetObject<Participant>(Intent, "_myParticipantInfo");
-                }
-                else
-                {
-                    await GetValuesFromPrefsAsync();
-                }
+                await GetValuesFromIntentOrPrefsAsync();
                 RunOnUiThread(() =>
                 {
                     InitViews();
