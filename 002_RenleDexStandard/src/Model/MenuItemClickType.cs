@@ -22,6 +22,8 @@ namespace RenleDex.Standard.Model
     CheckIn,
     // No menu entry chosen (the event list resets to it).
     None,
+    // The start page: no menu entry is marked (a push opening a dialogue sets it).
+    Dashboard,
     // The names the legacy menu helper (BaseActivityHelper) gives the same entries.
     Ticket = MyTickets,
     Polls = Dialogue,
