@@ -141,4 +141,33 @@ public class LauncherTests : AppTest, IDisposable
         Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void APushForAnotherAppSwitchesToIt()
+    {
+        Phone.Start();
+        Phone.Run("type editTextSearch harbour");
+        Phone.Run("tap txtSearch");
+        Join(SignUpByEmail("ada@example.org"), "Community Meetup");
+        OpenMyApps();
+        Phone.Run("type mTxtAppCode fjord");
+        Phone.Run("tap imageSearchIcon");
+        Phone.Run("tap positive");
+        var screen = Phone.Run("item listview 1");
+        screen = screen.StartsWith("== MainActivity ==") ? screen : Phone.Run("wait");
+        Join(SignUpByEmail("ada@example.org"), "Fjord Forum 2031");
+        OpenMyApps();
+        screen = Phone.Run("item listview 0");
+        screen = screen.StartsWith("== BrandActivity ==") ? screen : Phone.Run("wait");
+        Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
+
+        // A chat message in Fjord Forum: its notification opens My Apps, which opens that app.
+        screen = Phone.Run("push type=chat applicationid=1002 instanceid=401 cid=c1 messageid=m1 item_id=5 message=Hi from the forum");
+        Assert.Contains("[notification 0]", screen);
+        screen = Phone.Run("notification 0");
+        screen = screen.Contains("Fjord Forum 2031") ? screen : Phone.Run("wait");
+        Assert.StartsWith("== BrandActivity ==", screen);
+        Assert.Contains("txtEventName (TextView): \"Fjord Forum 2031\"", screen);
+        Assert.Equal("1002", LauncherApp.GetActiveAppIdFromDB(MobileOS.Android));
+    }
 }
