@@ -196,6 +196,8 @@ namespace Android.Content
         public Intent PutExtra(string name, long value) => Put(name, value);
         public Intent PutExtra(string name, double value) => Put(name, value);
         public Intent PutExtra(string name, byte value) => Put(name, value);
+        // Java's byte is signed in the bindings; it is read back with GetByteExtra.
+        public Intent PutExtra(string name, sbyte value) => Put(name, (byte)value);
         public Intent PutExtra(string name, string[] value) => Put(name, value);
 
         public Intent PutExtras(Android.OS.Bundle bundle)

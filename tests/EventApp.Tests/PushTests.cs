@@ -123,4 +123,19 @@ public class PushTests : AppTest
         Assert.DoesNotContain("[notification", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void AChatPushForTheCurrentEventOpensTheChatAtItsChannel()
+    {
+        Home();
+
+        Assert.Contains("[notification 0]", Phone.Run("push type=chat applicationid=1001 instanceid=301 cid=c1 messageid=m1 item_id=5 message=Hi from Grace"));
+        Phone.Run("notification 0");
+        Phone.Run("wait");
+        var screen = Phone.Run("page GetPageType");
+
+        Assert.StartsWith("== ChatWebActivity ==", screen);
+        Assert.Contains("\"ChatPageType\":1,\"EntityType\":5,\"EntityId\":\"c1\"", screen);
+        Assert.Contains("\"PushMessageId\":\"m1\"", screen);
+    }
 }
