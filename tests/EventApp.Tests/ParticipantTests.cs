@@ -104,12 +104,13 @@ public class ParticipantTests : AppTest
         Assert.Contains("[0] 1 | GH | Grace Hopper | Harbour Labs | Chief Engineer | 120 points", screen);
         Assert.Contains("SK | Sofia Kovalevskaya | 20 points", screen);
 
-        screen = Phone.Run("item list " + Row(screen, "Alan Turing"));
+        // The leader, as the board shows only the top ten and each test's Summit joiner has 20 points.
+        screen = Phone.Run("item list " + Row(screen, "Grace Hopper"));
         Assert.StartsWith("== LeaderBoardParticipantActivity ==", screen);
-        Assert.Contains("lblProfileName (TextView): \"Alan Turing\"", screen);
+        Assert.Contains("lblProfileName (TextView): \"Grace Hopper\"", screen);
 
         screen = Phone.Run("tap txtAddContact");
-        Assert.Contains("email=alan@bletchley.example, name=Alan Turing", screen);
+        Assert.Contains("email=grace@harbourlabs.example, name=Grace Hopper", screen);
 
         Phone.Run("back");
         screen = Phone.Run("tap linearLeaderboardView");
