@@ -639,23 +639,12 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
-        public void SmoothScrollToPosition(int position)
-        {
-        }
+        public void SmoothScrollToPosition(int position) => firstShown = position;
 
         public abstract partial class Adapter
         {
             public void NotifyItemMoved(int fromPosition, int toPosition) => Changed?.Invoke();
         }
-    }
-
-    public partial class LinearLayoutManager
-    {
-        /// <summary>Nothing is laid out on a screen here: no row counts as visible.</summary>
-        public int ItemCount => 0;
-        public int ChildCount => 0;
-        public int FindFirstVisibleItemPosition() => -1;
-        public int FindLastVisibleItemPosition() => -1;
     }
 }
 

@@ -46,7 +46,7 @@ namespace AndroidX.RecyclerView.Widget
 
 namespace AndroidX.SwipeRefreshLayout.Widget
 {
-    /// <summary>Pull to refresh: Refreshing shows the spinner; nothing pulls it on the device.</summary>
+    /// <summary>Pull to refresh: Refreshing shows the spinner; the device's refresh pulls it.</summary>
     public partial class SwipeRefreshLayout : Android.Widget.FrameLayout
     {
         public SwipeRefreshLayout(Context context) : base(context)
@@ -59,6 +59,13 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
         public event EventHandler Refresh;
         public bool Refreshing { get; set; }
+
+        /// <summary>A finger pulls the list down: the spinner shows and the listeners are told.</summary>
+        public void Pull()
+        {
+            Refreshing = true;
+            Refresh?.Invoke(this, EventArgs.Empty);
+        }
     }
 }
 

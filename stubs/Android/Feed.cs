@@ -1,5 +1,6 @@
-// Stand-in for the AndroidX RecyclerView scroll listener, and the other platform members the
-// activity feed's screens use (issue 16).
+// Stand-in for the AndroidX RecyclerView scroll listener and the rows a screen shows (the device's
+// scroll drags a list to its end), and the other platform members the activity feed's screens use
+// (issue 16).
 namespace AndroidX.RecyclerView.Widget
 {
     public partial class RecyclerView
@@ -19,6 +20,43 @@ namespace AndroidX.RecyclerView.Widget
         readonly System.Collections.Generic.List<OnScrollListener> feedScrollListeners = new System.Collections.Generic.List<OnScrollListener>();
 
         public void AddOnScrollListener(OnScrollListener listener) => feedScrollListeners.Add(listener);
+
+        /// <summary>The rows a phone's screen shows at a time; the rows of a longer list below them show when it is scrolled.</summary>
+        const int RowsOnScreen = 4;
+        int firstShown;
+
+        /// <summary>The first row on the screen.</summary>
+        internal int FirstShown => Math.Max(0, Math.Min(firstShown, (adapter?.ItemCount ?? 0) - RowsOnScreen));
+
+        /// <summary>The rows laid out on the screen: AndroidX counts only those as the list's children.</summary>
+        public new int ChildCount => Math.Min(RowsOnScreen, Math.Max(0, (adapter?.ItemCount ?? 0) - FirstShown));
+
+        /// <summary>
+        /// The device's scroll: a finger drags the list up until its last row shows, and the scroll listeners are told
+        /// of the drag and the scroll; false when every row shows already.
+        /// </summary>
+        public bool ScrollToEnd()
+        {
+            int end = Math.Max(0, (adapter?.ItemCount ?? 0) - RowsOnScreen), dy = end - FirstShown;
+            if (dy <= 0)
+            {
+                return false;
+            }
+            firstShown = end;
+            foreach (var listener in feedScrollListeners.ToList())
+            {
+                listener.OnScrollStateChanged(this, 1);
+                listener.OnScrolled(this, 0, dy);
+                listener.OnScrollStateChanged(this, 0);
+            }
+            return true;
+        }
+
+        public abstract partial class LayoutManager
+        {
+            /// <summary>The list this lays out.</summary>
+            internal RecyclerView Owner;
+        }
     }
 }
 
@@ -34,8 +72,12 @@ namespace AndroidX.RecyclerView.Widget
 
     public partial class LinearLayoutManager
     {
-        /// <summary>Nothing is laid out on a screen here: no row counts as completely visible.</summary>
-        public int FindLastCompletelyVisibleItemPosition() => -1;
+        /// <summary>The rows of its list and those on the screen (each shows whole); -1 when no row shows.</summary>
+        public int ItemCount => Owner?.GetAdapter()?.ItemCount ?? 0;
+        public int ChildCount => Owner?.ChildCount ?? 0;
+        public int FindFirstVisibleItemPosition() => ChildCount == 0 ? -1 : Owner.FirstShown;
+        public int FindLastVisibleItemPosition() => ChildCount == 0 ? -1 : Owner.FirstShown + ChildCount - 1;
+        public int FindLastCompletelyVisibleItemPosition() => FindLastVisibleItemPosition();
     }
 }
 

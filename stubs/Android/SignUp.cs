@@ -23,7 +23,14 @@ namespace AndroidX.RecyclerView.Widget
 
         public LayoutManager GetLayoutManager() => layoutManager;
         LayoutManager layoutManager;
-        public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
+        public void SetLayoutManager(LayoutManager layout)
+        {
+            layoutManager = layout;
+            if (layout != null)
+            {
+                layout.Owner = this;
+            }
+        }
 
         public Adapter GetAdapter() => adapter;
 

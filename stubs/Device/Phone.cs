@@ -100,6 +100,15 @@ namespace Device
                             ? (list.DragRow(from, to) ? null : $"rows {from} and {to} of '{parts[1]}' can't be dragged")
                             : $"no list '{parts[1]}' on the screen");
                         break;
+                    case "scroll" when parts.Length == 2:
+                        // A finger drags the list up until its last row shows.
+                        error = ui.Invoke(() => Find(parts[1]) is AndroidX.RecyclerView.Widget.RecyclerView list
+                            ? (list.ScrollToEnd() ? null : $"every row of '{parts[1]}' shows already")
+                            : $"no list '{parts[1]}' on the screen");
+                        break;
+                    case "refresh" when parts.Length == 2:
+                        error = ui.Invoke(() => Find(parts[1]) is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout pulled ? Pull(pulled) : $"no pull-to-refresh '{parts[1]}' on the screen");
+                        break;
                     case "swipe" when parts.Length == 3 && parts[2] is "left" or "right":
                         error = ui.Invoke(() => Swipe(parts[1], parts[2] == "left"));
                         break;
@@ -175,7 +184,7 @@ namespace Device
                         });
                         break;
                     default:
-                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, page <method> [json args], pip [close], push key=value ..., quit (<id>#n: the n-th view with that id)";
+                        error = "commands: tap <id|button> [link n], type <id> <text>, item <listId> <n>, swipe <pagerId> left|right, scroll <listId>, refresh <id>, slide <id> <value>, rate <id> <stars>, drag <listId> <from> <to>, back, wait [seconds], screen, open <uri>, scan <code>, photo [name], signin <account>, cancel, alarms, alarm <n>, timeset, notification <n>, page <method> [json args], pip [close], push key=value ..., quit (<id>#n: the n-th view with that id)";
                         break;
                 }
             }
@@ -257,6 +266,12 @@ namespace Device
             return null;
         }
 
+        static string Pull(AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout pulled)
+        {
+            pulled.Pull();
+            return null;
+        }
+
         static string Slide(SeekBar bar, int value)
         {
             bar.Slide(value);
@@ -302,9 +317,9 @@ namespace Device
             if (Find(target) is AndroidX.RecyclerView.Widget.RecyclerView recycler)
             {
                 // A tap on a recycler's row goes to the row's first view that takes taps.
-                if (row < 0 || row >= recycler.ChildCount)
+                if (row < 0 || row >= ((ViewGroup)recycler).ChildCount)
                 {
-                    return $"'{target}' has {recycler.ChildCount} rows";
+                    return $"'{target}' has {((ViewGroup)recycler).ChildCount} rows";
                 }
                 var tappable = All(recycler.GetChildAt(row)).FirstOrDefault(v => v.IsShown && v.HasOnClickListeners);
                 if (tappable == null)
@@ -498,8 +513,9 @@ namespace Device
             }
             else if (view is AndroidX.RecyclerView.Widget.RecyclerView recycler)
             {
-                // A recycler's rows are its children: shown like a list's rows, with the inputs they hold.
-                for (int i = 0; i < recycler.ChildCount; i++)
+                // A recycler's rows are its children, all of them (not only those on the phone's screen): shown like a
+                // list's rows, with the inputs they hold.
+                for (int i = 0; i < ((ViewGroup)recycler).ChildCount; i++)
                 {
                     var row = recycler.GetChildAt(i);
                     sb.AppendLine($"{indent}  [{i}] {string.Join(" | ", ViewText.Texts(row))}");
@@ -535,7 +551,7 @@ namespace Device
                 WebView w => w.ScreenText,
                 Spinner s => Quote(s.SelectedItem?.ToString() ?? "") + $" (of {s.Count} rows)",
                 AdapterView a => a.Count + " rows",
-                AndroidX.RecyclerView.Widget.RecyclerView r => r.ChildCount + " rows",
+                AndroidX.RecyclerView.Widget.RecyclerView r => ((ViewGroup)r).ChildCount + " rows",
                 _ when view.HasOnClickListeners => "(tappable)",
                 _ => null,
             };

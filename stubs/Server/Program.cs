@@ -834,17 +834,23 @@ IResult BrandPage(JsonObject b, Session s, bool mine)
 // ---- own profile, account deletion, LinkedIn import, sign-in with Google (issue 12) ----
 // Own details: the names are required and an e-mail address may belong to one account only; a photo comes as the
 // multipart file "photo" and is served back under /files/participants/.
+// The bytes of a multipart form's uploaded "photo"; null when none came.
+async Task<byte[]> PhotoBytes(IFormCollection form)
+{
+    var photo = form.Files.GetFile("photo");
+    if (photo == null)
+    {
+        return null;
+    }
+    using var copy = new MemoryStream();
+    await photo.CopyToAsync(copy);
+    return copy.ToArray();
+}
+
 app.MapPost("/Participant/UpdateMyParticipantInfo", async (HttpRequest request) =>
 {
     var form = await request.ReadFormAsync();
-    var photo = form.Files.GetFile("photo");
-    byte[] bytes = null;
-    if (photo != null)
-    {
-        using var copy = new MemoryStream();
-        await photo.CopyToAsync(copy);
-        bytes = copy.ToArray();
-    }
+    var bytes = await PhotoBytes(form);
     lock (gate)
     {
         var s = sessions.TryGetValue(form["auth"].ToString(), out var found) && !found.Account.Deleted ? found : null;
@@ -1572,14 +1578,7 @@ JsonNode FirebaseNode(string path, IQueryCollection q)
 app.MapPost("/ActivityFeed/CreateOrUpdateActivityFeedPostV1", async (HttpRequest request) =>
 {
     var form = await request.ReadFormAsync();
-    var photo = form.Files.GetFile("photo");
-    byte[] bytes = null;
-    if (photo != null)
-    {
-        using var copy = new MemoryStream();
-        await photo.CopyToAsync(copy);
-        bytes = copy.ToArray();
-    }
+    var bytes = await PhotoBytes(form);
     lock (gate)
     {
         var s = sessions.TryGetValue(request.Query["auth"].ToString(), out var found) && !found.Account.Deleted ? found : null;

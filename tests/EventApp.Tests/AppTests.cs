@@ -113,11 +113,20 @@ public abstract class AppTest : IDisposable
     /// </summary>
     protected string StartAgain()
     {
+        UsePhone(dataDir);
+        return Phone.Start();
+    }
+
+    /// <summary>
+    /// Closes the app; Phone is then the phone whose data is in the folder given (another phone, or this
+    /// one's), its app not yet started.
+    /// </summary>
+    protected void UsePhone(string dataFolder)
+    {
         Phone.Dispose();
         RenleDexSQLClient.Dispose();
         SQLClient.DisposeSQLClient(true);
-        Phone = new Phone(typeof(SplashActivity).Assembly, dataDir);
-        return Phone.Start();
+        Phone = new Phone(typeof(SplashActivity).Assembly, dataFolder);
     }
 
     /// <summary>
@@ -173,19 +182,35 @@ public abstract class AppTest : IDisposable
     /// </summary>
     protected string JoinSummit(string firstName = "Ada", string lastName = "Lovelace")
     {
-        var screen = SignUpWithoutPassword(firstName, lastName);
-        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
-        {
-            screen = Phone.Run("wait");
-        }
-        Phone.Run("item eventListRecyclerView " + Row(screen, "Harbour Summit 2030"));
-        Phone.Run("tap btn_JoinNow");
+        SignUpAndJoin("Harbour Summit 2030", firstName, lastName);
         Phone.Run("item OptionsRecyclerView 1");
         Phone.Run("tap NextButtonLayout");
         Phone.Run("tap SkipButton");
         Phone.Run("item recyler 0");
         Phone.Run("tap btn_continue");
         return Phone.Run("wait");
+    }
+
+    /// <summary>
+    /// Signs up by name and joins the seed's Community Meetup (no group questions or interests);
+    /// returns the home screen, its menu open.
+    /// </summary>
+    protected string JoinMeetup(string firstName = "Ada", string lastName = "Lovelace")
+    {
+        SignUpAndJoin("Community Meetup", firstName, lastName);
+        return Phone.Run("wait");
+    }
+
+    /// <summary>Signs up by name and taps Join on the event named; returns the screen after.</summary>
+    protected string SignUpAndJoin(string eventName, string firstName = "Ada", string lastName = "Lovelace")
+    {
+        var screen = SignUpWithoutPassword(firstName, lastName);
+        for (int i = 0; i < 3 && !screen.Contains(eventName); i++)
+        {
+            screen = Phone.Run("wait");
+        }
+        Phone.Run("item eventListRecyclerView " + Row(screen, eventName));
+        return Phone.Run("tap btn_JoinNow");
     }
 
     /// <summary>

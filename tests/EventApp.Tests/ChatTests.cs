@@ -20,11 +20,7 @@ public class ChatTests : AppTest
     /// <summary>Signs up by the name given, joins the Community Meetup and opens the chat from the drawer.</summary>
     private string OpenChat(string lastName)
     {
-        var screen = SignUpWithoutPassword("Ada", lastName);
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("wait");
+        JoinMeetup("Ada", lastName);
         Phone.Run("tap txt_icon_chat");
         return Phone.Run("wait");
     }

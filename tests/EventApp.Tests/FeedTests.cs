@@ -16,28 +16,23 @@ public class FeedTests : AppTest
     /// Signs up, joins the Summit in Workshop B (skipping the dinner question, one interest) and
     /// opens Activity Feed from the menu; returns the feed once it has loaded.
     /// </summary>
-    private string OpenFeed(string firstName = "Ada", string lastName = "Lovelace")
+    private string OpenFeed(string firstName = "Ada", string lastName = "Lovelace") => Loaded(OpenMenu(JoinSummit(firstName, lastName), "Activity Feed"));
+
+    /// <summary>
+    /// The feed once it has loaded. Its first load can race the restart of the chat that the screen
+    /// itself asks for, and then shows no post: the user pulls the list down.
+    /// </summary>
+    private string Loaded(string screen)
     {
-        var screen = SignUpWithoutPassword(firstName, lastName);
-        for (int i = 0; i < 3 && !screen.Contains("Harbour Summit 2030"); i++)
+        for (int i = 0; i < 5 && screen.Contains("Please wait..."); i++)
         {
             screen = Phone.Run("wait");
         }
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("item OptionsRecyclerView 1");
-        Phone.Run("tap NextButtonLayout");
-        Phone.Run("tap SkipButton");
-        Phone.Run("item recyler 0");
-        screen = Phone.Run("tap btn_continue");
-        screen = screen.Contains("recyclerView_menu") ? screen : Phone.Run("wait");
-        var feed = screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.EndsWith("| Activity Feed"));
-        Phone.Run("item recyclerView_menu " + feed[1..feed.IndexOf(']')]);
-        for (int i = 0; i < 5 && (screen = Phone.Run("wait")).Contains("Please wait..."); i++)
+        if (!screen.Contains("recyclerView1 (RecyclerView)"))
         {
+            screen = Phone.Run("refresh swipeRefresher");
         }
-        return screen;
+        return screen.Contains("recyclerView1 (RecyclerView)") ? screen : Phone.Run("wait");
     }
 
     [Fact]
@@ -58,6 +53,17 @@ public class FeedTests : AppTest
         Assert.Contains("| Ada Lovelace |", rows[0]);
         Assert.Contains("| Meet us at the harbour stand | 0 likes | 0 comments |", rows[0]);
         Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
+    public void ScrollingToTheEndLoadsTheOlderPosts()
+    {
+        var screen = OpenFeed("Barbara", "Liskov");
+        Assert.DoesNotContain("Coffee is ready in the foyer", screen);
+
+        screen = Phone.Run("scroll recyclerView1");
+        screen = screen.Contains("Coffee is ready") ? screen : Phone.Run("wait");
+        Assert.Contains("| Coffee is ready in the foyer. See you at the first talk! | 1 like | 1 comment |", screen);
     }
 
     [Fact]
@@ -177,5 +183,33 @@ public class FeedTests : AppTest
         screen = Phone.Run("wait 2");
         Assert.Contains("Comments (TextView): \"0 comments\"", screen);
         Assert.DoesNotContain("Come by at noon", screen);
+    }
+
+    [Fact]
+    public void AnotherParticipantsLikeAndCommentOnOnesPostShowInRecentActivity()
+    {
+        OpenFeed("Frances", "Allen");
+        Post("Poster session at four");
+        // One's own like is not recent activity.
+        Phone.Run("tap LikeIcon#0");
+
+        var otherPhone = Directory.CreateTempSubdirectory("eventapp-device-").FullName;
+        UsePhone(otherPhone);
+        OpenFeed("John", "Backus");
+        Phone.Run("tap LikeIcon#0");
+        Phone.Run("tap CommentIcon#0");
+        Phone.Run("type commentEditText See you there");
+        Phone.Run("tap submitButton");
+        Phone.Run("wait 2");
+
+        var screen = Loaded(OpenMenu(StartAgain(), "Activity Feed"));
+        Directory.Delete(otherPhone, true);
+        Assert.Contains("| Poster session at four | 2 likes | 1 comment |", screen);
+        Assert.Contains("txtCount (TextView): \"2\"", screen);
+        screen = Phone.Run("tap txtNotification");
+        Assert.Contains("TxtHeader (TextView): \"Recent activity\"", screen);
+        Assert.Contains("recycleView (RecyclerView): 2 rows", screen);
+        Assert.Contains("[0] JB | John Backus has commented | Just now", screen);
+        Assert.Contains("[1] JB | John Backus has liked | Just now", screen);
     }
 }

@@ -22,10 +22,7 @@ public class HomeItemsTests : AppTest
     /// </summary>
     private string Home()
     {
-        SignUpWithoutPassword();
-        Phone.Run("item eventListRecyclerView 0");
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("wait");
+        JoinMeetup();
         return Phone.Run("back");
     }
 

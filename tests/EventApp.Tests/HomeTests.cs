@@ -16,24 +16,10 @@ public class HomeTests : AppTest
     {
     }
 
-    /// <summary>
-    /// Signs up, joins the seed's Community Meetup (no group questions or interests) and returns the
-    /// home screen.
-    /// </summary>
-    private string SignUpAndJoinMeetup()
-    {
-        var screen = SignUpWithoutPassword();
-        Assert.StartsWith("== AddEventActivity ==", screen);
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        return Phone.Run("wait");
-    }
-
     [Fact]
     public void HomeShowsTheBrandItemsAndTheMenuOfTheEnabledModules()
     {
-        var screen = SignUpAndJoinMeetup();
+        var screen = JoinMeetup();
 
         Assert.StartsWith("== BrandActivity ==", screen);
         Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
@@ -61,7 +47,7 @@ public class HomeTests : AppTest
     [Fact]
     public async Task SecondStartGoesStraightHomeAlsoInLauncherMode()
     {
-        SignUpAndJoinMeetup();
+        JoinMeetup();
 
         var screen = StartAgain();
 

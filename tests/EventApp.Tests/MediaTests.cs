@@ -30,16 +30,6 @@ public class MediaTests : AppTest
         return screen;
     }
 
-    /// <summary>Signs up and joins the Community Meetup (in the event list).</summary>
-    void JoinMeetup()
-    {
-        var screen = SignUpWithoutPassword();
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("wait");
-    }
-
     /// <summary>Taps the drawer's menu row with this title.</summary>
     string Menu(string screen, string title)
     {

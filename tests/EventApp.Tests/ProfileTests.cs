@@ -20,10 +20,7 @@ public class ProfileTests : AppTest
     /// </summary>
     private string SignUpAndJoinSummit(int workshop = 1)
     {
-        var screen = SignUpWithoutPassword();
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Harbour Summit 2030"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
+        SignUpAndJoin("Harbour Summit 2030");
         Phone.Run("wait");
         Phone.Run("item OptionsRecyclerView " + workshop);
         Phone.Run("tap NextButtonLayout");

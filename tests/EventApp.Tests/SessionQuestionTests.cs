@@ -17,11 +17,7 @@ public class SessionQuestionTests : AppTest
     /// </summary>
     private string OpenSession()
     {
-        var screen = SignUpWithoutPassword();
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        Phone.Run("wait");
+        JoinMeetup();
         Phone.Run("item recyclerView_menu 0");
         Phone.Run("wait");
         Phone.Run("item recyclerView 2");
