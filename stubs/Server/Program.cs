@@ -1710,8 +1710,21 @@ MapAuth("/ActivityFeed/GetFeedInteractions", (r, s) => new
         .ToList(),
 });
 
-// One post by its key, as the feed's detail reads it.
-MapAuth("/ActivityFeed/GetActivityFeed", (r, s) => PostByKey(r["feedKeyId"]) is JsonObject post ? PostOut(post) : (object)new { });
+// One post by its key, as the feed's detail reads it: here a comment's author is its ParticipantId.
+MapAuth("/ActivityFeed/GetActivityFeed", (r, s) =>
+{
+    if (PostByKey(r["feedKeyId"]) is not JsonObject post)
+    {
+        return new { };
+    }
+    var o = PostOut(post);
+    foreach (var c in o["ActivityFeedCommentsDtos"].AsArray().Select(c => c.AsObject()))
+    {
+        c["ParticipantId"] = (int)c["participantId"];
+        c.Remove("participantId");
+    }
+    return (object)o;
+});
 
 // ---- launcher (issue 20): the apps a launcher adds by their code or encoded name, named by an id only the server reads ----
 Map("/Client/GetContainerAppByCode", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["Code"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));

@@ -211,5 +211,10 @@ public class FeedTests : AppTest
         Assert.Contains("recycleView (RecyclerView): 2 rows", screen);
         Assert.Contains("[0] JB | John Backus has commented | Just now", screen);
         Assert.Contains("[1] JB | John Backus has liked | Just now", screen);
+
+        // A row opens the post with its comments.
+        screen = Phone.Run("item recycleView 0");
+        screen = screen.Contains("See you there") ? screen : Phone.Run("wait");
+        Assert.Contains("| John Backus | See you there |", screen);
     }
 }
