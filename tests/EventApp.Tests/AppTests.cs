@@ -166,6 +166,35 @@ public abstract class AppTest : IDisposable
         var screen = Phone.Run("tap btn_submit");
         // The sign-up call runs off the UI thread; on a busy machine it may still be under way.
         screen = screen.StartsWith("== MainActivity ==") ? Phone.Run("wait") : screen;
+        return AnswerSegments(screen);
+    }
+
+    /// <summary>Signs up in the open app with a confirmed e-mail address and the mailed code; returns the screen after.</summary>
+    protected string SignUpByEmail(string email)
+    {
+        Phone.Run("type text_input_edit_email " + email);
+        Phone.Run("tap cb_submit");
+        Phone.Run("tap btn_submit");
+        string code;
+        using (var http = new HttpClient())
+        {
+            code = http.GetStringAsync(Server.Url + "/_test/mailbox?email=" + email).Result;
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            Phone.Run($"type editText{i + 1} {code[i]}");
+        }
+        var screen = Phone.Run("tap next_button");
+        screen = screen.StartsWith("== RegistrationCodeActivity ==") ? Phone.Run("wait") : screen;
+        return AnswerSegments(screen);
+    }
+
+    /// <summary>
+    /// Answers the seed's segment questions when the screen asks them (the company, then the first
+    /// choice of each); returns the screen after, else the screen given.
+    /// </summary>
+    protected string AnswerSegments(string screen)
+    {
         if (screen.StartsWith("== SegmentActivity =="))
         {
             Phone.Run("type UserResponse Harbour Labs");
@@ -209,6 +238,12 @@ public abstract class AppTest : IDisposable
         {
             screen = Phone.Run("wait");
         }
+        return Join(screen, eventName);
+    }
+
+    /// <summary>Taps the event with this name in the event choice on the screen, then Join; returns the screen after.</summary>
+    protected string Join(string screen, string eventName)
+    {
         Phone.Run("item eventListRecyclerView " + Row(screen, eventName));
         return Phone.Run("tap btn_JoinNow");
     }

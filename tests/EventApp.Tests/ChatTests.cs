@@ -29,28 +29,10 @@ public class ChatTests : AppTest
     public void WithoutNamesTheChatAsksForTheProfileThenOpens()
     {
         Phone.Start();
-        Phone.Run("type text_input_edit_email alan@example.org");
-        Phone.Run("tap cb_submit");
-        Phone.Run("tap btn_submit");
-        using (var http = new HttpClient())
-        {
-            var code = http.GetStringAsync(Server.Url + "/_test/mailbox?email=alan@example.org").Result;
-            for (int i = 0; i < 4; i++)
-            {
-                Phone.Run($"type editText{i + 1} {code[i]}");
-            }
-        }
-        Phone.Run("tap next_button");
-        Phone.Run("type UserResponse Harbour Labs");
-        Phone.Run("item UserSelection 1");
-        Phone.Run("item UserSelection#1 1");
-        var screen = Phone.Run("tap buttonNext");
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
+        Join(SignUpByEmail("alan@example.org"), "Community Meetup");
         Phone.Run("wait");
 
-        screen = Phone.Run("tap txt_icon_chat");
+        var screen = Phone.Run("tap txt_icon_chat");
         Assert.StartsWith("== ChatNoProfile ==", screen);
         Assert.Contains("first set up your profile with your first and last name", screen);
         Phone.Run("tap SetUpProfileButton");

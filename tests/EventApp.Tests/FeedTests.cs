@@ -70,10 +70,7 @@ public class FeedTests : AppTest
     public void APostIsLikedAndCommentedAndItsDetailListsTheLikers()
     {
         OpenFeed("Grace", "Hopper");
-        Phone.Run("tap postLayout");
-        Phone.Run("type etDescription Slides are online");
-        Phone.Run("tap tvSubmit");
-        Phone.Run("wait 4");
+        Post("Slides are online");
 
         var screen = Phone.Run("tap LikeIcon#0");
         Assert.Contains("| Slides are online | 1 like | 0 comments |", screen);

@@ -26,10 +26,7 @@ public class InformationTests : AppTest
         {
             if (screen.StartsWith("== SegmentActivity ==") && screen.Contains("recyclerview (RecyclerView): 3 rows"))
             {
-                Phone.Run("type UserResponse Harbour Labs");
-                Phone.Run("item UserSelection 1");
-                Phone.Run("item UserSelection#1 1");
-                screen = Phone.Run("tap buttonNext");
+                screen = AnswerSegments(screen);
                 continue;
             }
             screen = Phone.Run("wait");

@@ -22,42 +22,6 @@ public class LauncherTests : AppTest, IDisposable
         base.Dispose();
     }
 
-    /// <summary>Signs up in the open app with a confirmed e-mail address and the mailed code; returns the screen after.</summary>
-    private string SignUpByEmail(string email)
-    {
-        Phone.Run("type text_input_edit_email " + email);
-        Phone.Run("tap cb_submit");
-        Phone.Run("tap btn_submit");
-        string code;
-        using (var http = new HttpClient())
-        {
-            code = http.GetStringAsync(Server.Url + "/_test/mailbox?email=" + email).Result;
-        }
-        for (int i = 0; i < 4; i++)
-        {
-            Phone.Run($"type editText{i + 1} {code[i]}");
-        }
-        var screen = Phone.Run("tap next_button");
-        screen = screen.StartsWith("== RegistrationCodeActivity ==") ? Phone.Run("wait") : screen;
-        if (screen.StartsWith("== SegmentActivity =="))
-        {
-            Phone.Run("type UserResponse Harbour Labs");
-            Phone.Run("item UserSelection 1");
-            Phone.Run("item UserSelection#1 1");
-            screen = Phone.Run("tap buttonNext");
-        }
-        return screen;
-    }
-
-    /// <summary>Joins the listed event with this name from the event choice; returns the home screen.</summary>
-    private string Join(string screen, string eventName)
-    {
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains(eventName));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
-        return Phone.Run("wait");
-    }
-
     /// <summary>From an app's home: the event choice, its help pop-up and back to My Apps.</summary>
     private string OpenMyApps()
     {
@@ -100,7 +64,8 @@ public class LauncherTests : AppTest, IDisposable
         Phone.Start();
         Phone.Run("type editTextSearch harbour");
         Phone.Run("tap txtSearch");
-        var screen = Join(SignUpByEmail("ada@example.org"), "Community Meetup");
+        Join(SignUpByEmail("ada@example.org"), "Community Meetup");
+        var screen = Phone.Run("wait");
         Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
 
         screen = OpenMyApps();
@@ -124,7 +89,8 @@ public class LauncherTests : AppTest, IDisposable
         screen = SignUpByEmail("ada@example.org");
         Assert.Contains("Fjord Forum 2031", screen);
         Assert.DoesNotContain("Community Meetup", screen);
-        screen = Join(screen, "Fjord Forum 2031");
+        Join(screen, "Fjord Forum 2031");
+        screen = Phone.Run("wait");
         Assert.Contains("txtEventName (TextView): \"Fjord Forum 2031\"", screen);
 
         // Back to the first app, straight to its home.
@@ -149,6 +115,7 @@ public class LauncherTests : AppTest, IDisposable
         Phone.Run("type editTextSearch harbour");
         Phone.Run("tap txtSearch");
         Join(SignUpByEmail("ada@example.org"), "Community Meetup");
+        Phone.Run("wait");
         OpenMyApps();
         Phone.Run("type mTxtAppCode fjord");
         Phone.Run("tap imageSearchIcon");
@@ -156,6 +123,7 @@ public class LauncherTests : AppTest, IDisposable
         var screen = Phone.Run("item listview 1");
         screen = screen.StartsWith("== MainActivity ==") ? screen : Phone.Run("wait");
         Join(SignUpByEmail("ada@example.org"), "Fjord Forum 2031");
+        Phone.Run("wait");
         OpenMyApps();
         screen = Phone.Run("item listview 0");
         screen = screen.StartsWith("== BrandActivity ==") ? screen : Phone.Run("wait");

@@ -91,10 +91,7 @@ public class MediaTests : AppTest
         // Joining another event sends the kill broadcast: the player's receiver closes it.
         Phone.Run("tap txtSliderIcon");
         Phone.Run("tap change_eventTitle");
-        screen = Phone.Run("wait");
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
+        Join(Phone.Run("wait"), "Community Meetup");
         screen = Phone.Run("wait");
         Assert.Contains("Community Meetup", screen);
         Assert.DoesNotContain("[picture-in-picture]", screen);

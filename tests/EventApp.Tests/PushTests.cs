@@ -74,16 +74,13 @@ public class PushTests : AppTest
         Phone.Run("tap eventSearchButton");
         Phone.Run("tap btn_JoinNow");
         Phone.Run("wait");
-        var screen = Phone.Run("tap change_eventTitle");
-        var row = screen.Split('\n').Select(l => l.Trim()).First(l => l.Contains("Community Meetup"));
-        Phone.Run("item eventListRecyclerView " + row[1..row.IndexOf(']')]);
-        Phone.Run("tap btn_JoinNow");
+        Join(Phone.Run("tap change_eventTitle"), "Community Meetup");
         Phone.Run("wait");
         Phone.Run("back");
 
         Phone.Run("push instanceid=302 instancename=Partner Day item_id=9202 message=Lunch is served");
         Phone.Run("notification 0");
-        screen = Phone.Run("wait");
+        var screen = Phone.Run("wait");
         Assert.StartsWith("== DialogActivity ==", screen);
         Assert.Contains("txt_tittle (TextView): \"Partner lunch\"", screen);
         Assert.Equal(302, SecureStorageWrapper.GetEventId(SecureStorageWrapper.GetCurrentAppId().Result).Result);
