@@ -155,7 +155,10 @@ public class NotesTests : AppTest
         screen = Phone.Run("back");
         Assert.Contains("Ask about the Q3 roadmap", screen);
         Phone.Run("item NotesListView 0");
-        Phone.Run("tap txtDelete");
+        // The delete dialog: the question in its body, the action and Cancel on its buttons.
+        screen = Phone.Run("tap txtDelete");
+        Assert.Contains("(hint: Delete note\nDo you want to delete this note?)", screen);
+        Assert.Contains("buttons: positive \"Delete\" | negative \"Cancel\"", screen);
         screen = Phone.Run("tap positive");
 
         Assert.StartsWith("== NotesActivity ==", screen);

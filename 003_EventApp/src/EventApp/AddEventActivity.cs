@@ -513,8 +513,8 @@ namespace EventApp
                 }
                 else
                 {
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.ConnectionOffline),
-                          Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton), HandleSearchPrivateEventButtonClick, false);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton),
+                          Resources.GetString(Resource.String.ConnectionOffline), HandleSearchPrivateEventButtonClick, false);
                 }
             }
             catch (Exception ex) { Console.WriteLine("Exception stackTrace3: " + ex.StackTrace); }
@@ -670,8 +670,8 @@ namespace EventApp
                 else
                 {
                     CustomAndHudDialog.Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.ConnectionOffline),
-                        Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton), HandleAutoChangeEvent, false);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton),
+                        Resources.GetString(Resource.String.ConnectionOffline), HandleAutoChangeEvent, false);
                 }
             }
             catch (Exception ex)
@@ -1318,8 +1318,8 @@ namespace EventApp
                 else
                 {
                     CustomAndHudDialog.Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.ConnectionOffline),
-                         Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton), HandleAutoChangeEventWithDeepLink, false);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton),
+                         Resources.GetString(Resource.String.ConnectionOffline), HandleAutoChangeEventWithDeepLink, false);
                 }
             }
             catch (Exception ex)
@@ -1564,8 +1564,8 @@ namespace EventApp
                 else
                 {
                     CustomAndHudDialog.Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.ConnectionOffline),
-                         Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton), HandleGetEventByEventCodeAndLogin, false);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.RetryButton), Resources.GetString(Resource.String.LogoutConfirmationCancelButton),
+                         Resources.GetString(Resource.String.ConnectionOffline), HandleGetEventByEventCodeAndLogin, false);
                 }
             }
             catch (Exception ex)

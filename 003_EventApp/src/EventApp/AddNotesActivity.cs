@@ -232,9 +232,9 @@ namespace EventApp
                 txtDelete.Click += delegate
                 {
                     DialogHelper.RetryOrCancel(this,
-                                                  Resources.GetString(Resource.String.alert_title_deletenote),
-                                                  Resources.GetString(Resource.String.alert_msg_deletenote),
                                                   Resources.GetString(Resource.String.text_Delete),
+                                                  Resources.GetString(Resource.String.cancel),
+                                                  Resources.GetString(Resource.String.alert_title_deletenote) + "\n" + Resources.GetString(Resource.String.alert_msg_deletenote),
                                                   HandleNotes
                                                   , false);
 

@@ -286,7 +286,7 @@ namespace EventApp
                                     SubmitResponse.Enabled = true;
                                     SubmitButton.Enabled = true;
                                     CustomAndHudDialog.Shared.Dismiss();
-                                    DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.InvalidFillQuestion), Resources.GetString(Resource.String.ok), EvaluationFillBlank);
+                                    DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.ok), Resources.GetString(Resource.String.InvalidFillQuestion), EvaluationFillBlank);
 
                                 });
 
@@ -307,7 +307,7 @@ namespace EventApp
                                         SubmitResponse.Enabled = true;
                                         SubmitButton.Enabled = true;
                                         CustomAndHudDialog.Shared.Dismiss();
-                                        DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.InvalidFillQuestion), Resources.GetString(Resource.String.ok), EvaluationFillBlank);
+                                        DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.ok), Resources.GetString(Resource.String.InvalidFillQuestion), EvaluationFillBlank);
 
                                     });
                                 }

@@ -531,7 +531,7 @@ namespace EventApp
                 {
                     // Retry calls HandleJoinButtonClick, which reruns the whole join only when the
                     // dialog passes true.
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.NoInternetConnection), Resources.GetString(Resource.String.Oops), Resources.GetString(Resource.String.Retry),
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.Retry), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.Oops) + "\n" + Resources.GetString(Resource.String.NoInternetConnection),
                      HandleJoinButtonClick, isCancelable: false);
                 }
             }

@@ -255,7 +255,7 @@ protected override void OnCreate(Bundle savedInstanceState)
                     CustomAndHudDialog.Shared.Dismiss();
                     // Only retry saves again. Cancel just closes the dialog and leaves the screen
                     // open.
-                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.no_internet), Resources.GetString(Resource.String.txt_ok), Resources.GetString(Resource.String.retry), HandleSaveInterest);
+                    DialogHelper.RetryOrCancel(this, Resources.GetString(Resource.String.retry), Resources.GetString(Resource.String.txt_ok), Resources.GetString(Resource.String.no_internet), HandleSaveInterest);
                 }
             }
             catch (Exception ex)

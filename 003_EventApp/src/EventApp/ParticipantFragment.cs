@@ -592,7 +592,7 @@ namespace EventApp
             }
             else
             {
-                DialogHelper.RetryOrCancel(Activity, Resources.GetString(Resource.String.dbtc_profile_incomplete), Resources.GetString(Resource.String.button_cancel), Resources.GetString(Resource.String.dbtc_profile_update), HandleSetupProfileClick);
+                DialogHelper.RetryOrCancel(Activity, Resources.GetString(Resource.String.dbtc_profile_update), Resources.GetString(Resource.String.button_cancel), Resources.GetString(Resource.String.dbtc_profile_incomplete), HandleSetupProfileClick);
             }
         }
         /// <summary>

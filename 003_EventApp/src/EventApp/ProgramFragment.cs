@@ -547,7 +547,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
             }
             else
             {
-                DialogHelper.RetryOrCancel(Activity, Resources.GetString(Resource.String.SetupProfile), Resources.GetString(Resource.String.joinAppToStartMessage), Resources.GetString(Resource.String.Retry), HandleSetupProfileClick, false);
+                DialogHelper.RetryOrCancel(Activity, Resources.GetString(Resource.String.SetupProfile), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.joinAppToStartMessage), HandleSetupProfileClick, false);
 
             }
         }

@@ -1002,7 +1002,7 @@ namespace EventApp.DialogueViews
                 else
                 {
                     CustomAndHudDialog.Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.cannot_delete_post), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.retry), new Action<bool>(HandleDeletePost));
+                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.retry), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.cannot_delete_post), new Action<bool>(HandleDeletePost));
                 }
             }
             catch (Exception ex)

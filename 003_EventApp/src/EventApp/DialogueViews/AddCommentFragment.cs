@@ -323,7 +323,7 @@ namespace EventApp.DialogueViews
                 else
                 {
                     Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.lbl_no_network_title), Resources.GetString(Resource.String.msg_notification_status_updation_error), Resources.GetString(Resource.String.lbl_RETRY), HandleAddUpdateComment, false);
+                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.lbl_RETRY), Resources.GetString(Resource.String.lbl_Cancel), Resources.GetString(Resource.String.lbl_no_network_title) + "\n" + Resources.GetString(Resource.String.msg_notification_status_updation_error), HandleAddUpdateComment, false);
                 }
             }
             catch (Exception e)

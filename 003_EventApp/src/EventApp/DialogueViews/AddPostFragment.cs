@@ -448,7 +448,7 @@ namespace EventApp.DialogueViews
                 else
                 {
                     //retry
-                    DialogHelper.RetryOrCancel(Ctx, this.Resources.GetString(Resource.String.internet_not_available), this.Resources.GetString(Resource.String.cancel), this.Resources.GetString(Resource.String.retry), HandleGetRecentActivityFromApi, false);
+                    DialogHelper.RetryOrCancel(Ctx, this.Resources.GetString(Resource.String.retry), this.Resources.GetString(Resource.String.cancel), this.Resources.GetString(Resource.String.internet_not_available), HandleGetRecentActivityFromApi, false);
                 }
             }
             catch (Exception ex)

@@ -557,8 +557,8 @@ namespace EventApp.DialogueViews
             else
             {
 
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.unable_connect_internet), Resources.GetString(Resource.String.cancel)
-                                        , Resources.GetString(Resource.String.retry_button), HandleSendSurveyResponse);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.retry_button), Resources.GetString(Resource.String.cancel)
+                                        , Resources.GetString(Resource.String.unable_connect_internet), HandleSendSurveyResponse);
 
             }
         }
@@ -1017,8 +1017,8 @@ namespace EventApp.DialogueViews
             }
             else
             {
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.unable_connect_internet), Resources.GetString(Resource.String.cancel)
-                                        , Resources.GetString(Resource.String.retry_button), HandleSendResponse);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.retry_button), Resources.GetString(Resource.String.cancel)
+                                        , Resources.GetString(Resource.String.unable_connect_internet), HandleSendResponse);
             }
         }
 

@@ -1105,7 +1105,7 @@ namespace EventApp.DialogueViews
             }
             else
             {
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.common_error_check_internet), Resources.GetString(Resource.String.common_cancel), Resources.GetString(Resource.String.common_retry), HandleSendTextDialogResponse);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.common_retry), Resources.GetString(Resource.String.common_cancel), Resources.GetString(Resource.String.common_error_check_internet), HandleSendTextDialogResponse);
             }
         }
 
@@ -1207,7 +1207,7 @@ namespace EventApp.DialogueViews
             }
             else
             {
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.common_error_check_internet), Resources.GetString(Resource.String.common_cancel), Resources.GetString(Resource.String.common_retry), HandleSendSurveyResponse);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.common_retry), Resources.GetString(Resource.String.common_cancel), Resources.GetString(Resource.String.common_error_check_internet), HandleSendSurveyResponse);
             }
         }
         #endregion

@@ -493,8 +493,8 @@ namespace EventApp.DialogueViews
             {
                 // Offline, the retry dialog calls HandleSendSurveyResponse, which runs this method
                 // again only when the user picks retry.
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.Message_Issue_SendingSurveyResponse)
-                  , Resources.GetString(Resource.String.Alert_Title_NoInternet), Resources.GetString(Resource.String.ReconnectText), HandleSendSurveyResponse);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.ReconnectText)
+                  , Resources.GetString(Resource.String.dialog_cancel), Resources.GetString(Resource.String.Alert_Title_NoInternet) + "\n" + Resources.GetString(Resource.String.Message_Issue_SendingSurveyResponse), HandleSendSurveyResponse);
             }
         }
         public void HandleSendSurveyResponse(bool isClick)

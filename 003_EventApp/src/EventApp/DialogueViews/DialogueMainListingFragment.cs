@@ -600,7 +600,7 @@ namespace EventApp.DialogueViews
                     Action<bool> navLambda = HandleGetDialogues;
                     var isCancelable = false;
 
-                    DialogHelper.RetryOrCancel(Ctx, subTitle, title, leftbtn, navLambda, isCancelable);
+                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.retry_button), leftbtn, subTitle, navLambda, isCancelable);
                 }
             }
             catch (Exception ex)

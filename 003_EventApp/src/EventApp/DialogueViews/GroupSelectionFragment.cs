@@ -553,7 +553,7 @@ namespace EventApp.DialogueViews
             {
                 // HandleSendResponse is the retry callback, and it posts again only when the user
                 // taps retry.
-                DialogHelper.RetryOrCancel(_ctx, Resources.GetString(Resource.String.str_text_no_network), Resources.GetString(Resource.String.str_back), Resources.GetString(Resource.String.str_btn_retry), HandleSendResponse);
+                DialogHelper.RetryOrCancel(_ctx, Resources.GetString(Resource.String.str_btn_retry), Resources.GetString(Resource.String.str_back), Resources.GetString(Resource.String.str_text_no_network), HandleSendResponse);
             }
         }
 

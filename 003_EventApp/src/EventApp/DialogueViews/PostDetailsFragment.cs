@@ -664,8 +664,8 @@ namespace EventApp.DialogueViews
                 else
                 {
                     CustomAndHudDialog.Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.network_error_message), Resources.GetString(Resource.String.lbl_Cancel),
-                      Resources.GetString(Resource.String.video_chat_retry), HandleDeleteComment);
+                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.video_chat_retry), Resources.GetString(Resource.String.lbl_Cancel),
+                      Resources.GetString(Resource.String.network_error_message), HandleDeleteComment);
                 }
             }
             catch (Exception exception)
@@ -760,8 +760,8 @@ namespace EventApp.DialogueViews
                 else
                 {
                     CustomAndHudDialog.Shared.Dismiss();
-                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.network_error_message), Resources.GetString(Resource.String.lbl_Cancel),
-                      Resources.GetString(Resource.String.video_chat_retry), HandleDeletePost);
+                    DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.video_chat_retry), Resources.GetString(Resource.String.lbl_Cancel),
+                      Resources.GetString(Resource.String.network_error_message), HandleDeletePost);
                 }
             }
             catch (Exception exception)

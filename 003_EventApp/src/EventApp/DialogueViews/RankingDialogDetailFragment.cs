@@ -487,7 +487,7 @@ namespace EventApp.DialogueViews
             }
             else
             {
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.connectivityissue), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.retry), HandleSendSurveyResponse, false);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.retry), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.connectivityissue), HandleSendSurveyResponse, false);
             }
         }
 
@@ -860,7 +860,7 @@ namespace EventApp.DialogueViews
             }
             else
             {
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.connectivityissue), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.retry), HandleSendResponse, false);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.retry), Resources.GetString(Resource.String.cancel), Resources.GetString(Resource.String.connectivityissue), HandleSendResponse, false);
             }
         }
 

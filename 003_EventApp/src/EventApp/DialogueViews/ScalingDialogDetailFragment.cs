@@ -537,7 +537,7 @@ namespace EventApp.DialogueViews
             {
                 // When offline, a Retry choice calls HandleSendSurveyResponse, which tries again
                 // only when isClick is true.
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.dialog_error_occured_dialog), Resources.GetString(Resource.String.dialog_cancel), Resources.GetString(Resource.String.dialog_retry), HandleSendSurveyResponse, false);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.dialog_retry), Resources.GetString(Resource.String.dialog_cancel), Resources.GetString(Resource.String.dialog_error_occured_dialog), HandleSendSurveyResponse, false);
             }
         }
         private void Next_Click(object sender, System.EventArgs e)
@@ -850,7 +850,7 @@ namespace EventApp.DialogueViews
             }
             else
             {
-                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.dialog_error_occured_dialog), Resources.GetString(Resource.String.dialog_cancel), Resources.GetString(Resource.String.dialog_retry), HandleSendResponse, false);
+                DialogHelper.RetryOrCancel(Ctx, Resources.GetString(Resource.String.dialog_retry), Resources.GetString(Resource.String.dialog_cancel), Resources.GetString(Resource.String.dialog_error_occured_dialog), HandleSendResponse, false);
             }
         }
 

@@ -782,7 +782,7 @@ namespace EventApp.HelperClasses
                                                         // This dialog is shown from a worker thread, not
                                                         // through RunOnUiThread like the other UI calls in
                                                         // this method.
-                                                        DialogHelper.ShowSuccessMsg(_activity, _activity.Resources.GetString(Resource.String.eventArchivedMessage), _activity.Resources.GetString(Resource.String.Ok), HandleClicked);
+                                                        DialogHelper.ShowSuccessMsg(_activity, _activity.Resources.GetString(Resource.String.Ok), _activity.Resources.GetString(Resource.String.eventArchivedMessage), HandleClicked);
                                                     }
                                                 }
 
