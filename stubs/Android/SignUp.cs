@@ -17,8 +17,14 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
+        /// <summary>From a layout: with the layout manager it names (app:layoutManager, a class's full name), as AndroidX's.</summary>
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            var name = (attrs as AndroidStub.XmlAttributes)?["layoutManager"];
+            if (name != null)
+            {
+                SetLayoutManager((LayoutManager)Activator.CreateInstance(typeof(RecyclerView).Assembly.GetType(name, true, true), context));
+            }
         }
 
         public LayoutManager GetLayoutManager() => layoutManager;

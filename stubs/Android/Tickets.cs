@@ -209,7 +209,7 @@ namespace Android.Webkit
 
             public static Page FromHtml(string html, string baseUrl)
             {
-                html ??= "";
+                html = Regex.Replace(html ?? "", "<!--.*?-->", " ", RegexOptions.Singleline);
                 var page = new Page();
                 var title = Regex.Match(html, "<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 page.Title = title.Success ? Collapse(WebUtility.HtmlDecode(title.Groups[1].Value)) : null;

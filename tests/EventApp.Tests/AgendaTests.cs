@@ -47,6 +47,12 @@ public class AgendaTests : AppTest
         Assert.Contains("APIs that age well | 6:15 PM - 6:30 PM | APIs |", screen);
         Assert.Contains("| Design systems in practice | 6:30 PM - 6:45 PM | Community | Design |", screen);
 
+        // The first day's Workshops, titled as the last track, opens and folds.
+        screen = Do("item recyclerView 5");
+        Assert.Contains("[5] Workshops | 7:00 PM | Show less |", screen);
+        Assert.DoesNotContain("toast", screen);
+        Assert.Contains("[5] Workshops | 7:00 PM | Show more (1) |", Do("item recyclerView 5"));
+
         // Applying the filter with no tag ticked keeps the whole agenda.
         Phone.Run("tap txtFilterIcon");
         screen = Do("tap positive");

@@ -123,7 +123,7 @@ public class PushTests : AppTest
     {
         Home();
 
-        Assert.Contains("[notification 0]", Phone.Run("push type=chat applicationid=1001 instanceid=301 cid=c1 messageid=m1 item_id=5 message=Hi from Grace"));
+        Assert.Contains("[notification 0]", Phone.Run("push type=chat applicationid=1001 instanceid=303 cid=c1 messageid=m1 item_id=5 message=Hi from Grace"));
         Phone.Run("notification 0");
         Phone.Run("wait");
         var screen = Phone.Run("page GetPageType");
