@@ -187,4 +187,15 @@ public class AgendaTests : AppTest
         Assert.Contains("txt_programDescription (TextView): \"What a small team keeps in its design system.\"", screen);
         Assert.DoesNotContain("! crash", screen);
     }
+
+    [Fact]
+    public void OneTapOnASpeakerOpensOnePageOnTheFirstVisit()
+    {
+        OpenAgenda();
+        Do("item recyclerView 1");
+        Do("wait");
+        Do("item listView_linkedInfo 0");
+        Do("wait");
+        Assert.StartsWith("== ProgramDetailsSlideActivity ==", Do("back"));
+    }
 }

@@ -50,6 +50,19 @@ public class DialogueTests : AppTest
     }
 
     [Fact]
+    public void AfterResetAllNoItemOutsideAFolderShowsAFolderLabel()
+    {
+        OpenMenu(JoinSummit("Tor"), "Dialogue");
+        Phone.Run("tap filter_img");
+        Phone.Run("tap unansweredRadioBtn");
+        Assert.Contains("| Feedback | just now | One word for today", Phone.Run("tap btnApply"));
+
+        var screen = Phone.Run("tap clear_filter");
+        Assert.Contains("| just now | Welcome to the summit", screen);
+        Assert.DoesNotMatch("(Feedback|Workshops) \\| just now", screen);
+    }
+
+    [Fact]
     public void ScalingAndRankingItemsAreAnsweredAndShowTheirResults()
     {
         OpenMenu(JoinSummit("Ole"), "Dialogue");

@@ -137,6 +137,19 @@ public class FeedTests : AppTest
     }
 
     [Fact]
+    public void APhotoOnlyPostShowsNoOtherPostsText()
+    {
+        OpenFeed("Mary", "Jackson");
+        Phone.Run("tap postLayout");
+        Phone.Run("tap tvAddIcon");
+        Phone.Run("item dialog 1");
+        Phone.Run("photo harbour");
+        Phone.Run("tap tvSubmit");
+        var row = Phone.Run("wait 4").Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[0]"));
+        Assert.Matches(@"Mary Jackson \|.* \| Just now \| 0 likes \|", row);
+    }
+
+    [Fact]
     public void OnesOwnPostIsEditedAndDeleted()
     {
         OpenFeed("Hedy", "Lamarr");

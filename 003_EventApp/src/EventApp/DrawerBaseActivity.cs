@@ -2089,7 +2089,7 @@ namespace EventApp
                                     intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
                                     intent.PutExtra("ProgramItemId", "0");
                                     intent.PutExtra("virtualmeetingType", "youtube");
-                                    intent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
+                                    intent.PutExtra("ComesFrom", MuxVodType.LiveStreaming.ToString());
                                     intent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
 
                                     StartActivity(intent);
@@ -2139,7 +2139,7 @@ namespace EventApp
                                     intent.PutExtra("ProgramItemId", "0");
                                     intent.PutExtra("virtualmeetingType", "vimeo");
                                     intent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
-                                    intent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
+                                    intent.PutExtra("ComesFrom", MuxVodType.LiveStreaming.ToString());
                                     StartActivity(intent);
                                 }
                             }
@@ -2166,7 +2166,7 @@ namespace EventApp
                                         intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
                                         intent.PutExtra("virtualmeetingType", "vonage");
                                         intent.PutExtra("ProgramItemId", "0");
-                                        intent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
+                                        intent.PutExtra("ComesFrom", MuxVodType.LiveStreaming.ToString());
                                         intent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
 
                                         StartActivity(intent);
@@ -2208,7 +2208,7 @@ namespace EventApp
                                     intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
                                     intent.PutExtra("virtualmeetingType", "rtmp");
                                     intent.PutExtra("ProgramItemId", "0");
-                                    intent.PutExtra("ComesFrom", MuxVodType.Live.ToString());
+                                    intent.PutExtra("ComesFrom", MuxVodType.LiveStreaming.ToString());
                                     intent.PutExtra("videoUrl", _currentEventInfo.LiveStreamingDto.LiveStreamData);
 
                                     StartActivity(intent);

@@ -910,7 +910,6 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
                                                 Informations = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetCustomCategoryListWithoutChildrenForParticipantGroups(_eventId, _participantGroups);
                                                 intesectedCustomCategories = Informations.Where(x => InformationIds.Contains(x.Id)).OrderBy(x => x.Name).ToList();
                                                 _linkedInfoListView.Adapter = new MediaListAdapter(this.Context, intesectedCustomCategories.Select(x => x.Name).ToList(), intesectedCustomCategories.Select(x => x.IconUrl).ToList(), intesectedCustomCategories.Select(x => x.IsFullImage).ToList(), _eventId, _currentEventInfo, false);
-                                                _linkedInfoListView.ItemClick += OnListItemClick;
                                                 _linkedInformationSeparator.Visibility = _programLinkedInfoView.Visibility = intesectedCustomCategories?.Count > 0 ? ViewStates.Visible : ViewStates.Gone;
                                             }
                                             else

@@ -167,11 +167,10 @@ namespace EventApp.Adapter.ViewHolder
                 }
 
 
+                Description.Text = activityModel.PostText;
+                Description.ContentDescription = activityModel.PostText;
                 if (activityModel.PostText.IsValidString())
                 {
-                    Description.Text = activityModel.PostText;
-                    Description.ContentDescription = activityModel.PostText;
-
                     // Newlines become <br> before HTML parsing, which would otherwise collapse
                     // them into spaces.
                     SpannableString s = new SpannableString(Html.FromHtml(activityModel.PostText.Replace("\n","<br>")));
@@ -193,8 +192,7 @@ namespace EventApp.Adapter.ViewHolder
                         s.SetSpan(new ForegroundColorSpan(color), start, end, SpanTypes.ExclusiveExclusive);
                         s.RemoveSpan(span);
                     }
-                    // Text set without links is replaced here by the formatted version; a post
-                    // without valid text keeps the previous post's description.
+                    // Text set without links is replaced here by the formatted version.
                     Description.TextFormatted = s;
                 }
             }

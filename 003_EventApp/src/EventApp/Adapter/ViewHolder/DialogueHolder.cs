@@ -81,8 +81,8 @@ namespace EventApp.Adapter.ViewHolder
 
             var SubItemsCountSing = ItemView.Context.GetString(Resource.String.SubItemsCountSing);
 
-            // The folder name appears only for items listed outside their folder; it is never
-            // hidden again, so a recycled row may keep it.
+            // The folder name appears only for items listed outside their folder.
+            FolderName.Visibility = ViewStates.Gone;
             if (!dialogueItemModel.IsItemInsideFolder && !string.IsNullOrEmpty(dialogueItemModel.ItemFolderName))
             {
                 FolderName.Visibility = ViewStates.Visible;
