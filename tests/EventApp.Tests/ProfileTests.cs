@@ -65,6 +65,19 @@ public class ProfileTests : AppTest
     }
 
     [Fact]
+    public void TheCompanySavedShowsInTheParticipantsList()
+    {
+        SignUpAndJoinSummit();
+        OpenProfile();
+        Phone.Run("type txtCompany Analytical Engines");
+        Phone.Run("tap mLinUpdate");
+        Phone.Run("wait");
+        Phone.Run("tap positive");
+        var screen = OpenMenu(Phone.Run("tap txtSliderIcon"), "Participants");
+        Assert.Contains("| Ada Lovelace | Analytical Engines", screen);
+    }
+
+    [Fact]
     public void AGroupChoiceIsChangedFromTheProfile()
     {
         // Workshop A first, so that the change leaves its few seats free again.
