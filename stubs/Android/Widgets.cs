@@ -408,8 +408,20 @@ namespace Android.Widget
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public int Count => RawAdapter?.Count ?? 0;
 
-        /// <summary>The row views, asked from the adapter.</summary>
-        public IList<View> Rows() => Enumerable.Range(0, Count).Select(i => RawAdapter.GetView(i, null, this)).ToList();
+        /// <summary>
+        /// The row views, asked from the adapter; a list (not a spinner's drop-down) keeps them as its children for the
+        /// screen it shows, so that taps reach the views in its rows.
+        /// </summary>
+        public IList<View> Rows()
+        {
+            var rows = Enumerable.Range(0, Count).Select(i => RawAdapter.GetView(i, null, this)).ToList();
+            if (this is AbsListView)
+            {
+                RemoveAllViews();
+                rows.ForEach(AddView);
+            }
+            return rows;
+        }
 
         public bool PerformItemClick(View view, int position, long id)
         {

@@ -113,7 +113,16 @@ namespace Device
                         error = ui.Invoke(() => Swipe(parts[1], parts[2] == "left"));
                         break;
                     case "back":
-                        ui.Invoke(Host.Back);
+                        ui.Invoke(() =>
+                        {
+                            // A dialog that asked, closed unanswered: what awaits its answer waits for good.
+                            var asked = Host.ShownDialogs.LastOrDefault() as AlertDialog;
+                            Host.Back();
+                            if (asked?.IsShowing == false)
+                            {
+                                ui.Abandon();
+                            }
+                        });
                         break;
                     case "wait" when parts.Length > 1 && int.TryParse(parts[1], out int seconds):
                         // Let the time pass (alarms, timers), then settle.
@@ -207,11 +216,13 @@ namespace Device
 
         /// <summary>
         /// Lets the app's work settle: the UI thread idle for a short quiet time, no async void callback pending and
-        /// no posted work due within horizonMillis (e.g. a splash's delayed step); at most timeoutMillis.
+        /// no posted work due within horizonMillis (e.g. a splash's delayed step); at most timeoutMillis. While a dialog
+        /// asks, the browser or another app is open, the app waits for the user: what awaits them is not busy.
         /// </summary>
         public bool Settle(int horizonMillis = 300, int timeoutMillis = 20000)
         {
-            bool settled = ui.Settle(horizonMillis > 300 ? 500 : 300, horizonMillis, timeoutMillis);
+            bool settled = ui.Settle(horizonMillis > 300 ? 500 : 300, horizonMillis, timeoutMillis,
+                () => Host.SignIn != null || Host.Pending != null || Host.ShownDialogs.Any(d => d is AlertDialog));
             ui.Invoke(Host.LayoutPass);
             return settled;
         }

@@ -10,6 +10,7 @@ namespace Device
         readonly Thread thread;
         long seq;
         int operations;
+        int abandoned;
         bool running;
         bool stopped;
         long lastActive = Environment.TickCount64;
@@ -52,7 +53,25 @@ namespace Device
 
         // async void methods started on this thread count as pending work until they complete.
         public override void OperationStarted() => Interlocked.Increment(ref operations);
-        public override void OperationCompleted() => Interlocked.Decrement(ref operations);
+        public override void OperationCompleted()
+        {
+            lock (gate)
+            {
+                abandoned = Math.Min(abandoned, Interlocked.Decrement(ref operations));
+            }
+        }
+
+        /// <summary>
+        /// The async void methods pending now wait for what no one will do (the answer of a dialog closed unanswered):
+        /// they are busy no more.
+        /// </summary>
+        public void Abandon()
+        {
+            lock (gate)
+            {
+                abandoned = Volatile.Read(ref operations);
+            }
+        }
 
         public void Invoke(Action action) => Invoke(() =>
         {
@@ -83,10 +102,11 @@ namespace Device
         }
 
         /// <summary>
-        /// Waits until the UI thread has been idle for quietMillis: nothing running, no async void method pending,
-        /// no posted work due within horizonMillis from the start of the wait. False when timed out.
+        /// Waits until the UI thread has been idle for quietMillis: nothing running, no async void method pending (but
+        /// those that wait for the user, while waitsForUser, or were abandoned), no posted work due within horizonMillis
+        /// from the start of the wait. False when timed out.
         /// </summary>
-        public bool Settle(int quietMillis, int horizonMillis, int timeoutMillis)
+        public bool Settle(int quietMillis, int horizonMillis, int timeoutMillis, Func<bool> waitsForUser)
         {
             long start = Environment.TickCount64;
             long end = start + timeoutMillis;
@@ -95,8 +115,10 @@ namespace Device
                 lock (gate)
                 {
                     long now = Environment.TickCount64;
-                    bool busy = running || Volatile.Read(ref operations) > 0 || now - lastActive < quietMillis
-                        || queue.Any(i => i.Due <= Math.Max(start + horizonMillis, now + quietMillis));
+                    // waitsForUser is asked last, while the UI thread runs nothing (it can't start without the gate).
+                    bool busy = running || now - lastActive < quietMillis
+                        || queue.Any(i => i.Due <= Math.Max(start + horizonMillis, now + quietMillis))
+                        || Volatile.Read(ref operations) > abandoned && !waitsForUser();
                     if (!busy)
                     {
                         return true;

@@ -30,6 +30,20 @@ public class LauncherTests : AppTest, IDisposable
         return Phone.Run("tap HelpLayout");
     }
 
+    /// <summary>Harbour Events signed up in the Community Meetup, then Fjord Forum added in My Apps (not opened yet).</summary>
+    private void HarbourAndFjordInMyApps()
+    {
+        Phone.Start();
+        Phone.Run("type editTextSearch harbour");
+        Phone.Run("tap txtSearch");
+        Join(SignUpByEmail("ada@example.org"), "Community Meetup");
+        Phone.Run("wait");
+        OpenMyApps();
+        Phone.Run("type mTxtAppCode fjord");
+        Phone.Run("tap imageSearchIcon");
+        Phone.Run("tap positive");
+    }
+
     [Fact]
     public void FirstStartAddsTheAppOfACodeAndOpensItsSignUp()
     {
@@ -109,17 +123,26 @@ public class LauncherTests : AppTest, IDisposable
     }
 
     [Fact]
+    public void MyAppsRemovesAnAppAfterItsConfirmation()
+    {
+        HarbourAndFjordInMyApps();
+
+        // The row's own remove icon asks first; Yes removes the app from the list and the launcher's database.
+        var screen = Phone.Run("tap txtDetailArrow#1");
+        Assert.Contains("Do you want to remove this app and its data?", screen);
+        screen = Phone.Run("tap positive");
+        Assert.Contains("listview (ListView): 1 rows", screen);
+        Assert.Equal("Harbour Events", Assert.Single(LauncherSQLClient.GetInstance().GetMyAllApps()).Name);
+
+        screen = Phone.Run("item listview 0");
+        screen = screen.StartsWith("== BrandActivity ==") ? screen : Phone.Run("wait");
+        Assert.Contains("txtEventName (TextView): \"Community Meetup\"", screen);
+    }
+
+    [Fact]
     public void APushForAnotherAppSwitchesToIt()
     {
-        Phone.Start();
-        Phone.Run("type editTextSearch harbour");
-        Phone.Run("tap txtSearch");
-        Join(SignUpByEmail("ada@example.org"), "Community Meetup");
-        Phone.Run("wait");
-        OpenMyApps();
-        Phone.Run("type mTxtAppCode fjord");
-        Phone.Run("tap imageSearchIcon");
-        Phone.Run("tap positive");
+        HarbourAndFjordInMyApps();
         var screen = Phone.Run("item listview 1");
         screen = screen.StartsWith("== MainActivity ==") ? screen : Phone.Run("wait");
         Join(SignUpByEmail("ada@example.org"), "Fjord Forum 2031");
