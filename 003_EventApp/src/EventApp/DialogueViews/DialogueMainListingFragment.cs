@@ -594,7 +594,6 @@ namespace EventApp.DialogueViews
                     // Offline: the HUD is dismissed and a non-cancelable retry dialog is shown.
                     // Retry calls HandleGetDialogues, which starts this method again.
                     CustomAndHudDialog.Shared.Dismiss();
-                    var title = Resources.GetString(Resource.String.app_name);
                     var subTitle = Resources.GetString(Resource.String.str_no_dialogue_alert);
                     var leftbtn = Resources.GetString(Resource.String.alert_action_cancel);
                     Action<bool> navLambda = HandleGetDialogues;
