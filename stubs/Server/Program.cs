@@ -1330,7 +1330,7 @@ MapAuth("/Participant/Index", (r, s) =>
         list.Add(new JsonObject
         {
             ["Id"] = a.Id, ["ParticipantId"] = a.Id, ["OwningUserId"] = a.UserName, ["EventId"] = s.EventId, ["FirstName"] = a.FirstName, ["LastName"] = a.LastName,
-            ["Email"] = a.Email ?? "", ["Company"] = a.Profile.GetValueOrDefault("Company", ""), ["Title"] = "",
+            ["Email"] = a.Email ?? "", ["Company"] = a.Profile.GetValueOrDefault("Company", ""), ["Title"] = a.Profile.GetValueOrDefault("Title", ""),
             ["Interests"] = new JsonArray((a.Interests.TryGetValue(s.EventId, out var i) ? i : new List<string>()).Select(x => (JsonNode)x).ToArray()),
             ["ParticipantGroups"] = new JsonArray(GroupsOf(a, s.EventId).Select(x => (JsonNode)x).ToArray()),
         });

@@ -65,16 +65,20 @@ public class ProfileTests : AppTest
     }
 
     [Fact]
-    public void TheCompanySavedShowsInTheParticipantsList()
+    public void TheCompanyAndTitleSavedShowInTheParticipantsList()
     {
         SignUpAndJoinSummit();
         OpenProfile();
         Phone.Run("type txtCompany Analytical Engines");
+        Phone.Run("type txtTitle Analyst");
         Phone.Run("tap mLinUpdate");
         Phone.Run("wait");
         Phone.Run("tap positive");
         var screen = OpenMenu(Phone.Run("tap txtSliderIcon"), "Participants");
-        Assert.Contains("| Ada Lovelace | Analytical Engines", screen);
+        Assert.Contains("| Ada Lovelace | Analytical Engines | Analyst", screen);
+
+        screen = Phone.Run("item StickListHeaderListView " + Row(screen, "| Ada Lovelace | Analytical Engines | Analyst"));
+        Assert.Contains("lblValueTitle (TextView): \"Analyst\"", screen);
     }
 
     [Fact]

@@ -86,8 +86,9 @@ namespace EventApp
         ConstraintLayout headerParentView, eventHeader;
         ConstraintLayout menuFooter;
         /// <summary>
-        /// When a scanner closes without a scan, it sets a static flag. The message is shown once
-        /// here when the drawer screen comes back, and then the flag is cleared.
+        /// When a web page's code is scanned ("OnWebScanSuccess"), FormsEntryActivity closes and sets
+        /// a static flag. The message that the page is signed in is shown once here when the drawer
+        /// screen comes back, and then the flag is cleared.
         /// </summary>
         protected override void OnResume()
         {
