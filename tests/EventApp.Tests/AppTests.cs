@@ -30,6 +30,13 @@ internal static class LocalSettings
         File.WriteAllText(settings, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "settings.json")).Replace("http://127.0.0.1:5080", Url));
         Environment.SetEnvironmentVariable(AppSettings.FileVariable, settings);
     }
+
+    /// <summary>
+    /// The app waits for its calls on pool threads (.Result); on a machine of two cores the pool
+    /// grows too slowly for its screens to settle in time.
+    /// </summary>
+    [ModuleInitializer]
+    internal static void EnoughPoolThreads() => ThreadPool.SetMinThreads(32, 32);
 }
 
 /// <summary>

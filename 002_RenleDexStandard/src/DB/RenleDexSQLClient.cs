@@ -269,12 +269,20 @@ namespace RenleDex.Standard.DB
         }
 
         /// <summary>
-        /// This closes the shared connection for every client; the next GetInstance call on any
-        /// client opens a new one.
+        /// This closes the shared connection for every client, once a call under way on it is done
+        /// (closing under it crashes the process); the next GetInstance call on any client opens a
+        /// new one.
         /// </summary>
         public static void Dispose()
         {
-            conn?.Dispose();
+            var old = conn;
+            if (old != null)
+            {
+                lock (old)
+                {
+                    old.Dispose();
+                }
+            }
             conn = null;
             Instance = null;
         }
