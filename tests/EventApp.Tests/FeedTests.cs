@@ -41,6 +41,8 @@ public class FeedTests : AppTest
         var screen = OpenFeed();
         Assert.StartsWith("== ActivityFeedActivity ==", screen);
         Assert.Contains("title (TextView): \"Activity feed\"", screen);
+        Assert.DoesNotContain("progressPostLoading", screen);
+        Assert.DoesNotContain("progressLoading", screen);
 
         Phone.Run("tap postLayout");
         screen = Phone.Run("tap tvSubmit");
