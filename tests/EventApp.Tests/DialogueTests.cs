@@ -18,10 +18,25 @@ public class DialogueTests : AppTest
     {
     }
 
+    /// <summary>
+    /// Joins the Summit and opens menu Dialogue once the menu shows the unread count: the home's
+    /// first sync stores the items one by one and sets the count after, so a list opened before
+    /// then shows only the items stored so far.
+    /// </summary>
+    private string OpenDialogue(string firstName)
+    {
+        var screen = JoinSummit(firstName);
+        for (int i = 0; i < 10 && !screen.Contains("| Dialogue | "); i++)
+        {
+            screen = Phone.Run("wait 1");
+        }
+        return OpenMenu(screen, "Dialogue");
+    }
+
     [Fact]
     public void MenuDialogueListsTheItemsAndFoldersAndFiltersThem()
     {
-        var screen = OpenMenu(JoinSummit("Ida"), "Dialogue");
+        var screen = OpenDialogue("Ida");
 
         Assert.StartsWith("== DialogActivity ==", screen);
         Assert.Contains("rv_top_recyclerView (RecyclerView): 5 rows", screen);
@@ -52,7 +67,7 @@ public class DialogueTests : AppTest
     [Fact]
     public void AfterResetAllNoItemOutsideAFolderShowsAFolderLabel()
     {
-        OpenMenu(JoinSummit("Tor"), "Dialogue");
+        OpenDialogue("Tor");
         Phone.Run("tap filter_img");
         Phone.Run("tap unansweredRadioBtn");
         Assert.Contains("| Feedback | just now | One word for today", Phone.Run("tap btnApply"));
@@ -65,7 +80,7 @@ public class DialogueTests : AppTest
     [Fact]
     public void ScalingAndRankingItemsAreAnsweredAndShowTheirResults()
     {
-        OpenMenu(JoinSummit("Ole"), "Dialogue");
+        OpenDialogue("Ole");
 
         Phone.Run("item rv_top_recyclerView 0");
         var screen = Phone.Run("wait");
@@ -151,7 +166,7 @@ public class DialogueTests : AppTest
     [Fact]
     public void ResultsShowInTheItemAndItsLinkedSessionAndInformationOpenTheirScreens()
     {
-        OpenMenu(JoinSummit("Eva"), "Dialogue");
+        OpenDialogue("Eva");
 
         // Before answering, View response turns the item to its results page; View question back.
         Phone.Run("item rv_top_recyclerView 0");
@@ -181,7 +196,7 @@ public class DialogueTests : AppTest
     [Fact]
     public void TheAnswersArePostedToTheStateServiceAtTheSettingsAddress()
     {
-        OpenMenu(JoinSummit("Per"), "Dialogue");
+        OpenDialogue("Per");
         Phone.Run("item rv_top_recyclerView 0");
         Phone.Run("wait");
         Phone.Run("slide scalingSeekBar 2");
