@@ -119,7 +119,7 @@ namespace RenleDex.ChatLib
                 var content = new StringContent("{ 'grant_type': 'refresh_token', 'refresh_token': '" + refreshToken + "' }");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 var fbResultTask = httpClient.PostAsync(url, content);
-                var result = await fbResultTask.Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var result = await (await fbResultTask.ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 // The body is read before the status check, but only a 200 is parsed.
                 if (fbResultTask.Result.StatusCode != System.Net.HttpStatusCode.OK)
@@ -156,7 +156,7 @@ namespace RenleDex.ChatLib
             var content = new StringContent("{ 'token': '" + cutr.Token + "', 'returnSecureToken': 'true' }");
             content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var fbResult = httpClient.PostAsync(url, content);
-            var result = await fbResult.Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var result = await (await fbResult.ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             var resultObj = JObject.Parse(result);
             var token = resultObj["idToken"].ToString();
             var refreshToken = resultObj["refreshToken"].ToString();
@@ -530,9 +530,9 @@ namespace RenleDex.ChatLib
                 var temp1 = objects.OrderByDescending(x => x.ReCreatedOn).ToList();
                 if (temp1.Count >= 1)
                 {
-                    // After sorting by ReCreatedOn descending, the first entry is dropped as the
-                    // repeated boundary row from the inclusive EndAt.
-                    temp1.RemoveAt(0);
+                    // The row whose key equals startAtKey is dropped as the repeated boundary row
+                    // from the inclusive EndAt.
+                    temp1.RemoveAll(x => x.FirebaseId == startAtKey);
                 }
                 var temp2 = temp1.OrderByDescending(x => x.ReCreatedOn).ToList();
                 return InjectBubbledPosts(temp2, topPostsListObj);
@@ -699,10 +699,10 @@ namespace RenleDex.ChatLib
             try
             {
                 HttpClient httpClient = new HttpClient();
-                var content = new StringContent($"auth={renleDexAuth}&ToPid={cm.ToPId}&Msg={Uri.EscapeDataString(cm.Msg)}&Time={cm.Time}");
+                var content = new StringContent($"auth={Uri.EscapeDataString(renleDexAuth)}&ToPid={cm.ToPId}&Msg={Uri.EscapeDataString(cm.Msg)}&Time={cm.Time}");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var sendChatResultTask = httpClient.PostAsync(_renleDexUrl + "/Messaging/PostChatMessage", content);
-                var sendChatResult = await sendChatResultTask.Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var sendChatResult = await (await sendChatResultTask.ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
                 var result = JsonConvert.DeserializeObject<SendChatResult>(sendChatResult);
                 if (result != null)
                 {
@@ -735,10 +735,10 @@ namespace RenleDex.ChatLib
             try
             {
                 HttpClient httpClient = new HttpClient();
-                var content = new StringContent($"auth={renleDexAuth}");
+                var content = new StringContent($"auth={Uri.EscapeDataString(renleDexAuth)}");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var getUserTokenTask = httpClient.PostAsync(_renleDexUrl + "/Messaging/GetUserToken", content);
-                var getUserTokenResult = await getUserTokenTask.Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var getUserTokenResult = await (await getUserTokenTask.ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
                 return JsonConvert.DeserializeObject<ChatUserTokenResult>(getUserTokenResult);
             }
             catch (Exception ex)
