@@ -334,7 +334,7 @@ namespace RenleDex.Standard.Analytics
                         AppId = _appId,
                         ItemId = dialogueId.ToString(),
                         Auth = auth,
-                        Type = "Dialogue",
+                        Type = type,
                         DateTimeUtc = DateTime.UtcNow
                     };
                     DBClient.AddRecord(usageData, ConstantsHelper.UsageDataStoreName);
