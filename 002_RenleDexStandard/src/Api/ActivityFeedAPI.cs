@@ -184,7 +184,7 @@ namespace RenleDex.Standard.Api
 
 				// auth and feedKeyId are concatenated into the query string without URL escaping,
 				// so values containing '&', '=' or spaces change the query.
-				activityfeed = await MakeRequest<ActivityFeed>(BaseUrl + $"/ActivityFeed/GetActivityFeed?auth="+ auth + "&feedKeyId="+ feedKeyId, "GET", (Dictionary<string, string>)null);
+				activityfeed = await MakeRequest<ActivityFeed>(BaseUrl + $"/ActivityFeed/GetActivityFeed?auth="+ Uri.EscapeDataString(auth) + "&feedKeyId="+ feedKeyId, "GET", (Dictionary<string, string>)null);
 
 				// Throws when the response deserialized to null; the catch then returns that null.
 				Console.WriteLine("Activity feed recentItem:" + activityfeed.Comment + "feed key" + activityfeed.Id.ToString());
@@ -202,7 +202,7 @@ namespace RenleDex.Standard.Api
 			ActivityFeedInteractionRootObject activityFeedInteractionRootObject = new ActivityFeedInteractionRootObject();
 			try
 			{
-				activityFeedInteractionRootObject = await MakeRequest<ActivityFeedInteractionRootObject>(BaseUrl + $"/ActivityFeed/GetFeedInteractions?auth="+auth, "POST", (Dictionary<string, string>)null);
+				activityFeedInteractionRootObject = await MakeRequest<ActivityFeedInteractionRootObject>(BaseUrl + $"/ActivityFeed/GetFeedInteractions?auth="+Uri.EscapeDataString(auth), "POST", (Dictionary<string, string>)null) ?? new ActivityFeedInteractionRootObject();
 			}
 			catch (Exception exp)
 			{
