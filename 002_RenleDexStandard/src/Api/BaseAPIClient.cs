@@ -152,8 +152,9 @@ namespace RenleDex.Standard.Api
                 {
                     // The auth token goes in the query string, not in a form field, and is not
                     // URL-escaped.
-                    var url = string.Format("{0}/ActivityFeed/CreateOrUpdateActivityFeedPostV1?auth={1}", BaseUrl, postParams["auth"]);
-                    var response = await client.PostAsync(url, multipartFormDataContent).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var url = string.Format("{0}/ActivityFeed/CreateOrUpdateActivityFeedPostV1?auth={1}", BaseUrl, Uri.EscapeDataString(postParams["auth"]));
+                    var httpResponse = await client.PostAsync(url, multipartFormDataContent).ConfigureAwait(false);
+                    var response = await httpResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     if (!String.IsNullOrEmpty(response))
                     {
