@@ -52,7 +52,7 @@ namespace RenleDex.Standard.Api
             try
             {
                 eventGamificationRules =
-                    await MakeRequest<List<EventGamificationRule>>(BaseUrl + "/Gamification/GetAllGamificationRulesForEvent?auth=" + authToken,
+                    await MakeRequest<List<EventGamificationRule>>(BaseUrl + "/Gamification/GetAllGamificationRulesForEvent?auth=" + Uri.EscapeDataString(authToken),
                      HttpMethod.Get.ToString());
 
                 // The store is written before it is read back, so the returned list reflects the
@@ -123,7 +123,7 @@ namespace RenleDex.Standard.Api
             {
                 var keyValues = new Dictionary<string, string>() { { "auth", authToken } };
 
-                eventLeaderboard = await MakeRequest<EventLeaderboard>(BaseUrl + "/Gamification/GetTopParticipantRanksinEvent?auth=" + authToken,
+                eventLeaderboard = await MakeRequest<EventLeaderboard>(BaseUrl + "/Gamification/GetTopParticipantRanksinEvent?auth=" + Uri.EscapeDataString(authToken),
                      HttpMethod.Get.ToString());
 
                 // The event id is set on the leaderboard itself. It is the value the read-back
@@ -178,6 +178,7 @@ namespace RenleDex.Standard.Api
                         // The carried points are appended to the server list before the old record
                         // is deleted, because deleting it with its children removes them from the
                         // store.
+                        eventLeaderboard.MyRank.ParticipantGamificationPoints ??= new List<ParticipantGamificationPoint>();
                         eventLeaderboard.MyRank.ParticipantGamificationPoints.AddRange(notsynchedserverParticipantGamificationPoints);
                     }
                 }
