@@ -289,7 +289,7 @@ namespace RenleDex.Standard.Api
                             // The interest id is looked up by a case-insensitive name match
                             // against the interest store, so "Music" matches "music". The
                             // interests must already be synced before participants.
-                            var intestModel = new ParticipantInterest() { InterestId = interests.FirstOrDefault(x => x.Name.ToLower().Equals(interest.ToLower())).Id,
+                            var intestModel = new ParticipantInterest() { InterestId = interests.Where(x => x.Name.ToLower().Equals(interest.ToLower())).Select(x => x.Id).FirstOrDefault(),
                                 EventId = eventId, ParticipantId = participant.Id, Title = interest };
                             participantinterests.Add(intestModel);
                             if (platform == Platform.BLAZOR)
@@ -530,7 +530,7 @@ namespace RenleDex.Standard.Api
                         {
                             var intestModel = new ParticipantInterest()
                             {
-                                InterestId = interests.FirstOrDefault(x => x.Name.ToLower().Equals(interest.ToLower())).Id,
+                                InterestId = interests.Where(x => x.Name.ToLower().Equals(interest.ToLower())).Select(x => x.Id).FirstOrDefault(),
                                 EventId = eventId,
                                 ParticipantId = participant.Id,
                                 Title = interest,
