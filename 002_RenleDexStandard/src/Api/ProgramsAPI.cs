@@ -300,15 +300,18 @@ namespace RenleDex.Standard.Api
                         }
                         newProgItem.TagsCommaSeaparatedIds = string.Join(",", newProgItem.TagIds);
                         newProgItem.QuestionCommaSeparatedIds = string.Join(",", newProgItem.ProgramQuestionIds);
-                        // TagIds is overwritten with tag names looked up in this response; a tag
-                        // id not sent in the same response makes FirstOrDefault return null and
-                        // throws.
+                        // TagIds is overwritten with tag names looked up in this response, or in
+                        // the stored tags when not sent in it; unknown tag ids are skipped.
                         if (newProgItem.TagIds != null && newProgItem.TagIds.Any())
                         {
                             List<string> names = new List<string>();
                             foreach (var tagitem in newProgItem.TagIds)
                             {
-                                names.Add(programs.Tags.FirstOrDefault(x => x.Id == Convert.ToInt32(tagitem)).TagName);
+                                var tag = programs.Tags?.FirstOrDefault(x => x.Id == Convert.ToInt32(tagitem)) ?? await DBClient.GetRecordById<Tags>(Convert.ToInt32(tagitem), ConstantsHelper.TagsStoreName);
+                                if (tag != null)
+                                {
+                                    names.Add(tag.TagName);
+                                }
                             }
                             newProgItem.TagIds = names;
                         }
