@@ -173,7 +173,7 @@ namespace RenleDex.Standard.DB.IndexedDB.BaseRepo
                     Storename = storeName,
                     Data = record
                 };
-                DbManager.AddRecord(record1);
+                DbManager.UpdateRecord(record1);
             }
         }
 
@@ -184,7 +184,7 @@ namespace RenleDex.Standard.DB.IndexedDB.BaseRepo
                 Storename = storeName,
                 Data = record
             };
-            DbManager.AddRecord(record1); 
+            DbManager.UpdateRecord(record1); 
         }
        
 
