@@ -75,7 +75,7 @@ namespace RenleDex.Standard.DB
             List<Participant> participants = await GetRecords<Participant>(query);
             if (participants != null)
             {
-                participants.RemoveAll(x => !string.IsNullOrWhiteSpace(x.FirstName));
+                participants.RemoveAll(x => string.IsNullOrWhiteSpace(x.FirstName));
                 return participants.OrderBy(x => x.FirstName).ThenBy(x => x.LastName).ToList();
             }
             return participants;
