@@ -51,11 +51,11 @@ namespace RenleDex.Standard.DB
         }
 
         /// <summary>
-        /// Passes an empty store name rather than ConstantsHelper.ProgramItemsStoreName.
+        /// Looks up the item in ConstantsHelper.ProgramItemsStoreName.
         /// </summary>
         public async Task<ProgramItems> GetCurrentProgramItem(int programId)
         {
-            return await GetRecordById<ProgramItems>(programId, "");
+            return await GetRecordById<ProgramItems>(programId, ConstantsHelper.ProgramItemsStoreName);
         }
     }
 }
