@@ -19,7 +19,7 @@ namespace RenleDex.Standard.Helper
             string md5String = "";
             foreach (byte b in bytes)
             {
-                md5String += $"{b:x}";
+                md5String += $"{b:x2}";
             }
             return md5String;
         }
