@@ -19,11 +19,8 @@ namespace RenleDex.Standard.HelperClasses
             var httpWwwReg = new Regex(@"(^|[\n ])(?<url>(http://www\.|http://|https://)[^ ,""\s<]*)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
             arg = httpWwwReg.Replace(arg, " <a href=\"${url}\" target=\"_blank\">${url}</a>");
 
-            var emailreg = new Regex(@"(\.|[a-z]|[A-Z]|[0-9])*@(\.|[a-z]|[A-Z]|[0-9])*");
-            foreach (Match match in emailreg.Matches(arg))
-            {
-                arg = arg.Replace(match.Value, "<a href =\"mailto:" + match.Value + "\">" + match.Value + "</a>");
-            }
+            var emailreg = new Regex(@"(\.|[a-z]|[A-Z]|[0-9])+@(\.|[a-z]|[A-Z]|[0-9])+(?![^<]*</a>)");
+            arg = emailreg.Replace(arg, "<a href =\"mailto:$0\">$0</a>");
 
             // Regex to find, a tag in html text and then add attribute target with value "_blank" to that aspecific a tag
             arg = Regex.Replace(arg, @"<a(((?!target=).)*)"">", "<a$1\" target=\"_blank\">");
@@ -47,10 +44,10 @@ namespace RenleDex.Standard.HelperClasses
             var slimHTMLTags = new Regex(expandedTagRegex, RegexOptions.Multiline);
 
             var text = html;
-            text = WebUtility.HtmlDecode(text);  // Decode html entities
             text = slimHTMLTags.Replace(text, "><");  // Make HTML a bit slimmer if posisble
             text = lineBreakConversion.Replace(text, Environment.NewLine);  // Convert line breaks to new lines
             text = removeFormatting.Replace(text, string.Empty);  // Remove formatting
+            text = WebUtility.HtmlDecode(text);  // Decode html entities
             return text;
         }
     }
