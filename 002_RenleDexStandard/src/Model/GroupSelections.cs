@@ -115,12 +115,12 @@ namespace RenleDex.Standard.Model
         public List<GroupSelectionOptions> GroupSelectionOption { get; set; }
         public string FailureReason { get; set; }
         /// <summary>
-        /// Parses the FailureReason text into the enum on every read. Null or unknown text throws.
+        /// Parses the FailureReason text into the enum on every read. Null or empty text gives the default value; unknown text throws.
         /// The empty setter lets serializers write without error.
         /// </summary>
         public FailureReason Type
         {
-            get => (FailureReason)Enum.Parse(typeof(FailureReason), FailureReason);
+            get => string.IsNullOrEmpty(FailureReason) ? default(FailureReason) : (FailureReason)Enum.Parse(typeof(FailureReason), FailureReason);
             set { }
         }
     }
