@@ -39,9 +39,10 @@ namespace RenleDex.Standard.Model
         public string ParticipantOwningUserId { get; set; }
 
         /// <summary>
-        /// A list property without a relationship attribute or Ignore is not a column that
-        /// SQLite-net can store.
+        /// This list property is marked Ignore, so SQLite-net does not try to store it as a
+        /// column.
         /// </summary>
+        [Ignore]
         public List<ParticipantKeyInformationData> ParticipantKeyInformationData { get; set; }
 
         
