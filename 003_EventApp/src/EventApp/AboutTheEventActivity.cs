@@ -96,9 +96,10 @@ namespace EventApp
                         imgBgImage.Visibility = ViewStates.Visible;
                         imgBgBlur.Visibility = ViewStates.Visible;
 
-                        // _currentEventInfo is dereferenced here without a null check, unlike the
-                        // branding block further down, so this block needs the event info to be
-                        // set by one of the two load paths.
+                        // Everything below reads _currentEventInfo, so the block stops here when
+                        // neither of the two load paths set the event info.
+                        if (_currentEventInfo == null)
+                            return;
                         Long = _currentEventInfo.Longitude;
                         Lat = _currentEventInfo.Latitude;
                         Address = _currentEventInfo.Address;
@@ -147,7 +148,7 @@ namespace EventApp
                         lblLocation.SetTypeface(FontFactory.GetFontBold(this), TypefaceStyle.Normal);
                         lblLocation.Text = Resources.GetString(Resource.String.str_location).ToUpper();
 
-                        if (_currentEventInfo != null)
+                        if (_currentEventInfo != null && _currentEventInfo.CustomBrandingTheme != null)
                         {
                             // Color.ParseColor throws on a null or malformed colour string; that
                             // exception is raised inside the UI-thread callback, which is outside
