@@ -96,14 +96,19 @@ namespace EventApp {
             base.OnSaveInstanceState(outState);
         }
         public override bool OnKeyUp(Keycode keyCode, KeyEvent e) {
+            if(keyCode != Keycode.Back) {
+                return base.OnKeyUp(keyCode, e);
+            }
             if(fromLeftMenu) {
                 OnBackPressed();
             } else {
-                if(keyCode == Keycode.Back) {
+                if(keyCode == Keycode.Back && SupportFragmentManager.BackStackEntryCount > 0) {
                     SupportFragmentManager.PopBackStack();
+                } else {
+                    return base.OnKeyUp(keyCode, e);
                 }
             }
-            // Returning false leaves the key event unconsumed, so base handling still sees it.
+            // The back key was handled above; returning false does not pass it to base handling.
             return false;
         }
         public void OpenParticipant(int ParticipantId) {
