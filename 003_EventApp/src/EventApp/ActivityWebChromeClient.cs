@@ -65,7 +65,7 @@ namespace EventApp
             //checking for image...
             foreach (string acceptTypes in fileChooserParams.GetAcceptTypes())
             {
-                foreach (string acceptType in acceptTypes.Split(", ?+"))
+                foreach (string acceptType in acceptTypes.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     switch (acceptType)
                     {
@@ -125,9 +125,6 @@ namespace EventApp
                         takePictureIntent = null;
                     }
                 }
-
-                ((Activity)ctx).StartActivityForResult(takePictureIntent, file_req_code);
-                return;
             }
 
 
@@ -153,9 +150,8 @@ namespace EventApp
                     if (photoFile != null)
                     {
                         cam_file_data = "file:" + photoFile.AbsolutePath;
-                        // Video capture passes a plain file URI, unlike the photo path, which goes
-                        // through the FileProvider.
-                        picUri = Android.Net.Uri.FromFile(photoFile);
+                        // The video URI comes from FileProvider, like the photo URI.
+                        picUri = FileProvider.GetUriForFile(ctx, Android.App.Application.Context.PackageName + ".fileprovider", photoFile);
                         takeVideoIntent.PutExtra(MediaStore.ExtraOutput, picUri);
                     }
                     else
@@ -229,7 +225,7 @@ namespace EventApp
                 }
                 return true;
             }
-            catch (Exception) { return true; }
+            catch (Exception) { filePathCallback?.OnReceiveValue(null); return true; }
         }
 
         #region File Operation
@@ -253,11 +249,11 @@ namespace EventApp
             {
                 var permissions = new List<string>();
 
-                // Storage is requested only when both storage permissions are missing, and the
+                // Storage is requested when either storage permission is missing, and the
                 // camera only when storage is not being requested, so one prompt may leave another
                 // permission still missing.
                 if ((int)ctx.CheckCallingOrSelfPermission(Manifest.Permission.ReadExternalStorage) != (int)Permission.Granted
-                    && ((int)ctx.CheckCallingOrSelfPermission(Manifest.Permission.WriteExternalStorage) != (int)Permission.Granted))
+                    || ((int)ctx.CheckCallingOrSelfPermission(Manifest.Permission.WriteExternalStorage) != (int)Permission.Granted))
                 {
                     permissions.AddRange(
                         new List<string>
