@@ -24,7 +24,7 @@ namespace EventApp.Adapter.Common
 
         public CommonListingDialogueAdapter(List<NotificationOption> _list, DialogueItemModel Dialogueitem)
         {
-            NotificationOptionList = _list;
+            NotificationOptionList = new List<NotificationOption>(_list);
             this.Dialogueitem = Dialogueitem;
         }
         /// <summary>
@@ -64,13 +64,13 @@ namespace EventApp.Adapter.Common
 
         /// <summary>
         /// The diff must be calculated before Clear, because Clear empties the old list that the
-        /// diff reads. Afterwards the adapter holds newList itself, not a copy.
+        /// diff reads. Afterwards the adapter's own list, shared with the holders, holds newList's items.
         /// </summary>
         public void updateList(List<NotificationOption> newList)
         {
             var notifications1 = DiffUtil.CalculateDiff(new CommonListingDialogueDiff(NotificationOptionList, newList));
             NotificationOptionList.Clear();
-            NotificationOptionList = newList;
+            NotificationOptionList.AddRange(newList);
             notifications1.DispatchUpdatesTo(this);
         }
     }
