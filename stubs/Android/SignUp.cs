@@ -99,6 +99,7 @@ namespace AndroidX.RecyclerView.Widget
             public virtual long GetItemId(int position) => -1;
             public void NotifyDataSetChanged() => Changed?.Invoke();
             public void NotifyItemChanged(int position) => Changed?.Invoke();
+            public void NotifyItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => Changed?.Invoke();
         }
 
         public abstract partial class ViewHolder : Java.Lang.Object
@@ -140,7 +141,7 @@ namespace AndroidX.RecyclerView.Widget
     /// <summary>The list differences; the adapter is told its whole data changed, which binds every row again.</summary>
     public partial class DiffUtil : Java.Lang.Object
     {
-        public static DiffResult CalculateDiff(Callback cb) => new DiffResult();
+        public static DiffResult CalculateDiff(Callback cb) => new DiffResult { callback = cb };
 
         public abstract partial class Callback : Java.Lang.Object
         {
@@ -152,8 +153,21 @@ namespace AndroidX.RecyclerView.Widget
 
         public partial class DiffResult : Java.Lang.Object
         {
+            internal Callback callback;
+
             public void DispatchUpdatesTo(RecyclerView.Adapter adapter) => adapter.NotifyDataSetChanged();
+
+            /// <summary>The callback is told that every row of the new list changed.</summary>
+            public void DispatchUpdatesTo(IListUpdateCallback updateCallback) => updateCallback.OnChanged(0, callback.NewListSize, null);
         }
+    }
+
+    public interface IListUpdateCallback
+    {
+        void OnInserted(int position, int count);
+        void OnRemoved(int position, int count);
+        void OnMoved(int fromPosition, int toPosition);
+        void OnChanged(int position, int count, Java.Lang.Object payload);
     }
 }
 

@@ -31,14 +31,41 @@ namespace EventApp.Adapter.Common
 
         /// <summary>
         /// The diff runs before Clear empties the old list. The new list is then held by reference.
-        /// The diff callback sees option indices without the header offset.
+        /// The diff callback sees option indices without the header offset, which
+        /// HeaderOffsetUpdateCallback adds when the updates are dispatched.
         /// </summary>
         public void updateList(List<NotificationOption> newList)
         {
             var notifications1 = DiffUtil.CalculateDiff(new RankingDialogueDiff(NotificationOptionsList, newList));
+            int oldCount = NotificationOptionsList.Count;
             NotificationOptionsList.Clear();
             NotificationOptionsList = newList;
-            notifications1.DispatchUpdatesTo(this);
+            if (oldCount == 0 || newList.Count == 0)
+            {
+                NotifyDataSetChanged();
+            }
+            else
+            {
+                notifications1.DispatchUpdatesTo(new HeaderOffsetUpdateCallback(this));
+            }
+        }
+
+        private class HeaderOffsetUpdateCallback : Java.Lang.Object, IListUpdateCallback
+        {
+            private readonly RecyclerView.Adapter adapter;
+
+            public HeaderOffsetUpdateCallback(RecyclerView.Adapter adapter)
+            {
+                this.adapter = adapter;
+            }
+
+            public void OnInserted(int position, int count) => adapter.NotifyItemRangeInserted(position + 1, count);
+
+            public void OnRemoved(int position, int count) => adapter.NotifyItemRangeRemoved(position + 1, count);
+
+            public void OnMoved(int fromPosition, int toPosition) => adapter.NotifyItemMoved(fromPosition + 1, toPosition + 1);
+
+            public void OnChanged(int position, int count, Java.Lang.Object payload) => adapter.NotifyItemRangeChanged(position + 1, count, payload);
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
