@@ -48,14 +48,14 @@ namespace EventApp.Adapter.Common
         public override int ItemCount => NotificationOptionList.Count;
 
         /// <summary>
-        /// The diff must be calculated before Clear empties the old list. The adapter then keeps
-        /// newList by reference, so holders created earlier still point to the old list.
+        /// The diff must be calculated before Clear empties the old list. The new items are then
+        /// copied into that same list, which holders created earlier share.
         /// </summary>
         public void updateList(List<NotificationOption> newList)
         {
             var notifications1 = DiffUtil.CalculateDiff(new ScalingDialogueDiff(NotificationOptionList, newList));
             NotificationOptionList.Clear();
-            NotificationOptionList = newList;
+            NotificationOptionList.AddRange(newList);
             notifications1.DispatchUpdatesTo(this);
         }
     }
