@@ -144,9 +144,8 @@ namespace EventApp.Adapter
                 DateTime start_dateTime = Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(mListDT.ElementAt(position).ToString()));
                 DateTime end_dateTime = Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(mListEndDT.ElementAt(position).ToString()));
 
-                // This needs _eventInfo; a null event with local-time display turned on fails
-                // here.
-                if (Utils.ShowProgramsInLocalTimeZone)
+                // This needs _eventInfo; without event info the times are shown unconverted.
+                if (Utils.ShowProgramsInLocalTimeZone && _eventInfo != null)
                 {
                     start_dateTime = TimeZoneHelper.GetLocalDateTime(start_dateTime, _eventInfo.IanaTimeZone);
                     end_dateTime = TimeZoneHelper.GetLocalDateTime(end_dateTime, _eventInfo.IanaTimeZone);
