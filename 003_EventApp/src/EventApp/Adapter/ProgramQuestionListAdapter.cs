@@ -88,7 +88,7 @@ namespace EventApp.Adapter
 				LoadResponsesAsync(currentquestion.id);
 			}
 
-			if (questionResponsesCache.ContainsKey(currentquestion.id))
+			if (questionResponsesCache.TryGetValue(currentquestion.id, out var cachedResponse) && cachedResponse != null)
 			{
 				mTxtPrgmQuestioncheck.Text = "\uf058";
 				mTxtPrgmQuestioncheck.SetTypeface(FontFactory.GetFontAwesome(parent.Context), TypefaceStyle.Normal);
