@@ -60,8 +60,9 @@ namespace EventApp.Adapter
             // The diff must run before items is replaced, because SegmentDiff reads the old list
             // while it calculates.
             var diffResult = DiffUtil.CalculateDiff(new SegmentDiff(items, newList));
+            var updated = new List<Segment>(newList);
             items.Clear();
-            items = newList;
+            items.AddRange(updated);
             // Updates are dispatched after the swap, so ItemCount already matches the new list
             // when RecyclerView applies the changes.
             diffResult.DispatchUpdatesTo(this);
