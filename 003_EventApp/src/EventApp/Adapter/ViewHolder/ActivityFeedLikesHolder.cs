@@ -133,8 +133,8 @@ namespace EventApp.Adapter.ViewHolder
                         Details.SetSpan(new ForegroundColorSpan(Android.Graphics.Color.ParseColor(MemoryCache.SelectedAppTheme.PrimaryFontColor)), LikesLabel != null ? Details.Length() - activityModel.TitleAndCompanyDisplayText.Length : 0, Details.Length(), SpanTypes.ExclusiveInclusive);
                         CompanyString.SetSpan(new ForegroundColorSpan(Android.Graphics.Color.ParseColor(MemoryCache.SelectedAppTheme.PrimaryFontColor)), 0, CompanyString.Length(), SpanTypes.ExclusiveInclusive);
                     }
-                    // This replaces the name set above with the company text.
-                    Name.Text = CompanyString.ToString();
+                    // The name view keeps the liker's full name set above.
+                    Name.Text = $"{activityModel.ParticipantFirstName} {activityModel.ParticipantLastName}";
                     Company.TextFormatted = Details;
                 }
                 else
