@@ -75,6 +75,7 @@ namespace EventApp.Adapter.ViewHolder
             // previous item's state.
             ItemDate.Visibility = ViewStates.Gone;
             FeaturedImageIcon.Visibility = ViewStates.Gone;
+            Icon.Visibility = ViewStates.Visible;
 
             if (model.EntityType == EntityType.Session)
             {
