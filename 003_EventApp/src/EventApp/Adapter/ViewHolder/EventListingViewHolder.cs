@@ -124,11 +124,15 @@ namespace EventApp.Adapter.ViewHolder
 			if (Event.StartDate != null)
 			{
 				EventDate.Visibility = ViewStates.Visible;
-				// With a start but no end date, the date view is shown yet its text is left as is,
-				// which may be a recycled row's date.
+				// With a start but no end date, the date view is hidden so no other row's date
+				// is shown.
 				if (Event.EndDate != null)
 				{
 					EventDate.Text = DateTimeStandardFormatsHelper.Instance.GetEventListDateTime((DateTime)Event.StartDate, (DateTime)Event.EndDate);
+				}
+				else
+				{
+					EventDate.Visibility = ViewStates.Gone;
 				}
 			}
 			else
