@@ -123,8 +123,9 @@ namespace EventApp.Adapter.ViewHolder
         {
             //get List on of Items in the Folders
             List<CustomCategoryItem> customCategoryItems = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetCustomCategoryListWithParticipantGroupsForFolderId(categoryFolder.Id, _eventId, _participantGroups);
-            // With zero items no slot visibility is set, so a recycled holder keeps whatever slots
-            // the previous folder showed.
+            // Every slot is hidden first, so with zero items a recycled holder shows none of the
+            // slots the previous folder showed.
+            SetVisiblityForImageItems(false, false, false, false);
             if (customCategoryItems.Count > 0)
             {
                 #region Show images,The total items should be 4 in the Folder overview
