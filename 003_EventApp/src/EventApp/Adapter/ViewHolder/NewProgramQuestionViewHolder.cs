@@ -57,8 +57,9 @@ namespace EventApp.Adapter.ViewHolder
                 mImgIcon.Text = "\uf0e6";
             }
 
-            // The check mark is only set here and never cleared, so a recycled row keeps whatever
-            // mark it already had when no response matches.
+            // The check mark is cleared first, so a recycled row shows it only when a response
+            // matches.
+            mTxtPrgmQuestioncheck.Text = "";
             if (programQuestionResponse != null)
             {
                 foreach (ProgramQuestionResponse programQuestionResponse2 in programQuestionResponse)
