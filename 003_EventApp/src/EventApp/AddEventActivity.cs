@@ -928,10 +928,10 @@ namespace EventApp
                           {
                               await EventsAPI.GetInstance(Util.DBManagerParams).GetEventByEventCode(_authToken, newCodeEvent, true).ContinueWith((Task<AllEvents> response) =>
                                     {
-                                        AllEvents eventInfo = response.Result;
+                                        AllEvents eventInfo = response.IsCompletedSuccessfully ? response.Result : null;
                                         // On an invalid code the dialog's confirm runs
                                         // HandleIncorrectCode, which deletes this event locally.
-                                        if (response.IsCompletedSuccessfully && eventInfo.Id > 0)
+                                        if (eventInfo != null && eventInfo.Id > 0)
                                         {
                                             if (_eventId > 0 && _eventId == eventInfo.Id)
                                             {
@@ -1733,6 +1733,12 @@ namespace EventApp
         public static bool isAccessCodeOpen = false;
         public static bool hideCodeEvent = false;
         public static bool isAnyEventJoined = false;
+
+        protected override void OnDestroy()
+        {
+            AccessCodeDismiss -= AddEventActivity_AccessCodeDismiss;
+            base.OnDestroy();
+        }
 
         /// <summary>
         /// The base context is wrapped so that the language chosen through LocaleHelper applies to
