@@ -427,10 +427,9 @@ namespace EventApp
                                
                                 }
                                 _noteId = NoteId;
-                                // Writes the new id under "_noteId", while OnCreate reads
-                                // "NoteId_". A recreated activity that reads its intent will not
-                                // pick this value up.
-                                Intent.PutExtra("_noteId", NoteId.ToString());
+                                // Writes the new id under "NoteId_", the key OnCreate reads, so a
+                                // recreated activity that reads its intent picks this value up.
+                                Intent.PutExtra("NoteId_", NoteId.ToString());
                             }
                         }
                         else
