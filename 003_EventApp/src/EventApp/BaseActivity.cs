@@ -296,18 +296,21 @@ namespace EventApp
 				{
 					var permissionNeeded = new List<string> ();
 					// Both storage permissions are requested only when both are missing. If
-					// exactly one is missing, the camera is checked instead. If the camera is
-					// granted too, nothing is requested. Any result comes back under
-					// StORAGE_REQUEST.
+					// exactly one is missing, only that one is requested. Any result comes
+					// back under StORAGE_REQUEST.
 					if ((int)context.CheckCallingOrSelfPermission (Android.Manifest.Permission.ReadExternalStorage) != (int)Android.Content.PM.Permission.Granted
 						&& (int)context.CheckCallingOrSelfPermission (Android.Manifest.Permission.WriteExternalStorage) != (int)Android.Content.PM.Permission.Granted)
 					{
 						permissionNeeded.AddRange (new List<string> { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.ReadExternalStorage });
 					}
 						
-					else if ((int)context.CheckCallingOrSelfPermission (Android.Manifest.Permission.Camera) != (int)Android.Content.PM.Permission.Granted)
+					else if ((int)context.CheckCallingOrSelfPermission (Android.Manifest.Permission.ReadExternalStorage) != (int)Android.Content.PM.Permission.Granted)
 					{
-						permissionNeeded.Add (Android.Manifest.Permission.Camera);
+						permissionNeeded.Add (Android.Manifest.Permission.ReadExternalStorage);
+					}
+					else if ((int)context.CheckCallingOrSelfPermission (Android.Manifest.Permission.WriteExternalStorage) != (int)Android.Content.PM.Permission.Granted)
+					{
+						permissionNeeded.Add (Android.Manifest.Permission.WriteExternalStorage);
 					}
 					
 					if (permissionNeeded.Count > 0)
