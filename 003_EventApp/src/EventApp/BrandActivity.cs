@@ -336,6 +336,7 @@ namespace EventApp
             }
             catch (System.Exception ex)
             {
+                CustomAndHudDialog.Shared.Dismiss();
                 Console.WriteLine("Error in OnCreate: " + ex.Message);
             }
         }
