@@ -140,13 +140,13 @@ namespace EventApp
                     EnableClientShowResults = BrandlistItems.EnableResultToShowInApp;
                     // Replaces the Description assigned two lines up; the <br> tags are set as
                     // plain text, since no HTML parsing is done.
-                    var newdesc = BrandlistItems.Description.Replace("\r\n", "<br>");
+                    var newdesc = BrandlistItems.Description?.Replace("\r\n", "<br>");
                     txtDescription.Text = newdesc;
                 }
-                // These two lines run even when BrandlistItems is null, so a missing brand throws
-                // here and the rest of setup is skipped.
-                txtDescription.Visibility = string.IsNullOrEmpty(BrandlistItems.Description) ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible;
-                mTxtAnonymous.Visibility = BrandlistItems.EnableResponseAnonymously ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
+                // These two lines run even when BrandlistItems is null, so a missing brand hides
+                // both views.
+                txtDescription.Visibility = string.IsNullOrEmpty(BrandlistItems?.Description) ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible;
+                mTxtAnonymous.Visibility = BrandlistItems?.EnableResponseAnonymously == true ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
 
                 txtHeading.SetTypeface(FontFactory.GetFontBold(this), TypefaceStyle.Normal);
                 txtBackIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
@@ -292,7 +292,7 @@ namespace EventApp
                     OnBackPressed();
                 };
                 // newdesc and display are computed here but never used.
-                if (!string.IsNullOrEmpty(BrandlistItems.Description))
+                if (!string.IsNullOrEmpty(BrandlistItems?.Description))
                 {
                     var newdesc = BrandlistItems.Description.Replace("\r\n", "<br><br>").Replace("\n", "<br><br>").Replace("<br><br><br><br>", "<br><br>");
                     var display = WindowManager.DefaultDisplay;
