@@ -244,10 +244,9 @@ namespace EventApp
                         string textMessage = string.Empty;
                         var data = tableItems[e.Position];
 
-                        // The match is by substring, so "1" is found inside "12". Only an exact
-                        // match is removed, though, so with ids 1 and 12, tapping 1 while only 12
-                        // is selected removes nothing.
-                        if (selectedRows.Exists(x => x.Contains(data.Id.ToString())))
+                        // The match is exact, so "1" is not found inside "12". With ids 1 and 12,
+                        // tapping 1 while only 12 is selected selects 1.
+                        if (selectedRows.Exists(x => x == data.Id.ToString()))
                         {
                             selectedRows.Remove(data.Id.ToString());
                             data.Selected = "false";
