@@ -72,7 +72,8 @@ namespace EventApp
                     mLinBottom = FindViewById<LinearLayout>(Resource.Id.LinBottom);
                     mScrollAction = FindViewById<ScrollView>(Resource.Id.scrollAlert);
                     mTxtAnonymous = FindViewById<TextView>(Resource.Id.txt_anony);
-                    Util.StatusBarColor(this, eventdata.CustomBrandingTheme, true);
+                    if (eventdata != null)
+                        Util.StatusBarColor(this, eventdata.CustomBrandingTheme, true);
 
                     MainLayout.Click += delegate
                     {
@@ -87,7 +88,8 @@ namespace EventApp
 
                     // Load the  icon
                     txtIcon.Text = TextIcon;
-                    txtIcon.SetTextColor(Color.ParseColor(eventdata.CustomBrandingTheme.PrimaryFontColor));
+                    if (eventdata != null)
+                        txtIcon.SetTextColor(Color.ParseColor(eventdata.CustomBrandingTheme.PrimaryFontColor));
 
 
                     if (BrandlistItems != null)
@@ -131,7 +133,7 @@ namespace EventApp
                         txtTitle.SetTextColor(Color.ParseColor(eventdata.CustomBrandingTheme.PrimaryFontColor));
                     }
 
-                    mTxtAnonymous.Visibility = BrandlistItems.EnableResponseAnonymously ? ViewStates.Visible : ViewStates.Gone;
+                    mTxtAnonymous.Visibility = BrandlistItems?.EnableResponseAnonymously == true ? ViewStates.Visible : ViewStates.Gone;
 
                     // Create layout parameters with equal weight
                     LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
@@ -141,7 +143,7 @@ namespace EventApp
                         ViewResponce.Visibility = ViewStates.Visible;
                     else
                     {
-                        if (BrandlistItems.EnableToSelectMultipleOptions)
+                        if (BrandlistItems?.EnableToSelectMultipleOptions == true)
                         {
                             ViewResponce.Text = Resources.GetString(Resource.String.LBL_VIEW_SET);
                             ViewResponce.Visibility = ViewStates.Visible;
@@ -199,7 +201,7 @@ namespace EventApp
                         TextViewCompat.SetAutoSizeTextTypeUniformWithConfiguration(
                                txtTitle, 20, 35, 3, (int)ComplexUnitType.Dip);
 
-                    if (string.IsNullOrEmpty(BrandlistItems.Description))
+                    if (string.IsNullOrEmpty(BrandlistItems?.Description))
                     {
                         LinearLayout.LayoutParams layoutParams1 = new LinearLayout.LayoutParams(
            ViewGroup.LayoutParams.MatchParent,
