@@ -31,9 +31,12 @@ namespace EventApp
             var chatFragmentType = Intent.GetIntExtra(nameof(ChatFragmentType), 0);
             if (chatFragmentType == 0)
             {
-                SupportFragmentManager.BeginTransaction()
-                    .Add(Resource.Id.frameLayout, new ChatParticipantListFragment(), ChatParticipantListFragment.TagName)
-                    .Commit();
+                if (savedInstanceState == null)
+                {
+                    SupportFragmentManager.BeginTransaction()
+                        .Add(Resource.Id.frameLayout, new ChatParticipantListFragment(), ChatParticipantListFragment.TagName)
+                        .Commit();
+                }
             }
             else
             {
