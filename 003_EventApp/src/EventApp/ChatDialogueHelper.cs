@@ -34,10 +34,12 @@ namespace EventApp
                 var possitiveButton = activity.Resources.GetString(Resource.String.view_messages);
                 Android.App.AlertDialog.Builder prompt = new Android.App.AlertDialog.Builder(activity);
                 prompt.SetMessage(notificationMessage);
+                bool started = false;
                 prompt.SetPositiveButton(possitiveButton, (sender, args) =>
                 {
                     if (isInit)
                     {
+                        started = true;
                         MessagingCenter.Send(new ChatStartMessage(), "ChatStartMessage");
                     }
                     else
@@ -100,11 +102,11 @@ namespace EventApp
                 });
 
                 // Runs after the button handlers too, so an init prompt posts ChatStopMessage
-                // again after the negative button, and also after the positive button.
+                // again after the negative button.
                 prompt.SetOnDismissListener(new OnDismissListener(()=>
                 {
 
-                    if (isInit)
+                    if (isInit && !started)
                     {
                         ChatHelperDroid.isInitApproved = false;
                         MessagingCenter.Send(new ChatStartMessage(), "ChatStopMessage");
