@@ -343,7 +343,7 @@ namespace EventApp
             Task.Factory.StartNew(() =>
             {
                 return InitializeChat();
-            }).Wait();
+            }).Unwrap().Wait();
         }
 
         public static void EnqueueWork(Context context, Intent work)
