@@ -25,6 +25,7 @@ public class ChatNoProfile : DrawerBaseActivity
     ConstraintLayout RelativeTopNav;
     Button SetUpProfileButton;
     private TextView TxtSliderIcon, TxtHeading, TxtEmptyList;
+    private Task _loadTask;
     protected override void OnCreate (Bundle savedInstanceState)
     {
         base.OnCreate (savedInstanceState);
@@ -32,7 +33,7 @@ public class ChatNoProfile : DrawerBaseActivity
         Util.StatusBarColor (this, customBranding, true);
         // Intent extras and preferences are read off the UI thread, and views are touched only
         // inside RunOnUiThread below.
-        Task.Run (async () => {
+        _loadTask = Task.Run (async () => {
             _appId = Intent.GetIntExtra ("_appId", 0);
             // A positive app id means the launching screen passed state in the intent; zero or
             // absent falls back to the saved preferences.
@@ -150,6 +151,7 @@ public class ChatNoProfile : DrawerBaseActivity
     protected override void OnResume ()
     {
         base.OnResume ();
+        _loadTask.ContinueWith (_ => RunOnUiThread (() => {
         if (IsProfileCreated ()) {
             var activityIntent = new Intent (this, typeof (Ixvovik.Android.Modules.Chat.Views.ChatWebActivity));
             // NewTask with ClearTask makes the chat the only activity in a new task, so Back does
@@ -165,5 +167,6 @@ public class ChatNoProfile : DrawerBaseActivity
                 });
             });
         }
+        }));
     }
 }
