@@ -290,6 +290,10 @@ namespace EventApp.ChatViews
 
         private void UpdateChatParticipantsLocalList()
         {
+            if (_myParticipantInfo == null)
+            {
+                return;
+            }
             _chatParticipants = _chatParticipantListResource.GetChatParticipants(_myParticipantInfo.Id);
         }
         #endregion
@@ -306,7 +310,7 @@ namespace EventApp.ChatViews
                 {
                     UpdateChatParticipantsLocalList();
                 }
-                UpdateViews(true);
+                SetDataIntoViews(true);
             });
         }
 
@@ -314,10 +318,10 @@ namespace EventApp.ChatViews
         {
             // A message can arrive before any list was loaded. Inserting at 0 keeps the newest
             // conversation first.
-            _chatParticipants ??= new List<ChatParticipantModel>();
-            _chatParticipants.Insert(0, chatParticipantModel);
             _activity.RunOnUiThread(() =>
             {
+                _chatParticipants ??= new List<ChatParticipantModel>();
+                _chatParticipants.Insert(0, chatParticipantModel);
                 _adapter.NotifyDataSetChanged();
             });
         }
