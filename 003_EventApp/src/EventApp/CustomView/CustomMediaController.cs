@@ -28,7 +28,7 @@ namespace EventApp.CustomView
         /// </summary>
         public override bool DispatchKeyEvent(KeyEvent e)
         {
-            if (e.KeyCode == Keycode.Back)
+            if (e.KeyCode == Keycode.Back && e.Action == KeyEventActions.Up)
             {
                 act.OnBackPressed();
             }
