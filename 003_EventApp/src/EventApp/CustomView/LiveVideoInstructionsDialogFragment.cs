@@ -77,12 +77,12 @@ namespace EventApp.CustomView
             mBtnGotIt.SetTypeface(FontFactory.GetFontMedium(ctx), TypefaceStyle.Normal);
             mBtnGotIt.SetOnClickListener(this);
             int eventId = SecureStorageWrapper.GetEventId(SecureStorageWrapper.GetCurrentAppId().Result).Result;
-            // No null check: if the event has no live-stream row, this throws when the message is
-            // built.
+            // If the event has no live-stream row, the link and access code are left empty in the
+            // message.
             LiveStreaming liveStream = SQLClient.getInstance().GetLiveStreamingInfoForEvent(eventId);
             var LiveStreamingInstructionMessage = Resources.GetString(Resource.String.str_live_streaming_instructions_1) + " "
-                                               + liveStream.LiveStreamBaseLink + "<br><br>"
-                                               + Resources.GetString(Resource.String.str_live_streaming_instructions_2) + " <b>" + liveStream.LiveStreamingAccessCode + "</b><br><br>"
+                                               + liveStream?.LiveStreamBaseLink + "<br><br>"
+                                               + Resources.GetString(Resource.String.str_live_streaming_instructions_2) + " <b>" + liveStream?.LiveStreamingAccessCode + "</b><br><br>"
                                                + Resources.GetString(Resource.String.str_live_streaming_instructions_3);
             
             // The string is turned into HTML to read the br and b tags and then back to plain
