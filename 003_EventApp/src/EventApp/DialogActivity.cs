@@ -134,7 +134,7 @@ namespace EventApp
 
                         DateTime d = DateTime.Now;
                         // This value is computed but not used later in the method.
-                        var dateWithTime = Convert.ToDateTime(d.ToString("f", format));
+                        var dateWithTime = Convert.ToDateTime(d.ToString("f", format), format);
 
                         frameLayout = FindViewById<FragmentContainerView>(Resource.Id.frameLayout);
 
@@ -405,17 +405,21 @@ namespace EventApp
 
         /// <summary>
         /// When opened from the left menu, back closes the activity; otherwise key-up of Back pops
-        /// one fragment. Always returns false.
+        /// one fragment, and with no fragment left to pop goes to the default handling.
         /// </summary>
         public override bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent? e)
         {
-            if (fromLeftMenu)
+            if (fromLeftMenu && keyCode == Keycode.Back)
             {
                 OnBackPressed();
             }
-            else if (keyCode == Keycode.Back)
+            else if (keyCode == Keycode.Back && SupportFragmentManager.BackStackEntryCount > 0)
             {
                 SupportFragmentManager.PopBackStack();
+            }
+            else
+            {
+                return base.OnKeyUp(keyCode, e);
             }
             return false;
         }
