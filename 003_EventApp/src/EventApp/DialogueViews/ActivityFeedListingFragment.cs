@@ -352,11 +352,13 @@ namespace EventApp.DialogueViews
 
             Task.Run(async () =>
             {
+                try
+                {
                 await ParticipantsAPI.GetInstance(Util.DBManagerParams).GetParticipants(Ctx._authToken, Ctx._eventId, Ctx._myParticipantInfo.Id);
                 // Only the raw batch list is replaced. activityList keeps its earlier posts, so
                 // scrolling adds posts instead of replacing them.
                 activityModelList.Clear();
-                activityModelList = feedClient.LoadActivityPosts(false);
+                activityModelList = feedClient.LoadActivityPosts(false) ?? new List<ActivityFeedModel>();
                 if ((activityModelList != null) && (activityModelList.Count > 0))
                 {
                     foreach (var activityModel in activityModelList)
@@ -397,6 +399,11 @@ namespace EventApp.DialogueViews
                         }
                     }
                 }
+                }
+                catch (Exception ex)
+                {
+                    System.Console.WriteLine("Exception stackTrace: " + ex.StackTrace);
+                }
                 Ctx.RunOnUiThread(() =>
                 {
                     isLoading = false;
@@ -427,6 +434,8 @@ namespace EventApp.DialogueViews
                     activityList.Clear();
                     Task.Run(async () =>
                     {
+                        try
+                        {
                         // Participants are fetched first because each post is kept only if its
                         // author is found in the local chat store.
                         await ParticipantsAPI.GetInstance(Util.DBManagerParams).GetParticipants(Ctx._authToken, Ctx._eventId, Ctx._myParticipantInfo.Id);
@@ -477,6 +486,11 @@ namespace EventApp.DialogueViews
                                     }
                                 }
                             }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Console.WriteLine("Exception stackTrace: " + ex.StackTrace);
                         }
                         // Both the HUD and the swipe spinner are cleared here, whichever one was
                         // shown.
@@ -551,7 +565,8 @@ namespace EventApp.DialogueViews
                     // Unliking removes this participant's entry from LikeList, so the likers
                     // dialog stays in step with the count.
                     int findPos = activityFeedNewModel.LikeList.FindIndex(x => x.ParticipantId == participantInfo.Id);
-                    activityFeedNewModel.LikeList.RemoveAt(findPos);
+                    if (findPos >= 0)
+                        activityFeedNewModel.LikeList.RemoveAt(findPos);
                 }
                 else
                 {
