@@ -366,9 +366,9 @@ namespace EventApp.DialogueViews
                                             if (t2.IsCompletedSuccessfully)
                                             {
                                                 // Points and the POST_ADDED notice are raised only
-                                                // when Success is false; a true Success goes to the
+                                                // when Success is true; a false Success goes to the
                                                 // POST_CANCEL branch.
-                                                if (!t2.Result.Success)
+                                                if (t2.Result.Success)
                                                 {
 
                                                     if (GamificationClass.Instance.GetIfGamificationEnabled(Ctx._eventId))
@@ -854,15 +854,15 @@ namespace EventApp.DialogueViews
                         {
                             // The camera app writes its full-size JPEG to picUri, so EXIF
                             // orientation is read from there; 1 (normal) is the default when the
-                            // tag is missing, which leaves rotate at its current value.
+                            // tag is missing, which leaves rotate at 0.
                             var orientation = new AndroidX.ExifInterface.Media.ExifInterface(Ctx.ContentResolver.OpenInputStream(picUri)).GetAttributeInt(AndroidX.ExifInterface.Media.ExifInterface.TagOrientation, 1);
                             // EXIF 6, 3 and 8 map to 90, 180 and 270 degrees clockwise; any other
-                            // value, including the mirrored orientations, leaves rotate unchanged.
+                            // value, including the mirrored orientations, leaves rotate at 0.
+                            rotate = 0;
                             switch (orientation)
                             {
-                                // rotate is a field that is never reset here, so an earlier
-                                // photo's angle carries over to a later one with orientation 1 or
-                                // to a gallery pick.
+                                // rotate is reset to 0 before the switch, so an earlier photo's
+                                // angle does not carry over to a later one.
                                 case 6:
                                     rotate = 90;
                                     break;
@@ -891,6 +891,7 @@ namespace EventApp.DialogueViews
                     if (data != null)
                     {
                         picUri = data.Data;
+                        rotate = 0;
                         setImageData();
                     }
                 }
@@ -924,9 +925,10 @@ namespace EventApp.DialogueViews
                     ContentValues values = new ContentValues();
                     values.Put(MediaStore.MediaColumns.DisplayName, "MyTitle" + timeStamp);
                     values.Put(MediaStore.MediaColumns.MimeType, "image/jpeg");
-                    // RelativePath puts the file under a nested Pictures folder with a "RenleDex"
-                    // subfolder inside the shared Pictures collection.
-                    values.Put(MediaStore.MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + Java.IO.File.Separator + Android.OS.Environment.DirectoryPictures + "/RenleDex/");
+                    // On API 29+ RelativePath puts the file in a "RenleDex" subfolder inside the
+                    // shared Pictures collection.
+                    if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+                        values.Put(MediaStore.MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + "/RenleDex/");
                     var resolver = Android.App.Application.Context.ContentResolver;
                     Android.Net.Uri pathUri = MediaStore.Images.Media.ExternalContentUri;
                     // Insert returns null when MediaStore refuses the row; imageBytes then keeps
