@@ -517,9 +517,9 @@ namespace EventApp.DialogueViews
             {
                 SubmitButtonEnable(true);
 
-                // Enabled first and then disabled when the text is empty, so the button tracks
-                // whether the input is non-empty.
-                if (!UserResponse.Text.IsValidString())
+                // Enabled first and then disabled when the text is empty, unless this survey item
+                // allows an empty answer.
+                if (!UserResponse.Text.IsValidString() && !(Dialogueitem.ParentQuestionnaireId > 0 && Dialogueitem.IsAllowNoResponse))
                 {
                     SubmitButtonEnable(false);
                 }
@@ -1045,6 +1045,9 @@ namespace EventApp.DialogueViews
                              // marshalled through Ctx.
                              Ctx.RunOnUiThread(() =>
                              {
+                                 if (!IsAdded)
+                                     return;
+
                                  SimpleProgressBar.Visibility = ViewStates.Invisible;
                                  SubmitButton.Visibility = ViewStates.Visible;
 
@@ -1167,6 +1170,9 @@ namespace EventApp.DialogueViews
                          {
                              Ctx.RunOnUiThread(async () =>
                              {
+                                 if (!IsAdded)
+                                     return;
+
                                  SimpleProgressBar.Visibility = ViewStates.Invisible;
                                  SubmitButton.Visibility = ViewStates.Visible;
 
