@@ -214,6 +214,10 @@ namespace EventApp.DialogueViews
         {
             DialogueFolderItemList = Ctx.GetFolderItemsFromDataBase();
             DialogueItemModel itemModel = DialogueFolderItemList.Find(x => x.DialogueItemId == dialogueId);
+            if (itemModel == null)
+            {
+                return;
+            }
             if (itemModel.DialogueType == "Questionnaire")
             {
                 AnalyticsClient.Instance.TrackDialogueView(itemModel.DialogueItemId, _authToken, appId, "Dialogue");
