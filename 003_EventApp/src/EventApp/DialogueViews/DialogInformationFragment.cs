@@ -395,6 +395,11 @@ namespace EventApp.DialogueViews
                 }
             }
 
+            if (intent == null)
+            {
+                _addAnalyticsToDB = true;
+                return;
+            }
             StartActivity(intent);
             Ctx.OverridePendingTransition(Resource.Animation.right_to_left_animation, Resource.Animation.right_to_left_out_animation);
         }
