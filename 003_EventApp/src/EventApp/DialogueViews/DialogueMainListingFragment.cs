@@ -291,7 +291,7 @@ namespace EventApp.DialogueViews
             {
                 var getDialogueItem = DialogueTopLevelList.FirstOrDefault(x => x.DialogueItemId == dialogueItem.DialogueItemId);
                 AnalyticsClient.Instance.TrackDialogueView(dialogueItem.DialogueItemId, _authToken, appId, "Dialogue");
-                fragment = new DialogDetailBaseFragment(getDialogueItem, Ctx._eventId, _authToken);
+                fragment = new DialogDetailBaseFragment(getDialogueItem ?? dialogueItem, Ctx._eventId, _authToken);
             }
             else
             {
