@@ -161,6 +161,13 @@ namespace EventApp.DialogueViews
             {
                 // Blocks on the async storage and database calls. Any failure, including a
                 // branding colour that Color.ParseColor cannot read, lands in the catch below.
+                // The adapter is created before the theming, so later calls to it work even if
+                // the theming below fails.
+                GroupSelectionListAdapter = new GroupSelectionListAdapter();
+                OptionsRecyclerView.SetAdapter(GroupSelectionListAdapter);
+
+                GroupSelectionListAdapter.ItemClick += GroupSelectionListAdapter_ItemClick;
+
                 int eventId = SecureStorageWrapper.GetEventId(SecureStorageWrapper.GetCurrentAppId().Result).Result;
                 EventSQLClient eventSQLClient = EventSQLClient.GetInstance(Util.DBManagerParams);
                 var eventItem = eventSQLClient.GetEventFromEventList(eventId).Result;
@@ -184,13 +191,6 @@ namespace EventApp.DialogueViews
                         QuestionProgressBar.ProgressTintList = ColorStateList.ValueOf(Color.ParseColor(eventItem.CustomBrandingTheme.PrimaryBackgroundColor));
                     }
                 }
-
-                // This sits in the same try as the theming, so if an exception occurs before it,
-                // the adapter is never created and the later calls to it fail.
-                GroupSelectionListAdapter = new GroupSelectionListAdapter();
-                OptionsRecyclerView.SetAdapter(GroupSelectionListAdapter);
-
-                GroupSelectionListAdapter.ItemClick += GroupSelectionListAdapter_ItemClick;
 
             }
             catch (Exception ex)
@@ -397,8 +397,8 @@ namespace EventApp.DialogueViews
 
         /// <summary>
         /// Hides Next and shows the spinner, then posts on a background task. Views are only
-        /// touched through RunOnUiThread. Exceptions thrown inside the task are not caught by the
-        /// catch below, because the task is never awaited.
+        /// touched through RunOnUiThread. Exceptions thrown inside the task are caught inside it,
+        /// because the task is never awaited and the catch below does not see them.
         /// </summary>
         private void PostQuestionResponse()
         {
@@ -412,6 +412,8 @@ namespace EventApp.DialogueViews
                 {
                     Task.Run(async () =>
                     {
+                        try
+                        {
                         GroupSelectionRequest request = new GroupSelectionRequest()
                         {
 
@@ -536,6 +538,17 @@ namespace EventApp.DialogueViews
                             ErrorTextView.Text = GetString(Resource.String.str_grp_operation_not_found);
 
                             EventApp.CustomView.RewardsToastMessages.CustomToastMessageRewards.DisplayDialogueToast(_ctx, "\uf00d", Resources.GetString(Resource.String.str_something_went_wrong));
+                            });
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine("An Exception occured in PostQuestionResponse " + ex?.Message);
+                            _ctx.RunOnUiThread(() =>
+                            {
+                                ErrorConstraintLayout.Visibility = ViewStates.Visible;
+                                HandelViewsVisibility();
+                                ErrorTextView.Text = GetString(Resource.String.str_grp_operation_not_found);
                             });
                         }
                     });
