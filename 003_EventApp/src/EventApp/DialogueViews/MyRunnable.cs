@@ -36,21 +36,23 @@ using static AndroidX.RecyclerView.Widget.RecyclerView;
 namespace EventApp.DialogueViews
 {
     /// <summary>
-    /// Java runnable that holds its action only through a weak reference, so posting it does not
-    /// keep the action's target alive.
+    /// Java runnable that holds its action until it runs, so a posted action is not collected
+    /// before it executes.
     /// </summary>
     public class MyRunnable : Java.Lang.Object, Java.Lang.IRunnable
     {
         private readonly WeakReference<Action> actionRef;
+        private readonly Action heldAction;
 
         public MyRunnable(Action action)
         {
             actionRef = new WeakReference<Action>(action);
+            heldAction = action;
         }
 
         public void Run()
         {
-            // If the delegate has already been collected, the target is null and Run does nothing.
+            // The delegate is held strongly, so it is still available here; a null action does nothing.
             actionRef.TryGetTarget(out Action action);
             action?.Invoke();
         }
