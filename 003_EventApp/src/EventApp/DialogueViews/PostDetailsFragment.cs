@@ -467,9 +467,10 @@ namespace EventApp.DialogueViews
                     if (Ctx._myParticipantInfo != null)
                     {
                         // On unlike, the entry is found by Ctx.participantId and removed. If no
-                        // entry matches, FindIndex returns -1 and RemoveAt throws.
-                        var myindex = activityFeedNewModeldata.LikeList.FindIndex(x => x.ParticipantId == Ctx.participantId);
-                        activityFeedNewModeldata.LikeList.RemoveAt(myindex);
+                        // entry matches, nothing is removed.
+                        var myindex = activityFeedNewModeldata.LikeList?.FindIndex(x => x.ParticipantId == Ctx.participantId) ?? -1;
+                        if (myindex >= 0)
+                            activityFeedNewModeldata.LikeList.RemoveAt(myindex);
                     }
                 }
                 else
@@ -491,7 +492,7 @@ namespace EventApp.DialogueViews
                     };
                     activityFeedNewModeldata.IsLiked = true;
                     activityFeedNewModeldata.LikesCount = Ctx.GetLikesCountFormatted(int.Parse(likesCount[0].ToString()) + 1);
-                    activityFeedNewModeldata.LikeList.Add(coment);
+                    activityFeedNewModeldata.LikeList?.Add(coment);
                 }
                 SetLikeData();
 
@@ -634,6 +635,7 @@ namespace EventApp.DialogueViews
                                                 // catch below logs.
                                                 var index = commentList.FindIndex(m => m.CommentId == CommentId);
                                                 commentsAdapter.NotifyItemRemoved(index);
+                                                activityFeedNewModeldata.CommentList?.Remove(commentList[index]);
                                                 commentList.RemoveAt(index);
 
                                                 var totalcomments = activityFeedNewModeldata.CommentsCount.Split(' ');
