@@ -170,8 +170,8 @@ namespace EventApp.DialogueViews
                 MainWebView.Settings.MixedContentMode = MixedContentHandling.CompatibilityMode;
             }
             MainWebView.SetBackgroundColor(Util.GetColorEx(Context, Resource.Color.lightcontent));
-            LeftFrontAnimation = AnimatorInflater.LoadAnimator(Context, Resource.Animation.card_flip_left_in) as AnimatorSet;
-            LeftBackAnimation = AnimatorInflater.LoadAnimator(Context, Resource.Animation.card_flip_left_out) as AnimatorSet;
+            LeftFrontAnimation = AnimatorInflater.LoadAnimator(Context, Resource.Animation.card_flip_left_out) as AnimatorSet;
+            LeftBackAnimation = AnimatorInflater.LoadAnimator(Context, Resource.Animation.card_flip_left_in) as AnimatorSet;
             RightbackAnimation = AnimatorInflater.LoadAnimator(Context, Resource.Animation.card_flip_right_in) as AnimatorSet;
             RightFrontAnimation = AnimatorInflater.LoadAnimator(Context, Resource.Animation.card_flip_right_out) as AnimatorSet;
             BindViews();
