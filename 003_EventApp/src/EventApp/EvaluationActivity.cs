@@ -121,8 +121,8 @@ namespace EventApp
                 TextView[] textViews = new TextView[_evaluationQuestionList.Count];
                 EditText[] Typing = new EditText[_evaluationQuestionList.Count];
                 RatingBar[] mRatingBar = new RatingBar[_evaluationQuestionList.Count];
-                // SetSubmitButton only builds the button when theme data is loaded, and it must
-                // run before the loop because the button is appended after the questions.
+                // SetSubmitButton builds the button, and it must run before the loop because the
+                // button is appended after the questions.
                 SetSubmitButton();
                 // One layout params object is shared by every question title and text box; the
                 // rating params add a left inset so the stars sit indented under the question.
@@ -266,6 +266,8 @@ namespace EventApp
                 {
                     try
                     {
+                        SubmitResponse.Enabled = false;
+                        SubmitButton.Enabled = false;
                         // The checks and the submit run off the UI thread, so every view change
                         // inside is marshalled back with RunOnUiThread.
                         Task.Run(() =>
@@ -277,7 +279,7 @@ namespace EventApp
                             // Every question of type "Grade" must have a rating before anything is
                             // sent; a blank grade shows the fill-in message and the user stays on
                             // the screen.
-                            if (_evaluationQuestionList.Any(x => x.Type == "Grade" && x.Answer.Equals(string.Empty)))
+                            if (_evaluationQuestionList.Any(x => x.Type == "Grade" && string.IsNullOrEmpty(x.Answer)))
                             {
                                 CustomAndHudDialog.Shared.Show(this, Resources.GetString(Resource.String.loading_message));
                                 RunOnUiThread(() =>
@@ -338,12 +340,11 @@ namespace EventApp
         }
 
         /// <summary>
-        /// The button colours come from the event's branding theme; without loaded event data no
-        /// button is built.
+        /// The button colours come from the event's branding theme; without loaded event data the
+        /// button keeps its default colours.
         /// </summary>
         private void SetSubmitButton()
         {
-            if (_eventInfoForTheming != null)
             {
                 SubmitButton = new Button(this);
                 SubmitButton.Text = Resources.GetString(Resource.String.submit);
@@ -355,8 +356,18 @@ namespace EventApp
                 LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
                 layoutParams.SetMargins(12, 15, 12, 10);
                 SubmitButton.LayoutParameters = layoutParams;
-                SubmitButton.SetTextColor(Color.ParseColor(_eventInfoForTheming?.CustomBrandingTheme?.CTAFontColor));
-                SubmitButton.Background.SetTint((int)Color.ParseColor(_eventInfoForTheming?.CustomBrandingTheme?.CTABackgroundColor));
+                if (_eventInfoForTheming != null)
+                {
+                    try
+                    {
+                        SubmitButton.SetTextColor(Color.ParseColor(_eventInfoForTheming?.CustomBrandingTheme?.CTAFontColor));
+                        SubmitButton.Background.SetTint((int)Color.ParseColor(_eventInfoForTheming?.CustomBrandingTheme?.CTABackgroundColor));
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Console.WriteLine("Exception stackTrace: " + ex.StackTrace);
+                    }
+                }
                
 
             }
@@ -423,6 +434,8 @@ namespace EventApp
                 {
                     Task.Run(async () =>
                     {
+                        try
+                        {
                         // Only questions whose answer holds non-whitespace text are posted, so
                         // unanswered optional text boxes are left out of the request.
                         List<EvaluationQuestions> questionWithAnswers = _evaluationQuestionList.Where(x => !string.IsNullOrWhiteSpace(x.Answer)).ToList();
@@ -453,11 +466,21 @@ namespace EventApp
                             IUserStateManagement stateManager = new StateManager(new StateManagerParams(new UserStateLocalDB(), Core.AppSettings.Current.StateManagementUrl, "YOUR_STATE_MANAGEMENT_API_KEY"));
                             stateManager.PostStateEntityToServer(_authToken, _eventId);
                         }                        
+                        else
+                        {
+                            ShowSubmitFailure();
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Console.WriteLine("error:" + ex.Message);
+                            ShowSubmitFailure();
+                        }
                     });
                 }
                 else
                 {
-                    Toast.MakeText(this, Resource.String.network_error, ToastLength.Short).Show();
+                    ShowSubmitFailure();
                 }
 
 
@@ -474,6 +497,17 @@ namespace EventApp
                     System.Console.WriteLine("error:" + ex.Message);
                 });
             }
+        }
+
+        private void ShowSubmitFailure()
+        {
+            RunOnUiThread(() =>
+            {
+                SubmitButton.Enabled = true;
+                SubmitResponse.Enabled = true;
+                CustomAndHudDialog.Shared.Dismiss();
+                Toast.MakeText(this, Resource.String.network_error, ToastLength.Short).Show();
+            });
         }
 
         /// <summary>
