@@ -144,6 +144,7 @@ namespace EventApp
                         processType = "F";
                     }
 
+                    if (programItemViewHolder.AdapterPosition == RecyclerView.NoPosition) return;
                     ProgramItemVM crntPrgmItem = programItems[programItemViewHolder.AdapterPosition];
                     if (crntPrgmItem != null && crntPrgmItem.programType == ProgramItemVM.ProgramType.ProgramItem)
                     {
