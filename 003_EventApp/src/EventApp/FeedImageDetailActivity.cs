@@ -49,9 +49,9 @@ namespace EventApp
 
                 AllEvents currentEvent = EventSQLClient.GetInstance(Util.DBManagerParams).GetEventFromEventList(eventId).Result;
 
-                // Reads CustomBrandingTheme before the null check below, so a missing event fails
-                // here rather than falling back to default colours.
-                Util.StatusBarColor(this, currentEvent.CustomBrandingTheme, false);
+                // The status bar is only styled when the event is found; otherwise default colours remain.
+                if (currentEvent != null)
+                    Util.StatusBarColor(this, currentEvent.CustomBrandingTheme, false);
 
                 ThumbUrl = Intent.GetStringExtra("ThumbUrl");
                 OriginalUrl = Intent.GetStringExtra("OriginalUrl");
@@ -141,11 +141,13 @@ namespace EventApp
                     }
                     else
                     {
-                        // When a rationale is due, only the toast is shown and no permission
-                        // request is made, so a later tap is needed to ask again.
+                        // When a rationale is due, the toast is shown before the permission
+                        // is requested again.
                         if (ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.WriteExternalStorage))
                         {
                             Toast.MakeText(this, Resources.GetString(Resource.String.rw_req_msg), ToastLength.Long).Show();
+                            ActivityCompat.RequestPermissions(this, new String[] {
+                    Manifest.Permission.WriteExternalStorage }, STORAGE_REQUEST);
                         }
                         else
                         {
