@@ -66,7 +66,7 @@ namespace EventApp
             if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
             {
                 var usableHeight = new Android.Graphics.Rect();
-                var contentView = ((ViewGroup)FindViewById(Android.Resource.Id.Content)).GetChildAt(0);
+                var contentView = ((ViewGroup)FindViewById(Android.Resource.Id.Content)).GetChildAt(0) ?? Window.DecorView;
                 contentView.GetWindowVisibleDisplayFrame(usableHeight);
                 return (contentView.RootView.Height - usableHeight.Bottom);
             }
@@ -165,7 +165,7 @@ namespace EventApp
                 {
                     // This flag is set before navigating so that OnStart can replay "GoNext" if
                     // the app was backgrounded at the time.
-                    IsMessaginCenterInvoked = true;
+                    IsMessaginCenterInvoked = IsAppInBackGround;
 
                     Intent nextActivity = new Intent(this, typeof(BrandActivity));
 
