@@ -151,6 +151,7 @@ namespace EventApp.HelperClasses
 
         List<RelativeLayout> relLayPinnedFolders = new List<RelativeLayout>();
         public static System.Timers.Timer runoncet1;
+        private static BaseActivityHelper chatStatusHelper;
         private CustomBranding customBranding;
         public BaseActivityHelper(Activity activity, SlidingMenu slidingMenu)
         {
@@ -212,11 +213,11 @@ namespace EventApp.HelperClasses
                 string lastRefreshMenuTime = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastRefreshMenuTime")).Result;
                 if (lastRefreshMenuTime.IsValidString())
                 {
-                    LastRefreshMenuTime = Convert.ToDateTime(lastRefreshMenuTime);
+                    LastRefreshMenuTime = Convert.ToDateTime(lastRefreshMenuTime, fmt);
                     // Round-tripping the current time through the same "f" en-US format drops the
                     // seconds, so CurrentTime is measured on the same minute grid as the stored
                     // LastRefreshMenuTime when the two are subtracted in Menu_Open.
-                    CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                    CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
                 }
                 else
                 {
@@ -229,8 +230,8 @@ namespace EventApp.HelperClasses
                 string LastLongRefreshMenuTime1 = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastLongRefreshMenuTime")).Result;
                 if (LastLongRefreshMenuTime1.IsValidString())
                 {
-                    LastLongRefreshMenuTime = Convert.ToDateTime(LastLongRefreshMenuTime1);
-                    CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                    LastLongRefreshMenuTime = Convert.ToDateTime(LastLongRefreshMenuTime1, fmt);
+                    CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
                 }
                 else
                 {
@@ -638,7 +639,7 @@ namespace EventApp.HelperClasses
 
             if (_isActiveAppDataChangedDueToPush == false)
             {
-                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
                 // A refresh is considered only after more than five minutes since the last
                 // successful one. CheckTimer writes LastRefreshMenuTime back to storage but does
                 // not update this field, so the gap keeps growing until the helper is rebuilt.
@@ -669,7 +670,7 @@ namespace EventApp.HelperClasses
                 string LastLongRefreshMenuTime1 = await dataStore.GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastLongRefreshMenuTime"));
                 // This reads the value written by CheckForEventCodeChanged. That value is written
                 // only after a successful event-code lookup, so failed lookups keep the check due.
-                LastLongRefreshMenuTime = Convert.ToDateTime(LastLongRefreshMenuTime1);
+                LastLongRefreshMenuTime = Convert.ToDateTime(LastLongRefreshMenuTime1, fmt);
                 // The event-code check runs on a longer gap than the menu refresh: more than ten
                 // minutes against more than five.
                 if ((CurrentTime - LastLongRefreshMenuTime).TotalMinutes > 10)
@@ -686,7 +687,7 @@ namespace EventApp.HelperClasses
             // The chat badge is refreshed only when messaging is enabled both for the app and for
             // the current event; the same pair of flags controls whether the chat icon is shown in
             // List.
-            if (_applicationInfo.EnableMessaging && _currentEventInfo.EnableMessaging)
+            if (_applicationInfo.EnableMessaging && _currentEventInfo?.EnableMessaging == true)
             {
                 await HandleRedIcon();
             }
@@ -1141,8 +1142,8 @@ namespace EventApp.HelperClasses
 
                 CheckForSelfCheckedIn();
 
-                // Handlers are added with +=. Each call to List inflates new views, but the two
-                // static ChatStatus events keep every handler added by earlier calls.
+                // Handlers are added with +=. Each call to List inflates new views, and only the
+                // most recently built helper stays subscribed to the two static ChatStatus events.
                 mRelativeCheckIn.Click += CheckInClick;
                 relativeMyInformation.Click += MyInformationClick;
                 relativeActivityFeed.Click += ActivityFeedClick;
@@ -1156,6 +1157,12 @@ namespace EventApp.HelperClasses
                 relativeImageGallery.Click += ImageGalleryClick;
                 relativeVideoLayout.Click += VideoLayoutClick;
                 relativeWebAccess.Click += WebAccessClick;
+                if (chatStatusHelper != null)
+                {
+                    VideoPlayerFloatingActivity.ChatStatus -= chatStatusHelper.WatchLiveChatClick;
+                    PictureinPictureActivity.ChatStatus -= chatStatusHelper.WatchLiveChatClick;
+                }
+                chatStatusHelper = this;
                 VideoPlayerFloatingActivity.ChatStatus += WatchLiveChatClick;
                 PictureinPictureActivity.ChatStatus += WatchLiveChatClick;
 
@@ -1948,6 +1955,10 @@ namespace EventApp.HelperClasses
         {
             // With self check-in disabled, both the check-in row and the checked-in label are
             // hidden.
+            if (_currentEventInfo == null)
+            {
+                return;
+            }
             if (_currentEventInfo.EnableParticipantSelfCheckIn)
             {
                 try
