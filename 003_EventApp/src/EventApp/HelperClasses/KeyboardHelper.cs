@@ -18,7 +18,7 @@ namespace EventApp.HelperClasses
         public void HideKeyboard()
         {
             Android.App.Activity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
-            InputMethodManager inputMethodManager = activity.GetSystemService(Context.InputMethodService) as InputMethodManager;
+            InputMethodManager inputMethodManager = activity?.GetSystemService(Context.InputMethodService) as InputMethodManager;
             // CurrentActivity can be null when no activity is shown; the null check must come
             // before any use of activity.
             if (inputMethodManager != null && activity != null)
