@@ -63,8 +63,13 @@ namespace EventApp.HelperClasses
     // it just uses the selected language from anywhere in the class
     public static Context onAttach(Context context)
         {
-            // Reads with the ids cached by changeLanguage; before that call they are 0 and null,
-            // so the stored key can differ.
+            // Reads with the ids cached by changeLanguage; before that call they are loaded here
+            // from storage the same way.
+            if (_eventId == null)
+            {
+                _appId = SecureStorageWrapper.GetCurrentAppId().Result;
+                _eventId = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "GlobalEventId")).Result;
+            }
             string language = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedEventString(_appId, _eventId, "EventLang")).Result;
 
             if (ExtensionHelper.IsValidString(language))
