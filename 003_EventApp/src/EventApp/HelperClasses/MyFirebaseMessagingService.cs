@@ -282,10 +282,10 @@ namespace EventApp.HelperClasses
                             intentDtails.PutExtra("messageId", messageId);
                         }
                         intentDtails.PutExtra("IsFirebasePush", true);
-                        // Request code 0 with UpdateCurrent means each chat push overwrites the
-                        // extras of earlier pending chat notifications.
-                        var pendingIntentMWP = PendingIntent.GetActivity(this, 0, intentDtails, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
-                        notification.SetLatestEventInfo(this, title, details_Msg, pendingIntentMWP);
+                        // The request code is the item id, so each chat notification keeps its own
+                        // pending intent and extras.
+                        var pendingIntentMWP = PendingIntent.GetActivity(this, Convert.ToInt32(itemId), intentDtails, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
+                        notification = notificationBuilder.SetContentText(details_Msg).SetContentIntent(pendingIntentMWP).Build();
                         // The notification id comes from "item_id"; a missing or non-numeric value
                         // throws before anything is shown.
                         notificationManager.Notify(Convert.ToInt32(itemId), notification);
@@ -332,7 +332,7 @@ namespace EventApp.HelperClasses
                         }
                         // The request code is the item id, so each item keeps its own pending
                         // intent and extras.
-                        notification.SetLatestEventInfo(this, title, details_Msg, PendingIntent.GetActivity(this, int.Parse(itemId), intentDtails, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable));// Here u can also use PandingIntent.GetService or PandingIntent.GetBroadCast based on the intent(component) u want to fire after selecting the notification.
+                        notification = notificationBuilder.SetContentText(details_Msg).SetContentIntent(PendingIntent.GetActivity(this, int.Parse(itemId), intentDtails, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable)).Build();// Here u can also use PandingIntent.GetService or PandingIntent.GetBroadCast based on the intent(component) u want to fire after selecting the notification.
                         notificationManager.Notify(Convert.ToInt32(itemId), notification);
                     }
 
