@@ -62,6 +62,12 @@ namespace Android.OS
             internal int Held;
 
             public void Acquire() => Held++;
+
+            public void Acquire(long timeout)
+            {
+                Held++;
+                System.Threading.Tasks.Task.Delay(TimeSpan.FromMilliseconds(timeout)).ContinueWith(_ => Held--);
+            }
         }
     }
 }

@@ -41,8 +41,8 @@ namespace EventApp.HelperClasses
                 }
             }
             Log.Verbose(TAG, "Acquiring wakelock");
-            // Acquires a partial wake lock with no timeout and no matching release in this class.
-            sWakeLock.Acquire();
+            // Acquires a partial wake lock that is released by itself after 60 seconds.
+            sWakeLock.Acquire(60000);
         }
 
 
