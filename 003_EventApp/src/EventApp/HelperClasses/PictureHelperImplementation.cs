@@ -22,7 +22,7 @@ namespace EventApp.HelperClasses
             intent.SetAction(Intent.ActionGetContent);
 
             // Start the picture-picker activity (resumes in FormsEntryActivity)
-            var Act = Android.App.Application.Context as FormsEntryActivity;
+            var Act = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as FormsEntryActivity;
             Act.StartActivityForResult(
                 Intent.CreateChooser(intent, "Select Picture"),
                 FormsEntryActivity.PickImageId);
@@ -40,7 +40,7 @@ namespace EventApp.HelperClasses
         /// </summary>
         public void OpenImage(string url, Page p, string title, string imageOrientation)
         {
-            var Act = Android.App.Application.Context as FormsEntryActivity;
+            var Act = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as FormsEntryActivity;
             if (!string.IsNullOrEmpty(url))
             {
                 Intent intent = new Intent(Act, typeof(FeedImageDetailActivity));
