@@ -9,12 +9,12 @@ namespace EventApp.HelperClasses
     {
         public static bool isOpeningProfile = false;
         /// <summary>
-        /// Application.Context must be a FormsEntryActivity. Otherwise Act is null and
+        /// A current activity must be available. Otherwise Act is null and
         /// StartActivity throws.
         /// </summary>
         public void OpenProfilePage(Page p,string fromChat)
         {
-            var Act = Android.App.Application.Context as FormsEntryActivity;
+            var Act = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
 
             Intent intent = new Intent((Context)Act, typeof(ProfileListActivity));
             intent.PutExtra("needbackpress", "true");
