@@ -99,7 +99,7 @@ namespace EventApp.HelperClasses
                         {
                             var intent = new Intent(Intent.ActionView);
                             intent.SetFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.ClearTop);
-                            intent.SetDataAndType(Android.Net.Uri.Parse(URL), "application/pdf");
+                            intent.SetDataAndType(Android.Net.Uri.Parse(pepperedUrl), "application/pdf");
                             _context.StartActivity(intent);
                         }
                         catch (Exception)
