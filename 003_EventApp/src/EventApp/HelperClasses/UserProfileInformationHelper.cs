@@ -1,14 +1,14 @@
 namespace EventApp.HelperClasses
 {
     /// <summary>
-    /// Opens an attendee's profile screen as a slide-in activity; the page argument is not used, so
-    /// the launch always goes through the Android application context.
+    /// Opens an attendee's profile screen as a slide-in activity; the page argument is not used, and
+    /// the launch goes through the current Android activity.
     /// </summary>
     public class UserProfileInformationHelper : global::EventApp.Core.Interfaces.IUserProfileInformationHelper
     {
         public void OpenUserProfileInformation(int participantId, Microsoft.Maui.Controls.Page p)
         {
-            FormsEntryActivity context = Android.App.Application.Context as FormsEntryActivity;
+            Android.App.Activity context = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
             Android.Content.Intent profile = new Android.Content.Intent(context, typeof(ParticipantDetailsSlideActivity));
             profile.PutExtra("IndexId", 0);
             profile.PutExtra("ParticipantId", participantId);
