@@ -50,9 +50,9 @@ namespace EventApp.HelperClasses
             {
                 return;
             }
-            // Fires only on downward scrolls. For example, with first visible 5, last complete 15
-            // and 20 items, 20 >= 20 triggers a load.
-            if (lastVisibleItemPosition + pastVisiblesItems >= totalItemCount && dy > 0)
+            // Fires only on downward scrolls. For example, with 20 items, a last completely
+            // visible position of 19 triggers a load.
+            if (lastVisibleItemPosition >= totalItemCount - 1 && dy > 0)
             {
                 LoadMoreEvent.Invoke(this, null);
             }
