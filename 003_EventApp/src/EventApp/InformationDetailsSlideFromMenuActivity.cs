@@ -188,7 +188,7 @@ namespace EventApp
             // read again.
             if (participants == null || !participants.Any())
             {
-                Task.Run(async () => await ParticipantsAPI.GetInstance(Util.DBManagerParams).GetParticipants(_authToken, eventId: _eventId, participantId));
+                Task.Run(async () => await ParticipantsAPI.GetInstance(Util.DBManagerParams).GetParticipants(_authToken, eventId: _eventId, participantId)).Wait();
                 participants = Task.Run(async () => await ParticipantSQLClient.GetInstance(Util.DBManagerParams).GetParticipants(_eventId)).Result;
             }
 
