@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
 using Android.OS;
@@ -91,6 +92,7 @@ namespace EventApp
 
         ImageView InfoImgPlaceHolder, fullImageView,informationIconImage;
         MyWebChromeClient mWebChromeClient;
+        bool webPageLoading;
         public bool IsPageVisible;
         ImageView infodetailsIconImage;
         int _eventId;
@@ -247,7 +249,10 @@ namespace EventApp
                                 };
                                 imgRefresh.Click += (sender, e) =>
                                 {
-                                    InformationWebView.Reload();
+                                    if (webPageLoading)
+                                        InformationWebView.StopLoading();
+                                    else
+                                        InformationWebView.Reload();
 
                                 };
                             }
@@ -467,7 +472,7 @@ namespace EventApp
                                     Task.Run(async () =>
                                     {
                                         //Get all linked Attendees records
-                                        linkedParticipants = participants.Where(x => itemDetail.LinkedParticipantsIdsString.Contains(x.Id.ToString())).ToList();
+                                        linkedParticipants = participants.Where(x => Regex.Split(itemDetail.LinkedParticipantsIdsString, @"[^\w-]+").Contains(x.Id.ToString())).ToList();
 
                                         foreach (var item in linkedParticipants)
                                         {
@@ -659,7 +664,7 @@ namespace EventApp
                                     intersectedPrograms = Programs.Where(x => ProgramIds.Contains(x.Id)).OrderBy(x => x.StartDate).ThenBy(x => x.Title).ToList();
 
 
-                                    Activity.RunOnUiThread(() =>
+                                    Activity.RunOnUiThread(async () =>
                                     {
                                         LinkItems.Clear();
                                         foreach (var item in LinkedProgramsItems)
@@ -670,18 +675,18 @@ namespace EventApp
                                     // program list: the result is empty, or it has fewer entries
                                     // than the linked ids. The programs are then fetched from the
                                     // API, and the local query is run again if the fetch returns a
-                                    // result. The .Result call blocks the UI thread until the
-                                    // request completes.
+                                    // result. The request is awaited, so the UI thread is not
+                                    // blocked while it completes.
                                     if (intersectedPrograms == null || intersectedPrograms.Count == 0 || intersectedPrograms.Count != ProgramIds.Count)
                                         {
                                             if (Networking.IsNetworkAvailable(Context))
                                             {
                                                 try
                                                 {
-                                                    if (Task.Run(async () =>
+                                                    if (await Task.Run(async () =>
                                                     {
                                                         return await ProgramsAPI.GetInstance(Util.DBManagerParams).GetPrograms(_authToken, Convert.ToString(_eventId));
-                                                    }).Result != null)
+                                                    }) != null)
                                                     {
                                                         Programs = ProgramSQLClient.GetInstance(Util.DBManagerParams).GetProgramListWithoutChildrenForParticipantGroups(_eventId, _participantGroups);
                                                         ProgramIds = LinkedProgramsItems.Select(x => x.ProgramId).ToList();
@@ -910,11 +915,7 @@ namespace EventApp
                     {
                         _imgViewForward.SetImageResource(Resource.Drawable.NavArrowRight);
                     }
-                    _imgRefresh.Click += (sender, e) =>
-                    {
-                        view.StopLoading();
-
-                    };
+                    frag.webPageLoading = true;
                 }
                 catch (Exception)
                 {
@@ -951,12 +952,7 @@ namespace EventApp
                     {
                         _imgViewForward.SetImageResource(Resource.Drawable.NavArrowRight);
                     }
-                    _imgRefresh.Click += (sender, e) =>
-                    {
-
-                        view.Reload();
-
-                    };
+                    frag.webPageLoading = false;
                     // After each page load the viewport meta tag is changed to allow zooming up to
                     // 10x, which many mobile pages otherwise block.
                     string content = "javascript:document.getElementsByName('viewport')[0].setAttribute('content', 'initial-scale=1.0,maximum-scale=10.0');";
@@ -1104,7 +1100,7 @@ namespace EventApp
                 {
                     if (currentUTC.Value.Ticks < startTimeUTC.Value.Ticks)
                     {
-                        DateTime streamEndDate = ShowProgramsInLocalTimeZone ? currentUTC.Value.ToLocalTime() : GetEventTimeZoneDateTime(currentUTC.Value.ToLocalTime(), deviceTimeZoneString, _currentEventInfo.IanaTimeZone);
+                        DateTime streamEndDate = ShowProgramsInLocalTimeZone ? endTimeUTC.Value.ToLocalTime() : GetEventTimeZoneDateTime(endTimeUTC.Value.ToLocalTime(), deviceTimeZoneString, _currentEventInfo.IanaTimeZone);
                         if (streamEndDate.Day == streamStartDate.Day)
                         {
                             var dateinformation = GetFormattedStreamDateTime(streamStartDate, streamEndDate);
@@ -1170,6 +1166,10 @@ namespace EventApp
         {
             try
             {
+                if (currentPage != null)
+                {
+                    currentPage.Close();
+                }
                 if (pdfRenderer != null)
                 {
                     pdfRenderer.Close();
@@ -1177,10 +1177,6 @@ namespace EventApp
                 if (parcelFileDescriptor != null)
                 {
                     parcelFileDescriptor.Close();
-                }
-                if (currentPage != null)
-                {
-                    currentPage.Close();
                 }
 
             }
