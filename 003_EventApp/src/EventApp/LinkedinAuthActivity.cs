@@ -50,13 +50,15 @@ namespace EventApp
             ExternalUrl_ = Core.AppSettings.Current.LinkedinUrl + "oauth/v2/authorization?response_type=code&client_id=" + Core.Utils.ClientId + "&scope=" + Core.Utils.Scope + "&redirect_uri=" + Core.Utils.RedirectUri;
             LinkedinWebView = FindViewById<WebView>(Resource.Id.linkedinweb_webview);
             RelativeTopNav = FindViewById<RelativeLayout>(Resource.Id.RelativeTopNav);
-            RelativeTopNav.SetBackgroundColor(Color.ParseColor(SelectedEvent.CustomBrandingTheme.PrimaryBackgroundColor));
+            if (SelectedEvent?.CustomBrandingTheme != null)
+                RelativeTopNav.SetBackgroundColor(Color.ParseColor(SelectedEvent.CustomBrandingTheme.PrimaryBackgroundColor));
 
             txtBackIcon = FindViewById<TextView>(Resource.Id.txtBackIcon);
             txtBackIcon.Text = "\uf104";
             // The FontAwesome typeface makes the code point above render as the back icon.
             txtBackIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
-            txtBackIcon.SetTextColor(Color.ParseColor(SelectedEvent.CustomBrandingTheme.PrimaryFontColor));
+            if (SelectedEvent?.CustomBrandingTheme != null)
+                txtBackIcon.SetTextColor(Color.ParseColor(SelectedEvent.CustomBrandingTheme.PrimaryFontColor));
             txtBackIcon.Click += (sender, e) =>
             {
                 this.OnBackPressed();
