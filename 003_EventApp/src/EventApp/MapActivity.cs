@@ -48,9 +48,11 @@ namespace EventApp
 
             SetContentView(Resource.Layout.MapLayout);
 
-            // Runs before the null check below, so a missing event fails here and not inside the
-            // try block.
-            Util.StatusBarColor(this, allEvents.CustomBrandingTheme);
+            // Runs before the try block and is skipped when no event is found.
+            if (allEvents != null)
+            {
+                Util.StatusBarColor(this, allEvents.CustomBrandingTheme);
+            }
 
             
             try
