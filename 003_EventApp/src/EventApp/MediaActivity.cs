@@ -46,6 +46,14 @@ namespace EventApp
         {
             base.OnCreate(savedInstanceState);
 
+            if (savedInstanceState != null)
+            {
+                CapturedImagePath = savedInstanceState.GetString("CapturedImagePath");
+                if (!string.IsNullOrEmpty(CapturedImagePath))
+                    CapturedImageFile = new Java.IO.File(CapturedImagePath);
+                return;
+            }
+
             // Any non-empty value other than Camera is treated as a gallery request. A missing
             // value leaves the activity open with nothing to do.
             type = Intent.GetStringExtra("PermissionType");
@@ -91,6 +99,12 @@ namespace EventApp
             }
         }
 
+        protected override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutString("CapturedImagePath", CapturedImagePath);
+        }
+
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
@@ -98,15 +112,20 @@ namespace EventApp
 
             // The literal 1 and 2 match CAMERA_REQUEST and GALLERY_REQUEST, which are passed to
             // RequestPermissions. If any permission is denied, nothing opens and the activity
-            // stays up.
+            // finishes with a cancelled result.
             if (requestCode == 1)
             {
-                // All() is true on an empty array, so a cancelled request dialog also opens the
-                // camera.
-                if (grantResults.All(P => P == Permission.Granted))
+                // An empty array means the request dialog was cancelled, so the camera is not
+                // opened.
+                if (grantResults.Length > 0 && grantResults.All(P => P == Permission.Granted))
                 {
                     OpenCameraActivity();
 
+                }
+                else
+                {
+                    SetResult(Result.Canceled, new Intent());
+                    Finish();
                 }
             }
 
@@ -116,6 +135,11 @@ namespace EventApp
                 {
                     OpenGalleryActivity();
 
+                }
+                else
+                {
+                    SetResult(Result.Canceled, new Intent());
+                    Finish();
                 }
             }
         }
@@ -127,8 +151,8 @@ namespace EventApp
             var intent = new Intent();
 
             // The camera intent returns no data when ExtraOutput is set, so success is judged by
-            // whether the file exists at the path saved before launch.
-            if (requestCode == CAMERA_REQUEST && !string.IsNullOrEmpty(CapturedImagePath))
+            // the result code and whether the file exists at the path saved before launch.
+            if (requestCode == CAMERA_REQUEST && resultCode == Result.Ok && !string.IsNullOrEmpty(CapturedImagePath))
             {
                 var imageFile = new Java.IO.File(CapturedImagePath);
                 if (imageFile.Exists())
@@ -141,7 +165,7 @@ namespace EventApp
                     SetResult(Result.Canceled, intent);
                 }
             }
-            else if (requestCode == GALLERY_REQUEST && data != null)
+            else if (requestCode == GALLERY_REQUEST && resultCode == Result.Ok && data?.Data != null)
             {
                 intent.PutExtra("PhotoUri", ParsePhotoURI(data.Data));
                 SetResult(Result.Ok, intent);
