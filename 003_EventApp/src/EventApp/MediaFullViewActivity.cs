@@ -34,8 +34,9 @@ namespace EventApp
                        .GetInstance(Util.DBManagerParams)
                        .GetEventFromEventList(appId).Result;
 
-            // Dereferences allEvents before the null check below, so a missing event throws here.
-            Util.StatusBarColor(this, allEvents.CustomBrandingTheme);
+            // Applies the event's status bar colour only when the event is found.
+            if (allEvents != null)
+                Util.StatusBarColor(this, allEvents.CustomBrandingTheme);
 
 
             string imageTitle = Intent.GetStringExtra("imageTitle");
