@@ -58,12 +58,14 @@ namespace EventApp
               
                 RunOnUiThread(() =>
                 {
+                    var accepted = false;
                     Android.App.AlertDialog.Builder prompt = new Android.App.AlertDialog.Builder(this);
                     prompt.SetMessage(notificationMessage);
                     prompt.SetPositiveButton(possitiveButton, (sender, args) =>
                     {
                         if (isInit)
                         {
+                            accepted = true;
                             MessagingCenter.Send(new ChatStartMessage(), "ChatStartMessage");
                         }
                         else
@@ -132,7 +134,7 @@ namespace EventApp
                     // closes this host activity in every case.
                     prompt.SetOnDismissListener(new OnDismissListener(()=>
                     {
-                        if (isInit)
+                        if (isInit && !accepted)
                         {
                             ChatHelperDroid.isInitApproved = false;
                             MessagingCenter.Send(new ChatStartMessage(), "ChatStopMessage");
