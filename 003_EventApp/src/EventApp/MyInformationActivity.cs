@@ -117,9 +117,10 @@ namespace EventApp
         }
         void BindDataStrings()
         {
-            // Uses _currentEventInfo unguarded, so a null event here throws on the UI thread.
-            emptyList.Text = string.IsNullOrEmpty(EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.MyInformationLabel)) ? Resources.GetString(Resource.String.No_information) : Resources.GetString(Resource.String.my_information);
-            lblMainHeaderTitle.Text = EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.MyInformationLabel) ?? Resources.GetString(Resource.String.myinformation);
+            // With no current event the default strings are used.
+            var menuName = _currentEventInfo == null ? null : EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.MyInformationLabel);
+            emptyList.Text = string.IsNullOrEmpty(menuName) ? Resources.GetString(Resource.String.No_information) : Resources.GetString(Resource.String.my_information);
+            lblMainHeaderTitle.Text = menuName ?? Resources.GetString(Resource.String.myinformation);
             emptyList.ContentDescription = emptyList.Text;
             lblMainHeaderTitle.ContentDescription = lblMainHeaderTitle.Text;
         }
