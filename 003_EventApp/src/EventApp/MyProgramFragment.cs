@@ -106,6 +106,11 @@ namespace EventApp
             var selectedTags = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "SelectedTags")).Result;
             var itemListNew = new ExpandableRecyclerAdapter(ctx, programItemVms, _eventId, _appId, selectedTags, _authToken, ProgramItemVM.ProgramFragmentType.MyProgram, _eventInfo);
             recyclerView.SetAdapter(itemListNew);
+            for (int d = recyclerView.ItemDecorationCount - 1; d >= 0; d--)
+            {
+                if (recyclerView.GetItemDecorationAt(d) is RecyclerWithExpandableView.CustomView.HeaderItemDecoration)
+                    recyclerView.RemoveItemDecorationAt(d);
+            }
             recyclerView.AddItemDecoration(new RecyclerWithExpandableView.CustomView.HeaderItemDecoration(itemListNew));
             var currentdate = DateTime.Now.ToString("dd MM yyyy");
 
