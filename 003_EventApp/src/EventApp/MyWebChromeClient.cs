@@ -80,7 +80,7 @@ namespace EventApp
             ///or left empty (in which case camera intent & video capture intent is made available along with file chooser)        
             foreach (string acceptTypes in fileChooserParams.GetAcceptTypes())
             {
-                string[] splited = acceptTypes.Split(", ?+");
+                string[] splited = acceptTypes.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string acceptType in splited)
                 {
                     switch (acceptType)
@@ -105,8 +105,8 @@ namespace EventApp
                 includeVideo = true;
             }
 
-            // When photos are accepted the method returns after starting the camera alone, so the
-            // video intent and the chooser are built only when images are not accepted.
+            // When photos are accepted the camera intent is offered in the chooser, beside the
+            // picker and the video intent.
             if (includePhoto)
             {
                 file_req_code = CAMERA_REQUEST;
@@ -138,8 +138,6 @@ namespace EventApp
                         takePictureIntent = null;
                     }
                 }
-                (ctx as Activity).StartActivityForResult(takePictureIntent, file_req_code);
-                return;
             }
             if (includeVideo)
             {
@@ -160,9 +158,8 @@ namespace EventApp
                     if (videoFile != null)
                     {
                         cam_file_data = "file:" + videoFile.AbsolutePath;
-                        // The video URI is a plain file URI, unlike the photo URI, which comes
-                        // from FileProvider.
-                        picUri = Uri.FromFile(videoFile);
+                        // The video URI comes from FileProvider, like the photo URI.
+                        picUri = FileProvider.GetUriForFile(ctx, Application.Context.PackageName + ".fileprovider", videoFile);
 
                         takeVideoIntent.PutExtra(MediaStore.ExtraOutput, picUri);
                     }
@@ -231,6 +228,9 @@ namespace EventApp
             }
             catch (Exception ex)
             {
+                Log.Error("TAG", "File chooser could not be started", ex);
+                file_path = null;
+                filePathCallback?.OnReceiveValue(null);
                 return true;
             }
         }
@@ -259,9 +259,9 @@ namespace EventApp
                 return false;
             }
             var requestPermissons = new List<string>();
-            // Storage is asked for only when both storage permissions are missing, and camera only
+            // Storage is asked for when either storage permission is missing, and camera only
             // when storage is not asked for, so at most one group is requested per call.
-            if ((int)ctx.CheckCallingOrSelfPermission(Manifest.Permission.ReadExternalStorage) != (int)Permission.Granted &&
+            if ((int)ctx.CheckCallingOrSelfPermission(Manifest.Permission.ReadExternalStorage) != (int)Permission.Granted ||
                 (int)ctx.CheckCallingOrSelfPermission(Manifest.Permission.WriteExternalStorage) != (int)Permission.Granted)
             {
                 requestPermissons.AddRange(new List<string>{ Manifest.Permission.WriteExternalStorage,Manifest.Permission.ReadExternalStorage});
