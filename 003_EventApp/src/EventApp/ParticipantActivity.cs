@@ -226,9 +226,6 @@ namespace EventApp
             txtFilterIcon.Click += (sender, e) =>
             {
                 AlertDialog.Builder dialog = new AlertDialog.Builder(this);
-                // Marks the screen as being in filter mode as soon as the dialog opens.
-                // FormatButton uses this to choose between the search bar and the filter bar.
-                filterOrSearch = "F";
                 LinearLayout linearLayout = new LinearLayout(this);
                 dialog.SetTitle(Resources.GetString(Resource.String.participant_filter_title));
                 linearLayout.Orientation = Android.Widget.Orientation.Vertical;
@@ -475,6 +472,9 @@ namespace EventApp
                     }
                     else
                     {
+                        // Marks the screen as being in filter mode once a filter is saved.
+                        // FormatButton uses this to choose between the search bar and the filter bar.
+                        filterOrSearch = "F";
                         initializeAdapter(true);
 
                     }
@@ -1090,7 +1090,7 @@ namespace EventApp
                             }
                         }
                         catch (Exception ex)
-                        { ex.Print(); RunOnUiThread(() => { if (isRefresh) swiperefresh.Refreshing = false; CustomAndHudDialog.Shared.Dismiss(); }); }
+                        { ex.Print(); RunOnUiThread(() => { if (isRefresh) swiperefresh.Refreshing = false; addOrEditProfile.Enabled = true; addOrEditProfile.Clickable = true; SetValuesFromDatabase(); CustomAndHudDialog.Shared.Dismiss(); }); }
                     });
                     // The leaderboard fetch runs alongside the participant sync and isn't awaited,
                     // so the leaderboard may draw from older stored data.
@@ -1139,11 +1139,11 @@ namespace EventApp
                         ? Resources.GetString(Resource.String.custom_favourites_participants_no_match) : Resources.GetString(Resource.String.favourites_participants_no_match);
                     List<Participant> list = ParticipantSQLClient.GetInstance(Util.DBManagerParams).GetParticipants(_currentEventInfo.Id, true).Result;
                     ParticipantMainListingAdapter = new ParticipantListAdapter(_currentEventInfo, list);
-                    searchedParticipantListView.Visibility = ViewStates.Visible;
+                    StickListHeaderListView.Visibility = ViewStates.Visible;
                     emptyList.Visibility = ViewStates.Gone;
                     if (ParticipantMainListingAdapter.IsEmpty)
                     {
-                        searchedParticipantListView.Visibility = ViewStates.Gone;
+                        StickListHeaderListView.Visibility = ViewStates.Gone;
                         emptyList.Visibility = ViewStates.Visible;
                     }
                 }
@@ -1587,19 +1587,10 @@ namespace EventApp
             {
                 _ = Task.Run(async () =>
                 {
-                    // Every known chat participant is first set to unblocked, and then only the
-                    // server's block list is set back to blocked. This way an unblock made
-                    // elsewhere is picked up. Between the two steps, and if the server call
-                    // throws, all local participants read as unblocked.
-                    List<ChatParticipant> chatParticipants = ChatSQLClient.getInstance().ListChatParticipants();
-                    if (chatParticipants != null && chatParticipants.Any())
-                    {
-                        foreach (var chatParticipant in chatParticipants)
-                        {
-                            chatParticipant.Blocked = false;
-                            ChatSQLClient.getInstance().UpdateChatParticipant(chatParticipant);
-                        }
-                    }
+                    // Once the server's block list has arrived, every known chat participant is
+                    // first set to unblocked, and then only the server's block list is set back
+                    // to blocked. This way an unblock made elsewhere is picked up. Between the
+                    // two steps, all local participants read as unblocked.
 
                     // The current user's id is read from _myParticipantInfo here. It has to be
                     // loaded before this runs, because the method is started from OnCreate right
@@ -1607,6 +1598,15 @@ namespace EventApp
                     ChatBlockedParticipantsResponse response = await ChatAPIClient.Instance.ListBlockedParticipants(_authToken, _myParticipantInfo.Id);
                     if (response != null)
                     {
+                        List<ChatParticipant> chatParticipants = ChatSQLClient.getInstance().ListChatParticipants();
+                        if (chatParticipants != null && chatParticipants.Any())
+                        {
+                            foreach (var chatParticipant in chatParticipants)
+                            {
+                                chatParticipant.Blocked = false;
+                                ChatSQLClient.getInstance().UpdateChatParticipant(chatParticipant);
+                            }
+                        }
                         if (response.ListOfChatBlocks?.Any() == true)
                         {
                             foreach (var block in response.ListOfChatBlocks)
