@@ -145,6 +145,10 @@ namespace EventApp
             {
                 // The pager index is used as the index into _listItems, so both must hold the same
                 // participants in the same order.
+                if (_listItems == null)
+                {
+                    return;
+                }
                 var participantInfo = ParticipantSQLClient.GetInstance(Util.DBManagerParams).GetParticipantInfo(_listItems[_viewPager.CurrentItem].Id);
                 var contactIntent = new Intent(Intent.ActionInsert, ContactsContract.Contacts.ContentUri);
                 contactIntent.SetType(ContactsContract.Contacts.ContentType);
