@@ -105,11 +105,11 @@ namespace EventApp
                 }
                 view = inflater.Inflate(Resource.Layout.fragment_participant, container, false);
 
-                // An appId of zero or less means the parameterless constructor was used, which
+                // An appId or event id of zero or less means the parameterless constructor was used, which
                 // happens when Android recreates the fragment; the ids, token, app info and event
                 // are then reloaded from secure storage and the local database instead of
                 // constructor arguments.
-                if (_appId <= 0)
+                if (_appId <= 0 || _eventId <= 0)
                 {
                     // These calls block on .Result, so OnCreateView waits on storage and database
                     // reads; the app id must be read first because the event id and token keys are
@@ -604,10 +604,11 @@ namespace EventApp
             {
                 if (isClick)
                 {
-                    // The profile screen is opened for mContentParticipantId, the id this fragment
-                    // was created for, together with that id's groups.
-                    _myParticipantInfo = EventHelper.GetMyParticipantInfo(_appId, _authToken, mContentParticipantId);
-                    _participantGroups = ParticipantSQLClient.GetInstance(Util.DBManagerParams).GetParticipantGroupsString(_eventId, mContentParticipantId).Result;
+                    // The profile screen is opened for the signed-in user's own id, together with
+                    // that id's groups.
+                    int myId = (int)EventHelper.GetMyParticipantInfo().Id;
+                    _myParticipantInfo = EventHelper.GetMyParticipantInfo(_appId, _authToken, myId);
+                    _participantGroups = ParticipantSQLClient.GetInstance(Util.DBManagerParams).GetParticipantGroupsString(_eventId, myId).Result;
                     Intent intent = new Intent(Activity, typeof(ProfileListActivity));
                     Util.PutObject(intent, "applicationInfo", _applicationInfo);
                     Util.PutObject(intent, "_currentEventInfo", _currentEventInfo);
@@ -615,7 +616,7 @@ namespace EventApp
                     intent.PutExtra("_appId", _appId);
                     intent.PutExtra("_eventId", _eventId);
                     intent.PutExtra("_authToken", _authToken);
-                    intent.PutExtra("participantId", mContentParticipantId);
+                    intent.PutExtra("participantId", myId);
                     intent.PutExtra("participantGroups", _participantGroups);
                     // This flag is passed so the profile screen can return to this one with back.
                     intent.PutExtra("needbackpress", true);
@@ -659,7 +660,7 @@ namespace EventApp
                     dialogAction.Dismiss(); //Make dialog disappear
 
                     Intent smsIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("sms:" + _listItems.Phone));
-                    smsIntent.PutExtra("sms_body", "Test text...");
+                    smsIntent.PutExtra("sms_body", string.Empty);
                     StartActivity(smsIntent);
                     Activity.OverridePendingTransition(Resource.Animation.slide_up, Resource.Animation.slide_down);
                 };
@@ -858,7 +859,7 @@ namespace EventApp
             // Chat is offered only when the viewed participant is not the signed-in user and
             // messaging is enabled at both the application and the event level; any one of these
             // failing hides it.
-            if (_listItems.Id != myInfo.Id && _applicationInfo.EnableMessaging && eventList.EnableMessaging)
+            if (myInfo != null && _applicationInfo != null && _listItems.Id != myInfo.Id && _applicationInfo.EnableMessaging && eventList.EnableMessaging)
             {
                 ChatContainer.Visibility = ViewStates.Visible;
                 if (Util.IsTablet(Context))
