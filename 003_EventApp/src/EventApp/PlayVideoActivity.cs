@@ -69,11 +69,17 @@ namespace EventApp
                 mediaController.SetMediaPlayer(videoView);
                 mediaController.SetAnchorView(videoView);
                 ViewCompat.SetFitsSystemWindows(mediaController, true);
-                // Creating the thumbnail retrieves frames from the URL on the UI thread, and it
+                // Creating the thumbnail retrieves frames from the URL on a background thread, and it
                 // can return null, which leaves the view without a usable background.
-                var thumb = ThumbnailUtils.CreateVideoThumbnail(VideoUrl, ThumbnailKind.FullScreenKind);
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    var thumb = ThumbnailUtils.CreateVideoThumbnail(VideoUrl, ThumbnailKind.FullScreenKind);
 
-                videoView.Background = new BitmapDrawable(thumb);
+                    RunOnUiThread(() =>
+                    {
+                        videoView.Background = new BitmapDrawable(thumb);
+                    });
+                });
                 // Z-order on top draws the video surface above the window, so overlapping views
                 // such as the top bar can be covered.
                 videoView.SetZOrderOnTop(true);
