@@ -52,6 +52,7 @@ namespace EventApp
                                 // Convert.ToInt32 throws on a non-numeric value, which ends the
                                 // whole loop through the outer catch.
                                 var appKey = System.Convert.ToInt32(item.EncryptedAppId);
+                                AppId = appKey;
                                 var userPrefs1 = Initialize(appKey);
                                 Upgratepreference(appKey, userPrefs1);
                             }
