@@ -1014,7 +1014,7 @@ namespace EventApp
                         SetResult(Result.Ok);
 						// Segment answers are only sent after the profile update has succeeded,
 						// and only when the server returned at least one segment.
-						if (_participantSegments.Segments != null && _participantSegments.Segments.Count > 0)
+						if (_participantSegments?.Segments != null && _participantSegments.Segments.Count > 0)
 						{
 							var responseObject = new SegmentResponseObject() { SegmentResponses = _segmentResponses };
 							var responseModel = SegmentsAPI.GetInstance(Util.DBManagerParams).SendSegmentsResponse(_authToken, _eventId, responseObject);
@@ -1109,6 +1109,16 @@ namespace EventApp
 						CustomAndHudDialog.Shared.Dismiss();
 						DialogHelper.ShowSuccessMsg(this, "OK", message, HandleClicked, false);
 					});
+                }).ContinueWith(t =>
+                {
+                    if (t.IsFaulted)
+                    {
+                        RunOnUiThread(() =>
+                        {
+                            CustomAndHudDialog.Shared.Dismiss();
+                            Toast.MakeText(this, "Update Profile : " + t.Exception?.GetBaseException().Message, ToastLength.Short).Show();
+                        });
+                    }
                 });
             }
             catch (Exception ct)
@@ -1221,14 +1231,16 @@ namespace EventApp
                                 txtTwitterHandle.Enabled = true;
                                 txtYourPresentation.Enabled = true;
 
-                                // The photo is downloaded to the home directory as Profile.jpg.
-                                // The download blocks, and Glide then loads the same URL into the
-                                // view, replacing the image set from the file.
+                                // The photo is downloaded to the home directory as Profile.jpg
+                                // off the UI thread, and Glide loads the same URL into the view,
+                                // replacing the image set from the file.
                                 if (response.PhotoUrl.IsValidString())
                                 {
                                     _imageFilePath = response.PhotoUrl;
                                     _imageFileName = "Profile.jpg";
-                                    GetBackgroundPic(_imageFilePath, _imageFileName);
+                                    var photoPath = _imageFilePath;
+                                    var photoName = _imageFileName;
+                                    _ = Task.Run(() => GetBackgroundPic(photoPath, photoName));
                                     Uri? uri = Uri.FromFile(new Java.IO.File(PathConstant.HomeDirectory + "/Profile.jpg"));
                                     imgProfileIcon.SetImageURI(uri);
 
@@ -1793,7 +1805,7 @@ namespace EventApp
 							var contentValues = new ContentValues();
                             contentValues.Put(MediaStore.MediaColumns.DisplayName, "MyTitle" + timeStamp);
                             contentValues.Put(MediaStore.MediaColumns.MimeType, "image/jpeg");
-                            contentValues.Put(MediaStore.MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures+ Java.IO.File.Separator + "Pictures/RenleDex/");
+                            contentValues.Put(MediaStore.MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + "/RenleDex/");
 							ContentResolver resolver = Android.App.Application.Context.ContentResolver;//context contentResolver
 							Uri imageUri = resolver.Insert(MediaStore.Images.Media.ExternalContentUri, contentValues);
 							if (imageUri != null)
@@ -1849,14 +1861,20 @@ namespace EventApp
             if (requestCode == EDIT_GROUP_SELECTION_QUESTION)
             {
                 _groupSelectionQuestion = GroupSelectionSQLClient.GetInstance(Util.DBManagerParams).GetGroupSelectionQuestions(_eventId);      
-                int selectedGroupSelectionsId = data.GetIntExtra("groupSelectionsId", 0);
+                int selectedGroupSelectionsId = data?.GetIntExtra("groupSelectionsId", 0) ?? 0;
                 // FindIndex returns -1 when the returned Id is not in the list.
                 int index = _groupSelectionQuestion.FindIndex(m => m.Id == selectedGroupSelectionsId);
                 var groupSelect = GroupSelectionSQLClient.GetInstance(Util.DBManagerParams).GetGroupSelectionQuestion(_eventId, selectedGroupSelectionsId);
 
-                _groupSelectionQuestion[index] = groupSelect;
+                if (index >= 0)
+                {
+                    _groupSelectionQuestion[index] = groupSelect;
+                }
                 groupSelectionProfileListAdapter.updateList(_groupSelectionQuestion);
-                groupSelectionProfileListAdapter.NotifyItemChanged(index);
+                if (index >= 0)
+                {
+                    groupSelectionProfileListAdapter.NotifyItemChanged(index);
+                }
 
                 RenleDex.Standard.DB.DialogueSQLClient.GetInstance(Util.DBManagerParams).DeleteUnAnsweredDialgouesForEvent(_eventId);
                 RenleDex.Standard.DB.DialogueSQLClient.GetInstance(Util.DBManagerParams).UpdateDialogueDatetime(_eventId, new DateTime(2000, 1, 1));
