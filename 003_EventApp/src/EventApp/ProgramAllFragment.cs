@@ -29,6 +29,7 @@ namespace EventApp
         TextView programAllPlaceholder;
         ProgramListingActivity ctx;
         ExpandableRecyclerAdapter expandableRecyclerAdapter;
+        private HeaderItemDecoration headerItemDecoration;
         private int _appId;
         private int _eventId;
         private AllEvents _eventInfo;
@@ -95,8 +96,8 @@ namespace EventApp
             return v;
         }
         /// <summary>
-        /// Creates a new adapter each call, and also adds another HeaderItemDecoration to the same
-        /// RecyclerView each call.
+        /// Creates a new adapter each call, and replaces the previous HeaderItemDecoration with one
+        /// for the new adapter.
         /// </summary>
         private void InitAdapter()
         {
@@ -104,7 +105,9 @@ namespace EventApp
             var SelectedTags = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "SelectedTags")).Result;
             expandableRecyclerAdapter = new ExpandableRecyclerAdapter(ctx, programItemVms, _eventId, _appId, SelectedTags, authToken, ProgramItemVM.ProgramFragmentType.ProgramMain,_eventInfo);
             recyclerView.SetAdapter(expandableRecyclerAdapter);
-            recyclerView.AddItemDecoration(new HeaderItemDecoration(expandableRecyclerAdapter));
+            if (headerItemDecoration != null) recyclerView.RemoveItemDecoration(headerItemDecoration);
+            headerItemDecoration = new HeaderItemDecoration(expandableRecyclerAdapter);
+            recyclerView.AddItemDecoration(headerItemDecoration);
 
             // Dates are compared as "dd MM yyyy" strings, so only the calendar day in the device's
             // local time counts.
@@ -202,8 +205,7 @@ namespace EventApp
 
             foreach (ProgramItemVM item in mprogramItemVMs)
             {
-                // Sub-items are looked up only in the top-level list, so a sub-item not present
-                // there is not updated.
+                // Sub-items are looked up in the top-level list and in the sub-items of its tracks.
                 var mainitem = programItemVms.Where(x => x.programId == item.programId).FirstOrDefault();
                 if (mainitem != null)
                 {
@@ -217,6 +219,13 @@ namespace EventApp
                         if (subMainitem != null)
                         {
                             subMainitem.IsFavourite = subitem.IsFavourite;
+                        }
+                        foreach (var track in programItemVms.Where(x => x.subProgramItems != null))
+                        {
+                            foreach (var s in track.subProgramItems.Where(x => x.programId == subitem.programId))
+                            {
+                                s.IsFavourite = subitem.IsFavourite;
+                            }
                         }
                     }
                 }
