@@ -36,6 +36,7 @@ namespace EventApp
         /// Position of the last selected page; -1 means no page has been selected yet.
         /// </summary>
         public int _viewPagerposition = -1;
+        private int _leftPagePosition = -1;
         private List<ProgramItems> programList = new List<ProgramItems>();
         public ProgramFragmentAdapter _fragmentAdapter;
         private ProgramItems ProgramListItem;
@@ -490,11 +491,15 @@ namespace EventApp
                 }
                 // Stops and releases the timer of the page that was left, and nulls it so a later
                 // page change does not stop it twice.
-                if (fragment._timer != null)
+                if (_leftPagePosition >= 0)
                 {
-                    fragment._timer.Stop();
-                    fragment._timer.Dispose();
-                    fragment._timer = null;
+                    var leftFragment = _fragmentAdapter.InstantiateItem(_viewPager, _leftPagePosition) as ProgramFragment;
+                    if (leftFragment._timer != null)
+                    {
+                        leftFragment._timer.Stop();
+                        leftFragment._timer.Dispose();
+                        leftFragment._timer = null;
+                    }
                 }
                 // Re-syncs _programId with the settled page, since OnPageScrolled may have left it
                 // on a neighbouring position.
@@ -506,6 +511,7 @@ namespace EventApp
 
         public void OnPageSelected(int position)
         {
+            _leftPagePosition = _viewPagerposition;
             _viewPagerposition = position;
 
         }
