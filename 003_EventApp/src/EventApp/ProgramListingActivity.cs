@@ -399,6 +399,7 @@ namespace EventApp
             if (findTagsCheck.IsValidString())
             {
                 programList = ProgramSQLClient.GetInstance(Util.DBManagerParams).GetProgramListByTagsWithParticipantGroups(_eventId, findTagsCheck, _participantGroups);
+                ChangetimeZone(programList);
                 programItemVMs = programsViewModel.SetViewModelForFilterProgramItems(this, programList, _currentEventInfo);
                 selectedFragment = new ProgramAllFragment(programItemVMs);
                 LoadFragment(selectedFragment);
@@ -999,7 +1000,12 @@ namespace EventApp
             // this happens once.
             if (RemindersHelperClass.GetCameFromProgram(_programItemId) && Intent.GetStringExtra("CameFromReminder").IsValidString() && Intent.GetStringExtra("CameFromReminder") == "true")
             {
-                var IndexId = programItemVMs.Find(x => x.programId == _programItemId).Id;
+                var reminderItem = programItemVMs.Find(x => x.programId == _programItemId);
+                if (reminderItem == null)
+                {
+                    return;
+                }
+                var IndexId = reminderItem.Id;
 
                 var programDetailsIntent = new Intent(this, typeof(ProgramDetailsSlideActivity));
                 programDetailsIntent.PutExtra("IndexId", IndexId);
@@ -1044,6 +1050,7 @@ namespace EventApp
                     if (findTagsCheck.IsValidString())
                     {
                         programList = ProgramSQLClient.GetInstance(Util.DBManagerParams).GetProgramListByTagsWithParticipantGroups(_eventId, findTagsCheck, _participantGroups);
+                        ChangetimeZone(programList);
                         programItemVMs = programsViewModel.SetViewModelForFilterProgramItems(this, programList, _currentEventInfo);
                         (selectedFragment as ProgramAllFragment).ReloadAllFilterProgramData(programItemVMs);
                     }
