@@ -336,6 +336,8 @@ namespace EventApp
                 CustomAndHudDialog.Shared.Show(ctx, Resources.GetString(Resource.String.submitting_title));
                 Task.Run(async () =>
                 {
+                    try
+                    {
                     ProgramQuestionResponse programQuestionResponse = new ProgramQuestionResponse();
                     programQuestionResponse.ProgramId = _programId;
 
@@ -370,6 +372,14 @@ namespace EventApp
                                 // message.
                                 DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.success), Resources.GetString(Resource.String.failed_testfeedback), HandleClicked, false);
                             }
+                        });
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        ((Android.App.Activity)ctx).RunOnUiThread(() =>
+                        {
+                            DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.success), Resources.GetString(Resource.String.failed_testfeedback), HandleClicked, false);
                         });
                     }
                     // Reached from the background task; the outer catch only covers errors thrown
