@@ -298,7 +298,7 @@ namespace EventApp
                             var participant = EventHelper.GetMyParticipantInfo();
 
                             // participant is not null-checked. If it is null, the exception lands
-                            // in the catch below and the loader is never dismissed.
+                            // in the catch below, which dismisses the loader and shows the error.
                             var response = await DialogueIngestorAPI.GetInstance(Util.DBManagerParams).PostProgramFeedback(_authToken, programquestionResponse, participant.Id);
 
                             ctx.RunOnUiThread(() =>
@@ -326,8 +326,8 @@ namespace EventApp
                             });
                         }
 
-                        // This dismissal runs for both valid and empty answers, but not when an
-                        // exception jumps to the catch.
+                        // This dismissal runs for both valid and empty answers; when an
+                        // exception jumps to the catch, the catch dismisses the loader.
                         ctx.RunOnUiThread(() =>
                         {
                             CustomAndHudDialog.Shared.Dismiss();// hide loader
@@ -337,6 +337,11 @@ namespace EventApp
                     catch (Exception e)
                     {
                         e.Print();
+                        ctx.RunOnUiThread(() =>
+                        {
+                            CustomAndHudDialog.Shared.Dismiss();// hide loader
+                            DialogHelper.ShowSuccessMsg(ctx, Resources.GetString(Resource.String.tv_lbl_alert), Resources.GetString(Resource.String.tv_alert_not_answered), HandleClicked, false); // error
+                        });
                     }
                 });
             }
