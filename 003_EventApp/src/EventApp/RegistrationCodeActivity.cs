@@ -467,9 +467,14 @@ namespace EventApp
                         }
                         catch (Exception ex)
                         {
-                            // On an exception the loading dialog stays up until OnDestroy
-                            // dismisses it.
+                            // On an exception the loading dialog is dismissed and a generic
+                            // error is shown.
                             System.Console.WriteLine("Exception stackTrace: " + ex.StackTrace);
+                            RunOnUiThread(() =>
+                            {
+                                EventApp.CustomAndHud.CustomAndHudDialog.Shared.Dismiss(null);
+                                Toast.MakeText(this, Resource.String.lblGenericError, ToastLength.Short).Show();
+                            });
                         }
                     });
                 }
@@ -639,6 +644,11 @@ namespace EventApp
             catch (Exception ex)
             {
                 System.Console.WriteLine("Exception stackTrace: " + ex.StackTrace);
+                RunOnUiThread(() =>
+                {
+                    EventApp.CustomAndHud.CustomAndHudDialog.Shared.Dismiss(null);
+                    Toast.MakeText(this, Resource.String.lblGenericError, ToastLength.Short).Show();
+                });
             }
         }
 
