@@ -45,6 +45,7 @@ namespace EventApp
         private string _authToken = string.Empty;
         public ApplicationInformation applicationInfo = new ApplicationInformation();
         private int _appId;
+        private readonly TaskCompletionSource<bool> _initLoaded = new TaskCompletionSource<bool>();
 
         protected async override void OnCreate(Bundle savedInstanceState)
         {
@@ -94,6 +95,10 @@ namespace EventApp
             catch (Exception ex)
             {
                 Console.WriteLine($"Exception stackTrace1: {ex.StackTrace}");
+            }
+            finally
+            {
+                _initLoaded.TrySetResult(true);
             }
         }
 
@@ -154,9 +159,9 @@ namespace EventApp
                                 dataPassEmailLogin.PutInt("_policyId", currentPolicy.Id);
                                 dataPassEmailLogin.PutString("_textConent", currentPolicy.PolicyText);
                                 loginActivity.PutExtras(dataPassEmailLogin);
-                                StartActivity(loginActivity);
-                                OverridePendingTransition(Resource.Animation.slide_from_right, Resource.Animation.slide_to_left);
                             }
+                            StartActivity(loginActivity);
+                            OverridePendingTransition(Resource.Animation.slide_from_right, Resource.Animation.slide_to_left);
                             CustomAndHudDialog.Shared.Dismiss(this);
                         }
                         else
@@ -367,6 +372,8 @@ namespace EventApp
             {
                 CustomAndHudDialog.Shared.Dismiss(this);
                 Console.WriteLine($"Exception stackTrace5: {ex.StackTrace}");
+                StartActivity(SecureStorageWrapper.GetEventId(_appId).Result > 0 ? Util.NavigateStartPage(this) : new Intent(this, typeof(AddEventActivity)));
+                OverridePendingTransition(Resource.Animation.slide_from_right, Resource.Animation.slide_to_left);
             }
         }
 
@@ -386,8 +393,8 @@ namespace EventApp
                 // before the cold-start checks begin.
                 await Task.Delay(400);
                 // OnCreate is async void, so application info and the auth token may still be
-                // loading when this runs; ColdStart checks applicationInfo for null and does
-                // nothing when it is missing.
+                // loading when this runs; ColdStart waits until that loading has finished.
+                await _initLoaded.Task;
                 await ColdStart();
 
             }
@@ -412,8 +419,8 @@ namespace EventApp
                 if (AppThemeHelper.authenticationMode == "Confirmedemail")
                 {
                     string myUsername = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "MyUserName"));
-                    string myPassword = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken"));
-                    string myUniqueId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken"));
+                    string myPassword = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "MyPassword"));
+                    string myUniqueId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "MyUniqueId"));
                     // A unique id is generated and stored only when the value read is empty or
                     // whitespace.
                     if (string.IsNullOrWhiteSpace(myUniqueId))
