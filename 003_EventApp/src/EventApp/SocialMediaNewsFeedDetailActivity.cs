@@ -54,13 +54,18 @@ namespace EventApp
                 txtDate.Text = Intent.GetStringExtra("itemPubDate");
                 string link = Intent.GetStringExtra("link");
                 // The date string goes through DateHelper.CorrectEstonianDateInJava before
-                // Convert.ToDateTime parses it. A null or unparsable value throws and jumps to the
-                // outer catch. The remaining setup (fonts, read-more button, back arrow) is then
-                // skipped, and only a toast shows the message.
-                var pubdate = System.Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(Intent.GetStringExtra("itemPubDate")));
-                // "MMM dd, yyyy" gives an abbreviated month name from the current culture, a
-                // two-digit day and a four-digit year.
-                txtDate.Text = pubdate.ToString("MMM dd, yyyy");
+                // Convert.ToDateTime parses it. A null or unparsable value throws and is caught
+                // here, so the raw value stays and the remaining setup still runs.
+                try
+                {
+                    var pubdate = System.Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(Intent.GetStringExtra("itemPubDate")));
+                    // "MMM dd, yyyy" gives an abbreviated month name from the current culture, a
+                    // two-digit day and a four-digit year.
+                    txtDate.Text = pubdate.ToString("MMM dd, yyyy");
+                }
+                catch (Exception)
+                {
+                }
                 // Any other FeedType, including null, leaves the description view with its layout
                 // defaults.
                 if (FeedType == "RSS")
