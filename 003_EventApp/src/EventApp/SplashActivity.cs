@@ -335,6 +335,9 @@ namespace EventApp
             catch (Exception ex)
             {
                 Console.WriteLine("Exception stackTrace2: " + ex.StackTrace);
+                var eventId = await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(appId, nameof(Constants.GlobalEventId)));
+                StartActivity(int.TryParse(eventId, out var result) && result > 0 ? typeof(BrandActivity) : typeof(AddEventActivity));
+                OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
             }
         }
 
