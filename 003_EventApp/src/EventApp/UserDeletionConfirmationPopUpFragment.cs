@@ -117,10 +117,13 @@ namespace EventApp
 
             loaderPlaceholder.Visibility = ViewStates.Visible;
 
-            // This work runs on a background thread. Activity may already be null here, and only
-            // the final RunOnUiThread call is guarded with ?..
+            // This work runs on a background thread. Activity may already be null there, so the
+            // host activity is captured before the work starts.
+            var activity = Activity;
             Task.Run(async () =>
             {
+                try
+                {
                 var appId = Core.HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
                 var authToken = await EventApp.HelperClasses.AndroidSecureStorage.GetInstance().GetString(EventApp.HelperClasses.AndroidSecureStorage.GetFormattedAppString(Convert.ToInt32(appId), "AuthToken"));
                 var response = await ParticipantsAPI.GetInstance(Util.DBManagerParams).ClearMyParticipantData(authToken);
@@ -128,7 +131,7 @@ namespace EventApp
                 // only the loader is reset.
                 if (response != null && response.Success)
                 {
-                    RemindersHelperClass.CancelAllReminder(Activity);
+                    RemindersHelperClass.CancelAllReminder(activity);
 
                     Core.Utils.FromFireBaseDeepLink = false;
                     // Chat is stopped by a message, a broadcast and a reset of the init flags.
@@ -138,7 +141,7 @@ namespace EventApp
                     ChatHelperDroid.isInitApproved = false;
                     ChatHelperDroid.IsChatInitialized = false;
                     ChatHelperDroid.IsChatInitializing = false;
-                    Activity.SendBroadcast(killChat);
+                    activity.SendBroadcast(killChat);
 
                     var userDeletionUtility = new UserDeletionUtility();
                     bool result = await userDeletionUtility.DeleteUserData();
@@ -146,18 +149,26 @@ namespace EventApp
                     {
                         // RemoveUserCallback does nothing unless the host is a
                         // ProfileListActivity.
-                        RemoveUserCallback();
+                        RemoveUserCallback(activity);
                     }
                     // Dismiss is called from the background thread, and it may run a second time
                     // after RemoveUserCallback has already dismissed the dialog.
                     Dismiss();
                 }
-                Activity?.RunOnUiThread(() =>
+                }
+                catch (Exception ex)
+                {
+                    System.Console.WriteLine($"Exception stackTrace: {ex.StackTrace}");
+                }
+                finally
+                {
+                activity?.RunOnUiThread(() =>
                 {
                     loaderPlaceholder.Visibility = ViewStates.Gone;
                     if (sender is TextView txt)
                         txt.Enabled = true;
                 });
+                }
             }).ConfigureAwait(true);
         }
 
@@ -173,9 +184,9 @@ namespace EventApp
         #endregion
 
         #region Custom
-        private void RemoveUserCallback()
+        private void RemoveUserCallback(Activity activity)
         {
-            if (Activity is ProfileListActivity profileListActivity)
+            if (activity is ProfileListActivity profileListActivity)
             {
                 profileListActivity.RemoveUser();
                 Dismiss();
