@@ -317,9 +317,9 @@ namespace EventApp
                 {
                     var start = htmlLowerCase.GetSpanStart(span);
                     var end = htmlLowerCase.GetSpanEnd(span);
-                    // The buffer has one extra slot that GetChars never fills, so agentUrl ends
-                    // with a '\0' character.
-                    var chars = new char[end - start + 1];
+                    // The buffer holds exactly the span's characters, so agentUrl is the URL text
+                    // alone.
+                    var chars = new char[end - start];
                     // The URL text is read from the original-case copy, so link paths keep their
                     // case even though matching ran on the lower-cased text.
                     htmlOrigCase.GetChars(start, end, chars, 0);
