@@ -176,7 +176,7 @@ namespace EventApp
 			}
 			else if (_virtualMeetingType.Equals("vonage"))
 			{
-				html_data = sourceFormat + URLPrefix + "/vonageplayer.html?auth=" + _authToken + "&programId=" + _programId.ToString() + "&lang=" + lang + endFormat;
+				html_data = sourceFormat + URLPrefix + "/vonageplayer.html?auth=" + Uri.EscapeDataString(_authToken) + "&programId=" + _programId.ToString() + "&lang=" + lang + endFormat;
 				mWebview.LoadDataWithBaseURL(URLPrefix, html_data, "text/html", "UTF-8", null);
 				// Marks the first load so OnStart does not reload the Vonage frame straight after
 				// creation.
@@ -188,7 +188,7 @@ namespace EventApp
 				// loads.
 				if (_entityId.IsValidString())
 				{
-					html_data = sourceFormat + URLPrefix + "/vodplayer.html?auth=" + _authToken + "&entityId=" + _entityId
+					html_data = sourceFormat + URLPrefix + "/vodplayer.html?auth=" + Uri.EscapeDataString(_authToken) + "&entityId=" + _entityId
 					+ "&entityType=" + _comesFrom.ToString() + "&userhash=" + myParticipant.UserHash + "&lang=" + lang + "&playername=android&ts=" + ts + endFormat;
 					mWebview.LoadDataWithBaseURL(URLPrefix, html_data, "text/html", "UTF-8", null);
 				}
@@ -198,7 +198,7 @@ namespace EventApp
 			}
 			else if (_virtualMeetingType.Equals("rtmp"))
 			{
-				html_data = sourceFormat + URLPrefix + "/vodplayer.html?auth=" + _authToken + "&programId=" + _programId.ToString()
+				html_data = sourceFormat + URLPrefix + "/vodplayer.html?auth=" + Uri.EscapeDataString(_authToken) + "&programId=" + _programId.ToString()
 					+ "&userhash=" + myParticipant.UserHash + "&lang=" + lang + "&playername=android&ts=" + ts + endFormat;
 				mWebview.LoadDataWithBaseURL(URLPrefix, html_data, "text/html", "UTF-8", null);
 			}
@@ -274,9 +274,9 @@ namespace EventApp
 			mWebview.Settings.LoadWithOverviewMode = true;
 			mWebview.Settings.UseWideViewPort = true;
 			mWebview.Settings.MediaPlaybackRequiresUserGesture = false;
-			// Chat shows only for event livestreams with chat enabled; this dereferences
-			// _currentEventInfo and its LiveStreamingDto without null checks.
-			if (_currentEventInfo.LiveStreamingDto.EnableChat && _comesFrom.Equals(MuxVodType.LiveStreaming))
+			// Chat shows only for event livestreams with chat enabled; a missing
+			// _currentEventInfo or LiveStreamingDto hides it.
+			if (_currentEventInfo?.LiveStreamingDto?.EnableChat == true && _comesFrom.Equals(MuxVodType.LiveStreaming))
 			{
 				txtIconChat.Visibility = ViewStates.Visible;
 			}
