@@ -85,8 +85,8 @@ namespace EventApp
 
         /// <summary>
         /// Public parameterless constructor, needed when Android recreates the fragment. After that
-        /// only virtualMeetingLink comes back from saved state; every other field keeps its
-        /// default.
+        /// only the link, event id, item id, event code and module come back from saved state;
+        /// every other field keeps its default.
         /// </summary>
         public VirtualMeetingOverlayFragment() : base()
         {
@@ -103,9 +103,13 @@ namespace EventApp
 
             if (outState != null)
             {
-                // Only the link survives recreation; OnViewStateRestored reads it back under the
-                // same key.
+                // Only these values survive recreation; OnViewStateRestored reads them back under
+                // the same keys.
                 outState.PutString("virtualMeetingLink", virtualMeetingLink);
+                outState.PutInt("GlobleEventId", GlobleEventId);
+                outState.PutInt("ProgramItemId", ProgramItemId);
+                outState.PutString("privateeventcode", privateeventcode);
+                outState.PutString("webaccessmodule", webaccessmodule);
             }
         }
 
@@ -115,9 +119,13 @@ namespace EventApp
 
             if (savedInstanceState != null)
             {
-                // This runs after OnCreateView, but the click handlers read the field at click
-                // time, so they see the restored link.
+                // This runs after OnCreateView, but the click handlers read the fields at click
+                // time, so they see the restored values.
                 virtualMeetingLink = savedInstanceState.GetString("virtualMeetingLink");
+                GlobleEventId = savedInstanceState.GetInt("GlobleEventId");
+                ProgramItemId = savedInstanceState.GetInt("ProgramItemId");
+                privateeventcode = savedInstanceState.GetString("privateeventcode");
+                webaccessmodule = savedInstanceState.GetString("webaccessmodule");
             }
         }
 
