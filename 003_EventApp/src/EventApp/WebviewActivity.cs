@@ -105,9 +105,9 @@ namespace EventApp
                 int eventId = Core.HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
                 int currentEventId = Core.HelperClasses.SecureStorageWrapper.GetEventId(eventId).Result;
                 _eventInfo = EventSQLClient.GetInstance(Util.DBManagerParams).GetEventFromEventList(currentEventId).Result;
-                // This runs before the null check below, so a missing event ends in the outer
-                // catch, which shows the exception message.
-                Util.StatusBarColor(this, _eventInfo.CustomBrandingTheme);
+                // The status bar keeps its default colour when the event is missing.
+                if (_eventInfo != null)
+                    Util.StatusBarColor(this, _eventInfo.CustomBrandingTheme);
 
                 if (!string.IsNullOrEmpty(txtTitle))
                 {
@@ -247,7 +247,8 @@ namespace EventApp
                     InformationWebView.ClearCache(true);
                     InformationWebView.Settings.CacheMode = CacheModes.NoCache;
                     InformationWebView.LoadUrl(textUrl);
-                    InformationWebView.SetWebViewClient(new MonkeyWebViewClient2(this, imgViewBack, imgViewForward, imgRefresh));
+                    var webViewClient = new MonkeyWebViewClient2(this, imgViewBack, imgViewForward, imgRefresh);
+                    InformationWebView.SetWebViewClient(webViewClient);
                     mWebChromeClient = new ActivityWebChromeClient(this);
                     InformationWebView.SetWebChromeClient(mWebChromeClient);
                     InformationWebView.SetDownloadListener(this);
@@ -277,7 +278,10 @@ namespace EventApp
 
                     imgRefresh.Click += (sender, e) =>
                     {
-                        InformationWebView.Reload();
+                        if (webViewClient.IsLoading)
+                            InformationWebView.StopLoading();
+                        else
+                            InformationWebView.Reload();
                     };
                 }
 
@@ -336,9 +340,9 @@ namespace EventApp
                 // PdfRenderer, the descriptor and the page are opened by the background render in
                 // RenderAndCachePdfImage; a close that throws here is ignored so base.OnStop still
                 // runs.
+                currentPage?.Close();
                 pdfRenderer?.Close();
                 parcelFileDescriptor?.Close();
-                currentPage?.Close();
             }
             catch (Exception ex)
             {
@@ -434,7 +438,8 @@ namespace EventApp
                                     // runs on a pool thread.
                                     RunOnUiThread(() => {
                                         pdfPlaceholderLoaderLayout.Visibility = ViewStates.Gone;
-                                        Glide.With(this).Load(imgFile).Into(pdfImage);
+                                        if (!IsDestroyed)
+                                            Glide.With(this).Load(imgFile).Into(pdfImage);
                                         // The preview file is marked for deletion when the process
                                         // ends, so it lasts only as long as the app process.
                                         imgFile.DeleteOnExit();
@@ -487,6 +492,7 @@ namespace EventApp
             ImageView _imgViewForward;
             ImageView _imgRefresh;
             Context context;
+            internal bool IsLoading;
 
             public MonkeyWebViewClient2(Context context, ImageView imgViewBack, ImageView imgViewForward, ImageView imgRefresh)
             {
@@ -523,10 +529,7 @@ namespace EventApp
                     _imgViewForward.SetImageResource(Resource.Drawable.arrow_right_grey_icon);
                 }
 
-                 _imgRefresh.Click += (sender, e) =>
-                {
-                    view.StopLoading();
-                };
+                IsLoading = true;
             }
             public override void OnPageFinished(WebView view, string url)
             {
@@ -550,10 +553,7 @@ namespace EventApp
                     _imgViewForward.SetImageResource(Resource.Drawable.arrow_right_grey_icon);
                 }
 
-                _imgRefresh.Click += (sender, e) =>
-                {
-                    view.Reload();
-                };
+                IsLoading = false;
                 if (string.IsNullOrEmpty(txtTitle) && !string.IsNullOrEmpty(view.Title))
                 {
                     txtHeading.Text = view.Title;
