@@ -5,8 +5,9 @@ using Java.Lang;
 
 namespace EventApp;
 /// <summary>
-/// Applies bottom padding to the view it is attached to based on the navigation bar inset; top,
-/// left and right padding are always reset to zero.
+/// Applies bottom padding to the view it is attached to based on the navigation bar inset; top
+/// padding matches the status bar inset when required and is zero otherwise; left and right
+/// padding are always reset to zero.
 /// </summary>
 public class WindowInsetsListener : Java.Lang.Object, View.IOnApplyWindowInsetsListener
 {
@@ -21,7 +22,7 @@ public class WindowInsetsListener : Java.Lang.Object, View.IOnApplyWindowInsetsL
 
     public WindowInsets OnApplyWindowInsets (View v, WindowInsets insets)
     {
-        insets.GetInsets (WindowInsets.Type.StatusBars ());
+        Insets statusBarInsets = insets.GetInsets (WindowInsets.Type.StatusBars ());
         Insets navigationBarInsets = insets.GetInsets (WindowInsets.Type.NavigationBars ());
 
         if (!_statusBarPaddingRequired) {
@@ -34,11 +35,11 @@ public class WindowInsetsListener : Java.Lang.Object, View.IOnApplyWindowInsetsL
             }
         } else {
             if (IsGestureNavigationEnabled ()) {
-                v.SetPadding (0, 0, 0, -navigationBarInsets.Bottom);
+                v.SetPadding (0, statusBarInsets.Top, 0, -navigationBarInsets.Bottom);
             } else {
-                // With status bar padding required and button navigation, padding is cleared
-                // entirely instead of reserving the navigation bar height.
-                v.SetPadding (0, 0, 0, 0);
+                // With status bar padding required and button navigation, only the status bar
+                // height is reserved instead of the navigation bar height.
+                v.SetPadding (0, statusBarInsets.Top, 0, 0);
             }
         }
 
