@@ -120,17 +120,17 @@ namespace EventApp
                     intent.PutExtra("OverrideBackButton", true);
                     intent.PutExtra("WebAccess", true);
                     intent.PutExtra("Title", Resources.GetString(Resource.String.EventAppScanQRCodeForCast));
-                    // Unlike the click path, this path picks the WebAccessModule by whether a
-                    // private event code exists.
+                    // As in the click path, this path passes the watch-live WebAccessModule
+                    // whether or not a private event code exists.
                     if (string.IsNullOrEmpty(privateEventCode))
                     {
                         intent.PutExtra("EventCode", string.Empty);
-                        intent.PutExtra("WebAccessModule", "PublicEvent");
+                        intent.PutExtra("WebAccessModule", "EventWatchLive");
                     }
                     else
                     {
                         intent.PutExtra("EventCode", privateEventCode);
-                        intent.PutExtra("WebAccessModule", "PrivateEvent");
+                        intent.PutExtra("WebAccessModule", "EventWatchLive");
                     }
                     StartActivity(intent);
                     OverridePendingTransition(Resource.Animation.slide_from_right, Resource.Animation.slide_to_left);
@@ -165,8 +165,8 @@ namespace EventApp
             Event_id = Core.HelperClasses.SecureStorageWrapper.GetEventId(appId).Result;
             privateEventCode = await HelperClasses.AndroidSecureStorage.GetInstance().GetString(HelperClasses.AndroidSecureStorage.GetFormattedAppString(appId, HelperClasses.SharedPref.GlobalEventCode));
             liveDtoObj = SQLClient.getInstance().GetLiveStreamingInfoForEvent(Event_id);
-            // This sets cast visibility from the stream record, but the branch below sets it
-            // again, so the later value is what shows.
+            // This sets cast visibility from the stream record; a meeting link below hides it
+            // instead.
             HandleChromecastVisiblity();
             youtube_videoID = this.Intent.GetStringExtra("videoUrl");
             mWebview.Settings.JavaScriptEnabled = true;
@@ -183,7 +183,7 @@ namespace EventApp
             }
             else
             {
-                mTxtChromeCast.Visibility = Android.Views.ViewStates.Visible;
+                HandleChromecastVisiblity();
                 // With no stored stream record the id stays empty and nothing is loaded.
                 youtube_videoID = liveDtoObj != null ? liveDtoObj.LiveStreamData.Trim() : string.Empty;
             }
