@@ -175,10 +175,14 @@ internal sealed class ChatWebActivity : EventApp.DrawerBaseActivity, IChatNaviga
     }
 
     /// <summary>
-    /// Every key release is treated as back navigation, whatever the key.
+    /// Releasing the back key is treated as back navigation; other keys keep their default handling.
     /// </summary>
     public override bool OnKeyUp(Keycode keyCode, KeyEvent e)
     {
+        if (keyCode != Keycode.Back)
+        {
+            return base.OnKeyUp(keyCode, e);
+        }
         base.OnBackPressed();
         return true;
     }
@@ -218,9 +222,9 @@ internal sealed class ChatWebActivity : EventApp.DrawerBaseActivity, IChatNaviga
             {
                 try
                 {
-                    // With no returned data and no camera uri this builds a one-element array that
-                    // holds null.
-                    if (data == null || (data.Data == null && MyMauiWebChromeClient.picUri == null))
+                    // With no returned data or clip data this builds a one-element array holding
+                    // the camera uri.
+                    if (data == null || (data.Data == null && data.ClipData == null))
                     {
                         results = new global::Android.Net.Uri[] { MyMauiWebChromeClient.picUri };
                     }
