@@ -56,7 +56,7 @@ namespace Ixvovik.Android.ServiceLayers.Chat
 
         private static Dictionary<string, List<ChatMessageModel>> SortChatList(
                                       List<ChatMessageModel> chatMessageModels) => chatMessageModels.OrderBy(x => x.Timestamp)
-                                      .GroupBy(y => GetDateHeaderString(y.Timestamp.Date))
+                                      .GroupBy(y => GetDateHeaderString(y.Timestamp.ToLocalTime().Date))
                                       .ToDictionary(x => x.Key, y => y.ToList());
 
         internal async Task<BaseResponseModel> SendMessageToServer(string authToken, string enteredMessage, int toParticipantId)
