@@ -41,7 +41,7 @@ namespace Ixvovik.Android
 
         internal static void SetCurrentVersionAsLastVersion()
         {
-            AppPreferences.Set(VersionOfLastRunKey, CurrentVersion.ToString());
+            AppPreferences.Set(VersionOfLastRunKey, CurrentVersion?.ToString() ?? VersionNumberString ?? string.Empty);
         }
     }
 }
