@@ -93,7 +93,7 @@ public class MenuAdapter : RecyclerView.Adapter
     {
         var diffResult = DiffUtil.CalculateDiff(new MenuItemDiff(menuItem, newList));
         menuItem.Clear();
-        this.menuItem = newList;
+        this.menuItem = new List<MenuItem>(newList);
         diffResult.DispatchUpdatesTo(this);
     }
 }
