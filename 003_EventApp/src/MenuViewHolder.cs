@@ -39,11 +39,15 @@ public class MenuViewHolder : RecyclerView.ViewHolder
         this.title.Text = item.Title;
         this.icon.Text = item.Icon;
 
-        // This one glyph needs a different icon font; other rows keep the font set in the
+        // This one glyph needs a different icon font; other rows get back the font set in the
         // constructor.
         if (item.Icon.Equals("\uf500")&&context!=null)
         {
             this.icon.SetTypeface(FontFactory.GetFontAwesomeFive(context), Android.Graphics.TypefaceStyle.Normal);
+        }
+        else if (context != null)
+        {
+            this.icon.SetTypeface(FontFactory.GetFontAwesome(context), Android.Graphics.TypefaceStyle.Normal);
         }
         // Without branding, colours, badge visibility and highlight are left as the layout or an
         // earlier bind set them.
