@@ -23,12 +23,12 @@ namespace SwipeToRefresh
         {
         }
         /// <summary>
-        /// Only the first child's subtree is searched; a direction of -1 asks whether the view can
+        /// Every child's subtree is searched; a direction of -1 asks whether the view can
         /// scroll toward its top.
         /// </summary>
         public override bool CanChildScrollUp()
         {
-            var abs = GetChildrenRecursively(GetChildAt(0))
+            var abs = Enumerable.Range(0, ChildCount).SelectMany(i => GetChildrenRecursively(GetChildAt(i)))
                 .Any(v => v.CanScrollVertically(-1));
             return abs;
         }
