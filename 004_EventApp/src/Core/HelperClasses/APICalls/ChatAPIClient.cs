@@ -46,24 +46,24 @@ namespace EventApp.Core.HelperClasses.APICalls
         public async Task<FirebaseTokenResponseModel> GetUserFirebaseToken(string authToken)
         {
             var client = new HttpClient();
-            // The token goes into the form body as is, with no URL encoding applied.
-            var content = new StringContent($"auth={authToken}");
+            // The token goes into the form body URL-encoded.
+            var content = new StringContent($"auth={Uri.EscapeDataString(authToken)}");
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = client.PostAsync(_baseUrl + "/Messaging/GetUserToken", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = (await client.PostAsync(_baseUrl + "/Messaging/GetUserToken", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
 
             return JsonConvert.DeserializeObject<FirebaseTokenResponseModel>(await response);
         }
 
         public async Task<BaseResponseModel> PostChatMessage(string authToken, ChatMessageDTO chatMessageDTO)
         {
-            string endPoint = $"{_baseUrl}/Messaging/PostChatMessage?auth={authToken}";
+            string endPoint = $"{_baseUrl}/Messaging/PostChatMessage?auth={Uri.EscapeDataString(authToken)}";
             // The DTO is wrapped in an anonymous object, so the JSON body looks like
             // {"chatMessageDTO": {...}} and not the bare DTO.
             var content = new StringContent(JsonConvert.SerializeObject(new { chatMessageDTO }));
 
             var client = new HttpClient();
             content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var response = client.PostAsync(endPoint, content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = (await client.PostAsync(endPoint, content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             string JSONResponse = await response;
             var jsonResponseObj = Newtonsoft.Json.Linq.JObject.Parse(JSONResponse);
 
@@ -74,9 +74,9 @@ namespace EventApp.Core.HelperClasses.APICalls
         public async Task<BaseResponseModel> BlockParticipant(string authToken, int participantId)
         {
             var client = new HttpClient();
-            var content = new StringContent($"auth={authToken}&participantId={participantId}");
+            var content = new StringContent($"auth={Uri.EscapeDataString(authToken)}&participantId={participantId}");
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = client.PostAsync(_baseUrl + "/Messaging/BlockParticipant", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = (await client.PostAsync(_baseUrl + "/Messaging/BlockParticipant", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             string JSONResponse = await response;
             var jsonResponseObj = Newtonsoft.Json.Linq.JObject.Parse(JSONResponse);
             return new BaseResponseModel
@@ -88,9 +88,9 @@ namespace EventApp.Core.HelperClasses.APICalls
         public async Task<BaseResponseModel> UnblockParticipant(string authToken, int participantId)
         {
             var client = new HttpClient();
-            var content = new StringContent($"auth={authToken}&participantId={participantId}");
+            var content = new StringContent($"auth={Uri.EscapeDataString(authToken)}&participantId={participantId}");
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = client.PostAsync(_baseUrl + "/Messaging/UnblockParticipant", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = (await client.PostAsync(_baseUrl + "/Messaging/UnblockParticipant", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             string JSONResponse = await response;
             var jsonResponseObj = Newtonsoft.Json.Linq.JObject.Parse(JSONResponse);
             return new BaseResponseModel
@@ -105,9 +105,9 @@ namespace EventApp.Core.HelperClasses.APICalls
         public async Task<ChatBlockedParticipantsResponse> ListBlockedParticipants(string authToken, int participantId)
         {
             var client = new HttpClient();
-            var content = new StringContent($"auth={authToken}");
+            var content = new StringContent($"auth={Uri.EscapeDataString(authToken)}");
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            var response = client.PostAsync(_baseUrl + "/Messaging/ListBlockedParticipants", content).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = (await client.PostAsync(_baseUrl + "/Messaging/ListBlockedParticipants", content).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
             return JsonConvert.DeserializeObject<ChatBlockedParticipantsResponse>(await response);
         }
     }
