@@ -84,9 +84,9 @@ namespace EventApp.Core.HelperClasses.APICalls
 
                 using (var client = new HttpClient())
                 {
-                    string endPoint = $"{BaseUrl}/ActivityFeed/CreateOrUpdateActivityFeedPostV1?auth={authToken}";
+                    string endPoint = $"{BaseUrl}/ActivityFeed/CreateOrUpdateActivityFeedPostV1?auth={Uri.EscapeDataString(authToken)}";
 
-                    var response = client.PostAsync(endPoint, formContent).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var response = (await client.PostAsync(endPoint, formContent).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     string JSONResponse = await response;
 
@@ -94,9 +94,9 @@ namespace EventApp.Core.HelperClasses.APICalls
                     {
                         var jsonResponseObj = Newtonsoft.Json.Linq.JObject.Parse(JSONResponse);
                         baseResponse = new BaseResponseModel();
-                        // Success takes the value of the server's "ErrorOccured" field, and
+                        // Success takes the opposite of the server's "ErrorOccured" field, and
                         // defaults to false when that field is absent.
-                        baseResponse.Success = jsonResponseObj["ErrorOccured"] != null ? (bool)jsonResponseObj["ErrorOccured"] : false;
+                        baseResponse.Success = jsonResponseObj["ErrorOccured"] != null ? !(bool)jsonResponseObj["ErrorOccured"] : false;
                         baseResponse.ErrorMessage = jsonResponseObj["ErrorMessage"] != null ? jsonResponseObj["ErrorMessage"].ToString() : null;
                     }
                 }
@@ -317,8 +317,8 @@ namespace EventApp.Core.HelperClasses.APICalls
             try
             {
                 var client = new HttpClient();
-                string endPoint = $"{BaseUrl}/ActivityFeed/GetFeedInteractions?auth={authToken}";
-                var response = client.GetAsync(endPoint).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                string endPoint = $"{BaseUrl}/ActivityFeed/GetFeedInteractions?auth={Uri.EscapeDataString(authToken)}";
+                var response = (await client.GetAsync(endPoint).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 string JSONResponse = await response;
 
@@ -357,8 +357,8 @@ namespace EventApp.Core.HelperClasses.APICalls
             try
             {
                 var client = new HttpClient();
-                string endPoint = $"{BaseUrl}/ActivityFeed/GetActivityFeed?auth={authToken}&feedKeyId={activityFeedId}";
-                var response = client.GetAsync(endPoint).Result.Content.ReadAsStringAsync().ConfigureAwait(false);
+                string endPoint = $"{BaseUrl}/ActivityFeed/GetActivityFeed?auth={Uri.EscapeDataString(authToken)}&feedKeyId={activityFeedId}";
+                var response = (await client.GetAsync(endPoint).ConfigureAwait(false)).Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 string JSONResponse = await response;
                 Logger.PrintConsoleMessage("Get Feed Interactions" + JSONResponse);
