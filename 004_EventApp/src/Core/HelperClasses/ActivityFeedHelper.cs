@@ -63,7 +63,7 @@ namespace EventApp.Core.HelperClasses
 
         /// <summary>
         /// Gives two upper-case letters; for example "ana" and "lee" give "AL". An empty first or
-        /// last name makes Substring throw, and errors are rethrown.
+        /// last name gives no letter for that part, and errors are rethrown.
         /// </summary>
         public static string GetParticipantNameInitials(Participant p, ActivityFeedModel feedModel, Participant myinfo)
         {
@@ -73,16 +73,16 @@ namespace EventApp.Core.HelperClasses
                 // initials. It must come first because the next check reads feedModel.
                 if (p == null && feedModel == null && myinfo != null)
                 {
-                    return myinfo.FirstName.ToUpper().Substring(0, 1) + myinfo.LastName.ToUpper().Substring(0, 1);
+                    return InitialOf(myinfo.FirstName) + InitialOf(myinfo.LastName);
                 }
 
                 if (feedModel.ParticipantId == myinfo.Id)
                 {
-                    return myinfo.FirstName.ToUpper().Substring(0, 1) + myinfo.LastName.ToUpper().Substring(0, 1);
+                    return InitialOf(myinfo.FirstName) + InitialOf(myinfo.LastName);
                 }
                 else
                 {
-                    return p.FirstName.ToUpper().Substring(0, 1) + p.LastName.ToUpper().Substring(0, 1);
+                    return InitialOf(p.FirstName) + InitialOf(p.LastName);
                 }
             }
             catch (Exception e)
@@ -195,9 +195,9 @@ namespace EventApp.Core.HelperClasses
 
 
                         LikeCommentNewModel vm = null;
-                        // Case-sensitive match. A null CommentType throws, which ends the loop and
-                        // returns a partial list.
-                        if (cc.CommentType.Equals("Comment"))
+                        // Case-sensitive match. A null CommentType is not a comment and is
+                        // skipped.
+                        if (string.Equals(cc.CommentType, "Comment"))
                         {
                             vm = new LikeCommentNewModel()
                             {
@@ -212,8 +212,8 @@ namespace EventApp.Core.HelperClasses
                                 Timestamp = cc.CreatedOn.ToLocalTime(),
                                 CreatedOn = cc.CreatedOn,
                                 ParticipantInitials = cc.participantId == myInfo.Id ?
-                                    myInfo.FirstName.ToUpper().Substring(0, 1) + myInfo.LastName.ToUpper().Substring(0, 1)
-                                    : p.FirstName.ToUpper().Substring(0, 1) + p.LastName.ToUpper().Substring(0, 1),
+                                    InitialOf(myInfo.FirstName) + InitialOf(myInfo.LastName)
+                                    : InitialOf(p.FirstName) + InitialOf(p.LastName),
                                 HasParticipantTitleAndCompany = !GetTitleAndCompany(p).Equals(string.Empty),
                                 HasNoParticipantImage = cc.participantId == myInfo.Id ?
                                 string.IsNullOrEmpty(myInfo.IconUrl) ? true : false :
@@ -268,7 +268,7 @@ namespace EventApp.Core.HelperClasses
                             continue;
                         }
                         LikeCommentNewModel vm = null;
-                        if (cc.CommentType.Equals("Like"))
+                        if (string.Equals(cc.CommentType, "Like"))
                         {
                             vm = new LikeCommentNewModel()
                             {
@@ -282,8 +282,8 @@ namespace EventApp.Core.HelperClasses
                                 Timestamp = cc.CreatedOn.ToLocalTime(),
                                 CreatedOn = cc.CreatedOn,
                                 ParticipantInitials = cc.participantId == myInfo.Id ?
-                                    myInfo.FirstName.ToUpper().Substring(0, 1) + myInfo.LastName.ToUpper().Substring(0, 1)
-                                    : p.FirstName.ToUpper().Substring(0, 1) + p.LastName.ToUpper().Substring(0, 1),
+                                    InitialOf(myInfo.FirstName) + InitialOf(myInfo.LastName)
+                                    : InitialOf(p.FirstName) + InitialOf(p.LastName),
                                 HasParticipantTitleAndCompany = !GetTitleAndCompany(p).Equals(string.Empty),
                                 HasNoParticipantImage = cc.participantId == myInfo.Id ?
                                 string.IsNullOrEmpty(myInfo.IconUrl) ? true : false :
@@ -357,6 +357,11 @@ namespace EventApp.Core.HelperClasses
                 }
             }
             return false;
+        }
+
+        private static string InitialOf(string name)
+        {
+            return string.IsNullOrEmpty(name) ? string.Empty : name.ToUpper().Substring(0, 1);
         }
 
 
