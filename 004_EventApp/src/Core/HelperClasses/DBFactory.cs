@@ -178,25 +178,26 @@ namespace EventApp.Core.HelperClasses
                     var newFileShm = DbPath + "-shm";
                     if (System.IO.File.Exists(existingFileShm))
                     {
-                        // File.Copy without overwrite throws if the target exists. The catch then
-                        // skips the rest of the move, but the upgrade steps below still run.
-                        System.IO.File.Copy(existingFileShm, newFileShm);
+                        // File.Copy overwrites a target left by an earlier attempt. If any step
+                        // throws, the catch returns before the upgrade steps run.
+                        System.IO.File.Copy(existingFileShm, newFileShm, true);
                         System.IO.File.Delete(existingFileShm);
                     }
                     var existingFileWal = result.FileAndPath + "-wal";
                     var newFileWal = DbPath + "-wal";
                     if (System.IO.File.Exists(existingFileWal))
                     {
-                        System.IO.File.Copy(existingFileWal, newFileWal);
+                        System.IO.File.Copy(existingFileWal, newFileWal, true);
                         System.IO.File.Delete(existingFileWal);
                     }
-                    System.IO.File.Copy(result.FileAndPath, DbPath);
+                    System.IO.File.Copy(result.FileAndPath, DbPath, true);
                     System.IO.File.Delete(result.FileAndPath);
                     IsDBVersionChanged = true;
                 }
                 catch (Exception e)
                 {
                     e.PrintWithDetails();
+                    return;
                 }
 
                 // Backdates the last menu refresh by 30 minutes, in en-US long-date/short-time
