@@ -32,13 +32,14 @@ internal class DBVersion43UpdateChainPart : IDBVersionUpdateChainPart
         using var database = new SQLiteConnection(dbPath);
         try
         {
+            database.BeginTransaction();
             #region ApplicationInfo
 
             // Only the first application info row is kept.
             var applicationInfo = database.Table<ApplicationInfo>().FirstOrDefault();
 
-            // The drop comes after the read and before the create. An error anywhere after the
-            // first drop goes to the catch, and the old data is already lost.
+            // The drop comes after the read and before the create. An error anywhere goes to the
+            // catch, where the whole step is rolled back.
             database.DropTable<ApplicationInfo>();
             database.CreateTable<ApplicationInformation>();
             database.CreateTable<ColorProfile>();
@@ -383,9 +384,12 @@ internal class DBVersion43UpdateChainPart : IDBVersionUpdateChainPart
                 }
             }
             #endregion AllEvents
+
+            database.Commit();
         }
         catch (Exception exception)
         {
+            database.Rollback();
             Console.Write(exception.Message);
         }
     }
