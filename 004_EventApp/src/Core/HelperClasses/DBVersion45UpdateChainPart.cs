@@ -23,11 +23,13 @@ internal class DBVersion45UpdateChainPart : IDBVersionUpdateChainPart
         using var database = new SQLiteConnection(dbPath);
         try
         {
-            // The rows must be read before the drop below, because the drop deletes them for good.
+            database.BeginTransaction();
+
+            // The rows must be read before the drop below, because the drop deletes them.
             var notifications = database.Table<Dialogue>().ToList();
 
-            // If anything after this line throws, the catch swallows it and the old dialogue data
-            // is already gone.
+            // If anything after this line throws, the catch rolls the transaction back and the old
+            // dialogue data is kept.
             database.DropTable<Dialogue>();
 
             // Create new databse tables
@@ -172,10 +174,12 @@ internal class DBVersion45UpdateChainPart : IDBVersionUpdateChainPart
                 }
                 
             }
+            database.Commit();
         }
         catch (Exception)
         {
-            // ignored
+            // rolled back; otherwise ignored
+            database.Rollback();
         }
     }
 }
