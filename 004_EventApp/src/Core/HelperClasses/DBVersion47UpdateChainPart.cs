@@ -14,14 +14,14 @@ namespace EventApp.Core.HelperClasses
     {
         public void Execute(string dbPath)
         {
-            // Every step below runs on this one connection with no transaction. A failure part way
-            // leaves the tables dropped so far gone, and the records already read exist only in
-            // memory. The catch at the end only prints the exception, so Execute returns normally
-            // even when the upgrade stopped half done.
+            // Every step below runs on this one connection inside one transaction. A failure part
+            // way rolls back every drop and insert made so far, and the catch at the end only
+            // prints the exception, so Execute returns normally with the old tables kept.
             using (var conn = new SQLiteConnection(dbPath))
             {
                 try
                 {
+                    conn.BeginTransaction();
                      // The old information categories must be read with their children before any
                      // table drops. Recursive loading fills InfoVirtualMeetingDetails and its
                      // VODDetails, and those two tables are dropped on the next lines, so reading
@@ -563,11 +563,9 @@ namespace EventApp.Core.HelperClasses
 
                             if (ProgramQuestionResponses != null && ProgramQuestionResponses.Any())
                             {
-                                // Only the first response for each question is kept, and any
-                                // further responses to the same question are discarded. Responses
-                                // whose question is not in ProgramQuestions are also dropped.
-                                var responses = ProgramQuestionResponses.FirstOrDefault(x => x.ProgramQuestionId == newProgramQuestion.id);
-                                if (responses != null)
+                                // Every response for each question is kept. Responses whose
+                                // question is not in ProgramQuestions are dropped.
+                                foreach (var responses in ProgramQuestionResponses.Where(x => x.ProgramQuestionId == newProgramQuestion.id))
                                 {
                                     var newResponse = new ProgramQuestionResponse()
                                     {
@@ -700,11 +698,13 @@ namespace EventApp.Core.HelperClasses
                         }
 
                     }
+                    conn.Commit();
                 }
                 catch (Exception e)
                 {
-                    // Errors are only printed and never rethrown, so the caller cannot tell a
-                    // failed upgrade from a successful one.
+                    // Every change is rolled back and the error is only printed, as in the other
+                    // steps of the chain.
+                    conn.Rollback();
                     ExtensionHelper.Print(e);
                 }
 
