@@ -162,18 +162,25 @@ namespace EventApp.Core.HelperClasses
             }
             else
             {
-                // Fire-and-forget: the method returns before this task finishes. The caller gets
-                // the empty Participant, and the fetched one only ends up in storage as
-                // ParticipantId for later calls.
-                Task.Run(async () =>
+                // The method waits for this task. The caller gets the fetched participant, which
+                // is also stored as ParticipantId for later calls; on failure it gets the empty one.
+                try
                 {
-                    MyParticipantInfo = await ParticipantsAPI.GetInstance(DBFactory.DBManagerParams).GetMyParticipantInfo(_authToken, 0);
-                    if (MyParticipantInfo != null && MyParticipantInfo.Id > 0)
+                    Task.Run(async () =>
                     {
-                        AnalyticsClient.Instance.TrackUserCreation(_authToken, _appId);
-                        SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(_appId, SecureStorageKey.ParticipantId), MyParticipantInfo.Id);
-                    }
-                });
+                        Participant fetched = await ParticipantsAPI.GetInstance(DBFactory.DBManagerParams).GetMyParticipantInfo(_authToken, 0);
+                        if (fetched != null && fetched.Id > 0)
+                        {
+                            AnalyticsClient.Instance.TrackUserCreation(_authToken, _appId);
+                            SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(_appId, SecureStorageKey.ParticipantId), fetched.Id);
+                            MyParticipantInfo = fetched;
+                        }
+                    }).Wait();
+                }
+                catch (Exception ex)
+                {
+                    ex.PrintWithDetails();
+                }
             }
             return MyParticipantInfo;
         }
