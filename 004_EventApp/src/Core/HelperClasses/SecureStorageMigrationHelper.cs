@@ -21,9 +21,9 @@ namespace EventApp.Core.HelperClasses
                 if (allApps != null && allApps.Count > 0)
                 {
                     // The global app id is copied across before the per-app values are moved.
-                    string appId = MigrationHelpers.LegacySecureStorage.GetAsync(SecureStorageKey.AppId).Result;
-                    MigrationHelpers.LegacySecureStorage.Remove(SecureStorageKey.AppId);
-                    SecureStorageWrapper.Set(SecureStorageKey.AppId, appId);
+                    string appId = MigrationHelpers.LegacySecureStorage.GetAsync(SecureStorageKey.APPID).Result;
+                    MigrationHelpers.LegacySecureStorage.Remove(SecureStorageKey.APPID);
+                    SecureStorageWrapper.Set(SecureStorageKey.APPID, appId);
                     foreach (var app in allApps)
                     {
                         // Apps whose EncryptedAppId is not a plain integer are skipped.
@@ -40,8 +40,8 @@ namespace EventApp.Core.HelperClasses
                 currentAppId = 209;
                 if (currentAppId > -1)
                 {
-                    MigrationHelpers.LegacySecureStorage.Remove(SecureStorageKey.AppId);
-                    SecureStorageWrapper.Set(SecureStorageKey.AppId, currentAppId);
+                    MigrationHelpers.LegacySecureStorage.Remove(SecureStorageKey.APPID);
+                    SecureStorageWrapper.Set(SecureStorageKey.APPID, currentAppId);
                     MigrateAllSecureStorageValues(currentAppId);
                 }
 
