@@ -72,7 +72,7 @@ namespace RenleDex.Standard.Api
             List<AllEvents> allEvents = new List<AllEvents>();
             try
             {
-                allEvents = await MakeRequest<List<AllEvents>>(BaseUrl + "/MobileAuth/ListApplicationInstances?auth=" + auth, "GET");
+                allEvents = await MakeRequest<List<AllEvents>>(BaseUrl + "/MobileAuth/ListApplicationInstances?auth=" + Uri.EscapeDataString(auth), "GET");
                 await SyncEventsToDB(allEvents, ConstantsHelper.EventsStoreName);
             }
             catch (Exception ex)
