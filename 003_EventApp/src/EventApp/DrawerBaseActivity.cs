@@ -1136,15 +1136,13 @@ namespace EventApp
             // five minute check below pass and schedules a refresh right away.
             if (RefreshMenuTime.IsValidString())
             {
-                // Convert.ToDateTime parses with the current culture, while the stored text was
-                // written with en-US "f" formatting. After the locale is changed to an event
-                // language, such as one with day-first dates or translated month names, the parse
-                // can fail or read a different date.
-                LastRefreshMenuTime = Convert.ToDateTime(RefreshMenuTime);
+                // The stored text was written with en-US "f" formatting, so it is parsed with the
+                // same format, whatever the locale of the event language.
+                LastRefreshMenuTime = Convert.ToDateTime(RefreshMenuTime, fmt);
                 // The current time is formatted and parsed again with the "f" pattern, which has
                 // no seconds. Both sides of the comparison therefore carry minute precision. For
                 // example, 14:07:59 becomes 14:07:00.
-                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
             }
             else
             {
@@ -1153,8 +1151,8 @@ namespace EventApp
             //LongMenu Refresh
             if (LongRefreshMenuTime.IsValidString())
             {
-                LastLongRefreshMenuTime = Convert.ToDateTime(LongRefreshMenuTime);
-                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                LastLongRefreshMenuTime = Convert.ToDateTime(LongRefreshMenuTime, fmt);
+                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
             }
             else
             {
@@ -1165,7 +1163,7 @@ namespace EventApp
             // flag is cleared. The next drawer open goes back to the five and ten minute rules.
             if (!RefereshMenu)
             {
-                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt));
+                CurrentTime = Convert.ToDateTime(DateTime.Now.ToString("f", fmt), fmt);
 
                 // Five minutes after the last successful refresh, a delayed background refresh is
                 // scheduled. For example, with a last refresh at 10:00 and the drawer opened at
@@ -1194,7 +1192,7 @@ namespace EventApp
                 // The long refresh time is read back from storage rather than taken from the field
                 // above. If it was first written just now, the difference is near zero, so the
                 // event-code check does not run on the very first open.
-                LastLongRefreshMenuTime = Convert.ToDateTime(await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastLongRefreshMenuTime")));
+                LastLongRefreshMenuTime = Convert.ToDateTime(await AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "LastLongRefreshMenuTime")), fmt);
                 // The check for a removed or changed event code runs only once more than ten
                 // minutes have passed since LastLongRefreshMenuTime. That time is written here on
                 // first use and again by CheckForEventCodeChanged when the event turns out to be
