@@ -101,9 +101,9 @@ namespace EventApp
           
             _currentEventInfo = RenleDex.Standard.DB.EventSQLClient.GetInstance(Util.DBManagerParams).GetEventFromEventList(_eventId).Result;
 
-            // Throws if no event with this id is stored, because _currentEventInfo would be null;
-            // mLiveDto itself may be null and every later use checks for that.
-            mLiveDto = _currentEventInfo.LiveStreamingDto;
+            // mLiveDto is null when no event with this id is stored, or it has no stream; every
+            // later use checks for that.
+            mLiveDto = _currentEventInfo?.LiveStreamingDto;
 
             setVisibiltyChatFullScreen();
 
@@ -502,18 +502,18 @@ namespace EventApp
                     scan_layout.PutExtra("OverrideBackButton", true);
                     scan_layout.PutExtra("WebAccess", true);
                     scan_layout.PutExtra("Title", Resources.GetString(EventApp.Resource.String.ACT_QRCode_Scan));
-                    // The module name here depends on whether an event code exists, unlike the
-                    // click path, which always sends EventWatchLive.
+                    // As in the click path, the watch-live module is sent whether or not an event
+                    // code exists.
                     if (string.IsNullOrEmpty(_privateEventCode))
                     {
                         scan_layout.PutExtra("EventCode", string.Empty);
-                        scan_layout.PutExtra("WebAccessModule", "PublicEvent");
+                        scan_layout.PutExtra("WebAccessModule", "EventWatchLive");
 
                     }
                     else
                     {
                         scan_layout.PutExtra("EventCode", _privateEventCode);
-                        scan_layout.PutExtra("WebAccessModule", "PrivateEvent");
+                        scan_layout.PutExtra("WebAccessModule", "EventWatchLive");
 
                     }
                     StartActivity(scan_layout);
