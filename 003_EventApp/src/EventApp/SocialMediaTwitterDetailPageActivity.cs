@@ -80,9 +80,15 @@ namespace EventApp
                 Util.SetTextViewHTML(txtdesc, this, Utils.MarkPhoneAndEmails(textchange));
                 txtdesc.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
                 // Same date handling as the feed detail screen. A null or unparsable itemPubDate
-                // ends in the catch, leaving the back arrow unwired.
-                var pubdate = System.Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(Intent.GetStringExtra("itemPubDate")));
-                txtDate.Text = pubdate.ToString("MMM dd, yyyy");
+                // is caught here, so the back arrow is still wired.
+                try
+                {
+                    var pubdate = System.Convert.ToDateTime(DateHelper.CorrectEstonianDateInJava(Intent.GetStringExtra("itemPubDate")));
+                    txtDate.Text = pubdate.ToString("MMM dd, yyyy");
+                }
+                catch (Exception)
+                {
+                }
                 txtBackArrow.Click += (sender, e) =>
                 {
                     OnBackPressed();
