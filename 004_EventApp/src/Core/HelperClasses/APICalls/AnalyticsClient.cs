@@ -228,7 +228,7 @@ namespace EventApp.Core.HelperClasses.APICalls
         }
 
         /// <summary>
-        /// The type parameter is not used; the record type is always "Dialogue".
+        /// The record is stored with the given type ("Dialogue" by default).
         /// </summary>
         public void TrackDialogueView(int dialogueId, string auth, int appId, string type = "Dialogue")
         {
@@ -244,7 +244,7 @@ namespace EventApp.Core.HelperClasses.APICalls
                     AppId = appId,
                     ItemId = dialogueId.ToString(),
                     Auth = auth,
-                    Type = "Dialogue",
+                    Type = type,
                     DateTimeUtc = DateTime.UtcNow
                 };
 
