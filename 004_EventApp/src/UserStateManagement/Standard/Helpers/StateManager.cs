@@ -89,7 +89,7 @@ namespace UserStateManagement.Standard.Helpers
         {
             try
             {
-                using var request = new HttpRequestMessage(method, $"{stateParams.BaseUrl.TrimEnd('/')}/api/UserState/{eventId}?auth={authToken}{query}");
+                using var request = new HttpRequestMessage(method, $"{stateParams.BaseUrl.TrimEnd('/')}/api/UserState/{eventId}?auth={Uri.EscapeDataString(authToken)}{query}");
                 request.Headers.Add("X-Api-Key", stateParams.ApiKey);
                 request.Content = content;
                 using var response = await client.SendAsync(request).ConfigureAwait(false);
