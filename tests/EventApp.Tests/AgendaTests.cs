@@ -174,6 +174,22 @@ public class AgendaTests : AppTest
     }
 
     [Fact]
+    public void TheReminderOfASessionTheFilterHidesOpensTheFilteredAgenda()
+    {
+        OpenAgenda();
+        Do("tap idTxtViewprgFav#0");
+        Phone.Run("tap txtFilterIcon");
+        Phone.Run("tap Design");
+        Do("tap positive");
+
+        Do("alarm 0");
+        var screen = Do("notification 0");
+        Assert.StartsWith("== ProgramListingActivity ==", screen);
+        Assert.Contains("txt_ClearFilter (TextView): \"Filtered by: Design \"", screen);
+        Assert.DoesNotContain("! crash", screen);
+    }
+
+    [Fact]
     public void ASessionsSpeakerLeadsToAnotherSessionOpenedAlone()
     {
         OpenAgenda();

@@ -66,6 +66,9 @@ public class FeedTests : AppTest
         screen = Phone.Run("scroll recyclerView1");
         screen = screen.Contains("Coffee is ready") ? screen : Phone.Run("wait");
         Assert.Contains("| Coffee is ready in the foyer. See you at the first talk! | 1 like | 1 comment |", screen);
+
+        // Back on the listing is the drawer screens' back: it opens the menu.
+        Assert.Contains("recyclerView_menu (RecyclerView)", Phone.Run("back"));
     }
 
     [Fact]
@@ -193,6 +196,12 @@ public class FeedTests : AppTest
         Phone.Run("tap postSign#0");
         Phone.Run("item dialog 1");
         screen = Phone.Run("wait 2");
+        Assert.Contains("Comments (TextView): \"0 comments\"", screen);
+        Assert.DoesNotContain("Come by at noon", screen);
+
+        // The detail shown again after another screen keeps the comment deleted.
+        Phone.Run("tap CommentIcon");
+        screen = Phone.Run("back");
         Assert.Contains("Comments (TextView): \"0 comments\"", screen);
         Assert.DoesNotContain("Come by at noon", screen);
     }
