@@ -19,18 +19,19 @@ public class DialogueTests : AppTest
     }
 
     /// <summary>
-    /// Joins the Summit and opens menu Dialogue once the menu shows the unread count: the home's
-    /// first sync stores the items one by one and sets the count after, so a list opened before
-    /// then shows only the items stored so far.
+    /// Joins the Summit and opens menu Dialogue once it lists all five top-level items: the home's
+    /// first sync stores the items one by one, so a list opened before it ends shows only the
+    /// items stored so far, and the user goes back and opens it again.
     /// </summary>
     private string OpenDialogue(string firstName)
     {
-        var screen = JoinSummit(firstName);
-        for (int i = 0; i < 10 && !screen.Contains("| Dialogue | "); i++)
+        var screen = OpenMenu(JoinSummit(firstName), "Dialogue");
+        for (int i = 0; i < 10 && !screen.Contains("rv_top_recyclerView (RecyclerView): 5 rows"); i++)
         {
-            screen = Phone.Run("wait 1");
+            Phone.Run("back");
+            screen = OpenMenu(Phone.Run("wait 1"), "Dialogue");
         }
-        return OpenMenu(screen, "Dialogue");
+        return screen;
     }
 
     [Fact]
