@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and AndroidX / Material / Flexbox libraries for the agenda (issue 7): TabLayout
+// Plain stand-in of the Android platform and AndroidX / Material / Flexbox libraries for the agenda: TabLayout
 // keeps its tabs and tells its listener which one is selected, ViewPager with FragmentPagerAdapter shows one page (a
 // fragment) at a time and can be swiped, touch, measuring and drawing do nothing (nothing is drawn), a bottom sheet is a
 // dialog fragment, a Flow lays out nothing and only keeps the views it references.

@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and libraries for the chat (issue 17): services (Service, JobIntentService,
+// Plain stand-in of the Android platform and libraries for the chat: services (Service, JobIntentService,
 // service connections) that the code declares, the SlidingMenuSharp sliding menu of the native chat screens (it keeps
 // its flags and shows nothing behind), AndroidX back-press callbacks and activity-result launchers (kept, not fired by
 // anything the app starts), layout-change listeners and the NonNull annotation.

@@ -1,5 +1,5 @@
-// Stand-in for the parts of the Android platform and its libraries that the dialogue screens use
-// (issue 10): seek bars, radio groups, touch and accessibility listeners, animators (which finish
+// Stand-in for the parts of the Android platform and its libraries that the dialogue screens use:
+// seek bars, radio groups, touch and accessibility listeners, animators (which finish
 // at once), RecyclerView's ItemTouchHelper (rows reordered by the device's drag command), Material's
 // bottom sheet, AppCompat's alert dialog and the web view client's callbacks.
 using Android.Content;

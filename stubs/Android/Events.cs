@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and libraries for the event choice screens (issue 4, job 4): RecyclerView's
+// Plain stand-in of the Android platform and libraries for the event choice screens: RecyclerView's
 // decorations and positions, SwipeRefreshLayout, ViewPager2 with FragmentStateAdapter (the current page is shown, pages are
 // made when first shown), PopupWindow, GradientDrawable, Glide's options and Google Maps (the map keeps its markers and
 // shows them as text; nothing is drawn).

@@ -1,6 +1,5 @@
 // Stand-in for the AndroidX RecyclerView scroll listener and the rows a screen shows (the device's
-// scroll drags a list to its end), and the other platform members the activity feed's screens use
-// (issue 16).
+// scroll drags a list to its end), and the other platform members the activity feed's screens use.
 namespace AndroidX.RecyclerView.Widget
 {
     public partial class RecyclerView

@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform for the home screen items (issue 9): a list that sizes itself to its rows
+// Plain stand-in of the Android platform for the home screen items: a list that sizes itself to its rows
 // (scroll listeners, measure specs, a row's enabled state). No layout pass runs here: a measured size is not kept,
 // and scroll events never come.
 using Android.Content;

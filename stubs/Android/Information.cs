@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and AndroidX for the information folders and pages (issue 8): ViewPager with
+// Plain stand-in of the Android platform and AndroidX for the information folders and pages: ViewPager with
 // FragmentPagerAdapter (the current page is shown, pages are made when first shown; the device swipes it), the web view's
 // history and clients (no page is rendered), PdfRenderer (a page of blank size), ParcelFileDescriptor, URLConnection (a
 // plain HTTP GET), and the measuring and touch members of views that the list helpers override.

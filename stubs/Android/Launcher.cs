@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform for the launcher screens (issue 20): the untyped array
+// Plain stand-in of the Android platform for the launcher screens: the untyped array
 // adapter over a list of any items, and the filter every array adapter offers (IFilterable), which
 // counts the rows whose text starts with the typed text; a view's tags kept by key; the views' text
 // alignment values; a pop-up window shown over its activity (the device draws it and its views take

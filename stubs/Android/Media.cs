@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform for the image gallery, video, live streams and virtual meetings (issue 18):
+// Plain stand-in of the Android platform for the image gallery, video, live streams and virtual meetings:
 // the video view and media player (the device's player: it shows what it plays, its kind and its state; nothing is
 // decoded), the media controller, gesture detection (no touches reach this device, it taps by id), picture-in-picture
 // (the player leaves the screen for a small window the device names; `pip` brings it back, `pip close` closes it),

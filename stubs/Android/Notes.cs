@@ -1,5 +1,5 @@
 // Plain stand-in of the Android platform and Google Play services maps for the about-the-event, map, my information and
-// notes screens (issue 13): the platform's own (non-AndroidX) fragments android.app.Fragment / FragmentManager /
+// notes screens: the platform's own (non-AndroidX) fragments android.app.Fragment / FragmentManager /
 // FragmentTransaction, which an activity adds to its views after the caller's work - kept here in AndroidStub.App, not
 // Android.App, since the app's global using of Android.App would make their names clash with AndroidX's in every file
 // that imports AndroidX.Fragment.App; the map fragment of that kind, whose map shows as a line of text in a frame; touch

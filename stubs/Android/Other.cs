@@ -1,5 +1,5 @@
-// Plain stand-in of the Android platform and AndroidX parts that only the files no job reaches call (issue 21:
-// the legacy BaseActivityHelper, the unused helpers, the full-text search, the social-media pages): SlidingMenuSharp's
+// Plain stand-in of the Android platform and AndroidX parts that only the files no job reaches call
+// (the legacy BaseActivityHelper, the unused helpers, the full-text search, the social-media pages): SlidingMenuSharp's
 // sliding menu, which keeps its settings and never slides; the members of Drawable that a drawable
 // of the app's own overrides; the span that indents a paragraph's first lines; a relative layout's rules;
 // the display's real metrics and the (absent) hardware keys; AppCompat's search field, whose text box raises

@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and libraries for the participants job (issue 11): scroll listeners and
+// Plain stand-in of the Android platform and libraries for the participants job: scroll listeners and
 // measure specs (a nested list), list filtering, StickyListHeaders' list, the contacts provider's names (an insert
 // goes to the contacts app; the device shows what it hands over), shape drawables inflated as GradientDrawable, and
 // children of a LinearLayout getting its layout parameters, as inflation gives them.

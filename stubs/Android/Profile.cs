@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform parts the own-profile job calls (issue 12): a support-library dialog shown
+// Plain stand-in of the Android platform parts the own-profile job calls: a support-library dialog shown
 // through the activity's platform fragment manager, the web view's navigation request, Java's date format, the media
 // store (a folder of the device's data folder; a picture is the bytes of its file), content queries and MSAL's
 // browser-tab activity.

@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and of Firebase Cloud Messaging for push messages (issue 19): a service is a
+// Plain stand-in of the Android platform and of Firebase Cloud Messaging for push messages: a service is a
 // context the device creates for the message it hands over; the messaging service gets the device's push token once
 // (OnNewToken) and each message the device delivers (HandleIntent, the message's data as the intent's extras; the base
 // class turns them into a RemoteMessage for OnMessageReceived), and receivers whose filter names the messaging action get

@@ -1,5 +1,5 @@
 // Stand-in for the parts of the Android platform that the session question and evaluation screens
-// use (issue 15): the star rating bar (its rating set by the device's rate command, as a user's tap
+// use: the star rating bar (its rating set by the device's rate command, as a user's tap
 // on a star would), the layer list of its progress drawable, the plain array adapter made from a
 // string-array resource, a few EditText members and the activity manager's task switch.
 using Android.Content;

@@ -1,4 +1,4 @@
-// Plain stand-in of the Android platform and AndroidX RecyclerView for the sign-up screens (issue 4): RecyclerView keeps one
+// Plain stand-in of the Android platform and AndroidX RecyclerView for the sign-up screens: RecyclerView keeps one
 // bound holder per row as its children (no recycling), Spinner selects a row of its adapter, ArrayAdapter inflates a text row.
 using Android.Content;
 using Android.Util;

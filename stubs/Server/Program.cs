@@ -29,7 +29,7 @@ if (!string.IsNullOrEmpty(app.Configuration["AuthMode"]))
     appInfo["authenticationMode"] = app.Configuration["AuthMode"];
 }
 int appId = (int)appInfo["appid"];
-// The launcher's apps (issue 20): the application and the seed's other applications, each with its own accounts and events.
+// The launcher's apps: the application and the seed's other applications, each with its own accounts and events.
 var apps = new[] { appInfo }.Concat(seed["OtherApplications"]?.AsArray().Select(x => x.AsObject()) ?? Enumerable.Empty<JsonObject>()).ToList();
 var policy = seed["PrivacyPolicy"].AsObject();
 appInfo["PrivacyPolicyId"] = (int)policy["Id"];
@@ -411,7 +411,7 @@ MapAuth("/groupselections/validateandpostgroupselectionresponse", (r, s) =>
     return QuestionOut(q);
 });
 
-// ---- dialogues (issue 10): the event's dialogue items, the answers posted to the dialogue ingestor, their results, and the user state service ----
+// ---- dialogues: the event's dialogue items, the answers posted to the dialogue ingestor, their results, and the user state service ----
 var dialogueAnswers = new List<DialogueAnswer>();
 var userStates = new Dictionary<(int Account, int EventId), JsonNode>();
 IEnumerable<JsonObject> Dialogues(int eventId) => seed["Dialogues"]?.AsArray().Select(d => d.AsObject()).Where(d => (int)d["EventId"] == eventId) ?? Enumerable.Empty<JsonObject>();
@@ -513,7 +513,7 @@ app.MapMethods("/api/UserState/{eventId:int}", new[] { "GET", "POST", "DELETE" }
     }
 });
 
-// ---- tickets, check-in, web access and the pages the in-app browser shows (issue 14) ----
+// ---- tickets, check-in, web access and the pages the in-app browser shows ----
 // The participant's ticket for the session's event; fetching it checks the participant in there. Its QR
 // code (a BMP image) carries the ticket's code. No ticket for the event: an empty one.
 MapAuth("/Ticket/ParticipantCheckIn", (r, s) =>
@@ -600,7 +600,7 @@ app.MapGet("/Files/{name}", (string name) =>
         : Results.File(Encoding.UTF8.GetBytes((string)file["Content"]), (string)file["MimeType"], name);
 });
 
-// ---- test-only (issue 14): who a web page's code signed in, if anyone ----
+// ---- test-only: who a web page's code signed in, if anyone ----
 app.MapGet("/_test/webaccess", (string guid) =>
 {
     lock (gate)
@@ -618,7 +618,7 @@ app.MapGet("/_test/mailbox", (string email) =>
     }
 });
 
-// ---- test-only (issue 4, sign-up): switch the application's authentication mode; no mode = the one it started with ----
+// ---- test-only (sign-up): switch the application's authentication mode; no mode = the one it started with ----
 var seedAuthMode = (string)appInfo["authenticationMode"];
 app.MapPost("/_test/authmode", (string mode) =>
 {
@@ -629,7 +629,7 @@ app.MapPost("/_test/authmode", (string mode) =>
     }
 });
 
-// ---- test-only (issue 4, privacy policy): publish a new version of the policy with the text given; no text = the seed's ----
+// ---- test-only (privacy policy): publish a new version of the policy with the text given; no text = the seed's ----
 var seedPolicy = policy.DeepClone().AsObject();
 app.MapPost("/_test/policy", (string text) =>
 {
@@ -644,7 +644,7 @@ app.MapPost("/_test/policy", (string text) =>
     }
 });
 
-// ---- about the event, my information and notes (issue 13): the participant's own information for the session's event ----
+// ---- about the event, my information and notes: the participant's own information for the session's event ----
 // The seed's rows of the event, those naming a group only for its members, with {FirstName}, {LastName} and
 // {ParticipantId} filled in for the account.
 MapAuth("/Participant/GetMyEventExtraInformation", (r, s) =>
@@ -662,7 +662,7 @@ MapAuth("/Participant/GetMyEventExtraInformation", (r, s) =>
     return new { id = a.Id, ParticipantId = a.Id, ParticipantOwningUserId = a.UserName, ParticipantKeyInformationData = rows };
 });
 
-// ---- agenda (issue 7): the event's sessions with their tracks and tags ----
+// ---- agenda: the event's sessions with their tracks and tags ----
 // Sessions count as changed when the server started; a client that synced after that gets no sessions again.
 MapAuth("/Program/ListProgram", (r, s) =>
 {
@@ -692,7 +692,7 @@ MapAuth("/Program/ListProgram", (r, s) =>
     };
 });
 
-// ---- information (issue 8): the event's information items with their folders; the usage data the app reports ----
+// ---- information: the event's information items with their folders; the usage data the app reports ----
 // Seed items count as changed at start; a sync with modifiedSince gets the items changed after it.
 var usageReports = new List<JsonObject>();
 
@@ -731,7 +731,7 @@ app.MapGet("/_test/usage", (string type) =>
     }
 });
 
-// ---- home items (issue 9): answers to the start page items, kept per participant and event; their results pages ----
+// ---- home items: answers to the start page items, kept per participant and event; their results pages ----
 var brandAnswers = new List<BrandAnswer>();
 
 JsonObject BrandById(string id) => seed["Brands"]?.AsArray().Select(b => b.AsObject()).FirstOrDefault(b => ((int)b["brandId"]).ToString() == id);
@@ -754,7 +754,7 @@ JsonArray BrandsOut(Session s)
     return list;
 }
 
-// The application's brand items (issue 4, home), with their choices; each choice says whether the caller picked it
+// The application's brand items (home), with their choices; each choice says whether the caller picked it
 // (IsSelected 1 or 0) in the event of the session.
 MapAuth("/Brand/GetBrandList", (r, s) => BrandsOut(s));
 
@@ -831,7 +831,7 @@ IResult BrandPage(JsonObject b, Session s, bool mine)
     return Results.Content(html.ToString(), "text/html");
 }
 
-// ---- own profile, account deletion, LinkedIn import, sign-in with Google (issue 12) ----
+// ---- own profile, account deletion, LinkedIn import, sign-in with Google ----
 // Own details: the names are required and an e-mail address may belong to one account only; a photo comes as the
 // multipart file "photo" and is served back under /files/participants/.
 // The bytes of a multipart form's uploaded "photo"; null when none came.
@@ -1078,7 +1078,7 @@ Map("/Client/VerifyAccountConfirmedEmailByAuthService", r =>
     return new { Success = true, ErrorCode = (string)null, AccountResponse = "AccountRecognized", AccountResponseText = "Account recognized", Password = password };
 });
 
-// ---- chat (issue 17): the chat's user token and Firebase sign-in (custom token, refresh), the Realtime Database's
+// ---- chat: the chat's user token and Firebase sign-in (custom token, refresh), the Realtime Database's
 // chats/{base64(user)} and chats/{base64(user)}-sent nodes (read once, or streamed), messages posted through the
 // server, blocks, and the web chat's social token ----
 var chatSeed = seed["Chat"]?.AsObject();
@@ -1295,7 +1295,7 @@ MapAuth("/Social/GetSocialToken", (r, s) =>
     return new { Token = B64("{\"alg\":\"HS256\",\"typ\":\"JWT\"}") + "." + B64(payload) + "." + B64(Hex(16)), Team = "team-" + appId };
 });
 
-// ---- participants, leaderboard and points (issue 11) ----
+// ---- participants, leaderboard and points ----
 // The event's participants: the seed's, and the accounts that joined the event (with their interests there).
 var seedParticipants = seed["Participants"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
 var gamificationRules = seed["GamificationRules"]?.AsArray().Select(x => x.AsObject()).ToList() ?? new List<JsonObject>();
@@ -1408,7 +1408,7 @@ MapAuth("/Analytics/ReportAdvertisementClick", (r, s) =>
     return Result(true);
 });
 
-// ---- session questions and evaluation (issue 15): a session's questions are answered through the dialogue
+// ---- session questions and evaluation: a session's questions are answered through the dialogue
 // ingestor (Route "program", above); its evaluation is posted here ----
 var evaluations = new Dictionary<(int Account, int ProgramId), List<(int QuestionId, string Answer)>>();
 
@@ -1436,7 +1436,7 @@ MapAuth("/Program/PostEvaluationQuestionResponse", (r, s) =>
     return new { Success = true, ErrorOccured = false };
 });
 
-// ---- activity feed (issue 16): the Realtime Database paths the feed reads (activityfeed/{app}/{Base64 of the event
+// ---- activity feed: the Realtime Database paths the feed reads (activityfeed/{app}/{Base64 of the event
 // id}), signed in through the chat's token exchange (above), the posts, likes and comments clients send, the recent
 // interactions with one's own posts ----
 var feedPosts = new List<JsonObject>();
@@ -1726,14 +1726,14 @@ MapAuth("/ActivityFeed/GetActivityFeed", (r, s) =>
     return (object)o;
 });
 
-// ---- launcher (issue 20): the apps a launcher adds by their code or encoded name, named by an id only the server reads ----
+// ---- launcher: the apps a launcher adds by their code or encoded name, named by an id only the server reads ----
 Map("/Client/GetContainerAppByCode", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["Code"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));
 
 Map("/Client/GetAppByEncodedName", r => ContainerApp(apps.FirstOrDefault(x => string.Equals((string)x["EncodedName"], r["code"]?.Trim(), StringComparison.OrdinalIgnoreCase))));
 
 Map("/Client/GetContainerAppInfo", r => (object)apps.FirstOrDefault(x => EncryptedAppId(x) == r["appIdEncrypted"]) ?? NotFound());
 
-// ---- image gallery, live streams and virtual meetings (issue 18): the event's images (thumbnail and original, served
+// ---- image gallery, live streams and virtual meetings: the event's images (thumbnail and original, served
 // here as BMP pictures of the seed's sizes); an event's "LiveStream" in the seed becomes its LiveStreamingDto, starting
 // and ending the seed's hours from the server's start; the other events' streams are off ----
 foreach (var e in events)
@@ -1809,7 +1809,7 @@ static byte[] Bmp(int width, int height)
     return bytes;
 }
 
-// ---- push messages (issue 19): test-only, whose account registered a device's push token, if anyone's ----
+// ---- push messages: test-only, whose account registered a device's push token, if anyone's ----
 app.MapGet("/_test/pushtoken", (string token) =>
 {
     lock (gate)
@@ -1823,7 +1823,7 @@ app.Run();
 
 // ---- helpers ----
 
-// A launcher's look-up of an app (issue 20): whether it is there, and its id as the launcher calls hand it on.
+// A launcher's look-up of an app: whether it is there, and its id as the launcher calls hand it on.
 object ContainerApp(JsonObject a) => new { Success = a != null, ApplicationId = a == null ? null : EncryptedAppId(a) };
 
 string EncryptedAppId(JsonObject a) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("app:" + a["appid"])))[..16];
@@ -1931,7 +1931,7 @@ JsonObject EventOut(JsonObject e, Session s)
     o["GroupSelectionLastModifiedDate"] = questions.Count > 0 ? questions.Max(q => groupUpdated[(int)q["Id"]]) : null;
     o["ParticipantGroups"] = new JsonArray(GroupsOf(s.Account, id).Select(g => (JsonNode)g).ToArray());
     o["IsCheckedIn"] = s.Account.CheckedIn.Contains(id);
-    // The information folders pinned to the drawer (issue 8).
+    // The information folders pinned to the drawer.
     o["PinnedFolders"] = new JsonArray(information.Where(x => (int)x["EventId"] == id).SelectMany(x => x["Folders"]?.AsArray() ?? new JsonArray())
         .Where(f => (bool?)f["PinnedToMenu"] == true).Select(f => (JsonNode)new JsonObject { ["Id"] = (int)f["Id"], ["Name"] = (string)f["Name"], ["Icon"] = (string)f["FontAwesomeIconCode"] }).ToArray());
     return o;

@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 7: the agenda (menu Program) of the seed's Community Meetup - its sessions by day, the
+/// The agenda (menu Program) of the seed's Community Meetup - its sessions by day, the
 /// tag filter, My Program and its reminders.
 /// </summary>
 public class AgendaTests : AppTest

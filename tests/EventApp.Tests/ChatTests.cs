@@ -6,7 +6,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 17: the drawer's chat (the prompt for a profile, the web chat's page and what it asks the
+/// The drawer's chat (the prompt for a profile, the web chat's page and what it asks the
 /// app), the chat service over the Realtime Database, and blocks.
 /// </summary>
 public class ChatTests : AppTest

@@ -8,7 +8,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 10: the dialogues of the seed's Harbour Summit (menu Dialogue) - the list, its folders and
+/// The dialogues of the seed's Harbour Summit (menu Dialogue) - the list, its folders and
 /// filter, each kind of item answered, the results, the linked session and information item, and the
 /// user state posted to the state service.
 /// </summary>

@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 4, job 4: after sign-up the event list; an event found by its code, shown and joined;
+/// After sign-up the event list; an event found by its code, shown and joined;
 /// group questions and interests before the home screen.
 /// </summary>
 public class EventChoiceTests : AppTest

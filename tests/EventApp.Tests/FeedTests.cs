@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 16: the activity feed of the seed's Harbour Summit 2030 (menu Activity Feed): its posts,
+/// The activity feed of the seed's Harbour Summit 2030 (menu Activity Feed): its posts,
 /// a new post, likes and comments.
 /// </summary>
 public class FeedTests : AppTest

@@ -5,7 +5,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 9: the home screen's items (text, single choice, multiple choice, plain) opened from the
+/// The home screen's items (text, single choice, multiple choice, plain) opened from the
 /// joined event's home, their answers posted to the stand-in server and shown again.
 /// </summary>
 public class HomeItemsTests : AppTest

@@ -7,7 +7,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 4, jobs 5 and 6: the home screen of the joined event, and a second start that goes
+/// The home screen of the joined event, and a second start that goes
 /// straight to it.
 /// </summary>
 public class HomeTests : AppTest

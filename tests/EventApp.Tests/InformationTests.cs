@@ -5,7 +5,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 8: the event's information as a user reaches it - menu Information with its folders and
+/// The event's information as a user reaches it - menu Information with its folders and
 /// items, a folder's list and the pager of pages, pinned folders in the drawer, links, files and
 /// places, and the views counted.
 /// </summary>

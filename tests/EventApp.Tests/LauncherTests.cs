@@ -6,7 +6,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 20: the launcher build ("LauncherMode": true) - an app added by its code on the first
+/// The launcher build ("LauncherMode": true) - an app added by its code on the first
 /// start, then My Apps with a second app, opening and switching between them.
 /// </summary>
 public class LauncherTests : AppTest, IDisposable

@@ -4,7 +4,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 18: the image gallery, the live streams and their players (the device's player shows what it plays and its
+/// The image gallery, the live streams and their players (the device's player shows what it plays and its
 /// state; picture-in-picture is a small window the device names), virtual meetings, and the media of sessions and
 /// information.
 /// </summary>

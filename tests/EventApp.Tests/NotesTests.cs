@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 13: about the event and its map, a place on the map, my information, and my notes.
+/// About the event and its map, a place on the map, my information, and my notes.
 /// </summary>
 public class NotesTests : AppTest
 {

@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 11: the event's participants from the menu (search, interest filter), a profile, the
+/// The event's participants from the menu (search, interest filter), a profile, the
 /// leaderboard with a participant's profile and the own points, and points earned from a banner.
 /// The tests share one server, so each signs up under its own name and the lists hold the users of
 /// the other tests too.

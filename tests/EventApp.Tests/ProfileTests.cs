@@ -4,7 +4,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 12: the own profile (details, photo, LinkedIn import, group choices), the settings with the
+/// The own profile (details, photo, LinkedIn import, group choices), the settings with the
 /// policy, deleting my data, and signing in another way.
 /// </summary>
 public class ProfileTests : AppTest

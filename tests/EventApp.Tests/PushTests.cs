@@ -4,7 +4,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 19: push messages - the device's push token registered with the server after log-on, a
+/// Push messages - the device's push token registered with the server after log-on, a
 /// message delivered by the device's push service shown as a notification, and its tap routed to
 /// the start page's item, a dialogue of the current event or another event.
 /// </summary>

@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 15: a session's questions (single choice and text) and its evaluation, from the session's
+/// A session's questions (single choice and text) and its evaluation, from the session's
 /// detail in the agenda of the seed's Community Meetup.
 /// </summary>
 public class SessionQuestionTests : AppTest

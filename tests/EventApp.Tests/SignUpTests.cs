@@ -3,7 +3,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 4, jobs 1-3: sign-up without a password, sign-up with a confirmed e-mail, and the privacy
+/// Sign-up without a password, sign-up with a confirmed e-mail, and the privacy
 /// policy and segment questions, each from the app's first start against the stand-in server.
 /// </summary>
 public class SignUpTests : AppTest

@@ -4,7 +4,7 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// Issue 14: the ticket and its QR code, check-in and web access with the scanner (the device's
+/// The ticket and its QR code, check-in and web access with the scanner (the device's
 /// camera shows it a code), and the in-app browser.
 /// </summary>
 public class TicketTests : AppTest
