@@ -1,7 +1,0 @@
-using SQLiteNetExtensions.Attributes;
-using SQLite;
-using System.Text.Json.Serialization;
-
-namespace RenleDex.Standard.Model
-{
-}
