@@ -237,23 +237,23 @@ namespace RenleDex.ChatLib
                 if (string.IsNullOrEmpty(newestChatMessageId))
                 {
                     // These calls block on .Result, so this method runs the queries synchronously.
-                    var tmp1 = _client.Child("chats").Child(resToGetFrom).OrderByKey().LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
+                    var incomingMessages = _client.Child("chats").Child(resToGetFrom).OrderByKey().LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
                     // Sent messages live in a sibling node named with the "-sent" suffix. They go
                     // into the same result list as incoming ones.
-                    var tmp2 = _client.Child("chats").Child(resToGetFrom + "-sent").OrderByKey().LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
+                    var sentMessages = _client.Child("chats").Child(resToGetFrom + "-sent").OrderByKey().LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
                    
-                    if (tmp2.Count != 0)
+                    if (sentMessages.Count != 0)
                     {
-                        foreach (var tmpmsg in tmp2)
+                        foreach (var tmpmsg in sentMessages)
                         {
                             tmpmsg.Object.Key = tmpmsg.Key;
                             result.Add(tmpmsg.Object);
                         }
-                        latestSentChatMessage = tmp2.Last();
+                        latestSentChatMessage = sentMessages.Last();
                         // The newest sent key becomes the start of the sent stream, so messages
                         // already loaded here are not raised again past that point. StartAt still
                         // includes the row at that key.
-                        newestChatMessageId = tmp2.Last().Key;
+                        newestChatMessageId = sentMessages.Last().Key;
                         _outgoingObservable = _client.Child("chats").Child(resToGetFrom + "-sent").OrderByKey().StartAt(newestChatMessageId).LimitToLast(500).AsObservable<FirebaseChatMessage>();
                     }
                     else
@@ -261,15 +261,15 @@ namespace RenleDex.ChatLib
                         _outgoingObservable = _client.Child("chats").Child(resToGetFrom + "-sent").OrderByKey().LimitToLast(500).AsObservable<FirebaseChatMessage>();
                     }
 
-                    if (tmp1.Count != 0)
+                    if (incomingMessages.Count != 0)
                     {
-                        foreach (var tmpmsg in tmp1)
+                        foreach (var tmpmsg in incomingMessages)
                         {
                             tmpmsg.Object.Key = tmpmsg.Key;
                             result.Add(tmpmsg.Object);
                         }
-                        latestChatMessage = tmp1.Last();
-                        newestChatMessageId = tmp1.Last().Key;
+                        latestChatMessage = incomingMessages.Last();
+                        newestChatMessageId = incomingMessages.Last().Key;
                         if (latestSentChatMessage != null)
                         {
                             // The stream starts from the later of the newest incoming and newest
@@ -291,29 +291,29 @@ namespace RenleDex.ChatLib
                 }
                 else
                 {
-                    var tmp1 = _client.Child("chats").Child(resToGetFrom).OrderByKey().StartAt(newestChatMessageId).LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
-                    var tmp2 = _client.Child("chats").Child(resToGetFrom + "-sent").OrderByKey().LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
+                    var incomingMessages = _client.Child("chats").Child(resToGetFrom).OrderByKey().StartAt(newestChatMessageId).LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
+                    var sentMessages = _client.Child("chats").Child(resToGetFrom + "-sent").OrderByKey().LimitToLast(500).OnceAsync<FirebaseChatMessage>().Result;
                    
-                    if (tmp2.Count != 0)
+                    if (sentMessages.Count != 0)
                     {
-                        foreach (var tmpmsg in tmp2)
+                        foreach (var tmpmsg in sentMessages)
                         {
                             tmpmsg.Object.Key = tmpmsg.Key;
                             result.Add(tmpmsg.Object);
                         }
-                        latestSentChatMessage = tmp2.Last();
-                        newestChatMessageId = tmp2.Last().Key;
+                        latestSentChatMessage = sentMessages.Last();
+                        newestChatMessageId = sentMessages.Last().Key;
                     }
 
-                    if (tmp1.Count != 0)
+                    if (incomingMessages.Count != 0)
                     {
-                        foreach (var tmpmsg in tmp1)
+                        foreach (var tmpmsg in incomingMessages)
                         {
                             tmpmsg.Object.Key = tmpmsg.Key;
                             result.Add(tmpmsg.Object);
                         }
-                        latestChatMessage = tmp1.Last();
-                        newestChatMessageId = tmp1.Last().Key;
+                        latestChatMessage = incomingMessages.Last();
+                        newestChatMessageId = incomingMessages.Last().Key;
                         if (latestSentChatMessage != null)
                         {
                             if (latestSentChatMessage.Object.Time > latestChatMessage.Object.Time)

@@ -37,7 +37,6 @@ using EventApp.Core;
 using RenleDex.Standard;
 using Android.App;
 using RenleDex.Standard.HelperClasses;
-using Network = EventApp.Core.Utils;
 using ApplicationInformation = RenleDex.Standard.Model.ApplicationInformation;
 using Permission = Android.Content.PM.Permission;
 using EventApp.CustomAndHud;
@@ -318,7 +317,7 @@ namespace EventApp
                                             AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken"), _authToken);
                                             if (loginModel.Valid)
                                             {
-                                                if (Network.IsLauncherApp())
+                                                if (Utils.IsLauncherApp())
                                                 {
                                                     LauncherApp.AddAppToMyApps(LauncherPreferences.getInstance().CurrentApp);
                                                     LauncherApp.UpdateMyAppStatusInDB(Convert.ToString(_appId), true);

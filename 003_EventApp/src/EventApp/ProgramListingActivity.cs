@@ -352,25 +352,25 @@ namespace EventApp
                 txtFilterIconRed.Visibility = ViewStates.Visible;
                 txtFilterCount.Text = checkedcount.ToString();
                 tabLayout.GetTabAt(0).SetText(Resources.GetString(Resource.String.renledex_str_my_program_filter));
-                var tfaged = new System.Text.StringBuilder("");
-                string successclre = findTagsCheck.Replace("'", "");
-                var tagIds = successclre.Split(',');
+                var selectedTagNames = new System.Text.StringBuilder("");
+                string tagIdList = findTagsCheck.Replace("'", "");
+                var tagIds = tagIdList.Split(',');
                 for (var i = 0; i < tagIds.Length; i++)
                 {
                     // A stored id that no longer matches a tag adds an empty name, but its
                     // separator is still appended.
-                    tfaged.Append((listTags.FirstOrDefault(x => x.Id.ToString() == tagIds[i]) != null ? listTags.FirstOrDefault(x => x.Id.ToString() == tagIds[i]).TagName : string.Empty));
-                    tfaged.Append(" , ");
+                    selectedTagNames.Append((listTags.FirstOrDefault(x => x.Id.ToString() == tagIds[i]) != null ? listTags.FirstOrDefault(x => x.Id.ToString() == tagIds[i]).TagName : string.Empty));
+                    selectedTagNames.Append(" , ");
                 }
 
                 // Removes two of the three characters in the trailing " , ", which leaves a
                 // trailing space. For example, "A , B , " becomes "A , B ".
-                if (tfaged.ToString().EndsWith(" , "))
+                if (selectedTagNames.ToString().EndsWith(" , "))
                 {
-                    tfaged.Remove(tfaged.Length - 3, 2);
+                    selectedTagNames.Remove(selectedTagNames.Length - 3, 2);
                 }
 
-                clearAllFilterText.Text = Resources.GetString(Resource.String.renledex_str_clear_filter) + " " + tfaged.ToString();
+                clearAllFilterText.Text = Resources.GetString(Resource.String.renledex_str_clear_filter) + " " + selectedTagNames.ToString();
                 clearAllFilterText.Ellipsize = TextUtils.TruncateAt.End;
                 clearAllFilterText.SetSingleLine(false);
                 clearAllFilterText.SetMaxLines(2);

@@ -114,8 +114,8 @@ namespace EventApp.DialogueViews
             // launch the bundle is null and the constructor value is kept.
             if (savedInstanceState != null && !savedInstanceState.IsEmpty && savedInstanceState.ContainsKey(CONTENT_KEY))
             {
-                var thongdiep = JsonConvert.DeserializeObject(savedInstanceState.GetString(CONTENT_KEY),typeof(DialogueItemModel)) as DialogueItemModel;
-                Dialogueitem = thongdiep;
+                var restoredItem = JsonConvert.DeserializeObject(savedInstanceState.GetString(CONTENT_KEY),typeof(DialogueItemModel)) as DialogueItemModel;
+                Dialogueitem = restoredItem;
             }
             InitViews(view);
 
