@@ -163,35 +163,28 @@ namespace RenleDex.Standard.DB
         }
         public ProgramItems GetItemFromProgramList(int programItemId, int eventId)
         {
-            var item = GetRecord<ProgramItems>(x => x.Id == programItemId, ConstantsHelper.ProgramItemsStoreName);
-            return item;
+            return GetRecord<ProgramItems>(x => x.Id == programItemId, ConstantsHelper.ProgramItemsStoreName);
         }
         public async Task<List<TrackInformations>> GetProgramTracksForEvent(int eventId)
         {
-            var tInfos = await GetRecords<TrackInformations>(x => x.EventId == eventId);
-            return tInfos;
+            return await GetRecords<TrackInformations>(x => x.EventId == eventId);
         }
         public async Task<List<ProgramItems>> GetMyProgramItems(int eventId)
         {
-            int eventid = Convert.ToInt32(eventId);
-            var pItems = await GetRecords<ProgramItems>(x => x.EventId == eventid && x.MyProgram == true, ConstantsHelper.ProgramItemsStoreName);
-            return pItems;
+            return await GetRecords<ProgramItems>(x => x.EventId == eventId && x.MyProgram == true, ConstantsHelper.ProgramItemsStoreName);
         }
         public async Task<List<Tags>> GetTagsForEvent(int eventId)
         {
-            var tags = (await GetRecords<Tags>(x => x.EventId == eventId, ConstantsHelper.TagsStoreName)).OrderBy(x => x.TagName).ToList();
-            return tags;
+            return (await GetRecords<Tags>(x => x.EventId == eventId, ConstantsHelper.TagsStoreName)).OrderBy(x => x.TagName).ToList();
         }
 
         public async Task<List<ProgramMedia>> GetProgramMedia(int programId)
         {
-            var pMedias = await GetRecords<ProgramMedia>(x => x.ProgramId == programId);
-            return pMedias;
+            return await GetRecords<ProgramMedia>(x => x.ProgramId == programId);
         }
         public async Task<List<ProgramCustomCategories>> GetProgramCustomCategories(int programId)
         {
-            var pMedias = await GetRecords<ProgramCustomCategories>(x => x.programId == programId);
-            return pMedias;
+            return await GetRecords<ProgramCustomCategories>(x => x.programId == programId);
         }
         public ParticipantQuestions GetProgramQuestion(int eventId, int progQuestionId)
         {

@@ -93,7 +93,7 @@ namespace EventApp
                             var text = txtTitle.Text.ToString().Trim().Replace("\n", "");
                             int length = text.Length;
                             string[] strArray = text.Split(' ');
-                            int count = (int)strArray.Length;
+                            int count = strArray.Length;
                             float displaydensity = this.Resources.DisplayMetrics.Density;
                             // Titles of 25 characters or fewer get a fixed size, smaller on
                             // screens with density of 2 or less; for example a density of 1.5

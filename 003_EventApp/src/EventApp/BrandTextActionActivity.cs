@@ -49,8 +49,8 @@ namespace EventApp
                 var App_ID = SecureStorageWrapper.GetCurrentAppId().Result;
                 if (App_ID != null)
                 {
-                    AuthToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)App_ID, "AuthToken")).Result;
-                    var Event_ID = SecureStorageWrapper.GetEventId((int)App_ID).Result;
+                    AuthToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(App_ID, "AuthToken")).Result;
+                    var Event_ID = SecureStorageWrapper.GetEventId(App_ID).Result;
 
                     var eventdata = RenleDex.Standard.DB.EventSQLClient.GetInstance(Util.DBManagerParams).GetEventFromEventList(Event_ID).Result;
 
@@ -157,9 +157,9 @@ namespace EventApp
 
                     float fontScale = Resources.Configuration.FontScale;
                     var metrics = Resources.DisplayMetrics;
-                    var isdecr = Util.IsTablet(this, metrics);
+                    var isTablet = Util.IsTablet(this, metrics);
 
-                    if (!isdecr)
+                    if (!isTablet)
                     {
                         txtTitle.Post(() =>
                         {

@@ -94,7 +94,7 @@ namespace EventApp
                 if (appId == null)
                     return;
 
-                _appId = (int)appId;
+                _appId = appId;
                 _eventId = SecureStorageWrapper.GetEventId(_appId).Result;
                 _currentEventInfo = EventSQLClient.GetInstance(Util.DBManagerParams).GetEventFromEventList(_eventId).Result;
                 _authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(_appId, "AuthToken")).Result;

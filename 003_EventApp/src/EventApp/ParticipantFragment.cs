@@ -636,9 +636,9 @@ namespace EventApp
                 Dialog dialogAction = new Dialog(Activity);
                 dialogAction.RequestWindowFeature((int)WindowFeatures.NoTitle);
                 dialogAction.SetContentView(Resource.Layout.item_action_dialog);
-                Button btn_Call = (Button)dialogAction.FindViewById<Button>(Resource.Id.dialog_btnCall);
-                Button btn_Text = (Button)dialogAction.FindViewById<Button>(Resource.Id.dialog_btnSms);
-                Button btn_Cancel = (Button)dialogAction.FindViewById<Button>(Resource.Id.dialog_btnCancel);
+                Button btn_Call = dialogAction.FindViewById<Button>(Resource.Id.dialog_btnCall);
+                Button btn_Text = dialogAction.FindViewById<Button>(Resource.Id.dialog_btnSms);
+                Button btn_Cancel = dialogAction.FindViewById<Button>(Resource.Id.dialog_btnCancel);
 
                 btn_Call.Text = Resources.GetString(Resource.String.button_call);
                 btn_Text.Text = Resources.GetString(Resource.String.button_text);

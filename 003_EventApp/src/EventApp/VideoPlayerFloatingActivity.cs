@@ -477,7 +477,7 @@ namespace EventApp
 							// the browser.
 							Finish();
 							var intent = new Intent(this, typeof(QRScannerActivity));
-							intent.PutExtra(ExtraConstants.EntityId.Value, (int)0);
+							intent.PutExtra(ExtraConstants.EntityId.Value, 0);
 							intent.PutExtra(ExtraConstants.EventId.Value, _eventId);
 							intent.PutExtra(ExtraConstants.OverrideBackButton.Value, true);
 							intent.PutExtra(ExtraConstants.WebAccess.Value, true);
@@ -536,7 +536,7 @@ namespace EventApp
 				{
 					Finish();
 					Intent intent = new Intent(this, typeof(QRScannerActivity));
-					intent.PutExtra(ExtraConstants.EntityId.Value, (int)0);
+					intent.PutExtra(ExtraConstants.EntityId.Value, 0);
 					intent.PutExtra(ExtraConstants.EventId.Value, _eventId);
 					intent.PutExtra(ExtraConstants.OverrideBackButton.Value, true);
 					intent.PutExtra(ExtraConstants.WebAccess.Value, true);

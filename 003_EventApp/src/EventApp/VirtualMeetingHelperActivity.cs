@@ -102,7 +102,7 @@ namespace EventApp
 				{
 					Finish();
 					Intent intent = new Intent(this, typeof(QRScannerActivity));
-					intent.PutExtra(ExtraConstants.EntityId.Value, (int)0);
+					intent.PutExtra(ExtraConstants.EntityId.Value, 0);
 					intent.PutExtra(ExtraConstants.EventId.Value, GlobleEventId);
 					intent.PutExtra(ExtraConstants.OverrideBackButton.Value, true);
 					intent.PutExtra(ExtraConstants.WebAccess.Value, true);

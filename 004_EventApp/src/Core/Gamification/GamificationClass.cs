@@ -148,7 +148,7 @@ namespace EventApp.Core.Gamification
             if (appId == null) { return false; }
 
             var defaultSetTo = "1";
-            var threshHoldNumberString = HelperClasses.SecureStorageWrapper.Get(HelperClasses.SecureStorageWrapper.GetFormattedKey((int)appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT)).Result;
+            var threshHoldNumberString = HelperClasses.SecureStorageWrapper.Get(HelperClasses.SecureStorageWrapper.GetFormattedKey(appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT)).Result;
             // The stored counter is a milestone multiple. A missing or unparsable value starts at
             // 1.
             if (!int.TryParse(threshHoldNumberString, out int threshHoldNumber))
@@ -166,13 +166,13 @@ namespace EventApp.Core.Gamification
                 // with a threshold of 100 and 250 points, 250 / 100 = 2 and the counter is stored
                 // as 3, so the next message comes at 300.
                 var newThreshHoldSetTo = userPoints / Utils.PointsMessageThreshold;
-                HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey((int)appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), (newThreshHoldSetTo + 1));
+                HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey(appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), (newThreshHoldSetTo + 1));
                 return true;
             }
             else
             {
                 // Writes the counter back so that the default of 1 is persisted.
-                HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey((int)appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), threshHoldNumber);
+                HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey(appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), threshHoldNumber);
                 return false;
             }
         }
@@ -250,7 +250,7 @@ namespace EventApp.Core.Gamification
                 var appId = HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
                 if (appId != null)
                 {
-                    HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey((int)appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), "1");
+                    HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey(appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), "1");
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace EventApp.Core.Gamification
                 var appId = HelperClasses.SecureStorageWrapper.GetCurrentAppId().Result;
                 if (appId != null)
                 {
-                    HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey((int)appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), "1");
+                    HelperClasses.SecureStorageWrapper.Set(HelperClasses.SecureStorageWrapper.GetFormattedKey(appId, eventId, HelperClasses.SecureStorageKey.CURRENTPOINTS_COUNT), "1");
                 }
 
                 //Update local

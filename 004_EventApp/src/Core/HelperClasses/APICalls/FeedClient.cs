@@ -42,7 +42,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -122,18 +122,18 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return;
             }
 
-            var eventId = SecureStorageWrapper.GetEventId((int)applicationInstanceId).Result;
+            var eventId = SecureStorageWrapper.GetEventId(applicationInstanceId).Result;
             if (eventId == null)
             {
                 return;
             }
-            var participantId = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.ParticipantId)).Result;
+            var participantId = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.ParticipantId)).Result;
 
             if (!int.TryParse(participantId, out var result))
                 return;
@@ -156,13 +156,13 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 // On reload the stored cursor is cleared before fetching, so the page always
                 // starts from the beginning.
-                SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.LastMessageId), lastMessageId);
+                SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.LastMessageId), lastMessageId);
                 lastMessageId = string.Empty;
             }
             else {
-                lastMessageId = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.LastMessageId)).Result;
+                lastMessageId = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.LastMessageId)).Result;
             }
-            var eventId = SecureStorageWrapper.GetEventId((int)applicationInstanceId).Result;
+            var eventId = SecureStorageWrapper.GetEventId(applicationInstanceId).Result;
             if (eventId == null)
             {
                 return null;
@@ -175,7 +175,7 @@ namespace EventApp.Core.HelperClasses.APICalls
 
             // The cursor is overwritten even when FeedDelegate is null, in which case
             // tempMessageId stays empty and the next call starts from the first page again.
-            SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.LastMessageId), tempMessageId);
+            SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.LastMessageId), tempMessageId);
 
             // Always returns a collection, empty when no posts came back. Only a missing app id or
             // event id yields null.
@@ -199,14 +199,14 @@ namespace EventApp.Core.HelperClasses.APICalls
             string lastMessageId = string.Empty;
             if (reload)
             {
-                SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.LastMessageId), lastMessageId);
+                SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.LastMessageId), lastMessageId);
                 lastMessageId = string.Empty;
             }
             else
             {
-                lastMessageId = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.LastMessageId)).Result;
+                lastMessageId = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.LastMessageId)).Result;
             }
-            var eventId = SecureStorageWrapper.GetEventId((int)applicationInstanceId).Result;
+            var eventId = SecureStorageWrapper.GetEventId(applicationInstanceId).Result;
             if (eventId == null)
             {
                 return null;
@@ -217,7 +217,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             // Page size 10. The stored cursor is advanced by this call as well, so LoadPosts and
             // LoadActivityPosts share one cursor per app instance.
             var posts = FeedDelegate?.ReceiveFeeds(10, lastMessageId, Convert.ToInt32(eventId), out tempMessageId);
-            SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.LastMessageId), tempMessageId);
+            SecureStorageWrapper.Set(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.LastMessageId), tempMessageId);
             if (posts != null)
                 return posts;
             return null;
@@ -229,7 +229,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -245,7 +245,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -260,7 +260,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -275,7 +275,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -290,7 +290,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -309,7 +309,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -345,7 +345,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
@@ -419,7 +419,7 @@ namespace EventApp.Core.HelperClasses.APICalls
             {
                 return null;
             }
-            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey((int)applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
+            var authToken = SecureStorageWrapper.Get(SecureStorageWrapper.GetFormattedKey(applicationInstanceId, SecureStorageWrapper.AuthTokenKey)).Result;
             if (string.IsNullOrEmpty(authToken))
             {
                 return null;
