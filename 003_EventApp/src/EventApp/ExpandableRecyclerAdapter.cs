@@ -183,7 +183,7 @@ namespace EventApp
                         }
                         // Request code 555 lets the activity tell this result apart when the
                         // detail screen closes.
-                        context.StartActivityForResult(intent, 555);
+                        context.StartActivityForResult(intent, ProgramListingActivity.PROGRAMREQUESTCODE);
                     }
 
                     context.OverridePendingTransition(Resource.Animation.SlideInFromRight, Resource.Animation.SlideOutToLeft);

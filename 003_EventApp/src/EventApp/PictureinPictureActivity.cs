@@ -480,8 +480,8 @@ namespace EventApp
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
-            // 7 matches SCANNER_REQUEST; other codes go to the base handler.
-            if (requestCode == 7)
+            // Other codes than SCANNER_REQUEST go to the base handler.
+            if (requestCode == SCANNER_REQUEST)
             {
                 bool isGranted = true;
                 // Any denied entry fails the request. An empty result, such as a cancelled dialog,

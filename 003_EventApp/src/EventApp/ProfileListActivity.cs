@@ -647,7 +647,7 @@ namespace EventApp
                                                 // choice Id found at index 0 selects position 1. An
                                                 // Id that is not found gives -1 + 1 = 0, which
                                                 // leaves the placeholder selected.
-                                                spinner.SetSelection((int)(item.Choices.FindIndex(x => x.Id == item.SelectedChoice) + 1));
+                                                spinner.SetSelection(item.Choices.FindIndex(x => x.Id == item.SelectedChoice) + 1);
                                             }
                                             spinner.ItemSelected += spinner_ItemSelected;
                                             spinner.SetBackgroundResource(Resource.Drawable.cell_np);
@@ -1453,7 +1453,7 @@ namespace EventApp
         {
             // Code 4 answers the camera request, which may include storage permissions below API
             // 29. The camera is only opened once every result is granted.
-            if (requestCode == 4)
+            if (requestCode == STORAGE_REQUEST_CAMERA)
             {              
                 var status = true;
 
@@ -1514,9 +1514,9 @@ namespace EventApp
                     SettingHelper.GotoSetting(this, Resources.GetString(Resource.String.please_allow_camera_permission));
                 }
             }
-            else if (requestCode == 2)
+            else if (requestCode == STORAGE_REQUEST)
             {
-                // Code 2 is shared by the licence PDF flow and the gallery. The flag tells them
+                // STORAGE_REQUEST is shared by the licence PDF flow and the gallery. The flag tells them
                 // apart.
                 if (BaseActivityHelper.isLicenceSlicked)
                 {
@@ -1605,7 +1605,7 @@ namespace EventApp
                         }
 
                         // ignore this warning as we are checking sdk version @checkSelfPermission
-                        ActivityCompat.RequestPermissions(this, listPermissionsNeeded.ToArray(), 5);
+                        ActivityCompat.RequestPermissions(this, listPermissionsNeeded.ToArray(), STORAGE_REQUEST_GALLERY);
                     }
                 }
             }
@@ -1633,7 +1633,7 @@ namespace EventApp
                 }
 
                 // ignore this warning as we are checking sdk version @checkSelfPermission
-                ActivityCompat.RequestPermissions(this, listPermissionsNeeded.ToArray(), 2);
+                ActivityCompat.RequestPermissions(this, listPermissionsNeeded.ToArray(), STORAGE_REQUEST);
             }
             else
             {
