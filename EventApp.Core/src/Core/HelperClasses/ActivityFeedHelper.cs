@@ -73,16 +73,16 @@ namespace EventApp.Core.HelperClasses
                 // initials. It must come first because the next check reads feedModel.
                 if (p == null && feedModel == null && myinfo != null)
                 {
-                    return InitialOf(myinfo.FirstName) + InitialOf(myinfo.LastName);
+                    return Utils.GetNameInitials(myinfo.FirstName, myinfo.LastName);
                 }
 
                 if (feedModel.ParticipantId == myinfo.Id)
                 {
-                    return InitialOf(myinfo.FirstName) + InitialOf(myinfo.LastName);
+                    return Utils.GetNameInitials(myinfo.FirstName, myinfo.LastName);
                 }
                 else
                 {
-                    return InitialOf(p.FirstName) + InitialOf(p.LastName);
+                    return Utils.GetNameInitials(p.FirstName, p.LastName);
                 }
             }
             catch (Exception e)
@@ -212,8 +212,8 @@ namespace EventApp.Core.HelperClasses
                                 Timestamp = cc.CreatedOn.ToLocalTime(),
                                 CreatedOn = cc.CreatedOn,
                                 ParticipantInitials = cc.participantId == myInfo.Id ?
-                                    InitialOf(myInfo.FirstName) + InitialOf(myInfo.LastName)
-                                    : InitialOf(p.FirstName) + InitialOf(p.LastName),
+                                    Utils.GetNameInitials(myInfo.FirstName, myInfo.LastName)
+                                    : Utils.GetNameInitials(p.FirstName, p.LastName),
                                 HasParticipantTitleAndCompany = !GetTitleAndCompany(p).Equals(string.Empty),
                                 HasNoParticipantImage = cc.participantId == myInfo.Id ?
                                 string.IsNullOrEmpty(myInfo.IconUrl) ? true : false :
@@ -282,8 +282,8 @@ namespace EventApp.Core.HelperClasses
                                 Timestamp = cc.CreatedOn.ToLocalTime(),
                                 CreatedOn = cc.CreatedOn,
                                 ParticipantInitials = cc.participantId == myInfo.Id ?
-                                    InitialOf(myInfo.FirstName) + InitialOf(myInfo.LastName)
-                                    : InitialOf(p.FirstName) + InitialOf(p.LastName),
+                                    Utils.GetNameInitials(myInfo.FirstName, myInfo.LastName)
+                                    : Utils.GetNameInitials(p.FirstName, p.LastName),
                                 HasParticipantTitleAndCompany = !GetTitleAndCompany(p).Equals(string.Empty),
                                 HasNoParticipantImage = cc.participantId == myInfo.Id ?
                                 string.IsNullOrEmpty(myInfo.IconUrl) ? true : false :
@@ -357,11 +357,6 @@ namespace EventApp.Core.HelperClasses
                 }
             }
             return false;
-        }
-
-        private static string InitialOf(string name)
-        {
-            return string.IsNullOrEmpty(name) ? string.Empty : name.ToUpper().Substring(0, 1);
         }
 
 

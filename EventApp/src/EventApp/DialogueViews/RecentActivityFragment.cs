@@ -200,7 +200,7 @@ namespace EventApp.DialogueViews
                                     TimeSinceLastPost = Ctx.GetTimeSinceLastPost(maxInteraction.TimeStamp.ToLocalTime()),
                                     PostId = maxInteraction.ActivityFeedId,
                                     HasNoParticipantImage = string.IsNullOrEmpty(Participant.IconUrl) ? true : false,
-                                    ParticipantInitials = (string.IsNullOrEmpty(Participant.FirstName) ? string.Empty : Participant.FirstName.ToUpper().Substring(0, 1)) + (string.IsNullOrEmpty(Participant.LastName) ? string.Empty : Participant.LastName.ToUpper().Substring(0, 1)),
+                                    ParticipantInitials = Core.Utils.GetNameInitials(Participant.FirstName, Participant.LastName),
                                 });
                             }
                         }
