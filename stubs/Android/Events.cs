@@ -16,17 +16,13 @@ namespace AndroidX.RecyclerView.Widget
 {
     public partial class RecyclerView
     {
-        readonly System.Collections.Generic.List<ItemDecoration> itemDecorations = new System.Collections.Generic.List<ItemDecoration>();
+        public void AddItemDecoration(ItemDecoration decor)
+        {
+        }
 
-        public void AddItemDecoration(ItemDecoration decor) => itemDecorations.Add(decor);
-
-        public void RemoveItemDecoration(ItemDecoration decor) => itemDecorations.Remove(decor);
-
-        public void RemoveItemDecorationAt(int index) => itemDecorations.RemoveAt(index);
-
-        public ItemDecoration GetItemDecorationAt(int index) => itemDecorations[index];
-
-        public int ItemDecorationCount => itemDecorations.Count;
+        public void RemoveItemDecoration(ItemDecoration decor)
+        {
+        }
 
         public void ScrollToPosition(int position)
         {

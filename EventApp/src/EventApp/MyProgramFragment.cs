@@ -23,6 +23,7 @@ namespace EventApp
     public class MyProgramFragment : Fragment
     {
         RecyclerView recyclerView;
+        private RecyclerWithExpandableView.CustomView.HeaderItemDecoration headerItemDecoration;
         List<ProgramItemVM> programItemVms;
         ProgramListingActivity ctx;
         TextView programAllPlaceholder;
@@ -106,12 +107,9 @@ namespace EventApp
             var selectedTags = AndroidSecureStorage.GetInstance().GetString(AndroidSecureStorage.GetFormattedAppString(_appId, "SelectedTags")).Result;
             var itemListNew = new ExpandableRecyclerAdapter(ctx, programItemVms, _eventId, _appId, selectedTags, _authToken, ProgramItemVM.ProgramFragmentType.MyProgram, _eventInfo);
             recyclerView.SetAdapter(itemListNew);
-            for (int d = recyclerView.ItemDecorationCount - 1; d >= 0; d--)
-            {
-                if (recyclerView.GetItemDecorationAt(d) is RecyclerWithExpandableView.CustomView.HeaderItemDecoration)
-                    recyclerView.RemoveItemDecorationAt(d);
-            }
-            recyclerView.AddItemDecoration(new RecyclerWithExpandableView.CustomView.HeaderItemDecoration(itemListNew));
+            if (headerItemDecoration != null) recyclerView.RemoveItemDecoration(headerItemDecoration);
+            headerItemDecoration = new RecyclerWithExpandableView.CustomView.HeaderItemDecoration(itemListNew);
+            recyclerView.AddItemDecoration(headerItemDecoration);
             var currentdate = DateTime.Now.ToString("dd MM yyyy");
 
             // Zero means no position is remembered yet, so the next session is searched; any other
