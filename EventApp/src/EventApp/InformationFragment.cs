@@ -472,7 +472,8 @@ namespace EventApp
                                     Task.Run(async () =>
                                     {
                                         //Get all linked Attendees records
-                                        linkedParticipants = participants.Where(x => Regex.Split(itemDetail.LinkedParticipantsIdsString, @"[^\w-]+").Contains(x.Id.ToString())).ToList();
+                                        var linkedIds = Regex.Split(itemDetail.LinkedParticipantsIdsString, @"[^\w-]+");
+                                        linkedParticipants = participants.Where(x => linkedIds.Contains(x.Id.ToString())).ToList();
 
                                         foreach (var item in linkedParticipants)
                                         {
