@@ -63,11 +63,7 @@ namespace Android.OS
 
             public void Acquire() => Held++;
 
-            public void Acquire(long timeout)
-            {
-                Held++;
-                System.Threading.Tasks.Task.Delay(TimeSpan.FromMilliseconds(timeout)).ContinueWith(_ => Held--);
-            }
+            public void Acquire(long timeout) => Held++;
         }
     }
 }
