@@ -196,6 +196,8 @@ namespace RenleDex.Standard.Api
                             else
                             {
                                 existingQuestionItem = await UpdateGroupSelectionOptionToDB(QuestionItem, existingQuestionItem);
+                                // Options the store lacks are added, as the device path does above.
+                                existingQuestionItem.GroupSelectionOptions.AddRange(QuestionItem.GroupSelectionOptions.Where(x => !existingQuestionItem.GroupSelectionOptions.Any(e => e.Id == x.Id)));
                                 DBClient.UpdateRecord(existingQuestionItem, ConstantsHelper.GroupSelectionQuestionStoreName);
                             }
                         }
@@ -232,9 +234,8 @@ namespace RenleDex.Standard.Api
             {
                 Console.WriteLine("An Exception occured in GetUserResponses " + e.Message);
             }
-            // If the request throws, the empty list made above is returned. If the server returns
-            // null, this line throws.
-            return groupSelectionUserResponse.ToList();
+            // If the request throws or the server returns null, an empty list is returned.
+            return groupSelectionUserResponse?.ToList() ?? new();
         }
 
         private async Task SyncUpdatedOptionForGroupQuestion(List<GroupSelectionQuestionResponse> groupSelectionUserResponse)
@@ -291,8 +292,7 @@ namespace RenleDex.Standard.Api
 
         /// <summary>
         /// Copies the server fields onto each stored option that has the same id. The store keeps
-        /// its own options, and options the server lacks make FirstOrDefault return null, which
-        /// throws.
+        /// its own options, and an option the server no longer sends is left as stored.
         /// </summary>
         private async Task<GroupSelections> UpdateGroupSelectionOptionToDB(GroupSelections QuestionItem, GroupSelections existingQuestionItem)
         {
@@ -300,6 +300,8 @@ namespace RenleDex.Standard.Api
             // the caller.
             foreach (GroupSelectionOptions exisitingOption in existingQuestionItem.GroupSelectionOptions)
             {
+                if (!QuestionItem.GroupSelectionOptions.Any(x => x.Id == exisitingOption.Id))
+                    continue;
                 exisitingOption.AssignedGroupId = QuestionItem.GroupSelectionOptions.FirstOrDefault(x => x.Id == exisitingOption.Id).AssignedGroupId;
                 exisitingOption.AssignedGroupName = QuestionItem.GroupSelectionOptions.FirstOrDefault(x => x.Id == exisitingOption.Id).AssignedGroupName;
                 exisitingOption.IsLimitSeat = QuestionItem.GroupSelectionOptions.FirstOrDefault(x => x.Id == exisitingOption.Id).IsLimitSeat;
