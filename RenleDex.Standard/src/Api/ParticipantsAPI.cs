@@ -275,6 +275,10 @@ namespace RenleDex.Standard.Api
                         var interest = await DBClient.GetRecords<ParticipantInterest>(x => x.ParticipantId == participant.Id, ConstantsHelper.ParticipantInterestStoreName);
                         DBClient.DeleteRecordsByIds<ParticipantInterest>(interest.Select(x => x.Id).ToList(), ConstantsHelper.ParticipantInterestStoreName);
                     }
+                    else
+                    {
+                        DBClient.DeleteRecordsWithoutChildren<ParticipantInterest>(x => x.EventId == eventId && x.ParticipantId == participant.Id);
+                    }
                     if (participant.ParticipantGroups?.Any() ?? false)
                     {
                         participant.ParticipantstringGroups = string.Join(";", participant.ParticipantGroups);
@@ -296,6 +300,12 @@ namespace RenleDex.Standard.Api
                             {
                                 DBClient.AddRecord(intestModel, ConstantsHelper.ParticipantInterestStoreName);
                             }
+                        }
+                        // The device store takes the interest rows in one batch, after the old
+                        // rows of this participant and event were cleared above.
+                        if (platform == Platform.XAMARIN)
+                        {
+                            DBClient.AddRecords(participantinterests, "");
                         }
                     }                   
                     // The local IsFavorite and Note are kept over the server values for the same
