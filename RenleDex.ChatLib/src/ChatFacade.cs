@@ -220,7 +220,8 @@ namespace RenleDex.ChatLib
 
         /// <summary>
         /// Fills result with up to 500 sent and 500 incoming messages, then subscribes both streams
-        /// to NewMessage. Errors in either stage are swallowed, and it always returns true.
+        /// to NewMessage. It returns false when the queries fail; an error while subscribing is
+        /// swallowed.
         /// </summary>
         private bool SetupListener(string newestChatMessageId)
         {
@@ -329,10 +330,11 @@ namespace RenleDex.ChatLib
             }
             catch (Exception)
             {
+                // A failed query, for example on a network error or a refused token, ends the
+                // setup with false and subscribes nothing.
+                return false;
             }
 
-            // Runs even when the setup above threw. In that case one observable can still be null,
-            // and the Subscribe call then throws into the empty catch.
             try
             {
                 IncUnsubscriber = _incomingObservable.Subscribe(x =>

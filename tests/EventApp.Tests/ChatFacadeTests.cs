@@ -9,8 +9,9 @@ using Xunit;
 namespace EventApp.Tests;
 
 /// <summary>
-/// The standard library's chat entry on its own, as examples/ChatFacade uses it, against the
-/// stand-in server's token exchange and Realtime Database paths.
+/// The standard library's chat entry on its own, as examples/ChatFacade uses it, and the chat
+/// library's that the app's chat service starts, against the stand-in server's token exchange and
+/// Realtime Database paths.
 /// </summary>
 public class ChatFacadeTests : AppTest
 {
@@ -62,5 +63,26 @@ public class ChatFacadeTests : AppTest
         var error = await Assert.ThrowsAsync<Exception>(() => ChatOf("nobody").InitChat("not-a-session", null));
 
         Assert.Equal("Failed to initiate messenger", error.Message);
+    }
+
+    [Fact]
+    public async Task TheChatLibrarysStartFailsWhenItsQueriesFail()
+    {
+        var registration = RegistrationAPI.GetInstance(dbParams);
+        var account = await registration.RegisteringWithoutUandP(AppSettings.Current.AppId.ToString(), "Cy", "Example");
+        var token = (await registration.Login(AppSettings.Current.AppId.ToString(), account.Username, account.Password)).SessionIdentifier;
+        var chat = new RenleDex.ChatLib.ChatFacade(new RenleDex.ChatLib.ChatSettings
+        {
+            AppId = AppSettings.Current.AppId,
+            UserId = account.Username,
+            RenleDexBaseUrl = LocalSettings.Url,
+            // No database answers here, so each query of the start fails.
+            FirebaseBaseUrl = LocalSettings.Url + "/no-database/",
+            FirebaseApiKey = AppSettings.Current.FirebaseApiKey,
+            FirebaseTokenUrl = AppSettings.Current.FirebaseTokenUrl
+        });
+
+        Assert.False(await chat.InitChat(token, null));
+        Assert.Null(chat.IncUnsubscriber);
     }
 }
