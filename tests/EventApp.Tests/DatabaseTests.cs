@@ -162,6 +162,22 @@ public class DBVersionChainTests : FreshHome
         Assert.Equal((61, "Ada"), current.Table<M.Participant>().Select(p => (p.Id, p.FirstName)).Single());
         Assert.Equal((61, 7), current.Table<M.ParticipantEventRelation>().Select(r => (r.ParticipantId, r.EventId)).Single());
     }
+
+    [Fact]
+    public void AVersion38FileWhoseColumnsAVersion39StepAddedKeepsItsInformationItems()
+    {
+        // A version 39 step that stopped part way: the meeting columns are there, its two tables are not.
+        using (var db = new SQLiteConnection(Path.Combine(Home, "EventApp_38_7.sqlite")))
+        {
+            db.CreateTables(CreateFlags.None, Version42Tables.Except(new[] { typeof(Legacy.InfoVirtualMeetingDetails), typeof(Legacy.InfoVODDetails) }).ToArray());
+            db.Insert(new Legacy.CustomCategories { customCategoryItemId = 71, eventId = 7, Name = "Venue" });
+        }
+
+        DBFactory.Database();
+
+        using var current = new SQLiteConnection(CurrentFile);
+        Assert.Equal((71, "Venue"), current.Table<M.CustomCategoryItem>().Select(c => (c.Id, c.Name)).Single());
+    }
 }
 
 public class SQLClientTests : FreshHome

@@ -17,6 +17,14 @@ internal class DBVersion39UpdateChainPart : IDBVersionUpdateChainPart
         using var database = new SQLiteConnection(dbPath);
         try
         {
+            // The tables come first, so a column add that fails, for example on a column left by
+            // a partly finished earlier run, does not keep them from being created.
+            // add new table VirtualMeetingEventDetails
+            database.CreateTable<InfoVirtualMeetingDetails>();
+
+            // add new table VODEventDetails
+            database.CreateTable<InfoVODDetails>();
+
             // add new column Virtual-Meeting Type
             database.Query<CustomCategories>("ALTER TABLE CustomCategories ADD COLUMN VirtualMeetingType TEXT");
 
@@ -29,12 +37,6 @@ internal class DBVersion39UpdateChainPart : IDBVersionUpdateChainPart
             // add new column Base Url for Virtual-Meeting
             database.Query<CustomCategories>(
                 "ALTER TABLE CustomCategories ADD COLUMN VirtualMeetingAdminBaseUrl TEXT");
-
-            // add new table VirtualMeetingEventDetails
-            database.CreateTable<InfoVirtualMeetingDetails>();
-
-            // add new table VODEventDetails
-            database.CreateTable<InfoVODDetails>();
         }
         catch (Exception exception)
         {
