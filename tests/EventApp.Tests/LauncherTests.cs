@@ -160,5 +160,11 @@ public class LauncherTests : AppTest, IDisposable
         Assert.StartsWith("== BrandActivity ==", screen);
         Assert.Contains("txtEventName (TextView): \"Fjord Forum 2031\"", screen);
         Assert.Equal("1002", LauncherApp.GetActiveAppIdFromDB(MobileOS.Android));
+
+        // One for an app that is not in My Apps opens My Apps and leaves the choice to the user.
+        Phone.Run("push type=chat applicationid=1009 instanceid=501 cid=c2 messageid=m2 item_id=6 message=Hi from elsewhere");
+        screen = Phone.Run("notification 0");
+        Assert.StartsWith("== WelcomeActivity ==", screen);
+        Assert.DoesNotContain("! crash", screen);
     }
 }

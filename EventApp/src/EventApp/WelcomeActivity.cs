@@ -68,10 +68,11 @@ namespace EventApp
                 ChatHelperDroid.IsChatInitialized = false;
                 ChatHelperDroid.IsChatInitializing = false;
 
-                // FindIndex gives -1 when the pushed app is not in the saved list; GetView then
-                // gets that -1.
-                var index = tableItems.FindIndex(c => c.EncryptedAppId == changeAppId);
-                listView.PerformItemClick(listView.Adapter.GetView(index, null, null), index, listView.Adapter.GetItemId(index));
+                // An app that is not in the saved list, or no saved list, gives -1, and nothing is
+                // tapped.
+                var index = tableItems?.FindIndex(c => c.EncryptedAppId == changeAppId) ?? -1;
+                if (index >= 0)
+                    listView.PerformItemClick(listView.Adapter.GetView(index, null, null), index, listView.Adapter.GetItemId(index));
             }
 
             // POST_NOTIFICATIONS is a runtime permission only from API 33; the prompt is skipped
