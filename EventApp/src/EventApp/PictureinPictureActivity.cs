@@ -231,12 +231,12 @@ namespace EventApp
 
 
         /// <summary>
-        /// Trim throws if the live stream data is null. When the data is blank, videoUri keeps its
-        /// previous value, which is null on first create.
+        /// When the live stream data is missing or blank, videoUri keeps its previous value, which
+        /// is null on first create.
         /// </summary>
         private void setVideoView()
         {
-            string lstStreaminDatam = mLiveDto!=null ? mLiveDto.LiveStreamData.Trim() : string.Empty;
+            string lstStreaminDatam = mLiveDto!=null ? mLiveDto.LiveStreamData?.Trim() : string.Empty;
 
             if (ExtensionHelper.IsValidString(lstStreaminDatam))
             {
@@ -275,12 +275,12 @@ namespace EventApp
             else
             {
 
-                // Restores the controls for full screen, while chat stays subject to the same rule
-                // used at create.
+                // Restores the controls for full screen, while chat and web access stay subject to
+                // the same rules used at create.
                 setVisibiltyChatFullScreen();
                 pip.Visibility= ViewStates.Visible;
                 txtVideoClose.Visibility = ViewStates.Visible;
-                mTxtChromeCast.Visibility= hidechromecast ? ViewStates.Invisible : ViewStates.Visible ;
+                HandleChromecastVisiblity();
                 EventApp.Core.Utils.isinpicturemode = false;
             }
         }
