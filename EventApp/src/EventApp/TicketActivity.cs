@@ -106,7 +106,7 @@ namespace EventApp
 
             // Falls back to the built-in title when the event defines no custom name for the
             // Tickets menu.
-            _txtHeading.Text = EventHelper.GetBaseMenuName(_currentEventInfo.CustomMenuItemTranslations, CustomMenuItemType.MyTicketsMenuTitleKey) ?? Resources.GetString(Resource.String.title_activity_ticket);
+            _txtHeading.Text = EventHelper.GetBaseMenuName(_currentEventInfo?.CustomMenuItemTranslations, CustomMenuItemType.MyTicketsMenuTitleKey) ?? Resources.GetString(Resource.String.title_activity_ticket);
             _txtSliderIcon.SetTypeface(FontFactory.GetFontAwesome(this), TypefaceStyle.Normal);
             // FontAwesome glyph rendered with the typeface set above; it shows as a blank box with
             // any other font.
@@ -146,18 +146,21 @@ namespace EventApp
             Bitmap bmp = BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
             _qrImageView.SetImageBitmap(bmp);
 
-            _eventNameTextView.Text = _currentEventInfo.Name;
+            _eventNameTextView.Text = _currentEventInfo?.Name;
             string dateTime = string.Empty;
 
             // Equal start and end use the single-day format; a null date on either side falls back
-            // to the default DateTime when formatted.
-            if (_currentEventInfo.StartDate.Equals(_currentEventInfo.EndDate))
+            // to the default DateTime when formatted. Without event info the date stays empty.
+            if (_currentEventInfo != null)
             {
-                dateTime = DateTimeStandardFormatsHelper.Instance.GetEventMenuSameDayDateTime(_currentEventInfo.StartDate.GetValueOrDefault());
-            }
-            else
-            {
-                dateTime = DateTimeStandardFormatsHelper.Instance.GetEventMenuMultiDayeDateTime(_currentEventInfo.StartDate.GetValueOrDefault(), _currentEventInfo.EndDate.GetValueOrDefault());
+                if (_currentEventInfo.StartDate.Equals(_currentEventInfo.EndDate))
+                {
+                    dateTime = DateTimeStandardFormatsHelper.Instance.GetEventMenuSameDayDateTime(_currentEventInfo.StartDate.GetValueOrDefault());
+                }
+                else
+                {
+                    dateTime = DateTimeStandardFormatsHelper.Instance.GetEventMenuMultiDayeDateTime(_currentEventInfo.StartDate.GetValueOrDefault(), _currentEventInfo.EndDate.GetValueOrDefault());
+                }
             }
 
             _dateTextView.Text = dateTime;
