@@ -941,7 +941,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
     }
 
 
-    protected void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
+    protected async void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
     {
         try
         {
@@ -951,27 +951,19 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
             var baseClassObj = intesectedCustomCategories[e.Position];
             CustomCategoryItem getCategoryFromDB = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetItemFromCustomCategoryList(baseClassObj.Id);
             // A category may be linked but not yet stored locally. In that case the categories are
-            // fetched from the server and read again. Without a network connection the click ends
-            // with a toast.
+            // fetched from the server and read again; a category still missing ends the click with
+            // a toast, and so does a missing network connection.
             if (getCategoryFromDB == null)
             {
                 if (Networking.IsNetworkAvailable(this.Context))
                 {
-                    Task.Run(async () =>
+                    await CustomCategoryAPI.GetInstance(Util.DBManagerParams).GetCustomCategories(_authToken, _eventId.ToString());
+                    getCategoryFromDB = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetItemFromCustomCategoryList(baseClassObj.Id);
+                    if (getCategoryFromDB == null)
                     {
-                        await CustomCategoryAPI.GetInstance(Util.DBManagerParams).GetCustomCategories(_authToken, _eventId.ToString());
-                    }).ContinueWith(t =>
-                    {
-                        this.Activity?.RunOnUiThread(() =>
-                        {
-                            if (t.IsCompleted)
-                            {
-                                getCategoryFromDB = CustomCategorySQLClient.GetInstance(Util.DBManagerParams).GetItemFromCustomCategoryList(baseClassObj.Id);
-                                return;
-                            }
-                            Toast.MakeText(this.Context, Resources.GetString(Resource.String.tryLater_message), ToastLength.Short).Show();
-                        });
-                    });
+                        Toast.MakeText(this.Context, Resources.GetString(Resource.String.tryLater_message), ToastLength.Short).Show();
+                        return;
+                    }
                 }
                 else
                 {
@@ -1897,10 +1889,10 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
                         if (rs.id == updateresponse.id)
                         {
                             programQuestionResponse.Remove(rs);
+                            break;
                         }
-                        programQuestionResponse.Add(updateresponse);
-                        break;
                     }
+                    programQuestionResponse.Add(updateresponse);
                 }
                 else
                 {
