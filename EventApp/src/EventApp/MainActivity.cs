@@ -310,9 +310,12 @@ namespace EventApp
                                         if (response?.Success == true)
                                         {
                                             var loginModel = await RegistrationAPI.GetInstance(Util.DBManagerParams).Login(Convert.ToString(_appId), response.Username, response.Password);
-                                            // The token is stored before Valid is checked, so an
-                                            // invalid login still leaves its token in storage;
-                                            // only the launcher bookkeeping is skipped.
+                                            // An invalid login stores no token and goes no further.
+                                            if (!loginModel.Valid)
+                                            {
+                                                RunOnUiThread(() => Toast.MakeText(this, Resources.GetString(Resource.String.profile_info_unable_to_register_account), ToastLength.Short).Show());
+                                                return;
+                                            }
                                             _authToken = loginModel.SessionIdentifier;
                                             AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken"), _authToken);
                                             if (loginModel.Valid)
