@@ -64,12 +64,10 @@ namespace EventApp.Adapter
 				particiapantImageTxt.SetTextColor(Util.GetColorEx((Android.App.Activity)ctx, Resource.Color.White));
 				particiapantImageTxt.SetTypeface(FontFactory.GetFontRegular((Android.App.Activity)ctx), TypefaceStyle.Normal);
                 particiapantImageTxt.Text = Utils.GetNameInitials(participant.FirstName, participant.LastName);
-                // These two lines run before the null check below and need _eventInfo to be
-                // non-null.
-                particiapantImageTxt.SetBackgroundColor(Color.ParseColor(_eventInfo.CustomBrandingTheme.PrimaryBackgroundColor));
-                particiapantImageTxt.SetTextColor(Color.ParseColor(_eventInfo.CustomBrandingTheme.PrimaryFontColor));
 				if (_eventInfo != null)
                 {
+					particiapantImageTxt.SetBackgroundColor(Color.ParseColor(_eventInfo.CustomBrandingTheme.PrimaryBackgroundColor));
+					particiapantImageTxt.SetTextColor(Color.ParseColor(_eventInfo.CustomBrandingTheme.PrimaryFontColor));
 					GradientDrawable gd = new GradientDrawable();
 					gd.SetShape(ShapeType.Oval);
 					gd.SetCornerRadius(100f);
