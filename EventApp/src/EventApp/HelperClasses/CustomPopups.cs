@@ -18,7 +18,7 @@ namespace EventApp.HelperClasses
         {
             var tcs = new TaskCompletionSource<string>();
             Android.App.AlertDialog.Builder AlertDialog;
-            AlertDialog = new Android.App.AlertDialog.Builder(Android.App.Application.Context as FormsEntryActivity, Resource.Style.action_sheet_dialog);
+            AlertDialog = new Android.App.AlertDialog.Builder(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, Resource.Style.action_sheet_dialog);
             AlertDialog.SetTitle(title);
 
             // Pressing cancel completes the task with the cancel text itself.
@@ -54,7 +54,7 @@ namespace EventApp.HelperClasses
         {
             var tcs = new TaskCompletionSource<string>();
             Android.App.AlertDialog.Builder AlertDialog;
-            AlertDialog = new Android.App.AlertDialog.Builder(Android.App.Application.Context as FormsEntryActivity, Resource.Style.action_sheet_dialog);
+            AlertDialog = new Android.App.AlertDialog.Builder(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, Resource.Style.action_sheet_dialog);
             AlertDialog.SetTitle(title);
             AlertDialog.SetMessage(message);
 
@@ -78,7 +78,7 @@ namespace EventApp.HelperClasses
         {
             var tcs = new TaskCompletionSource<bool>();
             Android.App.AlertDialog.Builder AlertDialog;
-            AlertDialog = new Android.App.AlertDialog.Builder(Android.App.Application.Context as FormsEntryActivity, Resource.Style.action_sheet_dialog);
+            AlertDialog = new Android.App.AlertDialog.Builder(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, Resource.Style.action_sheet_dialog);
             AlertDialog.SetTitle(title);
             AlertDialog.SetMessage(message);
 
