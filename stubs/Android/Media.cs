@@ -26,6 +26,8 @@ namespace Android.Media
         public void Start() => View?.Start();
         public void Pause() => View?.Pause();
         public void Stop() => View?.StopPlayback();
+        /// <summary>The size stays unknown here, so the listener is never called.</summary>
+        public void SetOnVideoSizeChangedListener(IOnVideoSizeChangedListener listener) { }
 
         public interface IOnPreparedListener
         {

@@ -159,6 +159,7 @@ public class TicketTests : AppTest
             var screen = Menu(Phone.Run("screen"), "My Tickets");
 
             Assert.Contains("No internet connection: this is the ticket saved on the phone.", screen);
+            Assert.DoesNotContain("Loading...", screen);
             Assert.Matches("_qrImageView \\(ImageView\\): QR code \"TICKET-302-", screen);
             Assert.Contains("_ticketsRecyclerView (RecyclerView): 2 rows", screen);
             Assert.Contains("[1] 2 x Dinner voucher", screen);

@@ -636,7 +636,7 @@ namespace EventApp
                             descriptionLine.Visibility = ExtensionHelper.IsValidString(itemDetail.Description) ? ViewStates.Visible : ViewStates.Gone;
 
                             // The fragment subscribes to player status changes so that the Now
-                            // Playing label follows the floating player.
+                            // Playing label follows the floating player, until its view is destroyed.
                             VideoPlayerFloatingActivity.VideoPlayingStatus += HandleVisibilityForNowPlaying;
                             
                             #region linkedPrograms
@@ -1186,6 +1186,15 @@ namespace EventApp
 
             }
             base.OnStop();
+        }
+
+        /// <summary>
+        /// The player event set up with the page's data is left with its view.
+        /// </summary>
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            VideoPlayerFloatingActivity.VideoPlayingStatus -= HandleVisibilityForNowPlaying;
         }
         void SetImageToProgramItem(CustomCategoryItem programItem)
         {

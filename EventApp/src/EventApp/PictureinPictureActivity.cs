@@ -539,6 +539,7 @@ namespace EventApp
 
             mp.Start();
             progressBar.Visibility = ViewStates.Gone;
+            mp.SetOnVideoSizeChangedListener(this);
             setAspectRatio(mp);
         }
 
@@ -595,13 +596,13 @@ namespace EventApp
 
             try
             {
-                if (mp != null)
+                // A stream can be prepared before its size is known (height 0); the view keeps its
+                // layout size until OnVideoSizeChanged reports the size.
+                if (mp != null && mp.VideoHeight > 0)
                 {
                     int videoWidth = mp.VideoWidth;
                     int videoHeight = mp.VideoHeight;
 
-                    // A video height of 0, before size is known, gives Infinity or NaN, and the
-                    // int cast then yields an unusable size.
                     float videoProportion = (float)videoWidth / (float)videoHeight;
 
                     // Get the device's screen dimensions
@@ -670,6 +671,7 @@ namespace EventApp
 
         public void OnVideoSizeChanged(MediaPlayer mp, int width, int height)
         {
+            setAspectRatio(mp);
         }
 
         /// <summary>

@@ -44,6 +44,7 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
     /// The bundle key under which the program id survives recreation.
     /// </summary>
     private const string KEY_CONTENT = "ProgramFragment:Content";
+    private const string KEY_ACTIVITY_TYPE = "ProgramFragment:ActivityType";
     string mContent = "???";
     public static event Action<string> RefreshProgramCount;
 
@@ -165,13 +166,14 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
 
 
     /// <summary>
-    /// Only the program id is saved. The rest is rebuilt from storage in OnCreateView when _appId
-    /// is not set.
+    /// The program id and the activity type are saved. The rest is rebuilt from storage in
+    /// OnCreateView when _appId is not set.
     /// </summary>
     public override void OnSaveInstanceState(Bundle outState)
     {
         base.OnSaveInstanceState(outState);
         outState.PutString(KEY_CONTENT, mContent);
+        outState.PutString(KEY_ACTIVITY_TYPE, GlobleActivityType);
     }
 
     /// <summary>
@@ -184,12 +186,13 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
         Android.Views.View rootView = null;
         try
         {
-            // After recreation, the program id is taken from the saved state, because the
-            // parameterised constructor is not run again.
+            // After recreation, the program id and activity type are taken from the saved state,
+            // because the parameterised constructor is not run again.
             if (savedInstanceState != null && !savedInstanceState.IsEmpty && savedInstanceState.ContainsKey(KEY_CONTENT))
             {
                 mContent = savedInstanceState.GetString(KEY_CONTENT, string.Empty);
                 int.TryParse(mContent, out mContentProgramId);
+                GlobleActivityType = savedInstanceState.GetString(KEY_ACTIVITY_TYPE, string.Empty);
             }
             if (string.IsNullOrEmpty(GlobleActivityType))
             {
@@ -1179,19 +1182,13 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
     }
 
     /// <summary>
-    /// Both player activities raise static events carrying a program id. Each subscription here
-    /// lives as long as those events hold it, and it runs for every program id that is reported.
+    /// Both player activities raise static events carrying a program id. The subscriptions are
+    /// removed with the view in OnDestroyView, and run for every program id that is reported.
     /// </summary>
     private void HandelVideoPlayingStatus()
     {
-        VideoPlayerFloatingActivity.VideoPlayingStatus += (programid) =>
-            {
-                HandleVisibilityForNowPlaying(programid);
-            };
-        PictureinPictureActivity.VideoPlayingStatus += (programid) =>
-        {
-            HandleVisibilityForNowPlaying(programid);
-        };
+        VideoPlayerFloatingActivity.VideoPlayingStatus += HandleVisibilityForNowPlaying;
+        PictureinPictureActivity.VideoPlayingStatus += HandleVisibilityForNowPlaying;
     }
     /// <summary>
     /// The analytics call runs off the UI thread, and nothing waits for it.
@@ -1777,12 +1774,14 @@ public class ProgramFragment : AndroidX.Fragment.App.Fragment
         }
     }
     /// <summary>
-    /// The timer is stopped and released with the view. Its callbacks use views that no longer
-    /// exist after this point.
+    /// The timer is stopped and released with the view, and the player events are left. Their
+    /// callbacks use views that no longer exist after this point.
     /// </summary>
     public override void OnDestroyView()
     {
         base.OnDestroyView();
+        VideoPlayerFloatingActivity.VideoPlayingStatus -= HandleVisibilityForNowPlaying;
+        PictureinPictureActivity.VideoPlayingStatus -= HandleVisibilityForNowPlaying;
 
         if (_timer != null)
         {

@@ -444,7 +444,7 @@ namespace EventApp
                                      _authToken = t.Result.SessionIdentifier;
                                      AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken"), _authToken);
                                  }
-                                 // This continuation runs on a thread-pool thread, and
+                                 // This continuation runs on the UI thread, and
                                  // RedirectionMethod is not awaited here.
                                  RedirectionMethod();
                              }
@@ -461,7 +461,7 @@ namespace EventApp
                              StartActivity(typeof(MainActivity));
                              OverridePendingTransition(Resource.Animation.slide_from_right, Resource.Animation.slide_to_left);
                          }
-                     });
+                     }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
                 else
                 {

@@ -534,7 +534,7 @@ namespace EventApp
                              this.StartActivity(typeof(MainActivity));
                              OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
                          }
-                     });
+                     }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
                 else
                 {

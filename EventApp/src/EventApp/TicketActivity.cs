@@ -254,7 +254,8 @@ namespace EventApp
                 else
                 {
                     // Offline the locally stored ticket is shown, followed by a notice that the
-                    // data may not be current.
+                    // data may not be current; the loading dialog from OnCreate is closed.
+                    CustomAndHudDialog.Shared.Dismiss();
                     SetValuesFromDatabase();
                     DialogHelper.ShowSuccessMsg(this, Resources.GetString(Resource.String.oops), Resources.GetString(Resource.String.no_internet_retrive_data), _ => { });
                 }

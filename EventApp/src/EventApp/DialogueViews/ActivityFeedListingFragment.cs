@@ -352,23 +352,23 @@ namespace EventApp.DialogueViews
 
             Task.Run(async () =>
             {
+                var posts = new List<ActivityFeedNewModel>();
                 try
                 {
                 await ParticipantsAPI.GetInstance(Util.DBManagerParams).GetParticipants(Ctx._authToken, Ctx._eventId, Ctx._myParticipantInfo.Id);
-                // Only the raw batch list is replaced. activityList keeps its earlier posts, so
-                // scrolling adds posts instead of replacing them.
-                activityModelList.Clear();
-                activityModelList = feedClient.LoadActivityPosts(false) ?? new List<ActivityFeedModel>();
-                if ((activityModelList != null) && (activityModelList.Count > 0))
+                // The batch is built here and appended to activityList on the UI thread, so
+                // scrolling adds posts instead of replacing them and no list is changed off it.
+                var activityModels = feedClient.LoadActivityPosts(false) ?? new List<ActivityFeedModel>();
+                if ((activityModels != null) && (activityModels.Count > 0))
                 {
-                    foreach (var activityModel in activityModelList)
+                    foreach (var activityModel in activityModels)
                     {
                         var participant = ChatSQLClient.getInstance().GetParticipant(activityModel.ParticipantId);
                         if (participant != null)
                         {
                             if ((activityModel.IsApproved) || activityModel.ParticipantId == participantInfo.Id)
                             {
-                                activityList.Add(new ActivityFeedNewModel()
+                                posts.Add(new ActivityFeedNewModel()
                                 {
                                     ParticipantName = ActivityFeedHelper.GetParticipantName(participant, activityModel, participantInfo),
                                     ParticipantTitleAndCompany = ActivityFeedHelper.GetTitleAndCompany(participant),
@@ -407,6 +407,7 @@ namespace EventApp.DialogueViews
                 Ctx.RunOnUiThread(() =>
                 {
                     isLoading = false;
+                    activityList.AddRange(posts);
                     progressLoading.Visibility = ViewStates.Gone;
                     SetButtonText();
                 });
@@ -414,8 +415,9 @@ namespace EventApp.DialogueViews
 
         }
         /// <summary>
-        /// Full reload of the feed. Both lists are cleared on the calling thread before the
-        /// background fetch, so the adapter gets new data only in SetButtonText on the UI thread.
+        /// Full reload of the feed. The raw list is cleared before the background fetch, and
+        /// activityList is replaced on the UI thread, so the adapter gets new data only in
+        /// SetButtonText.
         /// </summary>
         public void GetFeeds()
         {
@@ -431,9 +433,9 @@ namespace EventApp.DialogueViews
                 if (Networking.IsNetworkAvailable(Context))
                 {
                     activityModelList.Clear();
-                    activityList.Clear();
                     Task.Run(async () =>
                     {
+                        var posts = new List<ActivityFeedNewModel>();
                         try
                         {
                         // Participants are fetched first because each post is kept only if its
@@ -457,7 +459,7 @@ namespace EventApp.DialogueViews
                                     // Unapproved posts appear only for their own author.
                                     if ((activityModel.IsApproved) || activityModel.ParticipantId == participantInfo.Id)
                                     {
-                                        activityList.Add(new ActivityFeedNewModel()
+                                        posts.Add(new ActivityFeedNewModel()
                                         {
                                             ParticipantName = ActivityFeedHelper.GetParticipantName(participant, activityModel, participantInfo),
                                             ParticipantTitleAndCompany = ActivityFeedHelper.GetTitleAndCompany(participant),
@@ -498,6 +500,8 @@ namespace EventApp.DialogueViews
                         {
                             CustomAndHudDialog.Shared.Dismiss();
                             SwipeRefresher.Refreshing = false;
+                            activityList.Clear();
+                            activityList.AddRange(posts);
                             SetButtonText();
                         });
                     });
