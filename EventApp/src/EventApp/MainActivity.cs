@@ -318,14 +318,11 @@ namespace EventApp
                                             }
                                             _authToken = loginModel.SessionIdentifier;
                                             AndroidSecureStorage.GetInstance().SetString(AndroidSecureStorage.GetFormattedAppString(_appId, "AuthToken"), _authToken);
-                                            if (loginModel.Valid)
+                                            if (Utils.IsLauncherApp())
                                             {
-                                                if (Utils.IsLauncherApp())
-                                                {
-                                                    LauncherApp.AddAppToMyApps(LauncherPreferences.getInstance().CurrentApp);
-                                                    LauncherApp.UpdateMyAppStatusInDB(Convert.ToString(_appId), true);
-                                                    LauncherApp.UpdateMyAppAuthTokenInDB(Convert.ToString(_appId), _authToken);
-                                                }
+                                                LauncherApp.AddAppToMyApps(LauncherPreferences.getInstance().CurrentApp);
+                                                LauncherApp.UpdateMyAppStatusInDB(Convert.ToString(_appId), true);
+                                                LauncherApp.UpdateMyAppAuthTokenInDB(Convert.ToString(_appId), _authToken);
                                             }
                                             // Not awaited, because it is async void; FCM
                                             // registration runs alongside the following calls, and

@@ -359,7 +359,7 @@ namespace EventApp.DialogueViews
                 // The batch is built here and appended to activityList on the UI thread, so
                 // scrolling adds posts instead of replacing them and no list is changed off it.
                 var activityModels = feedClient.LoadActivityPosts(false) ?? new List<ActivityFeedModel>();
-                if ((activityModels != null) && (activityModels.Count > 0))
+                if (activityModels.Count > 0)
                 {
                     foreach (var activityModel in activityModels)
                     {
